@@ -1,0 +1,11 @@
+using System;
+
+namespace Campus.CheckRequirements
+{
+    public class CreateReportException : Exception
+    {
+        public CreateReportException(string message, Exception exception)
+            : base(message, exception)
+        { }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Campus.CheckRequirements.Common
+{
+	public class InvalidVersionTemplateException :  Exception
+	{
+		public InvalidVersionTemplateException(string Message):base(Message){}
+	}
+}

@@ -1,0 +1,12 @@
+using Campus.CheckRequirements.Common;
+
+namespace Campus.CheckRequirements.MSWord
+{
+  public class TRequirementDocumentFormat: TRequirementEmpty
+  {
+    public override TRequirementResult Validate(IDocPart DocPart, int Parameter, string ParameterValue)
+    {
+      return new TRequirementResult(false, ParameterValue);
+    }
+  }
+}

@@ -1,0 +1,12 @@
+namespace Campus.BaseEngine.DataAccess.Common
+{
+    /// <summary>
+    /// Тип провайдера подключений.
+    /// </summary>
+    public enum EProviderType
+    {
+        SqlClient,
+        OleDbClient,
+        Oracle
+    }
+}

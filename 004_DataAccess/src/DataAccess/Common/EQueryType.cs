@@ -1,0 +1,13 @@
+namespace Campus.BaseEngine.DataAccess.Common
+{
+    /// <summary>
+    /// Тип запроса.
+    /// </summary>
+    public enum EQueryType
+    {
+        Select,
+        Update,
+        Insert,
+        Delete
+    }
+}

@@ -1,0 +1,31 @@
+using Campus.BaseEngine.MetaData.Data;
+using System.Data;
+using Campus.BaseEngine.MetaData.Configurators;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+
+namespace Campus.BaseEngine.MetaData.Configurators
+{
+    /// <summary>
+    /// Кастомный резольвер для прав доступа команд
+    /// </summary>
+    public class TFK1_CommandAttribute_CustomResolver : TBaseCustomResolver<TCommandAttributeRow>
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="dsMetaData">DataSet метаданных</param>
+        public TFK1_CommandAttribute_CustomResolver(NorlavexMetaData dsMetaData)
+            : base(dsMetaData) { }
+
+        /// <summary>
+        /// Метод, который возвращает DataSource для контрола или детали
+        /// </summary>
+        /// <param name="dataRow">Строка данных, для которой требуется определить DataSource</param>
+        /// <param name="DoLoadRowsFromDB">Признак того, что необходимо загружать данные из БД</param>
+        /// <returns>Возвращает DataSource для контрола или детали</returns>
+        protected override object InternalGetDataSource(TCommandAttributeRow dataRow, bool DoLoadRowsFromDB)
+        {
+            return dataRow.Command.EntityRow.GetAttributeRows();
+        }
+    }
+}

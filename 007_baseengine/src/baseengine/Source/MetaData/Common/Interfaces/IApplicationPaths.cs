@@ -1,0 +1,9 @@
+using System;
+
+namespace Campus.BaseEngine.MetaData.Common
+{
+    public interface IApplicationPaths
+    {
+        String StartupPath { get;  }
+    }
+}

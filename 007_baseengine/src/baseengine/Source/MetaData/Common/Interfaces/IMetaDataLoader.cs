@@ -1,0 +1,13 @@
+using Campus.BaseEngine.MetaData.Data;
+using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+
+namespace Campus.BaseEngine.MetaData.Common
+{
+    public interface IMetaDataLoader
+    {
+        void LoadMetaData(NorlavexMetaData dsMetaData);
+
+        void SaveMetaData(NorlavexMetaData dsMetaData);
+
+    }
+}

@@ -1,0 +1,12 @@
+using Campus.BaseEngine.MetaData.TableLoader;
+using System.Data;
+using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+
+namespace Campus.BaseEngine.MetaData.Common
+{
+    public interface IMetaDataSQLAutoFill
+    {
+        IRowAutoFillHandler CreateRowChangeHandler(DataRow row, TEntityView entityView);
+
+    }
+}

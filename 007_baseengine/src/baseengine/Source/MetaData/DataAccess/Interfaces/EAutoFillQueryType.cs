@@ -1,0 +1,8 @@
+namespace Campus.BaseEngine.MetaData.Common
+{
+    public enum EAutoFillQueryType
+    {
+        SQL,
+        DataSet
+    }
+}

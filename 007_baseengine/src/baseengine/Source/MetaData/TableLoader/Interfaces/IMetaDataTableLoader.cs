@@ -1,0 +1,12 @@
+using System;
+
+using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using System.Data;
+
+namespace Campus.BaseEngine.MetaData.TableLoader
+{
+    public interface IMetaDataTableLoader
+    {
+        void GetFilteredData(String Filter, DataTable view);
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using Campus.BaseEngine.Utils;
+using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using Campus.BaseEngine.MetaData.DataAccess.DataAccessServices;
+using Campus.BaseEngine.MetaData.Data;
+using Campus.BaseEngine.MetaData.BusinessRules;
+
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraDataLayout;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid;
+using Campus.BaseEngine.MetaData.Controls.RepositoryItems;
+using Campus.BaseEngine.DataManage;
+using Campus.BaseEngine.MetaData.RelationshipManage;
+using Campus.BaseEngine.WinUI.Controls;
+using Campus.BaseEngine.MetaData.Common;
+using Campus.BaseEngine.MetaData.Controls.GridAdapter.ControlConfigurators;
+using Campus.BaseEngine.Utils.CallContext;
+using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Nodes;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraGrid.Views.Card;
+using DevExpress.XtraGrid.Views.Layout;
+using DevExpress.XtraGrid.Views.BandedGrid;
+using Campus.BaseEngine.MetaData.BusinessRules.MultipleRules;
+using DevExpress.Utils;
+using DevExpress.XtraGrid.Statistics;
+using DevExpress.XtraLayout;
+
+namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
+{
+    public class TRepositoryItemLookUpEditAdapter : TBaseGridAdapter<RepositoryItemLookUpEdit>
+    {
+        public TRepositoryItemLookUpEditAdapter(IServiceProvider serviceProvider) : base(serviceProvider) { }
+        public TRepositoryItemLookUpEditAdapter() : base() { }
+
+        protected override void BuildGridInternal(RepositoryItemLookUpEdit gridControl, EGridWorkMode GridWorkMode, TEntityView entityView)
+        {
+            ParamMissedException.CheckParam(gridControl, "gridControl");
+            ParamMissedException.CheckParam(entityView, "entityView");
+
+            gridControl.NullText = "---";
+            foreach (TAttributeView attrView in entityView.GetAttributeViews())
+            {
+                if (!attrView.IsVisibleEdit && GridWorkMode == EGridWorkMode.Editable)
+                {
+                    continue;
+                }
+                if (!attrView.IsVisibleView && GridWorkMode == EGridWorkMode.ReadOnly)
+                {
+                    continue;
+                }
+                string AppName = attrView.AttributeRow.AppName; // атрибут
+                if (attrView.AttributeRow.IsInForeignKey)
+                {
+                    AppName = attrView.AttributeRow.GetForeignKey().AppName;
+                }
+                gridControl.Columns.Add(new DevExpress.XtraEditors.Controls.LookUpColumnInfo() { Caption = attrView.ShortName, FieldName = AppName });
+            }
+        }
+
+        public override object GetDataSourceFromGrid(object gridControl)
+        {
+            ParamMissedException.CheckParam(gridControl, "gridControl");
+            return ((RepositoryItemLookUpEdit)gridControl).DataSource;
+        }
+    }
+}

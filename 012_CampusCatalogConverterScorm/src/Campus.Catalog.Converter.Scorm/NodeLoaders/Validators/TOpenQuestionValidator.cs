@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Campus.Catalog.Converter.Scorm.Data;
+using Campus.BaseEngine.Utils;
+using System.Data;
+
+namespace Campus.Catalog.Converter.Scorm.Validators
+{
+  public class TOpenQuestionValidator : TBaseQuestionValidator
+  {
+    public override void Validate(NorlavexScormData.NodeRow node)
+    {
+      base.Validate(node);
+
+      DataTable dtAnswer = node.Table.DataSet.Tables["Answer"];
+      if (dtAnswer == null)
+        throw new TracedException("Таблица Answer не найдена.");
+
+      DataRow[] rows = dtAnswer.Select("NodeID='" + node.NodeID.ToString() + "'");
+      if (rows.Length == 0)
+        throw new TracedException("Вопрос '{0}' не содержит ответов.", GetQuestionText(node));
+
+      List<string> answers = new List<string>();
+
+      foreach (DataRow dr in rows)
+      {
+
+        //проверка на пустоту
+        if(((string)dr["AnswerText"]).Trim() == "")
+        {
+          throw new TracedException("В вопросе '{0}' содержится пустой ответ.", GetQuestionText(node));
+        }
+
+        //Проверка на одинаковые ответы
+        if (answers.Contains((string)dr["AnswerText"]))
+        {
+          throw new TracedException("В вопросе {0} повторяется ответ {1}.", GetQuestionText(node), dr["AnswerText"]);
+        }
+        answers.Add((string)dr["AnswerText"]);
+      }
+
+    }
+  }
+}

@@ -1,0 +1,10 @@
+namespace Campus.Learning.Common
+{
+    public enum ELessonProcessPolitic : int
+    {
+        Unlimited,
+        TillFirtsPositive,
+        OnlyOneTry,
+        OnlyOneTryInSameProgressRegister
+    }
+}

@@ -1,0 +1,11 @@
+using System.Web;
+
+
+namespace Campus.Learning.Common
+{
+    public interface IAntiplagiantConfirmation
+    {
+        bool NeedAntiplagiantConfirmation { get; set; }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Campus.Learning.Common
+{
+    public interface IResultRendered
+    {
+        string GetResultHTML();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Campus.Learning.Common.TableLoaders
+{
+    public interface IProtocolLoader
+    {
+        int GetLastDocNumber();
+    }
+}

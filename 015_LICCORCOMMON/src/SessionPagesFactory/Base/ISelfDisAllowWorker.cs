@@ -1,0 +1,12 @@
+using System.Web;
+
+namespace Campus.Learning.Common
+{
+    public interface ISelfDisAllowWorker
+    {
+        bool SelfRecordComplete { get; set; }
+
+        string SelfRecordRedirectUrl { get; set; }
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace Campus.Learning.Controls.CompareSounds.Common
+{
+    public enum EVisualizerType
+    {
+        Simple,
+        FFT,
+        Intonation
+    }
+}

@@ -1,0 +1,12 @@
+namespace Campus.Learning.Evaluation {
+    public interface IProduct {
+
+        string Id {
+            get;
+        }
+
+        string ProductType {
+            get;
+        }
+    }
+}

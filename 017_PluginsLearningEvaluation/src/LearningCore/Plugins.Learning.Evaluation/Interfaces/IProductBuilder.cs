@@ -1,0 +1,5 @@
+namespace Campus.Learning.Evaluation {
+    public interface IProductBuilder {
+        IProduct Build(object data);
+    }
+}

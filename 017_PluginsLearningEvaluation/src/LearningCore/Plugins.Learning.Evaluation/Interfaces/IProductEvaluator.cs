@@ -1,0 +1,5 @@
+namespace Campus.Learning.Evaluation {
+    public interface IProductEvaluator {
+        int Evaluate(IProduct product, object answers);
+    }
+}

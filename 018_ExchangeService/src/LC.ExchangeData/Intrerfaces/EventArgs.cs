@@ -1,0 +1,19 @@
+using System;
+
+namespace Campus.Learning.Exchange.Common.Intrerfaces
+{
+    /// <summary>
+    /// Обобщен EventArgs, съдържащ една стойност
+    /// </summary>
+    public class EventArgs<T> : EventArgs
+    {
+        public EventArgs() { }
+
+        public EventArgs(T val)
+        {
+            Value = val;
+        }
+
+        public T Value { get; set; }
+    }
+}

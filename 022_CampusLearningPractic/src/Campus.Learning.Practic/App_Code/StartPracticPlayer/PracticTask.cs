@@ -1,0 +1,9 @@
+using System.Web;
+
+namespace Campus.Learning.Practic
+{
+    public class PracticTask
+    {
+        public string Html { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Campus.Learning.SpokenReport
+{
+	public class NoWorkException : Exception
+	{
+		public NoWorkException()
+			: base()
+		{
+		}
+	}
+}

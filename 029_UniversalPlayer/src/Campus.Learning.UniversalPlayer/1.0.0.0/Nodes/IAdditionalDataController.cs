@@ -1,0 +1,7 @@
+namespace Campus.Learning.UniversalPlayer.Nodes
+{
+    public interface IAdditionalDataController
+    {
+        object GetAdditionalData(string additionalDataId);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Campus.Learning.UniversalPlayer.TestChecker
+{
+    public interface ITestChecker
+    {
+        TTestCheckResult Check(IUniversalPlayer player);
+    }
+}

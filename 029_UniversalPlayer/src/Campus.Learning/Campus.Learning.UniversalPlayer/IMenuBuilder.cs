@@ -1,0 +1,7 @@
+namespace Campus.Learning.UniversalPlayer
+{
+    public interface IMenuBuilder
+    {
+        IMenuItem BuildMenu();
+    }
+}

@@ -1,0 +1,21 @@
+using System.Web.UI.WebControls;
+using Campus.Web.Controls;
+
+namespace Campus.Learning.UniversalPlayer
+{
+    public interface INodeControl
+    {
+        ///<summary>
+        ///Контроль элемента поведения. Для отображения неотвеченного, правильного либо неправильного ответа
+        ///</summary>
+        INodeController nodeController { get; set; }
+
+        ///<summary>
+        ///Получить данные, введенные пользователем.
+        ///</summary>
+        ///<returns></returns>
+        object UserAnswer { get; }
+
+        void ShowWriteAnswer();
+    }
+}

@@ -1,0 +1,13 @@
+namespace Campus.Learning.VoiceRecognition.ActiveX.Common
+{
+    public enum ESentenceState
+    {
+        Empty,
+        Filled,
+        Recognizing,
+        Recognized,
+        NonRecognized,
+        RecognizeError,
+        SaveError
+    }
+}
