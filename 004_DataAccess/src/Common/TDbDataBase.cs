@@ -286,7 +286,7 @@ namespace Campus.BaseEngine.DataAccess.Common {
         /// <summary>
         /// Метод выполняет запрос на получение таблицы
         /// </summary>
-        public DataTable ExecuteTable(String query, TParamInfo[] ParamInfos)
+        public DataTable ExecuteTable(String query, params TParamInfo[] ParamInfos)
         {
             return this.ExecuteTable(new DataTable(), query, ParamInfos);
         }
@@ -294,7 +294,7 @@ namespace Campus.BaseEngine.DataAccess.Common {
         /// <summary>
         /// метод выполняет запрос и возвращает одно значение результата
         /// </summary>
-        public object ExecuteScalar(String query, TParamInfo[] ParamInfos)
+        public object ExecuteScalar(String query, params TParamInfo[] ParamInfos)
         {
             lock (this)
             {
@@ -335,7 +335,7 @@ namespace Campus.BaseEngine.DataAccess.Common {
         /// <summary>
         /// выполняет запрос без получения таблицы
         /// </summary>
-        public void ExecuteNonQuery(String query, TParamInfo[] ParamInfos)
+        public void ExecuteNonQuery(String query, params TParamInfo[] ParamInfos)
         {
             lock (this)
             {
@@ -387,7 +387,7 @@ namespace Campus.BaseEngine.DataAccess.Common {
         /// <summary>
         /// метод выполняет запрос без задания параметров и заполняет массив таблиц
         /// </summary>
-        public void ExecuteTables(DataTable[] tables, String query, TParamInfo[] ParamInfos)
+        public void ExecuteTables(DataTable[] tables, String query, params TParamInfo[] ParamInfos)
         {
             ParamMissedException.CheckParam(tables, "tables");
             if (tables.Length == 0) { throw new DataException("Массив должен содержать хотябы одну таблицу"); }
@@ -445,7 +445,7 @@ namespace Campus.BaseEngine.DataAccess.Common {
         /// <summary>
         /// метод выполняет запрос и возвращает таблицу данных
         /// </summary>
-        public DataTable ExecuteTable(DataTable table, String query, TParamInfo[] ParamInfos)
+        public DataTable ExecuteTable(DataTable table, String query, params TParamInfo[] ParamInfos)
         {
             lock (this)
             {

@@ -84,12 +84,12 @@ namespace Campus.BaseEngine.DataAccess
 
         void CheckDataSource();
 
-        DataTable ExecuteTable(DataTable table, String query, TParamInfo[] ParamInfos);
-        DataTable ExecuteTable(String query, TParamInfo[] ParamInfos);
-        Object ExecuteScalar(String query, TParamInfo[] paramInfos);
-        void ExecuteNonQuery(String query, TParamInfo[] infos);
+        DataTable ExecuteTable(DataTable table, String query, params TParamInfo[] ParamInfos);
+        DataTable ExecuteTable(String query, params TParamInfo[] ParamInfos);
+        Object ExecuteScalar(String query, params TParamInfo[] paramInfos);
+        void ExecuteNonQuery(String query, params TParamInfo[] infos);
         void ExecuteTables(DataTable[] tables, String query);
-        void ExecuteTables(DataTable[] tables, String query, TParamInfo[] ParamInfos);
+        void ExecuteTables(DataTable[] tables, String query, params TParamInfo[] ParamInfos);
         DbTransaction GetTransaction(DbConnection connection);
     }
 }

@@ -13,7 +13,7 @@ namespace Campus.BaseEngine.DataAccess.SqlClient
 		/// <summary>
 		/// Фабрика создания объектов доступа к данным
 		/// </summary>
-		public override Common.IObjectsFactory ObjectFactory
+		public override IObjectsFactory ObjectFactory
 		{
 			get
 			{

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using Campus.BaseEngine.DataAccess.Exceptions;
 using Campus.BaseEngine.DataAccess.Resources;
-using Campus.BaseEngine.DataAccess.Exceptions.Database;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
 

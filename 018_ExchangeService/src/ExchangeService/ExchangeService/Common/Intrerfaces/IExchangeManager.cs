@@ -2,6 +2,7 @@ namespace Campus.Learning.Exchange.Common.Intrerfaces
 {
     using System;
     using System.Collections.Generic;
+    using Campus.BaseEngine.Utils;
 
     public interface IExchangeManager
     {

@@ -1,4 +1,4 @@
-namespace Campus.BaseEngine.DataManage {
+namespace Campus.BaseEngine.Utils {
     /// <summary>
     ///   Класс ресурса со строгим типом для поиска локализованных строк и т.д.
     /// </summary>
@@ -25,7 +25,7 @@ namespace Campus.BaseEngine.DataManage {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Campus.BaseEngine.DataManage.rsErrorMessages", typeof(rsErrorMessages).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Campus.BaseEngine.Utils.rsErrorMessages", typeof(rsErrorMessages).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -52,6 +52,33 @@ namespace Campus.BaseEngine.DataManage {
         internal static string ParamMissedExceptionText {
             get {
                 return ResourceManager.GetString("ParamMissedExceptionText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Секция '{0}' не найдена в файле конфигурации..
+        /// </summary>
+        internal static string SectionNotFound {
+            get {
+                return ResourceManager.GetString("SectionNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Элемент '{0}' не найден в секции файла конфигурации..
+        /// </summary>
+        internal static string ElementNotFound {
+            get {
+                return ResourceManager.GetString("ElementNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Произошла ошибка при загрузке типа '{0}'..
+        /// </summary>
+        internal static string TypeLoadError {
+            get {
+                return ResourceManager.GetString("TypeLoadError", resourceCulture);
             }
         }
     }

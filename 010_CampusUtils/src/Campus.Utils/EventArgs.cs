@@ -1,6 +1,6 @@
 using System;
 
-namespace Campus.Learning.Exchange.Common.Intrerfaces
+namespace Campus.BaseEngine.Utils
 {
     /// <summary>
     /// Обобщен EventArgs, съдържащ една стойност
