@@ -67,7 +67,7 @@ namespace Campus.Tests
             Assert.Equal("верхняя\nсредняя\nнижняя\n", TExceptionTextBuilder.GetExceptionTextW(ex).Replace("\r", ""));
         }
 
-        private static DataTable KeyedTable()
+        internal static DataTable KeyedTable()
         {
             var table = new DataTable("Student");
             var id = table.Columns.Add("StudentID", typeof(int));
@@ -87,7 +87,7 @@ namespace Campus.Tests
             return adapter;
         }
 
-        private static string Flat(DbCommand command)
+        internal static string Flat(DbCommand command)
         {
             return System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(command.CommandText, @"/\*\w*\*/", ""), @"\s+", " ").Trim();
         }

@@ -266,7 +266,7 @@ namespace Campus.BaseEngine.DataAccess.Common
 				}
 
 				parameter.SourceColumn = column.ColumnName;
-				if (!isKeyField)
+				if (!isKeyField && !needIdent)
 				{
 					command.Parameters.Add(parameter);
 				}
@@ -362,9 +362,9 @@ namespace Campus.BaseEngine.DataAccess.Common
 
 
 				parameter.SourceColumn = column.ColumnName;
-				command.Parameters.Add(parameter);
 				if (!needIdent)
 				{
+					command.Parameters.Add(parameter);
 					queryBuilder.Fields.Add("[" + columnName + "]");
 					queryBuilder.Values.Add("?");
 				}

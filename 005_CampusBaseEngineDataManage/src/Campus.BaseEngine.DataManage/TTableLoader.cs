@@ -387,7 +387,7 @@ namespace Campus.BaseEngine.DataManage
         }
         public virtual void SaveRow(DataRow DataItem, bool DoSaveChilds)
         {
-            SaveRow(DataItem, DoLoadChildRows, null);
+            SaveRow(DataItem, DoSaveChilds, null);
         }
         /// <summary>
         /// Сохраняет строку в базу
@@ -447,7 +447,7 @@ namespace Campus.BaseEngine.DataManage
                         table.DataSet.EnforceConstraints = false;
                         if (//можно ли обрабатывать строку:
                             DataItem.RowState != DataRowState.Deleted && //при удалении добавлять останется висячие внешние ключи
-                            !ReadyRows.Contains(DataItem))//строку обрабатываем 1 раз.
+                            NotCheckUpdate)//строку обрабатываем 1 раз.
                             foreach (DataRelation rel in table.ParentRelations)
                             {
                                 var parentRow = DataItem.GetParentRow(rel);

@@ -36,7 +36,7 @@ namespace Campus.Learning.Common.TableLoaders
 				string connection = String.Format(connectionTemplate, dbFileName);
 				dbManager.AddDataBase(
 					baseName,
-					EProviderType.Jet_OleDB,
+					EProviderType.OleDbClient,
 					connection);
 				if (baseName == "dbProgressRegister")
 				{

@@ -149,7 +149,7 @@ namespace Campus.Learning.Exchange.Common.Services
                 var dbManager = controller.Services.GetService<IDbManager>();
                 if (dbManager.Contains(dbname))
                     dbManager.RemoveDataBase(dbname);
-				dbManager.AddDataBase(dbname, EProviderType.SqlCE35, cs);
+				dbManager.AddDataBase(dbname, EProviderType.OleDbClient, cs);
                 var db = controller.Services.GetService<IDbManager>()[dbname];
                 var scno = db.ExecuteScalar("select top 1 ContractNumber from StudyContract");
                 string licPath = Path.Combine(Path.Combine(Environment.GetEnvironmentVariable("APPDATA"), "SYDALOR"), "LIC");
@@ -333,19 +333,19 @@ namespace Campus.Learning.Exchange.Common.Services
             var manager0 = controller.Services.GetService<IDbManager>();
 			if(manager0.Contains("dbBELRONOResultSrc"))
 				manager0.RemoveDataBase("dbBELRONOResultSrc");
-			manager0.AddDataBase("dbBELRONOResultSrc", EProviderType.SqlCE35, cs);
+			manager0.AddDataBase("dbBELRONOResultSrc", EProviderType.OleDbClient, cs);
 
             fl = Path.Combine(tmpPath, nmBELRONOResult);
             cs = String.Format(BasicConnectionString, fl);
 			if(manager0.Contains("dbBELRONOResultDest"))
 				manager0.RemoveDataBase("dbBELRONOResultDest");
-			manager0.AddDataBase("dbBELRONOResultDest", EProviderType.SqlCE35, cs);
+			manager0.AddDataBase("dbBELRONOResultDest", EProviderType.OleDbClient, cs);
 
             fl = Path.Combine(tmpPath, nmProgressRegister);
             cs = String.Format(BasicConnectionString, fl);
 			if(manager0.Contains("dbProgressRegister"))
 				manager0.RemoveDataBase("dbProgressRegister");
-			manager0.AddDataBase("dbProgressRegister", EProviderType.SqlCE35, cs);
+			manager0.AddDataBase("dbProgressRegister", EProviderType.OleDbClient, cs);
 			#endregion Подключение
 
 			#region Акторы
@@ -490,12 +490,12 @@ namespace Campus.Learning.Exchange.Common.Services
             string cs = String.Format(BasicConnectionString, fl);
 			if(manager0.Contains("dbBELRONOResultDest"))
 				manager0.RemoveDataBase("dbBELRONOResultDest");
-			manager0.AddDataBase("dbBELRONOResultDest", EProviderType.SqlCE35, cs);
+			manager0.AddDataBase("dbBELRONOResultDest", EProviderType.OleDbClient, cs);
 			fl = Path.Combine(tmpPath, nmProgressRegister);
             cs = String.Format(BasicConnectionString, fl);
 			if(manager0.Contains("dbProgressRegister"))
 				manager0.RemoveDataBase("dbProgressRegister");
-			manager0.AddDataBase("dbProgressRegister", EProviderType.SqlCE35, cs);
+			manager0.AddDataBase("dbProgressRegister", EProviderType.OleDbClient, cs);
 			#endregion Подключение
 
 			#region Акторы
@@ -561,7 +561,7 @@ namespace Campus.Learning.Exchange.Common.Services
             var manager = controller.Services.GetService<IDbManager>();
 			if(manager.Contains("dbBELRONOResultTemp"))
 				manager.RemoveDataBase("dbBELRONOResultTemp");
-			manager.AddDataBase("dbBELRONOResultTemp", EProviderType.SqlCE35, cs);
+			manager.AddDataBase("dbBELRONOResultTemp", EProviderType.OleDbClient, cs);
 			manager["dbBELRONOResultTemp"].ExecuteNonQuery("delete from StudySessionState where StudySessionID in (select StudySessionID from StudySession where StudySessionStatusID <> 3)");
 			manager["dbBELRONOResultTemp"].ExecuteNonQuery("delete from StudySession where StudySessionStatusID <> 3");
 			manager.RemoveDataBase("dbBELRONOResultTemp");
@@ -573,7 +573,7 @@ namespace Campus.Learning.Exchange.Common.Services
             var manager = controller.Services.GetService<IDbManager>();
 			if(manager.Contains("dbBELRONOResultTemp"))
 				manager.RemoveDataBase("dbBELRONOResultTemp");
-			manager.AddDataBase("dbBELRONOResultTemp", EProviderType.SqlCE35, cs);
+			manager.AddDataBase("dbBELRONOResultTemp", EProviderType.OleDbClient, cs);
             var states = new Dictionary<string, Dictionary<string, byte[]>>();
             var tbl = manager["dbBELRONOResultTemp"].ExecuteTable("select * from StudySessionState");
             Array.ForEach(tbl.Select(), (row) =>

@@ -1,0 +1,113 @@
+// Stand-in for System.Data.OleDb with the Microsoft Jet 4.0 OLE DB provider (Mono's OleDb throws
+// NotImplementedException). Only the members that 004 calls. A Jet ".mdb"/".sga" file here is an SQLite file,
+// opened through Mono.Data.Sqlite; a Windows path in "Data Source" is mapped onto this file system.
+using System;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using Mono.Data.Sqlite;
+
+namespace System.Data.OleDb
+{
+    internal sealed class OleDbConnection : DbConnection
+    {
+        private string connectionString;
+        internal SqliteConnection Inner;
+
+        public OleDbConnection(string connectionString)
+        {
+            ConnectionString = connectionString;
+        }
+
+        public override string ConnectionString
+        {
+            get { return connectionString; }
+            set { connectionString = value; }
+        }
+
+        /// <summary>Файл базы данных (Data Source строки подключения) в файловой системе этой машины.</summary>
+        public override string DataSource
+        {
+            get
+            {
+                var builder = new DbConnectionStringBuilder();
+                builder.ConnectionString = connectionString;
+                object source;
+                if (!builder.TryGetValue("Data Source", out source))
+                    return "";
+                string path = ((string)source).Trim('"').Replace('\\', '/');
+                if (path.Length > 1 && path[1] == ':')
+                    path = path.Substring(2);
+                return path;
+            }
+        }
+
+        public override string Database { get { return Path.GetFileNameWithoutExtension(DataSource); } }
+        public override string ServerVersion { get { return "04.00.0000"; } }
+        public override ConnectionState State { get { return Inner == null ? ConnectionState.Closed : Inner.State; } }
+
+        public override void Open()
+        {
+            string file = DataSource;
+            if (!File.Exists(file))
+                throw new FileNotFoundException("Не удается найти файл '" + file + "'.", file);
+            Inner = new SqliteConnection("Data Source=" + file + ";Version=3;BinaryGUID=False;Pooling=False");
+            Inner.Open();
+            using (var pragma = Inner.CreateCommand())
+            {
+                pragma.CommandText = "PRAGMA foreign_keys = ON";
+                pragma.ExecuteNonQuery();
+            }
+        }
+
+        public override void Close()
+        {
+            if (Inner != null)
+                Inner.Dispose();
+            Inner = null;
+        }
+
+        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
+        {
+            return new OleDbTransaction(this, Inner.BeginTransaction());
+        }
+
+        protected override DbCommand CreateDbCommand()
+        {
+            return new OleDbCommand { Connection = this };
+        }
+
+        public override void ChangeDatabase(string databaseName)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                Close();
+            base.Dispose(disposing);
+        }
+    }
+
+    internal sealed class OleDbTransaction : DbTransaction
+    {
+        private readonly OleDbConnection connection;
+        internal readonly SqliteTransaction Inner;
+
+        internal OleDbTransaction(OleDbConnection connection, SqliteTransaction inner)
+        {
+            this.connection = connection;
+            Inner = inner;
+        }
+
+        protected override DbConnection DbConnection { get { return connection; } }
+        public override IsolationLevel IsolationLevel { get { return Inner.IsolationLevel; } }
+        public override void Commit() { Inner.Commit(); }
+        public override void Rollback() { Inner.Rollback(); }
+    }
+
+    internal sealed class OleDbDataAdapter : DbDataAdapter
+    {
+    }
+}
