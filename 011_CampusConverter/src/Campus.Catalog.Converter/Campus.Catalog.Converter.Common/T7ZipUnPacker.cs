@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Campus.BaseEngine.Utils.Settings;
-using Campus.BaseEngine.Utils.Files;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.IO;

@@ -19,7 +19,7 @@ namespace Campus.Catalog.Converter.Common
                 if (_EventsObject == null)
                 {
                     _EventsObject = new FastZipEvents();
-                    EventsObject.ProcessDirectory = new ProcessDirectoryHandler(_ProcessDirectoryHandler);
+                    EventsObject.ProcessDirectory += _ProcessDirectoryHandler;
                     EventsObject.ProcessFile = new ProcessFileHandler(_ProcessFileHandler);
                 }
                 return _EventsObject;

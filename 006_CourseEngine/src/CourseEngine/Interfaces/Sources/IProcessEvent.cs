@@ -142,6 +142,17 @@ namespace Campus.BaseEngine.Interfaces
         }
 
         /// <summary>
+        /// Сообщение о ходе процесса
+        /// </summary>
+        /// <param name="Message">Сообщение</param>
+        /// <param name="CurrentPosition">Текущая позиция</param>
+        /// <param name="MaximumPosition">Максимальная позиция</param>
+        public TProcessMessageArgs ( string Message, int CurrentPosition, int MaximumPosition )
+            : this ( Message, CurrentPosition, MaximumPosition, null, EEventType.Message )
+        {
+        }
+
+        /// <summary>
         /// Параметры для события сообщения
         /// </summary>
         /// <param name="Message">Сообщение</param>
