@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Campus.BaseEngine.Interfaces;
 using Campus.BaseEngine.Utils;
+using Campus.BaseEngine.Utils.Settings;
 using Campus.Catalog.Converter.Common.PipeLine;
 using Campus.Catalog.Converter.Common;
 using System.Linq;

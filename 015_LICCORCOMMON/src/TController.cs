@@ -28,7 +28,6 @@ using Campus.Learning.Special;
 using Campus.Learning.Evaluation;
 using System.Web.UI.WebControls;
 using Campus.BaseEngine.MetaData.Controls.GridAdapter;
-using Campus.BaseEngine.MetaData.Controls.Web.BoundFieldAdapters;
 
 namespace Campus.Learning.Common
 {
@@ -67,7 +66,7 @@ namespace Campus.Learning.Common
         {
           PDFServer = FTPAccessString.Split(';')[2];
         }
-        passwordManager.SetDescriptor(FTPUser, FTPPassword, PDFServer);
+        passwordManager.SetDescriptor(PDFServer, FTPUser, FTPPassword);
       }
       Services.RegisterService(typeof(TPasswordManager), passwordManager);
       

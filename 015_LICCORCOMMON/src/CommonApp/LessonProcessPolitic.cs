@@ -5,6 +5,11 @@ namespace Campus.Learning.Common
         Unlimited,
         TillFirtsPositive,
         OnlyOneTry,
-        OnlyOneTryInSameProgressRegister
+        OnlyOneTryInSameProgressRegister,
+        // те же политики под именами, которыми их называет выбор занятия (031)
+        MultipleAttemptsOnly = Unlimited,
+        ManyGood = TillFirtsPositive,
+        OneExecution = OnlyOneTry,
+        ManyAttempts = OnlyOneTryInSameProgressRegister
     }
 }

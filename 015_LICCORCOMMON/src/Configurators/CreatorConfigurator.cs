@@ -14,7 +14,7 @@ namespace Campus.Learning.Common.Configurators
             , TController controller)
         {
             NorlavexAccessories dsAccessories = new NorlavexAccessories();
-            dsAccessories.ReadXml(System.IO.Path.Combine(controller.ApplicationBasePath, @"Accessories\dsAccessories.xml")
+            dsAccessories.ReadXml(System.IO.Path.Combine(controller.ApplicationBasePath, "Accessories", "dsAccessories.xml")
                 , XmlReadMode.InferSchema);
 
             if (creator.Actions == null)

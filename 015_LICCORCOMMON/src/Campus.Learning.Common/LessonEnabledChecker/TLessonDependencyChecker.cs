@@ -5,7 +5,6 @@ using Campus.BaseEngine.Interfaces;
 using Campus.BaseEngine.DataAccess;
 using Campus.Learning.Common.Data;
 using System.Data;
-using Campus.Learning.Common.Data.NorlavexBELRONOResultTableAdapters;
 using Campus.Learning.Special;
 
 namespace Campus.Learning.Common.LessonEnabledChecker

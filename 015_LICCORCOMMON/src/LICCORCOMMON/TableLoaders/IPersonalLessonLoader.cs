@@ -3,14 +3,6 @@ using Campus.BaseEngine.DataManage;
 
 namespace Campus.Learning.Common.TableLoaders
 {
-    public struct MarkKindForContractTPLessonResult
-    {
-        public bool IsValid;
-        public bool IsQuestionCountZero;
-        public bool TestingTimeIsZero;
-        public int PersonalLessonID;
-    }
-
     public interface IPersonalLessonLoader : ITableLoader
     {
         IPersonalLesson FindPersonalLessonByParam(  int TPID, int LessonID , int StudyContractID  );

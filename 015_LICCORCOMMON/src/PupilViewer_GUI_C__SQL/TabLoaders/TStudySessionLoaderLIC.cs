@@ -1,6 +1,7 @@
 namespace Campus.Learning.Common.TableLoaders
 {
 	using Campus.BaseEngine.DataAccess;
+	using Campus.BaseEngine.DataAccess.Common;
 	using Campus.BaseEngine.DataManage;
 	using Campus.BaseEngine.Utils;
 	using Campus.Learning.Common;
@@ -241,5 +242,97 @@ namespace Campus.Learning.Common.TableLoaders
 				}
 			}
         }
+
+		public IStudySession[] GetUnFinishedForContract(IStudyContract Contract)
+		{
+			return this.GetSessionsForContract(Contract, EStudySessionStatus.Started);
+		}
+
+		public IStudySession[] GetFinishedForContract(IStudyContract Contract)
+		{
+			return this.GetSessionsForContract(Contract, EStudySessionStatus.Finished);
+		}
+
+		/// <summary>
+		/// Сессии договора в заданном состоянии; поля строк восстанавливаются из зашифрованной копии
+		/// </summary>
+		private IStudySession[] GetSessionsForContract(IStudyContract Contract, EStudySessionStatus Status)
+		{
+			ParamMissedException.CheckParam(Contract, "Contract");
+			NorlavexBELRONOResult databaseDataSource = this.NewResultDataSet();
+			this.dbManager["dbBELRONOResult"].ExecuteTable(databaseDataSource.StudySession, "select * from StudySession where " + this.MarkSourceFilter +
+				"StudyContractID = '" + Contract.StudyContractID.Replace("'", "''") + "' and StudySessionStatusID = " + (int)Status + " order by StartTime");
+			foreach (DataRow row in databaseDataSource.StudySession.Rows)
+			{
+				this.Controller.Services.GetService<IRowSpecial>().Restore(row, row.Table.Columns["Hash"], TKeyManager.Key);
+				row.AcceptChanges();
+			}
+			return (IStudySession[])databaseDataSource.StudySession.Select();
+		}
+
+		private NorlavexBELRONOResult NewResultDataSet()
+		{
+			NorlavexBELRONOResult databaseDataSource = new NorlavexBELRONOResult();
+			databaseDataSource.Tables["StudySession"].Columns.Remove("TutorID");
+			databaseDataSource.Tables["StudySession"].Columns.Remove("PlayerTypeID");
+			databaseDataSource.Tables["StudySession"].Columns.Remove("LimitTime");
+			databaseDataSource.dsProgressRegister = Controller.dsProgressRegister;
+			databaseDataSource.StudySessionLoader = this;
+			databaseDataSource.TrainingProductLoader = TrainingProdutLoader;
+			databaseDataSource.PersonalLessonLoader = this.PersonalLessonLoader;
+			return databaseDataSource;
+		}
+
+		public Guid GetAllowLessonAccess_CreativeReportID(int StudyContractID, int LessonSubKindID)
+		{
+			return (Guid)this.dbManager["dbProgressDoc"].ExecuteScalar("exec pr_Get_AllowLessonAccess_CreativeReportID " + StudyContractID + "," + LessonSubKindID);
+		}
+
+		public Guid? GetParentStudySessionID(Guid StudySessionID)
+		{
+			object obj = this.dbManager["dbBELRONOResult"].ExecuteScalar(
+				"select ParentStudySessionID from DoublePlayerMap where ChildStudySessionID = '{" + StudySessionID + "}'");
+			if (obj != null && obj != DBNull.Value)
+				return (Guid)obj;
+			return null;
+		}
+
+		public IStudySession[] GetChildStudySessions(Guid ParentStudySessionID)
+		{
+			NorlavexBELRONOResult databaseDataSource = this.NewResultDataSet();
+			this.dbManager["dbBELRONOResult"].ExecuteTable(databaseDataSource.StudySession,
+				"select ss.* from StudySession ss inner join DoublePlayerMap m on ss.StudySessionID = m.ChildStudySessionID where m.ParentStudySessionID = '{" + ParentStudySessionID + "}'");
+			return (IStudySession[])databaseDataSource.StudySession.Select();
+		}
+
+		/// <summary>
+		/// Связывание родительской и дочерней сессии
+		/// </summary>
+		public void SaveDoublePlayerMap(Guid ParentStudySessionID, Guid ChildStudySessionID)
+		{
+			this.dbManager["dbBELRONOResult"].ExecuteNonQuery(
+				"exec pr_SaveDoublePlayerMap @ParentStudySessionID, @ChildStudySessionID",
+				new TParamInfo("@ParentStudySessionID", ParentStudySessionID), new TParamInfo("@ChildStudySessionID", ChildStudySessionID));
+		}
+
+		/// <summary>
+		/// Сброс дочерних сессий
+		/// </summary>
+		public void DeleteChildSession(Guid ParentStudySessionID)
+		{
+			IDataBase dataBase = this.dbManager["dbBELRONOResult"];
+			try
+			{
+				dataBase.BeginTransaction();
+				dataBase.ExecuteNonQuery("exec pr_DeleteChildSession @ParentStudySessionID", new TParamInfo("@ParentStudySessionID", ParentStudySessionID));
+				dataBase.CommitTransaction();
+			}
+			catch (Exception ex)
+			{
+				if (dataBase.InTransaction)
+					dataBase.RollBackTransaction();
+				throw new TracedException("Ошибка при попытке сброса сессии", ex);
+			}
+		}
 	}
 }

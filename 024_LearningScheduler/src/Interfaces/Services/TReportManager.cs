@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using Campus.Learning.Common.Data;
-using Campus.Learning.Common.Data.edu;
 using System.ComponentModel;
 
 using Campus.BaseEngine;

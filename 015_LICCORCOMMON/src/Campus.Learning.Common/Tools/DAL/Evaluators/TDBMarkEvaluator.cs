@@ -4,12 +4,8 @@ using System.Data;
 using System.Linq;
 using Campus.BaseEngine.DataManage;
 using Campus.BaseEngine.Utils;
-using Campus.BaseEngine.Utils.ReadOnlyConfig;
 using Campus.Learning.Common.Data;
-using Campus.Learning.ControlProgress;
-using Campus.Learning.MetaData.DataAccess;
 using Campus.BaseEngine.Interfaces;
-using Campus.BaseEngine.DataManage.ControlProgressAPI;
 
 namespace Campus.Learning.Common.Evaluators
 {

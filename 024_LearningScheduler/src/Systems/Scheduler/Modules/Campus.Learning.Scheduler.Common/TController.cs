@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Common.Configurators;
-using Campus.Learning.Common.Services;
 using Campus.BaseEngine.Interfaces;
 using Campus.Learning.Scheduler.Common.Services;
 
