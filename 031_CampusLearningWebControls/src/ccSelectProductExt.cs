@@ -134,7 +134,7 @@ namespace Campus.Learning.Web.Controls.SelectProduct
             if (Controller.Services.ContainsService(typeof(IGridBuilderManager)))
             {
                 Controller.Services.GetService<IGridBuilderManager>().BuildGrid(gvDiscip,
-                    Controller.Services.GetService<IDataSourceResolver>(), EGridWorkMode.Select,
+                    Controller.Services.GetService<IDataSourceResolver>(), EGridWorkMode.ReadOnly,
                     Controller.dsMetaData.Entity.getByAppName("gvDiscip").GetDefaultView());
             }
 
@@ -173,7 +173,7 @@ namespace Campus.Learning.Web.Controls.SelectProduct
             if (Controller.Services.ContainsService(typeof(IGridBuilderManager)))
             {
                 Controller.Services.GetService<IGridBuilderManager>().BuildGrid(gvLessonKind,
-                    Controller.Services.GetService<IDataSourceResolver>(), EGridWorkMode.Select,
+                    Controller.Services.GetService<IDataSourceResolver>(), EGridWorkMode.ReadOnly,
                     Controller.dsMetaData.Entity.getByAppName("gvLessonKind").GetDefaultView());
             }
 
@@ -222,7 +222,7 @@ namespace Campus.Learning.Web.Controls.SelectProduct
             if (Controller.Services.ContainsService(typeof(IGridBuilderManager)))
             {
                 Controller.Services.GetService<IGridBuilderManager>().BuildGrid(gvProducts,
-                Controller.Services.GetService<IDataSourceResolver>(), EGridWorkMode.Select,
+                Controller.Services.GetService<IDataSourceResolver>(), EGridWorkMode.ReadOnly,
                 Controller.dsMetaData.Entity.getByAppName("gvProducts").GetDefaultView());
             }
 

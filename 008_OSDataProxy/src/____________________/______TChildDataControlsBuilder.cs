@@ -102,6 +102,7 @@ namespace Campus.BaseEngine.MetaData.Controls
                         }
                     }
 
+                    builder.ControlBuildingFinished();
                     return Result.ToArray();
                 }
                 finally

@@ -1,6 +1,6 @@
 using System;
 using Campus.BaseEngine.MetaData.Data;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using System.Windows.Forms;
 using Campus.BaseEngine.Utils;
 

@@ -11,17 +11,13 @@ using DevExpress.XtraGrid.Columns;
 using System.ComponentModel;
 using DevExpress.XtraEditors;
 using DevExpress.XtraLayout;
-using DevExpress.XtraLayout.Customization;
-using DevExpress.XtraLayout.Converter;
-using DevExpress.XtraDataLayout;
 using Campus.BaseEngine.MetaData.Common;
 using Microsoft.Practices.CompositeUI;
 using Campus.BaseEngine.MetaData.DataAccess;
-using Campus.BaseEngine.WinUI;
 using EntityType = Campus.BaseEngine.MetaData.DataAccess.EDataItemAction;
 using EntityView = Campus.BaseEngine.MetaData.DataAccess.EEntityAction;
 using Campus.BaseEngine.DataManage;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 
 namespace Campus.BaseEngine.MetaData.Controls.ChildDataControls
 {
@@ -162,7 +158,7 @@ namespace Campus.BaseEngine.MetaData.Controls.ChildDataControls
         {
             foreach (ToolStripItem B in tsActions.Items)
             {
-                if (B.Visible)
+                if (B.Available)
                 {
                     tsActions.Visible = true;
                     return;
@@ -177,33 +173,33 @@ namespace Campus.BaseEngine.MetaData.Controls.ChildDataControls
                 // Проверяем не запрещено ли FK
                 if (ParentRow != null)
                 {
-                    if (dataAccessService.DoAllowForeignKeyAction(ForeignKey, ParentRow, ChildRow, childRowAction) == EExtendedBool.Cancel)
-                        return EExtendedBool.Cancel;
+                    if (dataAccessService.DoAllowForeignKeyAction(ForeignKey, ParentRow, ChildRow, childRowAction) == EExtendedBool.False)
+                        return EExtendedBool.False;
                 }
                 // Проверяем не запрещено ли главное представление
-                if (dataAccessService.DoAllowEntityAction(ForeignKey.ChildEntityView.Entity, action) == EExtendedBool.Cancel)
-                    return EExtendedBool.Cancel;
+                if (dataAccessService.DoAllowEntityAction(ForeignKey.ChildEntityView.Entity, action) == EExtendedBool.False)
+                    return EExtendedBool.False;
             }
-            return EExtendedBool.Apply;
+            return EExtendedBool.True;
         }
         // Доступ к добавлению
         bool IsAllowAdd()
         {
-            if (dataAccessService != null && CheckDataAccess(EntityView.Add, null, EntityType.AddNew) == EExtendedBool.Cancel)
+            if (dataAccessService != null && CheckDataAccess(EntityView.Add, null, EntityType.AddNew) == EExtendedBool.False)
                 return false;
             return ForeignKey.ChildEntityView.IsAllowAdd && (ForeignKey.IsIsDenyAddNull() || !ForeignKey.IsDenyAdd);
         }
         // Доступ к редактированию
         bool IsAllowEdit(DataRow Row)
         {
-            if (dataAccessService != null && CheckDataAccess(EntityView.Edit, Row, EntityType.Edited) == EExtendedBool.Cancel)
+            if (dataAccessService != null && CheckDataAccess(EntityView.Edit, Row, EntityType.Edit) == EExtendedBool.False)
                 return false;
             return ForeignKey.ChildEntityView.IsAllowEdit && (ForeignKey.IsIsDenyEditNull() || !ForeignKey.IsDenyEdit);
         }
         // Доступ к удалению
         bool IsAllowDelete(DataRow Row)
         {
-            if (dataAccessService != null && CheckDataAccess(EntityView.Delete, Row, EntityType.Deleted) == EExtendedBool.Cancel)
+            if (dataAccessService != null && CheckDataAccess(EntityView.Delete, Row, EntityType.Delete) == EExtendedBool.False)
                 return false;
             return ForeignKey.ChildEntityView.IsAllowDelete && (ForeignKey.IsIsDenyDeleteNull() || !ForeignKey.IsDenyDelete);
         }

@@ -217,7 +217,7 @@ namespace Campus.Learning.Web.Controls.SelectProduct
                 Controller.Services.GetService<IGridBuilderManager>().BuildGrid(
                    gvLessonKind,
                    Controller.Services.GetService<IDataSourceResolver>(),
-                   EGridWorkMode.ROGrid,
+                   EGridWorkMode.ReadOnly,
                    Controller.dsMetaData.Entity.getByAppName("gvLessonKind").GetDefaultView()
                    );
             }

@@ -23,7 +23,7 @@ public class FinishedSessionsPresenter : Presenter<IFinishedSessionsPage>
                     .BuildGrid(
                                 Page.DataGrid,
                                 Controller.Services.GetService<Campus.BaseEngine.MetaData.Common.IDataSourceResolver>(),
-                                Campus.BaseEngine.MetaData.Controls.EGridWorkMode.Select,
+                                Campus.BaseEngine.MetaData.Controls.EGridWorkMode.ReadOnly,
                                 Controller.dsMetaData.Entity.getByAppName("StudySession").GetView("Finished", true)
                                );
         }

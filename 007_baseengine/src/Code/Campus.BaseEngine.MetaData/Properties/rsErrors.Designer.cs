@@ -125,6 +125,33 @@ namespace Campus.BaseEngine.MetaData {
         }
 
         /// <summary>
+        ///   Ищет локализованную строку, похожую на Сущность с именем &apos;{0}&apos; не найдена.
+        /// </summary>
+        internal static string EntityNotFound {
+            get {
+                return ResourceManager.GetString("EntityNotFound", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Для сущности &apos;{0}&apos; не найдено представление данных &apos;{1}&apos;.
+        /// </summary>
+        internal static string EntityViewNotFound {
+            get {
+                return ResourceManager.GetString("EntityViewNotFound", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Для сущности &apos;{0}&apos; не найдено ни представление данных &apos;{1}&apos;, ни представление данных по умолчанию.
+        /// </summary>
+        internal static string EntityViewOrDefaultNotFound {
+            get {
+                return ResourceManager.GetString("EntityViewOrDefaultNotFound", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Ищет локализованную строку, похожую на Не удалось завершить создание колонки &apos;{0}&apos; таблицы &apos;{1}&apos; со свойством Expression.
         /// </summary>
         internal static string ExpressionColumnError {
@@ -139,6 +166,15 @@ namespace Campus.BaseEngine.MetaData {
         internal static string FileNotFound {
             get {
                 return ResourceManager.GetString("FileNotFound", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Для контрола типа &apos;{0}&apos; не зарегистрирован построитель групп контролов.
+        /// </summary>
+        internal static string GroupControlsBuilderNotFound {
+            get {
+                return ResourceManager.GetString("GroupControlsBuilderNotFound", resourceCulture);
             }
         }
 

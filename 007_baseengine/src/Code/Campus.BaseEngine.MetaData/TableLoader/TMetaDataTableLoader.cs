@@ -240,7 +240,7 @@ namespace Campus.BaseEngine.MetaData.TableLoader
                     string filter = "";
                     for (int i = 0; i < childkeys.Length; i++)
                     {
-                        filter = TTableLoader.AppendFilter(DataItem[childkeys[i].Attribute.AppName], filter, table.Columns[parentKeys[i].Attribute.AppName], true);
+                        filter += TTableLoader.AppendFilter(DataItem[parentKeys[i].Attribute.AppName], filter, dataTable.Columns[childkeys[i].Attribute.AppName], true);
                     }
                     bool InTransaction = dbManager[DataLoader[dataTable].DataBaseName].InTransaction;
                     try

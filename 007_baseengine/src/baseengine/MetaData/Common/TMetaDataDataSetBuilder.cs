@@ -231,7 +231,7 @@ namespace Campus.BaseEngine.MetaData.Common
                             }
                             catch (Exception ex)
                             {
-                                throw new TracedException(rsErrors.BuildRelationError, keyProperty.AppName, ex);
+                                throw new TracedException(String.Format(rsErrors.BuildRelationError, keyProperty.AppName, entity.AppName, ex.Message), ex);
                             }
                         }
                     }
@@ -330,7 +330,7 @@ namespace Campus.BaseEngine.MetaData.Common
                         }
                         catch (Exception ex)
                         {
-                            throw new TracedException(rsErrors.BuildConstraintError, keyProperty.AppName, ex);
+                            throw new TracedException(String.Format(rsErrors.BuildConstraintError, keyProperty.AppName, entity.AppName, ex.Message), ex);
                         }
                 }
             }
@@ -364,7 +364,7 @@ namespace Campus.BaseEngine.MetaData.Common
                 }
                 catch (Exception ex)
                 {
-                    throw new TracedException(rsErrors.BuildPrimaryKeysError, entity.ShortName, ex);
+                    throw new TracedException(rsErrors.BuildPrimaryKeysError, entity.ShortName, ex.Message, ex);
                 }
         }
 
@@ -446,7 +446,7 @@ namespace Campus.BaseEngine.MetaData.Common
                 }
                 catch (Exception ex)
                 {
-                    throw new TracedException(rsErrors.BuildTableError, entity.ShortName, ex);
+                    throw new TracedException(rsErrors.BuildTableError, entity.ShortName, ex.Message, ex);
                 }
             }
         }
@@ -506,7 +506,7 @@ namespace Campus.BaseEngine.MetaData.Common
                 }
                 catch (Exception ex)
                 {
-                    throw new TracedException(rsErrors.BuildColumnError, attribute.ShortName, ex);
+                    throw new TracedException(String.Format(rsErrors.BuildColumnError, attribute.ShortName, table.TableName, ex.Message), ex);
                 }
         }
 

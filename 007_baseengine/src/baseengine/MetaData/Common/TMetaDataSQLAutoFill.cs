@@ -25,7 +25,7 @@ namespace Campus.BaseEngine.MetaData.Common
         {
             ParamMissedException.CheckParam(ServiceProvider, "serviceProvider");
             this.serviceProvider = ServiceProvider;
-            processors.Add(EAutoFillQueryType.ExactValue, new TSQLAutoFillFieldProcessor() 
+            processors.Add(EAutoFillQueryType.SQL, new TSQLAutoFillFieldProcessor() 
             { dbManager = GetService<IDbManager>() });
             processors.Add(EAutoFillQueryType.DataSet, new TDataSetAutoFillFieldProcessor());
         }

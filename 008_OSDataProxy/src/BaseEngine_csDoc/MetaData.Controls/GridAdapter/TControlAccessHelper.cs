@@ -1,10 +1,9 @@
 using System;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using System.Windows.Forms;
 using System.Data;
 using Campus.BaseEngine.Utils;
 using Campus.BaseEngine.MetaData.DataAccess;
-using Campus.BaseEngine.MetaData.BusinessRules;
 
 namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
 {
@@ -33,9 +32,9 @@ namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
             if (DataItem.Table.Columns.Contains(ParentControl.Name)) // это контрол для атрибута, смотреть запрет
             {
                 EExtendedBool attributeAccess = AllowView & AccessService.DoAllowDataItemAttributeAction(entityView.Entity, entityView.Entity.GetAttributeByAppName(ParentControl.Name), DataItem, EDataItemAttributeAction.View);
-                if (attributeAccess != EExtendedBool.Inherited)
+                if (attributeAccess != EExtendedBool.Unknown)
                 {
-                    ParentControl.Visible = (attributeAccess == EExtendedBool.Yes);
+                    ParentControl.Visible = (attributeAccess == EExtendedBool.True);
                 }
 
                 bool IsAllowEdit = entityView.IsAllowEdit;
@@ -43,10 +42,10 @@ namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
                 {
                     IsAllowEdit = entityView.IsAllowAdd;
                 }
-                EExtendedBool editAccess = ((IsAllowEdit ? EExtendedBool.Inherited : EExtendedBool.No)) & AllowEdit & AccessService.DoAllowDataItemAttributeAction(entityView.Entity, entityView.Entity.GetAttributeByAppName(ParentControl.Name), DataItem, EDataItemAttributeAction.Edit);
-                if (editAccess != EExtendedBool.Inherited && controlConfiguratorManager != null)
+                EExtendedBool editAccess = ((IsAllowEdit ? EExtendedBool.Unknown : EExtendedBool.False)) & AllowEdit & AccessService.DoAllowDataItemAttributeAction(entityView.Entity, entityView.Entity.GetAttributeByAppName(ParentControl.Name), DataItem, EDataItemAttributeAction.Edit);
+                if (editAccess != EExtendedBool.Unknown && controlConfiguratorManager != null)
                 {
-                    controlConfiguratorManager.SetEnabled(ParentControl, (editAccess == EExtendedBool.Yes));
+                    controlConfiguratorManager.SetEnabled(ParentControl, (editAccess == EExtendedBool.True));
                 }
             }
 

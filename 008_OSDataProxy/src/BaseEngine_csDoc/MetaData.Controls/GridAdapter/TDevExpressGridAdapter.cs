@@ -1,36 +1,24 @@
 using System;
 using Campus.BaseEngine.Utils;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
-using Campus.BaseEngine.MetaData.DataAccess.DataAccessServices;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.MetaData.Data;
-using Campus.BaseEngine.MetaData.BusinessRules;
 
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using DevExpress.XtraDataLayout;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid;
-using Campus.BaseEngine.MetaData.Controls.RepositoryItems;
 using Campus.BaseEngine.DataManage;
-using Campus.BaseEngine.MetaData.RelationshipManage;
-using Campus.BaseEngine.WinUI.Controls;
 using Campus.BaseEngine.MetaData.Common;
 using Campus.BaseEngine.MetaData.Controls.GridAdapter.ControlConfigurators;
-using Campus.BaseEngine.Utils.CallContext;
 using DevExpress.XtraTreeList;
-using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Card;
 using DevExpress.XtraGrid.Views.Layout;
 using DevExpress.XtraGrid.Views.BandedGrid;
-using Campus.BaseEngine.MetaData.BusinessRules.MultipleRules;
 using DevExpress.Utils;
-using DevExpress.XtraGrid.Statistics;
 using DevExpress.XtraLayout;
-using Campus.BaseEngine.MetaData.Controls.Repository;
-using Campus.BaseEngine.WinUI.Forms;
 using System.ComponentModel;
 using SOLMEVIO.WinUI.Forms;
 
@@ -49,7 +37,7 @@ namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
             BaseView gridView = gridControl.DefaultView;
             if (gridView == null)
             {
-                gridControl.ViewCollection.Add(new GridView());                
+                gridControl.ViewCollection.Add(gridView = new GridView());                
             }
             TBaseDevExpressAdapter adapter = GetGridViewAdapter(gridView);
 
@@ -99,7 +87,7 @@ namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
                                 {
                                     fLoading.ShowLoading("Идет загрузка...");
                                     LookUpEdit lookUpEdit = (LookUpEdit)sender;
-                                    GridView ownerView = (GridView)rluLookUp.Tag;
+                                    ColumnView ownerView = (ColumnView)rluLookUp.Tag;
                                     lookUpEdit.Properties.DataSource = DataSourceResolver.GetDataSource(key.ParentRelation.Entity, true, key, ownerView.GetDataRow(ownerView.FocusedRowHandle));
                                     rluLookUp.DataSource = lookUpEdit.Properties.DataSource;
                                     rluLookUp.QueryPopUp -= handler;

@@ -1,34 +1,24 @@
 using System;
 using Campus.BaseEngine.Utils;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
-using Campus.BaseEngine.MetaData.DataAccess.DataAccessServices;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.MetaData.Data;
-using Campus.BaseEngine.MetaData.BusinessRules;
 
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using DevExpress.XtraDataLayout;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid;
-using Campus.BaseEngine.MetaData.Controls.RepositoryItems;
 using Campus.BaseEngine.DataManage;
-using Campus.BaseEngine.MetaData.RelationshipManage;
-using Campus.BaseEngine.WinUI.Controls;
 using Campus.BaseEngine.MetaData.Common;
 using Campus.BaseEngine.MetaData.Controls.GridAdapter.ControlConfigurators;
-using Campus.BaseEngine.Utils.CallContext;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Columns;
-using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Card;
 using DevExpress.XtraGrid.Views.Layout;
 using DevExpress.XtraGrid.Views.BandedGrid;
-using Campus.BaseEngine.MetaData.BusinessRules.MultipleRules;
 using DevExpress.Utils;
-using DevExpress.XtraGrid.Statistics;
 using DevExpress.XtraLayout;
 using DevExpress.XtraTreeList.Localization;
 
@@ -73,7 +63,7 @@ namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
                         RepositoryItemLookUpEdit editor = new RepositoryItemLookUpEdit();
                         TKeyPropertyRow key = attrView.AttributeRow.GetForeignKey();
                         editor.DataSource = DataSourceResolver.GetDataSource(key.ParentRelation.Entity);
-                        editor.ValueMember = key.GetKeyAttributeRows()[0].Attribute.AppName;
+                        editor.ValueMember = key.ParentRelation.GetKeyAttributeRows()[0].Attribute.AppName;
                         editor.DisplayMember = key.ParentRelation.Entity.GetDefaultView().GetDefaultAttribute().AttributeRow.AppName;
                         trlColumn.ColumnEdit = editor;
                         GridBuilderManager.BuildGrid(editor, this.DataSourceResolver, EGridWorkMode.ReadOnly, key.ParentRelation.Entity, "SimpleLookUp", true);

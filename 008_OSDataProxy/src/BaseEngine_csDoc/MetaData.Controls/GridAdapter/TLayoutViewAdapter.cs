@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DevExpress.XtraGrid.Views.Base;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using DevExpress.XtraLayout;
 using Campus.BaseEngine.Utils;
 using DevExpress.XtraGrid.Columns;
@@ -56,8 +56,8 @@ namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
             {
                 col.VisibleIndex = -gridView.Columns.Count;
             }
-            col.SortIndex = attrView.SortIndex;
-            col.GroupIndex = attrView.GroupIndex;
+            col.SortIndex = attrView.SortIndex - 1;
+            col.GroupIndex = attrView.GroupIndex - 1;
             gridView.Columns.Add(col);
             col.Visible = true;
             return col;

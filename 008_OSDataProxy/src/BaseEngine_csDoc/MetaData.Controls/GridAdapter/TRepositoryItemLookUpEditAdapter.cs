@@ -1,33 +1,23 @@
 using System;
 using Campus.BaseEngine.Utils;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
-using Campus.BaseEngine.MetaData.DataAccess.DataAccessServices;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.MetaData.Data;
-using Campus.BaseEngine.MetaData.BusinessRules;
 
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using DevExpress.XtraDataLayout;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid;
-using Campus.BaseEngine.MetaData.Controls.RepositoryItems;
 using Campus.BaseEngine.DataManage;
-using Campus.BaseEngine.MetaData.RelationshipManage;
-using Campus.BaseEngine.WinUI.Controls;
 using Campus.BaseEngine.MetaData.Common;
 using Campus.BaseEngine.MetaData.Controls.GridAdapter.ControlConfigurators;
-using Campus.BaseEngine.Utils.CallContext;
 using DevExpress.XtraTreeList;
-using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Card;
 using DevExpress.XtraGrid.Views.Layout;
 using DevExpress.XtraGrid.Views.BandedGrid;
-using Campus.BaseEngine.MetaData.BusinessRules.MultipleRules;
 using DevExpress.Utils;
-using DevExpress.XtraGrid.Statistics;
 using DevExpress.XtraLayout;
 
 namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
@@ -43,7 +33,8 @@ namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
             ParamMissedException.CheckParam(entityView, "entityView");
 
             gridControl.NullText = "---";
-            foreach (TAttributeView attrView in entityView.GetAttributeViews())
+            gridControl.Columns.Clear();
+            foreach (TAttributeView attrView in entityView.GetAttributeViewsOrdered())
             {
                 if (!attrView.IsVisibleEdit && GridWorkMode == EGridWorkMode.Editable)
                 {

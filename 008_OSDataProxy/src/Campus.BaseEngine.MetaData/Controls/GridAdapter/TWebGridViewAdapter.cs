@@ -2,7 +2,7 @@ using System;
 using System.Web.UI.WebControls;
 
 using Campus.BaseEngine.Utils;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.MetaData.DataAccess;
 
 namespace Campus.BaseEngine.MetaData.Controls.GridAdapter

@@ -8,7 +8,6 @@ using Campus.BaseEngine.MetaData.Data;
 using Campus.BaseEngine.DataAccess;
 using Campus.BaseEngine.DataAccess.Common;
 using Campus.BaseEngine.Utils;
-using Campus.Interfaces;
 
 namespace Campus.BaseEngine.MetaData.Common
 {

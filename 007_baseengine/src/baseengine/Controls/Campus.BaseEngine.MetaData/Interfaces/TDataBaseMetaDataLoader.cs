@@ -2,19 +2,14 @@ using System;
 using System.Data;
 using Campus.BaseEngine.MetaData.Data;
 using Campus.BaseEngine.DataAccess;
-using Campus.BaseEngine.MetaData.DataValidation;
-using Campus.BaseEngine.DataAccess.Data;
-using AIS.Data;
 using Campus.BaseEngine.Interfaces;
 
-using Campus.Interfaces;
 
 using Campus.BaseEngine.Utils;
 using Campus.BaseEngine.MetaData.DataAccess;
 
 using Campus.BaseEngine.MetaData.TableLoader;
 using Campus.BaseEngine.DataManage;
-using Campus.BaseEngine.DataManage.Common;
 
 namespace Campus.BaseEngine.MetaData.Common
 {

@@ -5,20 +5,14 @@ using System.Linq;
 using System.Text;
 using Campus.BaseEngine.MetaData.Data;
 using Campus.BaseEngine.DataAccess;
-using Campus.BaseEngine.MetaData.DataValidation;
-using Campus.BaseEngine.DataAccess.Data;
-using AIS.Data;
 using System.IO;
 using Campus.BaseEngine.Interfaces;
 
-using Campus.Interfaces;
 
 using Campus.BaseEngine.Utils;
 using Campus.BaseEngine.DataAccess.Common;
 using Campus.BaseEngine.MetaData.TableLoader;
-using Campus.BaseEngine.DataValidation;
 using Campus.BaseEngine.DataManage;
-using Campus.BaseEngine.DataManage.Common;
 
 namespace Campus.BaseEngine.MetaData.Common
 {
@@ -64,7 +58,7 @@ namespace Campus.BaseEngine.MetaData.Common
 
                     dsMetaData.IsLoading = true;
                     
-                    object xmlDataSource = dbManager[DataBaseName].ExecuteScalar("select [BinaryValue] from [dbo].[dbInfo] with (nolock) where [Key]=@Key", new TParamInfo("@Key", dbInfoKey, typeof(string), 0));
+                    object xmlDataSource = dbManager[DataBaseName].ExecuteScalar("select [BinaryValue] from [dbo].[dbInfo] with (nolock) where [Key]=@Key", new TParamInfo[] { new TParamInfo("@Key", dbInfoKey, typeof(string), 0) });
                     if (xmlDataSource == null || !(xmlDataSource is Byte[]))
                         throw new TracedException("В базе данных нет метаописания.");
 
@@ -150,7 +144,7 @@ namespace Campus.BaseEngine.MetaData.Common
         {
             Byte[] data = Encoding.UTF8.GetBytes(dataSet.GetXml());
             string query = "update [dbo].[dbInfo]  SET BinaryValue=@Data where [Key]=@Key";
-            dbManager[DataBaseName].ExecuteNonQuery(query, new TParamInfo("@Data", data, typeof(byte[]), data.Length), new TParamInfo("@Key", dbInfoKey, typeof(string), 0));
+            dbManager[DataBaseName].ExecuteNonQuery(query, new TParamInfo[] { new TParamInfo("@Data", data, typeof(byte[]), data.Length), new TParamInfo("@Key", dbInfoKey, typeof(string), 0) });
         }
 
     }

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Campus.BaseEngine.Utils;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.DataManage;
-using Campus.BaseEngine.MetaData.RelationshipManage;
-using Campus.BaseEngine.WinUI.Controls;
 using DevExpress.XtraEditors;
 
 namespace Campus.BaseEngine.MetaData.Controls.GridAdapter.FormBuilder

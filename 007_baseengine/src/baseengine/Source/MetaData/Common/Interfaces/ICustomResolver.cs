@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.MetaData.DataAccess;
 
 namespace Campus.BaseEngine.MetaData.Common

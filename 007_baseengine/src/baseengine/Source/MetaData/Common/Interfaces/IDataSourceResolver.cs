@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using System.Data;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 
 namespace Campus.BaseEngine.MetaData.Common
 {

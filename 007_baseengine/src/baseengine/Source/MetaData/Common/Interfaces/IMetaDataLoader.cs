@@ -1,5 +1,5 @@
 using Campus.BaseEngine.MetaData.Data;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 
 namespace Campus.BaseEngine.MetaData.Common
 {

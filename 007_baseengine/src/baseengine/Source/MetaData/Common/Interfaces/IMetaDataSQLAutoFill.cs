@@ -1,6 +1,6 @@
 using Campus.BaseEngine.MetaData.TableLoader;
 using System.Data;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 
 namespace Campus.BaseEngine.MetaData.Common
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 
 using Campus.BaseEngine.MetaData.TableLoader;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 
 
 namespace Campus.BaseEngine.MetaData.Common

@@ -4,7 +4,7 @@ namespace Campus.BaseEngine.MetaData.DataAccess
 {
     public enum EEntityAction { View=0, Edit=1, Add=2, Delete=3 };
 
-    public enum EDataItemAction { View = 0, InterfaceEdit = 1, Edit = 2, Delete = 3 };
+    public enum EDataItemAction { View = 0, InterfaceEdit = 1, Edit = 2, Delete = 3, AddNew = 4 };
 
     public enum EDataItemAttributeAction { View = 0, Edit = 1, InterfaceEdit = 2 };
 

@@ -1,7 +1,7 @@
 using System;
 
 using Campus.BaseEngine.MetaData.Data;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 
 namespace Campus.BaseEngine.MetaData.DataAccess
 {

@@ -1,6 +1,6 @@
 using Campus.BaseEngine.DataAccess;
 using Campus.BaseEngine.DataManage;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using System;
 using System.Collections.Generic;
 using System.Data;

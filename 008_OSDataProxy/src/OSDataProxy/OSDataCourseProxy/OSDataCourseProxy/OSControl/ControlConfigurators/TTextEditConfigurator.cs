@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.MetaData.Common;
 using Campus.BaseEngine.Utils;
 using DevExpress.XtraEditors;

@@ -1,5 +1,5 @@
 using DevExpress.XtraGrid.Views.Grid;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.BandedGrid;
 using Campus.BaseEngine.Utils;

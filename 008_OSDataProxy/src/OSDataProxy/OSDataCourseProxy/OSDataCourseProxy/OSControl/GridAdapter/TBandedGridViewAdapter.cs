@@ -4,7 +4,7 @@ using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.BandedGrid;
 using DevExpress.XtraGrid.Views.Base;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.Utils;
 using Campus.BaseEngine.MetaData.Common;
 

@@ -1,7 +1,7 @@
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.MetaData.Common;
 using Campus.BaseEngine.Utils;
 

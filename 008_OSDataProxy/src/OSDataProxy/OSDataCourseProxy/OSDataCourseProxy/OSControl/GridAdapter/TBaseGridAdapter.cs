@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Campus.BaseEngine.Utils;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.MetaData.Common;
 
 namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
@@ -48,7 +48,7 @@ namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
             ParamMissedException.CheckParam(gridControl, "gridControl");
             ParamMissedException.CheckParam(entityView,"entityView");
             ParamMissedException.CheckParam(DataSourceResolver, "DataSourceResolver");
-            if (gridControl.GetType() != typeof(TControlType) && typeof(TControlType).IsSubclassOf(gridControl.GetType()))
+            if (!(gridControl is TControlType))
             {
                 throw new TracedException("В построитель грида для типа '{0}' передан контрол типа '{1}'."
                     , typeof(TControlType).Name, gridControl.GetType().Name);

@@ -2,7 +2,7 @@ using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Card;
 using DevExpress.XtraGrid.Views.Base;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.MetaData.Common;
 using Campus.BaseEngine.Utils;
 
@@ -38,14 +38,13 @@ namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
             var column = gridView.Columns.Add();
             column.FieldName = attrView.AttributeRow.AppName;
             column.Caption = attrView.ShortName;
-            gridView.Columns.Add(column);
             column.VisibleIndex = attrView.PositionNumber < 0 ? attrView.PositionNumber : gridView.VisibleColumns.Count;
             if (!attrView.IsVisibleView)
             {
                 column.VisibleIndex = -gridView.Columns.Count;
             }
-            column.SortIndex = attrView.SortIndex;
-            column.GroupIndex = attrView.GroupIndex;
+            column.SortIndex = attrView.SortIndex - 1;
+            column.GroupIndex = attrView.GroupIndex - 1;
             return column;
         }
 

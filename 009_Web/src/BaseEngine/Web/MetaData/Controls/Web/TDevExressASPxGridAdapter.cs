@@ -1,6 +1,6 @@
 using System;
 using Campus.BaseEngine.MetaData.Controls.GridAdapter;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.Utils;
 using DevExpress.Web.ASPxGridView;
 
@@ -56,7 +56,7 @@ namespace Campus.BaseEngine.MetaData.Controls.Web
 
                     if (attributeView.GroupIndex > 0)
                     {
-                        gridViewDataColumn.GroupIndex = attributeView.GroupIndex;
+                        gridViewDataColumn.GroupIndex = attributeView.GroupIndex - 1;
                     }
 
                     gridControl.Columns.Add(gridViewDataColumn);

@@ -1,5 +1,5 @@
 using System;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.Utils;
 using System.Windows.Forms;
 using System.Reflection;

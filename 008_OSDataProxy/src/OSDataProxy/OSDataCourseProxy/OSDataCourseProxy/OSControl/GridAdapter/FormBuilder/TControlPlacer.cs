@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
+using static Campus.BaseEngine.MetaData.Data.NorlavexMetaData;
 using Campus.BaseEngine.Utils;
 
 namespace Campus.BaseEngine.MetaData.Controls.GridAdapter.FormBuilder
