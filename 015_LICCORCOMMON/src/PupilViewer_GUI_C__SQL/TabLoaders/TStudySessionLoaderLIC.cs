@@ -260,7 +260,7 @@ namespace Campus.Learning.Common.TableLoaders
 		{
 			ParamMissedException.CheckParam(Contract, "Contract");
 			NorlavexBELRONOResult databaseDataSource = this.NewResultDataSet();
-			this.dbManager["dbBELRONOResult"].ExecuteTable(databaseDataSource.StudySession, "select * from StudySession where " + this.MarkSourceFilter +
+			this.dbManager["dbBELRONOResult"].ExecuteTable(databaseDataSource.StudySession, "select * from StudySession where " +
 				"StudyContractID = '" + Contract.StudyContractID.Replace("'", "''") + "' and StudySessionStatusID = " + (int)Status + " order by StartTime");
 			foreach (DataRow row in databaseDataSource.StudySession.Rows)
 			{
