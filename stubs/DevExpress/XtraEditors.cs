@@ -4,8 +4,7 @@
 // The editors show through WinForms' own controls: TextEdit through a TextBox, LookUpEdit through a drop-down
 // ComboBox over Properties.DataSource (opening it raises QueryPopUp first), LabelControl is a Label.
 using System;
-using System.Collections;
-using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -250,39 +249,8 @@ namespace DevExpress.XtraEditors.Controls
         public string Caption { get; set; }
     }
 
-    public class LookUpColumnInfoCollection : IEnumerable<LookUpColumnInfo>
+    public class LookUpColumnInfoCollection : Collection<LookUpColumnInfo>
     {
-        private readonly List<LookUpColumnInfo> columns = new List<LookUpColumnInfo>();
-
-        public int Count
-        {
-            get { return columns.Count; }
-        }
-
-        public LookUpColumnInfo this[int index]
-        {
-            get { return columns[index]; }
-        }
-
-        public void Add(LookUpColumnInfo column)
-        {
-            columns.Add(column);
-        }
-
-        public void Clear()
-        {
-            columns.Clear();
-        }
-
-        public IEnumerator<LookUpColumnInfo> GetEnumerator()
-        {
-            return columns.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
     }
 
     public enum StringId

@@ -4,8 +4,8 @@
 // RepositoryItemLookUpEdit becomes a combo-box column over the lookup list), rows sorted by the grouped and then the
 // sorted columns. The DataGridView's selection, focus, edits and keys are reported as the view's.
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
@@ -113,31 +113,13 @@ namespace DevExpress.XtraGrid
         }
     }
 
-    public class ViewCollection : IEnumerable<BaseView>
+    public class ViewCollection : Collection<BaseView>
     {
         private readonly GridControl owner;
-        private readonly List<BaseView> views = new List<BaseView>();
 
         internal ViewCollection(GridControl owner)
         {
             this.owner = owner;
-        }
-
-        public int Count
-        {
-            get { return views.Count; }
-        }
-
-        public BaseView this[int index]
-        {
-            get { return views[index]; }
-        }
-
-        public void Add(BaseView view)
-        {
-            views.Add(view);
-            view.GridControl = owner;
-            if (owner.MainView == null) owner.MainView = view;
         }
 
         public void AddRange(BaseView[] views)
@@ -145,50 +127,16 @@ namespace DevExpress.XtraGrid
             foreach (BaseView view in views) Add(view);
         }
 
-        public bool Contains(BaseView view)
+        protected override void InsertItem(int index, BaseView view)
         {
-            return views.Contains(view);
-        }
-
-        public IEnumerator<BaseView> GetEnumerator()
-        {
-            return views.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
+            base.InsertItem(index, view);
+            view.GridControl = owner;
+            if (owner.MainView == null) owner.MainView = view;
         }
     }
 
-    public class RepositoryItemCollection : IEnumerable<RepositoryItem>
+    public class RepositoryItemCollection : Collection<RepositoryItem>
     {
-        private readonly List<RepositoryItem> items = new List<RepositoryItem>();
-
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
-        public RepositoryItem this[int index]
-        {
-            get { return items[index]; }
-        }
-
-        public void Add(RepositoryItem item)
-        {
-            items.Add(item);
-        }
-
-        public IEnumerator<RepositoryItem> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
     }
 
     /// <summary>Puts columns and rows into a DataGridView (shared by GridControl and TreeList).</summary>
@@ -460,77 +408,29 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
         public GridBandColumnCollection Columns { get; private set; }
     }
 
-    public class GridBandColumnCollection : IEnumerable<BandedGridColumn>
+    public class GridBandColumnCollection : Collection<BandedGridColumn>
     {
         private readonly GridBand band;
-        private readonly List<BandedGridColumn> columns = new List<BandedGridColumn>();
 
         internal GridBandColumnCollection(GridBand band)
         {
             this.band = band;
         }
 
-        public int Count
+        protected override void InsertItem(int index, BandedGridColumn column)
         {
-            get { return columns.Count; }
-        }
-
-        public void Add(BandedGridColumn column)
-        {
-            columns.Add(column);
+            base.InsertItem(index, column);
             column.OwnerBand = band;
-        }
-
-        public IEnumerator<BandedGridColumn> GetEnumerator()
-        {
-            return columns.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
-    public class GridBandCollection : IEnumerable<GridBand>
+    public class GridBandCollection : Collection<GridBand>
     {
-        private readonly List<GridBand> bands = new List<GridBand>();
-
-        public int Count
-        {
-            get { return bands.Count; }
-        }
-
-        public GridBand this[int index]
-        {
-            get { return bands[index]; }
-        }
-
         public GridBand Add()
         {
             GridBand band = new GridBand();
-            bands.Add(band);
+            Add(band);
             return band;
-        }
-
-        public void Remove(GridBand band)
-        {
-            bands.Remove(band);
-        }
-
-        public void Clear()
-        {
-            bands.Clear();
-        }
-
-        public IEnumerator<GridBand> GetEnumerator()
-        {
-            return bands.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -631,29 +531,18 @@ namespace DevExpress.XtraGrid.Columns
         public ColumnView View { get; internal set; }
     }
 
-    public class GridColumnCollection : IEnumerable<GridColumn>
+    public class GridColumnCollection : Collection<GridColumn>
     {
         private readonly ColumnView view;
-        private readonly List<GridColumn> columns = new List<GridColumn>();
 
         internal GridColumnCollection(ColumnView view)
         {
             this.view = view;
         }
 
-        public int Count
-        {
-            get { return columns.Count; }
-        }
-
-        public GridColumn this[int index]
-        {
-            get { return columns[index]; }
-        }
-
         public GridColumn this[string fieldName]
         {
-            get { return columns.FirstOrDefault(c => c.FieldName == fieldName); }
+            get { return this.FirstOrDefault(c => c.FieldName == fieldName); }
         }
 
         /// <summary>Creates a (hidden) column of the view's kind and adds it.</summary>
@@ -664,25 +553,10 @@ namespace DevExpress.XtraGrid.Columns
             return column;
         }
 
-        public void Add(GridColumn column)
+        protected override void InsertItem(int index, GridColumn column)
         {
+            base.InsertItem(index, column);
             column.View = view;
-            columns.Add(column);
-        }
-
-        public void Clear()
-        {
-            columns.Clear();
-        }
-
-        public IEnumerator<GridColumn> GetEnumerator()
-        {
-            return columns.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 }

@@ -2,8 +2,7 @@
 // A TreeList shows its visible columns (VisibleIndex order) and the rows of its data source through a WinForms
 // DataGridView, as GridControl does; PreviewFieldName's value is the rows' tool-tip text.
 using System;
-using System.Collections;
-using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
@@ -93,40 +92,13 @@ namespace DevExpress.XtraTreeList.Columns
         public RepositoryItem ColumnEdit { get; set; }
     }
 
-    public class TreeListColumnCollection : IEnumerable<TreeListColumn>
+    public class TreeListColumnCollection : Collection<TreeListColumn>
     {
-        private readonly List<TreeListColumn> columns = new List<TreeListColumn>();
-
-        public int Count
-        {
-            get { return columns.Count; }
-        }
-
-        public TreeListColumn this[int index]
-        {
-            get { return columns[index]; }
-        }
-
         public TreeListColumn Add()
         {
             TreeListColumn column = new TreeListColumn();
-            columns.Add(column);
+            Add(column);
             return column;
-        }
-
-        public void Clear()
-        {
-            columns.Clear();
-        }
-
-        public IEnumerator<TreeListColumn> GetEnumerator()
-        {
-            return columns.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 }
