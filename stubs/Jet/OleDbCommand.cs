@@ -1,6 +1,6 @@
 // Stand-in for System.Data.OleDb.OleDbCommand (Jet 4.0 provider): see OleDbConnection.cs.
 // Runs a Jet statement on the SQLite file: parameters ("?" or "@name") are bound by position, as Jet binds them;
-// the Jet SQL that SQLite lacks is translated (TOP n, '{guid}' literals, 0x.. literals);
+// the Jet SQL that SQLite lacks is translated (TOP n, '{guid}' literals, 0x.. literals, which stay binary columns);
 // "EXEC name args" runs a saved query, which the file keeps in MSysQueries (Name, Parameters, SQL).
 using System;
 using System.Collections.Generic;
@@ -16,6 +16,7 @@ namespace System.Data.OleDb
     internal sealed class OleDbCommand : DbCommand
     {
         private readonly OleDbParameterCollection parameters = new OleDbParameterCollection();
+        private readonly HashSet<string> binaryColumns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         public OleDbCommand()
         {
@@ -63,10 +64,12 @@ namespace System.Data.OleDb
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
-            return new OleDbDataReader(Translate().ExecuteReader(behavior));
+            SqliteCommand command = Translate();
+            return new OleDbDataReader(command.ExecuteReader(behavior), binaryColumns);
         }
 
         private static readonly Regex Exec = new Regex(@"^\s*exec(ute)?\s+\[?([\w.]+)\]?\s*(.*?)[\s;]*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex BinaryColumn = new Regex(@"\b0x[0-9a-f]+\s+as\s+\[?(\w+)\]?", RegexOptions.IgnoreCase);
         private static readonly Regex Top = new Regex(@"^(\s*select\s+(distinct\s+)?)top\s+(\d+)\s+(.*?)[\s;]*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         /// <summary>Инструкция Jet в виде команды SQLite с привязанными значениями параметров.</summary>
@@ -83,6 +86,9 @@ namespace System.Data.OleDb
                 command.Transaction = Transaction.Inner;
 
             string text = CommandText;
+            binaryColumns.Clear();
+            foreach (Match binary in BinaryColumn.Matches(text))
+                binaryColumns.Add(binary.Groups[1].Value);
             Match exec = Exec.Match(text);
             if (exec.Success)
                 text = SavedQuery(exec.Groups[2].Value, exec.Groups[3].Value, values, command);

@@ -2,6 +2,7 @@
 // Jet has no 64-bit integers: an integer column of SQLite is read as Long (Int32).
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 
@@ -10,10 +11,13 @@ namespace System.Data.OleDb
     internal sealed class OleDbDataReader : DbDataReader
     {
         private readonly DbDataReader inner;
+        private readonly ICollection<string> binaryColumns;
 
-        internal OleDbDataReader(DbDataReader inner)
+        /// <param name="binaryColumns">Столбцы-литералы 0x.., которые Jet отдает как двоичные и при пустой выборке.</param>
+        internal OleDbDataReader(DbDataReader inner, ICollection<string> binaryColumns)
         {
             this.inner = inner;
+            this.binaryColumns = binaryColumns;
         }
 
         internal static object ToJet(object value)
@@ -26,6 +30,8 @@ namespace System.Data.OleDb
         public override Type GetFieldType(int ordinal)
         {
             Type type = inner.GetFieldType(ordinal);
+            if (type == typeof(object) && binaryColumns.Contains(inner.GetName(ordinal)))
+                return typeof(byte[]);
             return type == typeof(long) ? typeof(int) : type;
         }
 

@@ -135,7 +135,15 @@ namespace Campus.Tests
         /// </summary>
         public T Run<T>(Func<ControllerHost, T> action)
         {
-            return action(this);
+            try
+            {
+                return action(this);
+            }
+            catch (Exception ex)
+            {
+                // исключения проекта не сериализуются между доменами: передается их текст
+                throw new InvalidOperationException(ex.ToString());
+            }
         }
 
         public override object InitializeLifetimeService()

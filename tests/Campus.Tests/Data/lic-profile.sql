@@ -21,6 +21,7 @@ insert into lst_MarkKind values (3, 'удовлетворительно', '3', n
 insert into lst_MarkKind values (4, 'неудовлетворительно', '2', null, 1, 2);
 insert into edu_TestCondition values (1, 10, 30, X'00');
 insert into edu_TestConditionMap values (1, 1, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (2, 2, 1, 1, 1, X'00');
 insert into edu_Evaluation values (1, 1, 4, 0, X'00');
 insert into edu_Evaluation values (2, 1, 3, 50, X'00');
 insert into edu_Evaluation values (3, 1, 2, 70, X'00');
