@@ -365,6 +365,10 @@ namespace Campus.Learning.Common
         
         new TCreatorConfigurator().Configure(Services.GetService<IEvaluationCreator>(), this);
 
+        // метаописание сущностей и представлений, по которому строятся сетки (IDataSourceResolver, IGridBuilderManager)
+        new TXmlFileMetaDataLoader(Path.Combine(Path.Combine(ApplicationBasePath, "bin"), "NorlavexMetaData.xml"), Services.GetService<IDataLoadersManager>(),
+          Services.GetService<IDbManager>(), Services.GetService<System.IServiceProvider>()).LoadMetaData(dsMetaData);
+
         Initialized = true;
       }
     }

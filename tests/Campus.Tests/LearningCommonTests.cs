@@ -65,9 +65,10 @@ namespace Campus.Tests
                     c.Services.GetService<IPasswordGenerator>().Generate(product, "internal") == c.Services.GetService<IPasswordGenerator>().Generate(product, "other") ? "same" : "differs",
                     ftp.Login + "/" + ftp.Password,
                     c.dsProgressRegister.lst_MarkKind.Count + " " + c.dsProgressRegister.edu_Evaluation.Count,
+                    c.dsMetaData.Entity.getByAppName("StudySession").GetView("Unfinished", true).ShortName,
                 };
             });
-            Assert.Equal(new[] { "TStudySessionLoaderLIC", "Campus.Learning.Special.Special", "stable", "differs", "ftpuser/ftppassword", "4 4" }, result);
+            Assert.Equal(new[] { "TStudySessionLoaderLIC", "Campus.Learning.Special.Special", "stable", "differs", "ftpuser/ftppassword", "4 4", "Незавершенные сессии" }, result);
         }
 
         [Fact]

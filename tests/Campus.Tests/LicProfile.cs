@@ -107,6 +107,7 @@ namespace Campus.Tests
             Directory.CreateDirectory(bin);
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
                 File.Copy(file, Path.Combine(bin, Path.GetFileName(file)), true);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NorlavexMetaData.xml"), Path.Combine(bin, "NorlavexMetaData.xml"), true);
             var host = (ControllerHost)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(ControllerHost), "/", AppBase);
             host.Start(AppData, AppBase + Path.DirectorySeparatorChar);
             return host;
