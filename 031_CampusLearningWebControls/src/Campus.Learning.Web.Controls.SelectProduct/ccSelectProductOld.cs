@@ -8,9 +8,6 @@ using Campus.BaseEngine.Interfaces;
 using Campus.BaseEngine.MetaData;
 using Campus.BaseEngine.MetaData.Common;
 using Campus.BaseEngine.MetaData.Controls;
-using Campus.BaseEngine.MetaData.MetaEngine;
-using Campus.BaseEngine.MetaData.Utils;
-using Campus.BaseEngine.Provider;
 using Campus.BaseEngine.Utils;
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
@@ -24,15 +21,11 @@ using Campus.Catalog.Converter.Common;
 using System.Security.Cryptography;
 
 using System.Security.Principal;
-using Campus.BaseEngine.MetaData.Common.Criteria;
-using Campus.BaseEngine.Security;
-using Campus.BaseEngine.DataAccess.DataHolder;
 using System.Web.Security;
 
 using System.Data;
 
 using System.Web.Caching;
-using Campus.Learning.Web.SystemUsers;
 
 namespace Campus.Learning.Web.Controls.SelectProduct
 {

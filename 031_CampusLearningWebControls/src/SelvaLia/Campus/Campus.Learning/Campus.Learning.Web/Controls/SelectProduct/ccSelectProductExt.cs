@@ -9,12 +9,10 @@ using Campus.BaseEngine.Interfaces;
 using Campus.BaseEngine.Utils;
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
-using Campus.Learning.Common.Controls;
 using DevExpress.Web.ASPxGridView;
 using System.Data;
 using System.Web;
 using Campus.Learning.Web.Controls.SelectProduct;
-using Campus.Learning.Common.TrainingProgramm;
 using Campus.Learning.Common.LessonEnabledChecker;
 
 
