@@ -66,7 +66,7 @@ namespace Campus.Learning.Common
         {
           PDFServer = FTPAccessString.Split(';')[2];
         }
-        passwordManager.SetDescriptor(PDFServer, FTPUser, FTPPassword);
+        passwordManager.SetDescriptor(FTPUser, FTPPassword, PDFServer);
       }
       Services.RegisterService(typeof(TPasswordManager), passwordManager);
       

@@ -34,7 +34,7 @@ namespace Campus.Tests
             CreateDb(Path.Combine(profile, "dbBELRONOResult.mdb"), Path.Combine(schema, "dbBELRONOResult.sql"));
             CreateDb(Path.Combine(Root, "catalog", "catalog.sga"), Path.Combine(schema, "catalog.sql"));
 
-            string ftpAccess = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ftpuser;ftppassword;ftp://files.example"));
+            string ftpAccess = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ftp://files.example;ftpuser;ftppassword"));
             File.WriteAllText(ConfigFile,
 @"<configuration>
   <configSections>

@@ -59,7 +59,7 @@ namespace Campus.Learning.Web.Shell
         {
             System.Diagnostics.Trace.TraceInformation("--------------------Сессия закрыта.");
 
-            TSessionData SessionData = new TSessionData((HttpSessionState)sender, Application);
+            TSessionData SessionData = new TSessionData(Session, Application);
             if (SessionData != null)
             {
                 SessionData.Clear();

@@ -13,7 +13,7 @@ namespace Campus.Learning.Web.Shell
         protected void Page_Load(object sender, EventArgs e)
         {            
             Master.TopCaption = "";
-            IUPChecker iupChecker = new IUPChecker(Campus.Learning.Web.SessionData.Controller);
+            IUPChecker iupChecker = new IUPChecker(SessionData.Controller);
             if (iupChecker.CheckIUP(SessionData.CurrentStudyContract.StudyContractID))
             {
                 Response.Redirect("Default.aspx");
@@ -30,7 +30,7 @@ namespace Campus.Learning.Web.Shell
 
         protected string GetIUPLink()
         {
-            IUPChecker iupChecker = new IUPChecker(Campus.Learning.Web.SessionData.Controller);
+            IUPChecker iupChecker = new IUPChecker(SessionData.Controller);
             return iupChecker.GetIUPLink(SessionData.CurrentStudyContract.StudyContractID);            
         }
 

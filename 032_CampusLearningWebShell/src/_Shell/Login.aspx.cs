@@ -39,7 +39,7 @@ using System.Threading;
                         if (Request.QueryString["studysessionid"] != null)
                             Response.Redirect(String.Format("LearningProduct.aspx?sessionID={0}", Request.QueryString["studysessionid"]));
                         else
-                            Response.Redirect("default.aspx");
+                            Response.Redirect("Default.aspx");
                 }
                 else
                     Response.Redirect(SessionData.Controller.Services.GetService<Campus.BaseEngine.Utils.Settings.IConfigSettings>().GetStringItem("GlobalSettings", "LoginPage"));

@@ -49,6 +49,12 @@ namespace Campus.Learning.Common.Data
                 get { return (StudentRow.Name + " " + (StudentRow.IsSecNameNull() ? "" : StudentRow.SecName)).Trim(); }
             }
 
+            // в профиле LIC колонки IsBaseSchool нет (TController убирает ее): договор не базовой школы
+            bool IStudyContract.IsBaseSchool
+            {
+                get { return Table.Columns.Contains("IsBaseSchool") && !IsNull("IsBaseSchool") && (bool)this["IsBaseSchool"]; }
+            }
+
             public IStudySession[] GetSessions()
             {
                 throw new NotSupportedException("Сессии договора загружает IStudySessionLoader (GetUnFinishedForContract, GetFinishedForContract).");

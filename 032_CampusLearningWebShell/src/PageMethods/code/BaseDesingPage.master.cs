@@ -134,8 +134,8 @@ public class BaseDesingPage : System.Web.UI.MasterPage
             var href = System.Text.RegularExpressions.Regex.Replace(Request.RawUrl, @"[?&]*lang=[\w-]+", "");
             href += href.Contains("?") ? "&lang=" : "?lang=";
             var currentLang = "";
-            if (Response.Cookies["lang"]!=null)
-                currentLang = Response.Cookies["lang"].Value;
+            if (Request.Cookies["lang"]!=null)
+                currentLang = Request.Cookies["lang"].Value;
             return "<ul class=\"mainLang\">"+String.Join("/", section.languageDescriptor.Select(i => "<li><a href='" + HttpUtility.HtmlEncode(href + i.Code) + "' " + (i.Code == currentLang ? "class='active'" : "") + ">" + i.Name + "</a></li>").ToArray())+"</ul>";
         }
         catch (Exception)

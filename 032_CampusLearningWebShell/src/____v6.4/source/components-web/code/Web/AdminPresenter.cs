@@ -183,7 +183,7 @@ namespace Campus.Learning.Web
             SaveXmlValue("/configuration/DataBaseSection/DataBase[attribute::DataBaseName='dbBELRONOResult']/@ConnectionString", Page.GetControlValue("txtdbBELRONOResult"));
             SaveXmlValue("/configuration/DataBaseSection/DataBase[attribute::DataBaseName='dbScormPlayer']/@ConnectionString", Page.GetControlValue("txtdbScormPlayer"));
 
-            string scormPlayerConfigPath = Path.Combine(Controller.ApplicationBasePath, @"..\scormPlayer\web.config");
+            string scormPlayerConfigPath = Path.Combine(Path.Combine(Controller.ApplicationBasePath, ".."), Path.Combine("ScormPlayer", "web.config"));
             if (File.Exists(scormPlayerConfigPath))
             {
                 XmlDocument xmlScormPlayerConfig = new XmlDocument();

@@ -4,7 +4,7 @@ using Campus.BaseEngine.Utils;
 
 namespace Campus.Learning.Web
 {
-    public abstract class BasePage<PresenterType> : System.Web.UI.Page
+    public abstract class BasePage<PresenterType> : System.Web.UI.Page, IPage
         where PresenterType : IBasePresenter, new()
     {
         private TSessionData _SessionData;

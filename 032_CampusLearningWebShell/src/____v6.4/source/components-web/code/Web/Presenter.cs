@@ -5,7 +5,7 @@ using Campus.Utils.Core;
 
 namespace Campus.Learning.Web
 {
-    public class Presenter<PageType> : IPresenter<PageType>
+    public class Presenter<PageType> : IPresenter<PageType>, IBasePresenter
         where PageType : IPage
     {
         private PageType _page;

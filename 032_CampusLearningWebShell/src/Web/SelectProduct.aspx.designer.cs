@@ -1,0 +1,4 @@
+public partial class SelectProduct
+{
+    protected System.Web.UI.HtmlControls.HtmlGenericControl SelectProductContainer;
+}
