@@ -35,7 +35,7 @@ namespace System.Data.OleDb
                 object source;
                 if (!builder.TryGetValue("Data Source", out source))
                     return "";
-                string path = ((string)source).Trim('"').Replace('\\', '/');
+                string path = ((string)source).Trim('"').Replace("|DataDirectory|", AppDomain.CurrentDomain.GetData("DataDirectory") as string + "\\").Replace('\\', '/');
                 if (path.Length > 1 && path[1] == ':')
                     path = path.Substring(2);
                 return path;

@@ -55,7 +55,7 @@ namespace Campus.Learning.Web
                 {
                     CheckIPAccess(studyContracts[0]);
                     Page.SessionData.CurrentStudyContract = studyContracts[0];
-                    if (Controller.workMode == Common.EWorkMode.Tester) Common.TKeyManager.Initialize(Page.SessionData.CurrentStudyContract.StudyContractID);
+                    if (Controller.workMode != Common.EWorkMode.BELRONO) Common.TKeyManager.Initialize(Page.SessionData.CurrentStudyContract.StudyContractID);
                     FormsAuthentication.RedirectFromLoginPage(Page.Login, true);
                 }
                 
