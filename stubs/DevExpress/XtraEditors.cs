@@ -1,8 +1,10 @@
 // Stand-in for DevExpress XtraEditors (WinForms): TextEdit, LookUpEdit, LabelControl, XtraScrollableControl,
 // their repository items (properties), lookup columns and the editors' Localizer; plus DevExpress.Utils
-// (alignment, appearance, display format) and XtraLayout.LayoutControlGroup. Only the members that 008 calls.
+// (alignment, appearance, display format) and XtraLayout.LayoutControlGroup. Only the members that 008 and its
+// host example (examples/MetaDataGridExample) call.
 // The editors show through WinForms' own controls: TextEdit through a TextBox, LookUpEdit through a drop-down
-// ComboBox over Properties.DataSource (opening it raises QueryPopUp first), LabelControl is a Label.
+// ComboBox over Properties.DataSource (opening it raises QueryPopUp first), LabelControl is a Label. EditValue is the
+// text of the TextBox, or the ValueMember of the ComboBox's selected item (a host binds it to a row's column).
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -18,6 +20,8 @@ namespace DevExpress.XtraEditors
     {
         private readonly RepositoryItemTextEdit properties;
         protected readonly Control editor;
+        private object editValue;
+        private bool showingValue;
 
         public TextEdit()
         {
@@ -33,6 +37,27 @@ namespace DevExpress.XtraEditors
             get { return properties; }
         }
 
+        /// <summary>The editor's value (a bindable property); null or DBNull shows as empty.</summary>
+        public object EditValue
+        {
+            get { return editValue; }
+            set
+            {
+                if (Equals(editValue, value)) return;
+                editValue = value;
+                ShowEditValue();
+                if (EditValueChanged != null) EditValueChanged(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler EditValueChanged;
+
+        /// <summary>As DevExpress' editors: 100 x 20 unless set.</summary>
+        protected override Size DefaultSize
+        {
+            get { return new Size(100, 20); }
+        }
+
         protected virtual RepositoryItemTextEdit CreateRepositoryItem()
         {
             return new RepositoryItemTextEdit();
@@ -40,7 +65,35 @@ namespace DevExpress.XtraEditors
 
         protected virtual Control CreateEditor()
         {
-            return new TextBox();
+            TextBox textBox = new TextBox();
+            textBox.TextChanged += (s, e) => { if (!showingValue) EditValue = textBox.Text; };
+            return textBox;
+        }
+
+        /// <summary>Puts EditValue into the WinForms control (text for a TextBox).</summary>
+        protected void ShowEditValue()
+        {
+            showingValue = true;
+            try
+            {
+                ShowEditValue(editValue == DBNull.Value ? null : editValue);
+            }
+            finally
+            {
+                showingValue = false;
+            }
+        }
+
+        protected virtual void ShowEditValue(object value)
+        {
+            editor.Text = Convert.ToString(value);
+        }
+
+        /// <summary>A list control takes its items when it gets a BindingContext: the value is shown again then.</summary>
+        protected override void OnBindingContextChanged(EventArgs e)
+        {
+            base.OnBindingContextChanged(e);
+            ShowEditValue();
         }
 
         /// <summary>Applies the properties to the WinForms control that shows the editor.</summary>
@@ -76,7 +129,18 @@ namespace DevExpress.XtraEditors
             ComboBox comboBox = new ComboBox();
             comboBox.DropDownStyle = ComboBoxStyle.DropDownList;
             comboBox.DropDown += (s, e) => OnDropDown();
+            comboBox.SelectionChangeCommitted += (s, e) => EditValue = comboBox.SelectedValue;
             return comboBox;
+        }
+
+        /// <summary>The value is the ValueMember of the list item; no item is selected for null or an unknown value.</summary>
+        protected override void ShowEditValue(object value)
+        {
+            ComboBox comboBox = (ComboBox)editor;
+            if (value == null || comboBox.DataSource == null || comboBox.ValueMember == "")
+                comboBox.SelectedIndex = -1;
+            else
+                comboBox.SelectedValue = value;
         }
 
         private void OnDropDown()
@@ -97,6 +161,7 @@ namespace DevExpress.XtraEditors
             }
             comboBox.DisplayMember = HasMember(Properties.DisplayMember) ? Properties.DisplayMember : "";
             comboBox.ValueMember = HasMember(Properties.ValueMember) ? Properties.ValueMember : "";
+            ShowEditValue();
         }
 
         private bool HasMember(string name)

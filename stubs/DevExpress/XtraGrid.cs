@@ -1,8 +1,9 @@
 // Stand-in for DevExpress XtraGrid (WinForms): GridControl, its views (Grid, Banded, AdvBanded, Card, Layout),
 // columns and bands. Only the members that 008 calls. A GridControl shows its main view through a WinForms
 // DataGridView: one DataGridView column per visible GridColumn in VisibleIndex order (a column whose ColumnEdit is a
-// RepositoryItemLookUpEdit becomes a combo-box column over the lookup list), rows sorted by the grouped and then the
-// sorted columns. The DataGridView's selection, focus, edits and keys are reported as the view's.
+// RepositoryItemLookUpEdit becomes a combo-box column over the lookup list, showing the items' display text), rows
+// sorted by the grouped and then the sorted columns. The DataGridView's selection, focus, edits and keys are reported
+// as the view's.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -32,6 +33,7 @@ namespace DevExpress.XtraGrid
             grid.Dock = DockStyle.Fill;
             grid.AutoGenerateColumns = false;
             grid.AllowUserToAddRows = false;
+            grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill; // as GridView's default ColumnAutoWidth
             Controls.Add(grid);
             ViewCollection = new ViewCollection(this);
             RepositoryItems = new RepositoryItemCollection();
@@ -156,6 +158,8 @@ namespace DevExpress.XtraGrid
 
         internal static void Show(DataGridView grid, object dataSource, IEnumerable<Column> columns, string sort)
         {
+            grid.CellFormatting -= FormatLookUpCell;
+            grid.CellFormatting += FormatLookUpCell;
             grid.DataSource = null;
             grid.Columns.Clear();
             foreach (Column column in columns)
@@ -182,6 +186,28 @@ namespace DevExpress.XtraGrid
                 grid.Columns.Add(gridColumn);
             }
             grid.DataSource = Sorted(dataSource, sort);
+        }
+
+        /// <summary>Shows the DisplayMember of the lookup item whose ValueMember is the cell's value (Mono's combo-box
+        /// cells show the value itself; where the cell has already put the text in, no item matches it).</summary>
+        private static void FormatLookUpCell(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            DataGridView grid = (DataGridView)sender;
+            DataGridViewComboBoxColumn column = e.ColumnIndex < 0 ? null : grid.Columns[e.ColumnIndex] as DataGridViewComboBoxColumn;
+            if (column == null || column.DataSource == null || e.Value == null || e.Value == DBNull.Value) return;
+            PropertyDescriptorCollection properties = ListBindingHelper.GetListItemProperties(column.DataSource);
+            PropertyDescriptor valueProperty = properties.Find(column.ValueMember, true);
+            PropertyDescriptor displayProperty = properties.Find(column.DisplayMember, true);
+            if (valueProperty == null || displayProperty == null) return;
+            foreach (object item in (System.Collections.IEnumerable)ListBindingHelper.GetList(column.DataSource))
+            {
+                if (Equals(valueProperty.GetValue(item), e.Value))
+                {
+                    e.Value = Convert.ToString(displayProperty.GetValue(item));
+                    e.FormattingApplied = true;
+                    return;
+                }
+            }
         }
 
         /// <summary>A view of the table in the given order; other sources as they are.</summary>
