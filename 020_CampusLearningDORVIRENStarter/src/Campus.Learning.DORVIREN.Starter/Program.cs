@@ -14,7 +14,7 @@ namespace Campus.Learning.DORVIREN.Starter
                 // получаем данные файла web-сервера
                 string programFiles = Environment.GetEnvironmentVariable("ProgramFiles");
                 programFiles = Path.Combine(programFiles,
-                    "UltiDev\\Cassini Web Server for ASP.NET 2.0\\UltiDevCassinWebServer2.exe");
+                    "UltiDev", "Cassini Web Server for ASP.NET 2.0", "UltiDevCassinWebServer2.exe");
 
                 // сервис обработки SCORM пакетов
                 string argumentsScormPlayer = "/run \"" +
@@ -27,7 +27,7 @@ namespace Campus.Learning.DORVIREN.Starter
                     "\" Default.aspx 6588 nobrowser";
 
                 // проверка доступности базы данных
-                var dirRoot = new DirectoryInfo(Path.Combine(Environment.GetEnvironmentVariable("APPDATA"), "SYDALOR\\LIC\\"));
+                var dirRoot = new DirectoryInfo(Path.Combine(Environment.GetEnvironmentVariable("APPDATA"), "SYDALOR", "LIC"));
                 bool isDatabaseOk = false;
                 if (dirRoot.Exists)
                 {
