@@ -10,7 +10,6 @@ using System.Security;
 
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
-using Campus.Learning.Common.Data.Student;
 using Campus.Learning.Web;
 using Campus.Learning.Web.Shell;
 using Campus.Learning.Web.Controls.SelectProduct;

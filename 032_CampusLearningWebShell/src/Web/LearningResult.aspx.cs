@@ -7,7 +7,6 @@ using Campus.BaseEngine.MetaData;
 using Campus.BaseEngine.MetaData.Controls;
 using Campus.BaseEngine.DataManage;
 using Campus.BaseEngine.DataAccess;
-using Campus.BaseEngine.MetaData.Controls.Tabs;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Web;
 

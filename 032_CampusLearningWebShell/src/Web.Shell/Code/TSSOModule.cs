@@ -9,7 +9,6 @@ using System.Web.UI.HtmlControls;
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Common.TableLoaders;
-using Campus.Learning.Common.Data.Student;
 using Campus.BaseEngine.Utils.Settings;
 using Campus.BaseEngine.DataManage;
 using Campus.Learning.Web.Controls;

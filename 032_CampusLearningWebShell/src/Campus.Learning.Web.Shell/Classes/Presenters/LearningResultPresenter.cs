@@ -6,14 +6,11 @@
 using System;
 
 using Campus.Learning.Common;
-using Campus.BaseEngine.Utils.Interfaces;
 using Campus.Learning.Common.Data;
-using Campus.Learning.Common.Data.Interfaces;
 using System.Web;
 using Campus.BaseEngine.DataManage;
 using System.Web.UI;
 using Campus.BaseEngine.Utils;
-using Campus.Learning.Common.Content;
 
 /// <summary>
 /// Класс, отвечающий за функции общей обработки событий LearningResult.aspx (основного результатов)

@@ -8,14 +8,12 @@ using System.Linq;
 
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
-using Campus.Learning.Web.Data;
 using System.Web.Security;
 using Campus.BaseEngine.DataManage;
 using Campus.Learning.Common.TableLoaders;
 using Campus.Learning.Web.Controls;
 using Resources;
 using Campus.BaseEngine.Utils;
-using Campus.Learning.Web.Controls.AdditionalLoginInfo.MixedAdditionalInfo;
 using Campus.BaseEngine.DataAccess;
 using System.Web;
 using Campus.BaseEngine.Utils.Settings;

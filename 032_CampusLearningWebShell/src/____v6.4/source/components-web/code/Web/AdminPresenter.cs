@@ -5,7 +5,6 @@ using Campus.Learning.Web;
 using Campus.Utils.Core;
 using System.Text;
 using Campus.BaseEngine.Utils;
-using Campus.Utils.Core.Settings;
 using Campus.BaseEngine.Utils.Settings;
 
 namespace Campus.Learning.Web

@@ -1,7 +1,6 @@
 using System;
 using Campus.Learning.Common;
 using System.Web.SessionState;
-using Campus.Learning.Common.LearningProcess;
 using Campus.Utils.Core;
 using System.Web;
 using Campus.BaseEngine.Utils.Settings;
