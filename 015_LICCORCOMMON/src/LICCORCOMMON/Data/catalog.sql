@@ -23,6 +23,8 @@ create table dbInfo (
 );
 -- Номер вставленного диска: TProductChecker сравнивает его с FileInfo.DiskNumb продукта ("Требуется вставить диск N")
 insert into dbInfo ([Key], [Value]) values ('CurDisk', '1');
+-- Версия базы: страница BelroNoVersion (032 BelroNoVersionPresenter.GetdbVersion)
+insert into dbInfo ([Key], [Value]) values ('Version', '3.0.0.1');
 
 create table MSysQueries (
     Name text not null primary key,

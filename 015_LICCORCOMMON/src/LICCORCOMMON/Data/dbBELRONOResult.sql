@@ -66,6 +66,8 @@ create table dbInfo (
     [Key] nvarchar(50) not null primary key,
     [Value] nvarchar(255) null
 );
+-- Версия базы: страница BelroNoVersion (032 BelroNoVersionPresenter.GetdbVersion)
+insert into dbInfo ([Key], [Value]) values ('Version', '3.0.0.1');
 
 create table MSysQueries (
     Name text not null primary key,

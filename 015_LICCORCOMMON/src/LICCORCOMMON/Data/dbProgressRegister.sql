@@ -209,6 +209,8 @@ create table dbInfo (
 );
 -- Версия профиля: режим LICScheduler требует >= 3.0.0.1 (032 DefaultPagePresenter.IsLICProfileNew)
 insert into dbInfo ([Key], [Value]) values ('ProfileVersion', '3.0.0.1');
+-- Версия базы: страница BelroNoVersion (032 BelroNoVersionPresenter.GetdbVersion)
+insert into dbInfo ([Key], [Value]) values ('Version', '3.0.0.1');
 
 create table MSysQueries (
     Name text not null primary key,
