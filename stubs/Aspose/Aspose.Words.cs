@@ -1,4 +1,4 @@
-// Stand-in for Aspose.Words (a paid library that can't be had here): only the members that 015 calls.
+// Stand-in for Aspose.Words (a paid library that can't be had here): only the members that 015, 023 and 028 call.
 // There is no licence file and none is made: License.SetLicense always refuses, so the code that the
 // project runs behind that check (PageTrimmer, Word2PdfConverter) never reaches the document members,
 // which therefore refuse as well.
@@ -17,7 +17,14 @@ namespace Aspose.Words
         }
     }
 
-    public enum SaveFormat { Doc, Pdf }
+    public enum SaveFormat { Doc, Pdf, WordML }
+
+    public enum LoadFormat { Doc, WordML }
+
+    public class LoadOptions
+    {
+        public LoadFormat LoadFormat { get; set; }
+    }
 
     public enum NodeType { Paragraph }
 
@@ -63,10 +70,12 @@ namespace Aspose.Words
     {
         public Document(string fileName) { throw Unlicensed(); }
         public Document(Stream stream) { throw Unlicensed(); }
+        public Document(Stream stream, LoadOptions loadOptions) { throw Unlicensed(); }
         public int PageCount { get { throw Unlicensed(); } }
         public void UpdateFields() { throw Unlicensed(); }
         public NodeCollection GetChildNodes(NodeType nodeType, bool isDeep) { throw Unlicensed(); }
         public void Save(Stream stream, SaveFormat saveFormat) { throw Unlicensed(); }
+        public void Save(Stream stream, Saving.SaveOptions saveOptions) { throw Unlicensed(); }
         public void Save(string fileName, Saving.SaveOptions saveOptions) { throw Unlicensed(); }
     }
 }
@@ -76,6 +85,11 @@ namespace Aspose.Words.Saving
     public class SaveOptions
     {
         public SaveFormat SaveFormat { get; set; }
+
+        public static SaveOptions CreateSaveOptions(SaveFormat saveFormat)
+        {
+            return saveFormat == SaveFormat.Pdf ? new PdfSaveOptions { SaveFormat = saveFormat } : new SaveOptions { SaveFormat = saveFormat };
+        }
     }
 
     public class PdfSaveOptions : SaveOptions

@@ -717,10 +717,10 @@ select @WorkID;
 					
 
                     // формируем ответ для браузера
-					string json = "{ " + string.Format("\"theme\": {0}, \"data\": {1}, \"range\": [{2}], \"discip\": {3}, \"resource\": {4}", getJSON(themes), getJSON(data), range, getJSON(discips), getJSON(resources)) + " }";
+					string answer = "{ " + string.Format("\"theme\": {0}, \"data\": {1}, \"range\": [{2}], \"discip\": {3}, \"resource\": {4}", getJSON(themes), getJSON(data), range, getJSON(discips), getJSON(resources)) + " }";
 
 					// записываем ответ в браузер
-					context.Response.Write(json);
+					context.Response.Write(answer);
 				}
 				catch (Exception e)
 				{
@@ -827,10 +827,10 @@ select @WorkID;
 						}).ToArray());
 
 					// формируем ответ для браузера
-					string json = "{ " + string.Format("\"theme\": {0}, \"data\": {1}, \"range\": [{2}], \"discip\": {3}", getJSON(themes), getJSON(data), range, getJSON(discips)) + " }";
+					string answer = "{ " + string.Format("\"theme\": {0}, \"data\": {1}, \"range\": [{2}], \"discip\": {3}", getJSON(themes), getJSON(data), range, getJSON(discips)) + " }";
 
 					// записываем ответ в браузер
-					context.Response.Write(json);
+					context.Response.Write(answer);
 				}
 				catch (Exception e)
 				{
