@@ -1,0 +1,339 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization.Json;
+using System.Text;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.SessionState;
+using System.Web.UI;
+using Campus.BaseEngine.DataManage;
+using Campus.BaseEngine.Utils;
+using Campus.BaseEngine.Utils.Settings;
+using Campus.Catalog.Converter.Common;
+using Campus.Catalog.Converter.Common.Data;
+using Campus.Learning.Common;
+using Campus.Learning.Common.Data;
+using Campus.Learning.Common.TableLoaders;
+using Campus.Learning.Web.Controls.LearningProduct;
+using Campus.Utils.Core;
+using Campus.Utils.Core.Reports;
+using Mono.Data.Sqlite;
+using Xunit;
+
+namespace Campus.Tests
+{
+    /// <summary>
+    /// Профиль LIC с web.config, в котором плееры учебных работ, их элементы, отрисовщики результата и конвейеры
+    /// назначены подвидам занятий (как на сайте), и контроллер в домене сайта.
+    /// </summary>
+    public class PlayersFixture : IDisposable
+    {
+        public readonly LicProfile Profile;
+        public readonly ControllerHost Host;
+
+        public PlayersFixture()
+        {
+            Profile = new LicProfile(@"
+  <LearningProductPlayerFactory>
+    <add key='137' value='Campus.Learning.Review.ReviewPlayer Campus.Learning.Review' />
+    <add key='160,1' value='Campus.Learning.SpokenReport.SpokenReportPlayer Campus.Learning.SpokenReport' />
+  </LearningProductPlayerFactory>
+  <LearningProductPlayerControls>
+    <add key='137' value='Campus.Learning.Review.ReviewControl Campus.Learning.Review' />
+    <add key='160,1' value='Campus.Learning.SpokenReport.SpokenReportControl Campus.Learning.SpokenReport' />
+  </LearningProductPlayerControls>
+  <SessionResultRenderer>
+    <add key='1' value='Campus.Learning.Review.ReviewResultRenderer Campus.Learning.Review' />
+    <add key='2,3' value='Campus.Learning.SpokenReport.SpokenReportResultRendered Campus.Learning.SpokenReport' />
+  </SessionResultRenderer>
+  <PipeLineSection>
+    <ProductLoader Version='1'>
+      <TPKindID>1</TPKindID>
+      <command>
+        <ClassName>Campus.Learning.Review.EmptyLoader</ClassName>
+        <AssemblyName>Campus.Learning.Review</AssemblyName>
+        <InitializeString></InitializeString>
+      </command>
+    </ProductLoader>
+  </PipeLineSection>
+  <system.web>
+    <machineKey validationKey='6A1F0C3B9E2D4F5A8B7C6D5E4F3A2B1C0D9E8F7A6B5C4D3E2F1A0B9C8D7E6F5A' decryptionKey='0F1E2D3C4B5A69788796A5B4C3D2E1F00F1E2D3C4B5A6978' validation='SHA1' />
+  </system.web>");
+            // секции, которых нет в web.config профиля: элементы плееров, конвейеры; настройки рецензирования
+            string config = File.ReadAllText(Profile.ConfigFile)
+                .Replace("</configSections>",
+                    "  <section name='LearningProductPlayerControls' type='System.Configuration.DictionarySectionHandler' />\n" +
+                    "    <section name='PipeLineSection' type='Campus.Catalog.Converter.Common.PipeLine.TPipeLineConfigSectionHandler, Campus.Catalog.Converter.Common' />\n  </configSections>")
+                .Replace("</GlobalSettings>", "  <add key='ReviewEtalonDelictLessonSubKinds' value='137,150' />\n  </GlobalSettings>");
+            File.WriteAllText(Profile.ConfigFile, config);
+
+            string db = Path.Combine(Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, "dbProgressRegister.mdb");
+            using (var connection = new SqliteConnection("Data Source=" + db))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "players.sql"));
+                    command.ExecuteNonQuery();
+                }
+            }
+            Host = Profile.StartHost();
+        }
+
+        public void Dispose()
+        {
+            Host.Stop();
+            Profile.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Тесты с контроллером на профиле LIC идут по очереди: профиль контроллер находит по переменной APPDATA процесса.
+    /// </summary>
+    [CollectionDefinition(LicProfileCollection.Name)]
+    public class LicProfileCollection
+    {
+        public const string Name = "LIC profile";
+    }
+
+    /// <summary>
+    /// Плееры учебных работ (023, 027) и ссылки на сервер отчетов (034) в контроллере сайта.
+    /// </summary>
+    [Collection(LicProfileCollection.Name)]
+    public class PlayersTests : IClassFixture<PlayersFixture>
+    {
+        private readonly ControllerHost host;
+
+        public PlayersTests(PlayersFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        [Fact]
+        public void ReviewPlayerRunsTheSessionAndClearsTheChosenWorksOnFinish()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = LearningCommonTests.StartSession(c, 201);
+                ILearningProductPlayer player = CreatePlayer(c, session);
+                int finished = 0;
+                player.OnLearningFinished += (s, e) => finished++;
+                player.Start();
+                session.SetState(1, Encoding.UTF8.GetBytes("{\"delicts\":[0]}"));
+                session.SetState(101, Guid.NewGuid().ToByteArray());
+                session.SetState(102, Guid.NewGuid().ToByteArray());
+                IStudySessionLoader loader = c.Services.GetService<IStudySessionLoader>();
+                string started = (int)loader.GetStudySession(session.StudySessionID).StudySessionStatus + " " + session.GetState(102).Length;
+                player.Finish();
+                return new[] { player.GetType().FullName, started, session.ProcComplete + " " + session.GetState(1).Length + " " + session.GetState(101).Length + " " + finished };
+            });
+            Assert.Equal(new[] { "Campus.Learning.Review.ReviewPlayer", "2 16", "100 15 0 1" }, result);
+        }
+
+        [Fact]
+        public void ReviewHandlerStoresTheRatingOfAWork()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = LearningCommonTests.StartSession(c, 201);
+                string query = "session_id=" + session.StudySessionID + "&action=update&pos=2";
+                int status = Handle(new Campus.Learning.Review.ReviewHandler(), c, query,
+                    "delicts=0&professionalism=" + HttpUtility.UrlEncode("Тема раскрыта") + "&professionalismMark=4.5&communication=" + HttpUtility.UrlEncode("Изложено ясно") + "&communicationMark=4&goodAdvice=" + HttpUtility.UrlEncode("Больше примеров"));
+                int wrong = Handle(new Campus.Learning.Review.ReviewHandler(), c, "session_id=" + session.StudySessionID + "&action=update&pos=9", "");
+                int unknown = Handle(new Campus.Learning.Review.ReviewHandler(), c, "session_id=" + Guid.NewGuid() + "&action=update&pos=1", "");
+
+                Dictionary<string, object> rating = ReadJson(c.Services.GetService<IStudySessionLoader>().GetStudySession(session.StudySessionID).GetState(2));
+                return new[] { status + " " + wrong + " " + unknown, string.Join("|", rating.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value)) };
+            });
+            Assert.Equal(new[] { "200 403 403", "communication=Изложено ясно|communicationMark=4|delicts=0|goodAdvice=Больше примеров|professionalism=Тема раскрыта|professionalismMark=4.5|total=|userDelicts=" }, result);
+        }
+
+        [Fact]
+        public void ReviewResultRendererAndEmptyLoaderComeFromTheConfig()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                IStudySession session = LearningCommonTests.NewSession(c, 201);
+                ISessionResultRenderer renderer = CreateRenderer(c, CreatePlayer(c, session));
+                var loader = (TTrainingProductLoader)c.Services.GetService<IDataLoadersManager>()[c.dsProgressRegister.TrainingProduct];
+                var product = (ITrainingProduct)loader.GetItem(10);
+                string path = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "10");
+                object content = c.Services.GetService<IAbstractFactory>().GetProductLoader(product.TPKindID)
+                    .GetProduct(product, null, new Dictionary<string, object> { { "Prefix", "internal" }, { "ProductResultPath", path } });
+                return new[] { renderer.GetType().Name, renderer.GetMarkText(session).Substring(0, 30), string.Join(",", renderer.GetEtalonDelictLessonSubKinds()), (content as string) == path ? "path" : "other" };
+            });
+            Assert.Equal(new[] { "ReviewResultRenderer", "Работа использована при провед", "137,150", "path" }, result);
+        }
+
+        [Fact]
+        public void SpokenReportPlayerAndControlWorkOverTheSession()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = LearningCommonTests.StartSession(c, 202);
+                ILearningProductPlayer player = CreatePlayer(c, session);
+                player.Start();
+
+                // элемент, как его создает LearningProductPresenter: тип из LearningProductPlayerControls, конструктор (контроллер)
+                var control = (ccBaseLearningPlayerControl)Activator.CreateInstance(ControlType(c, session), c);
+                control.player = player;
+                var html = new StringWriter();
+                control.RenderControl(new HtmlTextWriter(html));
+
+                // оценка работы из обработчика: поле data - рейтинг в JSON
+                int status = Handle(new Campus.Learning.SpokenReport.SpokenReportHandler(), c, "session_id=" + session.StudySessionID + "&action=update&pos=1",
+                    "data=" + HttpUtility.UrlEncode("{\"delicts\":[],\"criteria\":[{\"name\":\"content\",\"mark\":4.5,\"textValue\":\"полно\"}]}"));
+                string stored = Encoding.UTF8.GetString(session.GetState(1));
+                session.SetState(101, Guid.NewGuid().ToByteArray());
+                player.Finish();
+                ISessionResultRenderer renderer = CreateRenderer(c, player, 3);
+                return new[] { player.GetType().Name + " " + (int)session.StudySessionStatus, html.ToString().Contains("<div id=\"spokenReport\"></div>") ? "div" : html.ToString(),
+                    status + " " + stored, session.ProcComplete + " " + session.GetState(101).Length + " " + session.GetState(1).Length, renderer.GetMarkText(session).Substring(0, 28) };
+            });
+            Assert.Equal(new[] { "SpokenReportPlayer 2", "div", "200 {\"criteria\":[{\"mark\":4.5,\"name\":\"content\",\"textValue\":\"полно\"}],\"delicts\":[0]}", "100 0 83", "Вы справились с заданием.<br" }, result);
+        }
+
+        [Fact]
+        public void ReportLinkCarriesTheParametersPackedWithTheMachineKey()
+        {
+            string[] result = host.Run(h =>
+            {
+                var rsp = new ReportsQueryStringParameters { ReportFilename = "DirectToPractic.rpt", ConnectionString = "Data Source=srv;Initial Catalog=dbReports;User ID=u;Password=p" };
+                rsp.AddParameter("StudyContractID", LicProfile.StudyContractID);
+                string url = HttpHelper.GetReportRedirectDownloadReportUrl(rsp, "http://reports.example");
+                string prefix = "http://reports.example/Report/DownLoadReport?data=";
+                var packed = JsonToDictionary(HttpHelper.Decode(HttpUtility.UrlDecode(url.Substring(prefix.Length))));
+                var sent = (Newtonsoft.Json.Linq.JObject)packed["rsp"];
+
+                // ссылка на ИУП, как ее строит IUPChecker (032): параметры в одном зашифрованном параметре data
+                var qstr = new EncryptedQueryString();
+                qstr.Add("StudyContractID", LicProfile.StudyContractID);
+                qstr.Add("Mode", "0");
+                string iup = "http://iup.example/Plan.aspx" + qstr;
+                string data = iup.Substring(iup.IndexOf("?data=") + 6);
+                return new[] { url.StartsWith(prefix) + " " + sent["ReportFilename"] + " " + sent["_parameters"]["StudyContractID"], HttpHelper.DecodeMvcUrlParamter(data) };
+            });
+            Assert.Equal(new[] { "True DirectToPractic.rpt 1001", "StudyContractID=1001&Mode=0" }, result);
+        }
+
+        /// <summary>
+        /// Плеер сессии, как его создает TAbstractFactory.LoadLearningProductPlayer: тип, зарегистрированный по
+        /// LearningProductPlayerFactory (поиск "ПодвидЗанятия_ВидПродукта", "ПодвидЗанятия", "0"), конструктор
+        /// (IStudySession, IController). Контроллер LIC всегда работает в режиме LIC, где фабрика отдает плеер SCORM,
+        /// поэтому тип берется тем же поиском фабрики, что вне этого режима.
+        /// </summary>
+        internal static ILearningProductPlayer CreatePlayer(TController c, IStudySession session)
+        {
+            var factory = (TAbstractFactory)c.Services.GetService<IAbstractFactory>();
+            var type = (Type)typeof(TAbstractFactory).GetMethod("FindLearningProductPlayerType", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(factory, new object[] { session });
+            return (ILearningProductPlayer)Activator.CreateInstance(type, new object[] { session, c });
+        }
+
+        /// <summary>
+        /// Отрисовщик результата, как его создает TAbstractFactory.GetSessionResultRenderer: тип по виду продукта из
+        /// SessionResultRenderer, конструктор (плеер).
+        /// </summary>
+        internal static ISessionResultRenderer CreateRenderer(TController c, ILearningProductPlayer player, int tpKindID = 1)
+        {
+            Hashtable section = c.Services.GetService<IConfigSettings>().GetSectionValues("SessionResultRenderer");
+            string key = section.Keys.Cast<string>().Single(k => k.Split(',').Contains(tpKindID.ToString()));
+            return (ISessionResultRenderer)Activator.CreateInstance(TTypeLoader.LoadType((string)section[key]), player);
+        }
+
+        /// <summary>
+        /// Тип элемента плеера, как его ищет TSessionData.GetProductPlayerType (032): "ПодвидЗанятия,ВидПродукта", "ПодвидЗанятия", "0".
+        /// </summary>
+        internal static Type ControlType(TController c, IStudySession session)
+        {
+            Hashtable section = c.Services.GetService<IConfigSettings>().GetSectionValues("LearningProductPlayerControls");
+            string key = new[] { session.PersonalLesson.LessonSubkindID + "," + session.TrainingProduct.TPKindID, session.PersonalLesson.LessonSubkindID.ToString(), "0" }
+                .First(k => section[k] != null);
+            return TTypeLoader.LoadType((string)section[key]);
+        }
+
+        /// <summary>
+        /// Запрос POST к обработчику сайта (web.config httpHandlers) с ASP.NET-сессией пользователя;
+        /// Application["Controller"] задан, как в Global.asax. Возвращает код ответа.
+        /// </summary>
+        internal static int Handle(IHttpHandler handler, TController c, string query, string form)
+        {
+            var request = new FormRequest("handler.ashx", query, form, new StringWriter());
+            var context = new HttpContext(request);
+            HttpContext.Current = context;
+            try
+            {
+                context.Application["Controller"] = c;
+                SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", UserSession,
+                    new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+                handler.ProcessRequest(context);
+                return context.Response.StatusCode;
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        private static readonly SessionStateItemCollection UserSession = new SessionStateItemCollection();
+
+        private static Dictionary<string, object> ReadJson(byte[] json)
+        {
+            return JsonToDictionary(Encoding.UTF8.GetString(json));
+        }
+
+        private static Dictionary<string, object> JsonToDictionary(string json)
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(json)
+                .ToDictionary(p => p.Key, p => p.Value is Newtonsoft.Json.Linq.JArray ? string.Join(",", (Newtonsoft.Json.Linq.JArray)p.Value) : p.Value);
+        }
+
+        /// <summary>
+        /// Запрос POST с телом формы (application/x-www-form-urlencoded).
+        /// </summary>
+        private class FormRequest : SimpleWorkerRequest
+        {
+            private readonly byte[] body;
+
+            public FormRequest(string page, string query, string form, TextWriter output)
+                : base(page, query, output)
+            {
+                body = Encoding.UTF8.GetBytes(form);
+            }
+
+            public override string GetHttpVerbName()
+            {
+                return "POST";
+            }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (index == HeaderContentType)
+                    return "application/x-www-form-urlencoded; charset=utf-8";
+                if (index == HeaderContentLength)
+                    return body.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+
+            public override byte[] GetPreloadedEntityBody()
+            {
+                return body;
+            }
+
+            public override bool IsEntireEntityBodyIsPreloaded()
+            {
+                return true;
+            }
+        }
+    }
+}
