@@ -15,12 +15,16 @@ using Campus.BaseEngine.Utils;
 using Campus.BaseEngine.Utils.Settings;
 using Campus.Catalog.Converter.Common;
 using Campus.Catalog.Converter.Common.Data;
+using Campus.Learning.Controls.CompareSounds.Common;
+using Campus.Learning.Controls.CompareSounds.Common.FFT;
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Common.TableLoaders;
 using Campus.Learning.Web.Controls.LearningProduct;
 using Campus.Utils.Core;
 using Campus.Utils.Core.Reports;
+using Campus.VoiceRecognition.Common;
+using Campus.VoiceRecognition.Common.Data;
 using Mono.Data.Sqlite;
 using Xunit;
 
@@ -225,6 +229,29 @@ namespace Campus.Tests
                 return new[] { url.StartsWith(prefix) + " " + sent["ReportFilename"] + " " + sent["_parameters"]["StudyContractID"], HttpHelper.DecodeMvcUrlParamter(data) };
             });
             Assert.Equal(new[] { "True DirectToPractic.rpt 1001", "StudyContractID=1001&Mode=0" }, result);
+        }
+
+        [Fact]
+        public void SoundsAreComparedByTheirSpectralCards()
+        {
+            // спектральные карты, как их строит визуализатор спектра плеера звуков (016): кадр 256 отсчетов, 8 кГц
+            Func<double[], double[,]> card = tones => TFFTHelper.ProcessFFT(new TSoundData { sampleData = Sound(tones), waveFormat = new WaveFormat { SampleRate = 8000 } }, 256, 100).ReData;
+            var comparer = new FFTComparer();
+            double same = comparer.Compare(card(new[] { 1800.0, 2600.0 }), card(new[] { 1800.0, 2600.0 }));
+            double other = comparer.Compare(card(new[] { 1000.0, 2600.0 }), card(new[] { 3800.0, 2000.0 }));
+            Assert.Equal(1.0, same, 6);
+            Assert.True(other < 0.8, other.ToString());
+        }
+
+        /// <summary>
+        /// Секунда звука 8 кГц: сумма тонов, первая половина - первый тон, вторая - все.
+        /// </summary>
+        private static short[] Sound(double[] tones)
+        {
+            var samples = new short[8000];
+            for (int i = 0; i < samples.Length; i++)
+                samples[i] = (short)(tones.Take(i < 4000 ? 1 : tones.Length).Sum(f => 6000 * Math.Sin(2 * Math.PI * f * i / 8000)));
+            return samples;
         }
 
         /// <summary>

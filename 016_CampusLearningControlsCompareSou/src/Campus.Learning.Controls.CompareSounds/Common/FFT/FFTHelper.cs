@@ -64,7 +64,7 @@ namespace Campus.Learning.Controls.CompareSounds.Common.FFT
 
                 i += step;
                 handle.Add(iter);
-                if (completedCount > 10)
+                if (handle.Count > 10)
                 {
                     WaitHandle.WaitAll(handle.ToArray());
                     handle.Clear();
@@ -217,7 +217,7 @@ namespace Campus.Learning.Controls.CompareSounds.Common.FFT
         public static WriteableBitmap DrawFFT(TFFTResult fftData)
         {
             int maxFreqIndex = MaxFreq / (fftData.soundData.waveFormat.SampleRate / fftData.FrameSize);
-            WriteableBitmap buf = new WriteableBitmap(fftData.ReData.GetLength(0), maxFreqIndex);
+            WriteableBitmap buf = new WriteableBitmap(fftData.ReData.GetLength(0), maxFreqIndex, 96, 96, PixelFormats.Pbgra32, null);
             return DrawFFT(fftData, buf);
         }
 
