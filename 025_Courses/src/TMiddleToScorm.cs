@@ -38,11 +38,11 @@ namespace Campus.Learning.Scorm.Common
                 {
                     if (!SignedFiles.ContainsKey(InitializeString))
                         throw new TracedException(rsErrors.FileNotRegistered, InitializeString);
-                    if (!Controller.Services.GetService<IFilesSigner>().CheckHash(Path.Combine(Controller.ApplicationBasePath, InitializeString), SignedFiles[InitializeString]))
+                    if (!Controller.Services.GetService<IFilesSigner>().CheckHash(Path.Combine(Controller.ApplicationBasePath, InitializeString.Replace('\\', Path.DirectorySeparatorChar)), SignedFiles[InitializeString]))
                         throw new TracedException(rsErrors.FileCheckError, InitializeString);
 
                     NorlavexAccessories dsAccessories = new NorlavexAccessories();
-                    dsAccessories.ReadXml(Path.Combine(Controller.ApplicationBasePath, "Accessories\\dsAccessories.xml"), XmlReadMode.InferSchema);
+                    dsAccessories.ReadXml(Path.Combine(Controller.ApplicationBasePath, InitializeString.Replace('\\', Path.DirectorySeparatorChar)), XmlReadMode.InferSchema);
                     if (!Controller.DataSets.ContainsKey("dsAccessories"))
                         Controller.DataSets.Add("dsAccessories", dsAccessories);
                     else
@@ -94,7 +94,7 @@ namespace Campus.Learning.Scorm.Common
             this.InitializeString = InitializeString;
             AccessoriesPath = this.Controller.ApplicationBasePath;
 
-            languageStrings.Initialize(Path.Combine(AccessoriesPath, "Accessories\\AccessoriesStrings.xml"));
+            languageStrings.Initialize(Path.Combine(Path.Combine(AccessoriesPath, "Accessories"), "AccessoriesStrings.xml"));
         }
 
         public override object GetData(Campus.Catalog.Converter.Common.Data.ITrainingProduct TrainingProduct, object InData, Dictionary<string, object> PipeLineArguments)
@@ -250,9 +250,9 @@ namespace Campus.Learning.Scorm.Common
                 return;
 
             FileName = FileName.Replace(AccessoriesPath, "");
-            if (!SignedFiles.ContainsKey(FileName))
+            if (!SignedFiles.ContainsKey(FileName.Replace('/', '\\')))
                 throw new TracedException(rsErrors.FileNotRegistered, FileName);
-            if (!HashChecker.CheckHash(Path.Combine(Controller.ApplicationBasePath, FileName), SignedFiles[FileName]))
+            if (!HashChecker.CheckHash(Path.Combine(Controller.ApplicationBasePath, FileName), SignedFiles[FileName.Replace('/', '\\')]))
                 throw new TracedException(rsErrors.FileCheckError, FileName);
         }
 
@@ -312,7 +312,7 @@ namespace Campus.Learning.Scorm.Common
 
                 if (FileContent != "")
                 {
-                    ThreadPool.QueueUserWorkItem(delegate(object Content)
+                    ((WaitCallback)delegate(object Content)
                     {
                         // необходимо для совместимого именования папок при создании архива
                         Thread.CurrentThread.CurrentCulture = Culture;
@@ -322,8 +322,7 @@ namespace Campus.Learning.Scorm.Common
                             Buffer = ProcessFiles(FileName, Buffer);
                             sw.Write(Buffer);
                         }
-                    }
-                    , FileContent);
+                    })(FileContent);
                 }
             }
         }

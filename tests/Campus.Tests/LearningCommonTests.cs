@@ -38,6 +38,7 @@ namespace Campus.Tests
     /// <summary>
     /// Общая библиотека обучения (015) на профиле LIC: контроллер, построенный как в Global.asax, и его службы.
     /// </summary>
+    [Collection("LIC profile")]
     public class LearningCommonTests : IClassFixture<LicControllerFixture>
     {
         private readonly ControllerHost host;

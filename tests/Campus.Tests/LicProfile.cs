@@ -56,7 +56,22 @@ namespace Campus.Tests
 </configuration>");
         }
 
-        private static void CreateDb(string file, params string[] scripts)
+        /// <summary>
+        /// Дополнение web.config сайта: объявления секций, базы данных DataBaseSection, секции
+        /// </summary>
+        public void ExtendConfig(string sectionDeclarations, string dataBases, string sections)
+        {
+            string config = File.ReadAllText(ConfigFile);
+            config = config.Replace("</configSections>", sectionDeclarations + "</configSections>")
+                .Replace("</DataBaseSection>", dataBases + "</DataBaseSection>")
+                .Replace("</configuration>", sections + "</configuration>");
+            File.WriteAllText(ConfigFile, config);
+        }
+
+        /// <summary>
+        /// Файл базы (SQLite, как его открывает замена Jet) по поставляемому скрипту схемы
+        /// </summary>
+        public static void CreateDb(string file, params string[] scripts)
         {
             using (var connection = new SqliteConnection("Data Source=" + file))
             {

@@ -43,7 +43,7 @@ namespace Campus.Learning.Scorm.Common.Evaluation
 
                 Array.ForEach(parent, pn => score += this.EvaluateNodeScore(pn));
                 Trace.TraceInformation(string.Format("оценка продукта {0}: правильные ответы {1}, число вопросов {2}", this.product.Id, score, this.product.RealQuestionCount));
-                return (int)(Math.Round(score * 100 / this.product.RealQuestionCount ));
+                return (int)(Math.Round(score * 100 / (this.product.RealQuestionCount > 0 ? this.product.RealQuestionCount : Math.Max(1, this.product.Questions.Length))));
             }
 
             private int? SearchCount(string nodeId)

@@ -75,7 +75,7 @@ namespace Campus.Learning.Scorm.Common.Evaluation
                 {
                     IQuestion question = questions[nodeID];
                     //проверка условия
-                    if (!Checkers[p.ProductType, question.QuestionType].Active) continue;
+                    if (Checkers[p.ProductType, question.QuestionType] != null && !Checkers[p.ProductType, question.QuestionType].Active) continue;
 
                     try
                     {
@@ -95,11 +95,11 @@ namespace Campus.Learning.Scorm.Common.Evaluation
                     }
                     catch (Exception ex)
                     {
-                        throw ex;
+                        throw;
                     }
                 }
 
-                qsore.Add(nodeID, score);
+                qsore[nodeID] = score;
             }
 
             IScoreEvaluator Evaluator = CreateScoreEvaluator(dsTraining, p, qsore);
