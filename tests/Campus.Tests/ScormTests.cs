@@ -153,6 +153,35 @@ namespace Campus.Tests
             Assert.Equal(new[] { "attempt", "70 1", "True 70 хорошо" }, result);
         }
 
+        [Fact]
+        public void PlayerControlShowsThePlayerApplicationWithTheAttemptTicket()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LoadProduct(c);
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = LearningCommonTests.StartSession(c, 101);
+                session.LimitTime = session.StartTime.AddMinutes(30);
+                session.SetState(TScormPlayer.AttemptStatePosition, BitConverter.GetBytes(42L));
+
+                // элемент управления плеера, как его размещает страница прохождения
+                var control = new Campus.Learning.Scorm.Web.ccScormLearningControl(c);
+                control.player = c.Services.GetService<IAbstractFactory>().LoadLearningProductPlayer(session);
+                var html = new StringWriter();
+                control.RenderControl(new System.Web.UI.HtmlTextWriter(html));
+                string text = html.ToString();
+                string ticket = System.Text.RegularExpressions.Regex.Match(text, "ticket=' \\+ encodeURIComponent\\('([^']+)'\\)").Groups[1].Value;
+                return new[]
+                {
+                    text.Contains("'http://localhost:6651/Default.aspx' + '?sessionID=' + encodeURIComponent('" + session.StudySessionID + "')") + "",
+                    System.Web.Security.FormsAuthentication.Decrypt(ticket).Name + " " + System.Web.Security.FormsAuthentication.Decrypt(ticket).UserData,
+                    text.Contains("function CloseScormWindow()") + " " + text.Contains("function FinishProduct()") + " " + text.Contains("Осталось") + " " + text.Contains("value=\"Закрыть\""),
+                };
+            });
+            Assert.Equal(new[] { "True", "AttemptID 42", "True True True True" }, result);
+        }
+
         /// <summary>
         /// Продукт TPID 10 (вид 1) в каталоге: dsStorage.xml из 10 вопросов, упакованный архиватором конвейера
         /// с паролем продукта (IPasswordGenerator, префикс "internal"), затем загрузка продукта для занятия 101.
