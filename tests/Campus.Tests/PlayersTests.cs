@@ -96,18 +96,10 @@ namespace Campus.Tests
     }
 
     /// <summary>
-    /// Тесты с контроллером на профиле LIC идут по очереди: профиль контроллер находит по переменной APPDATA процесса.
+    /// Плееры учебных работ (023, 027) и ссылки на сервер отчетов (034) в контроллере сайта. Тесты с контроллером на
+    /// профиле LIC идут по очереди (одна коллекция): профиль контроллер находит по переменной APPDATA процесса.
     /// </summary>
-    [CollectionDefinition(LicProfileCollection.Name)]
-    public class LicProfileCollection
-    {
-        public const string Name = "LIC profile";
-    }
-
-    /// <summary>
-    /// Плееры учебных работ (023, 027) и ссылки на сервер отчетов (034) в контроллере сайта.
-    /// </summary>
-    [Collection(LicProfileCollection.Name)]
+    [Collection("LIC profile")]
     public class PlayersTests : IClassFixture<PlayersFixture>
     {
         private readonly ControllerHost host;
