@@ -6,6 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Campus.Learning.UniversalPlayer.Controls;
 using Campus.Learning.UniversalPlayer.Menu;
+using Campus.Learning.Web.Controls.LearningProduct;
 #endregion
 
 

@@ -15,7 +15,6 @@ using Campus.CheckRequirements.Common;
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Common.TableLoaders;
-using Campus.Learning.Common.Exceptions;
 
 namespace Campus.Learning.UniversalPlayer.CustomPlayers.CreativeWork
 {

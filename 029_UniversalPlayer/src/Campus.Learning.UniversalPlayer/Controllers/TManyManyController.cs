@@ -1,5 +1,4 @@
 using Campus.Learning.UniversalPlayer.Services;
-using Campus.Learning.UniversalPlayer.Common;
 using Campus.Learning.UniversalPlayer.Bussines;
 using Campus.Learning.UniversalPlayer.Data;
 using Campus.Catalog.Converter.Scorm.Data;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Campus.Learning.UniversalPlayer.Services;
-using Campus.Learning.UniversalPlayer.Common;
 using Campus.Learning.UniversalPlayer.Bussines;
 using Campus.Learning.UniversalPlayer.Data;
 using Campus.Catalog.Converter.Scorm.Data;

@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI;
 using Campus.Catalog.Converter.Scorm.Data;
-using Campus.Learning.Common.Navigation;
 
 namespace Campus.Learning.UniversalPlayer
 {

@@ -1,5 +1,4 @@
 using System.Web.UI.WebControls;
-using Campus.Web.Controls;
 
 namespace Campus.Learning.UniversalPlayer
 {

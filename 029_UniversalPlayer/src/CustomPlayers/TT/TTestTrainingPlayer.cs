@@ -1,13 +1,7 @@
 using System.Linq;
-using Campus.Catalog.Converter.Data;
-using Campus.Learning.Common.DataProviders;
 using Campus.Learning.Common.Evaluators;
 using Campus.Learning.UniversalPlayer.Data;
-using Campus.Learning.UniversalPlayer.MenuProviders;
 using Campus.BaseEngine.Interfaces;
-using Campus.Learning.Common.ControllerServices;
-using Campus.Learning.Common.CommonExceptions;
-using Campus.Utils.Linq;
 using Campus.Learning.Common.Data;
 using Campus.Learning.UniversalPlayer.CustomPlayers.TTALG2;
 using Campus.Learning.Web.Controls;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Campus.Catalog.Converter.Scorm.Data;
-using Campus.Learning.Common.Events;
 using Campus.Learning.UniversalPlayer.Data;
 
 namespace Campus.Learning.UniversalPlayer.CustomPlayers.TTALG2

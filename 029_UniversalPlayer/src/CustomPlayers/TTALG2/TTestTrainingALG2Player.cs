@@ -1,10 +1,8 @@
 using Campus.Learning.UniversalPlayer.Data;
 using Campus.Catalog.Converter.Scorm.Data;
-using Campus.BaseEngine.Utils.CommonExceptions;
 using Campus.Learning.UniversalPlayer.CustomPlayers.TT;
 using Campus.Learning.UniversalPlayer.TestMixers;
 using Campus.Learning.Common.Evaluators;
-using Campus.Learning.Common.Events;
 using Campus.BaseEngine.Interfaces;
 
 namespace Campus.Learning.UniversalPlayer.CustomPlayers.TTALG2

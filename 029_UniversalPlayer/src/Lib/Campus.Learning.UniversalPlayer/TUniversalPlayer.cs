@@ -10,7 +10,6 @@ using Campus.BaseEngine.Utils;
 using Campus.BaseEngine.Utils.Settings;
 using Campus.Catalog.Converter.Scorm.Data;
 using Campus.Learning.Common;
-using Campus.Learning.Common.Check;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Common.Evaluators;
 using Campus.Learning.UniversalPlayer.Bussines;
@@ -367,7 +366,7 @@ namespace Campus.Learning.UniversalPlayer
             if (_dsStorage == null)
             {
                 _dsStorage = new NorlavexScormData();
-                string fileScorm = Path.Combine(StudySession.TrainingProduct.Content, "dsStorage.xml");
+                string fileScorm = Path.Combine((string)StudySession.TrainingProduct.Content, "dsStorage.xml");
                 // В папке с тестом должен быть исходный файл, если его нет то типа пордукт создан не верно, или же настройки не на тот путь указывают
                 if (!File.Exists(fileScorm))
                     throw new TracedException("Файл '{0}' не найден, вероятно настройка распаковщика данных осталась старой.", fileScorm);

@@ -9,7 +9,7 @@ namespace Campus.Learning.UniversalPlayer.Nodes.DummyQuestion
     public class TSpeechQuestionController : TBaseQuestionController, IAdditionalDataController
     {
         
-        public TSpeechQuestionController(Campus.BaseEngine.Interfaces.IMenuItem menuItem, Campus.Learning.UniversalPlayer.Bussines.TUniversalDataProvider dataProvider, 
+        public TSpeechQuestionController(IMenuItem menuItem, Campus.Learning.UniversalPlayer.Bussines.TUniversalDataProvider dataProvider, 
             Campus.Learning.UniversalPlayer.Data.NorlavexUniversal dsUniversal, Campus.Catalog.Converter.Scorm.Data.NorlavexScormData dsScormData, HTMLProcessor htmlProcessor, IUniversalPlayer player)
             : base(menuItem, dataProvider, dsUniversal, dsScormData, htmlProcessor, player)
         {

@@ -5,7 +5,6 @@ using Campus.Catalog.Converter.Scorm.Data;
 using Campus.Learning.Common.Data;
 using Campus.BaseEngine.Utils;
 using Campus.Learning.UniversalPlayer.TestChecker;
-using Campus.Learning.Common.Navigation;
 
 namespace Campus.Learning.UniversalPlayer
 {

@@ -58,7 +58,7 @@ namespace Campus.Learning.UniversalPlayer.Bussines
         {
             DbDataAdapter dda = DataBase.ObjectFactory.CreateDataAdapter();
 
-            DataBase.TableAdapterBuilder.BuildAdapter(false, DataBase.ObjectFactory, false, dda, new DataTable[] { Table });
+            DataBase.TableAdapterBuilder.BuildAdapter(false, DataBase.ObjectFactory, false, dda, Table);
 
             dda.UpdateBatchSize = 0;
             dda.InsertCommand.UpdatedRowSource = System.Data.UpdateRowSource.None;
@@ -84,7 +84,7 @@ namespace Campus.Learning.UniversalPlayer.Bussines
             }
         }
 
-        public void Update(DataTable[] tables)
+        public void Update(params DataTable[] tables)
         {
             try
             {

@@ -1,7 +1,6 @@
 using System.Web.UI;
 using Campus.Catalog.Converter.Scorm.Data;
 using Campus.Learning.UniversalPlayer.Navigation;
-using Campus.Learning.Common.Navigation;
 
 namespace Campus.Learning.UniversalPlayer
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Campus.Catalog.Converter.Scorm.Data;
 using Campus.Learning.UniversalPlayer.Data;
-using Campus.Learning.WebLib;
 using System.Linq;
 using Campus.Catalog.Converter.Common;
 namespace Campus.Learning.UniversalPlayer.Navigation

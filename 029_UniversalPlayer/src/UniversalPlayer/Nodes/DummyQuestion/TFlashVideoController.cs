@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.ServiceModel.Dispatcher;
-using Campus.BaseEngine.DataManage.CommandManager;
 using Campus.BaseEngine.Interfaces;
 using Campus.Learning.Common.CDN;
 

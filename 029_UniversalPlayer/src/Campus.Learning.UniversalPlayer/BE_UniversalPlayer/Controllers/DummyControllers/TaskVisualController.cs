@@ -2,7 +2,6 @@ using System;
 using System.Web.UI.WebControls;
 using Campus.BaseEngine.Interfaces;
 using Campus.Catalog.Converter.Scorm.Data;
-using Campus.Learning.Controls;
 using Campus.Learning.UniversalPlayer.Data;
 
 namespace Campus.Learning.UniversalPlayer.Nodes.DummyQuestion
@@ -25,6 +24,11 @@ namespace Campus.Learning.UniversalPlayer.Nodes.DummyQuestion
         public override object UserAnswer
         {
             get { return null; }
+        }
+
+        public override void ShowWriteAnswer()
+        {
+            // у задания нет правильного ответа: текст задания уже показан
         }
 
     }

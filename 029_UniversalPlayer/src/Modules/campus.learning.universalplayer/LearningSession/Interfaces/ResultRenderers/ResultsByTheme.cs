@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Campus.Catalog.Converter.Scorm.Data;
-using Campus.Learning.Bussines.Common;
 using Campus.Learning.Common;
-using Campus.Learning.Common.Config;
 using Campus.Learning.Common.Data;
 using Campus.Learning.UniversalPlayer.Bussines;
 using Campus.Learning.UniversalPlayer.Data;

@@ -14,7 +14,7 @@ using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Common.Evaluators;
 using Campus.Learning.UniversalPlayer;
-using Campus.Learning.UniversalPlayer.Data.NorlavexUniversal;
+using static Campus.Learning.UniversalPlayer.Data.NorlavexUniversal;
 using Campus.Learning.UniversalPlayer.TestChecker;
 using Campus.Learning.UniversalPlayer.TestMixers;
 

@@ -4,7 +4,6 @@ using NReco;
 using System.Security.Cryptography;
 using System.IO;
 using System.Web.Security;
-using Campus.Learning.Common.Enum;
 using Campus.Learning.Common;
 
 namespace Campus.Learning.UniversalPlayer.HtmlToImage

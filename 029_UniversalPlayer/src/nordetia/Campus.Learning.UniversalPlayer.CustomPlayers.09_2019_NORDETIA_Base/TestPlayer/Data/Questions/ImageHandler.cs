@@ -1,6 +1,5 @@
 using Campus.BaseEngine.Interfaces;
 using Campus.Learning.Common;
-using Campus.Learning.Common.Enum;
 using Campus.Learning.UniversalPlayer.Data;
 using System;
 using System.IO;
