@@ -15,5 +15,14 @@ namespace Campus.BaseEngine.Utils
         }
 
         public T Value { get; set; }
+
+        /// <summary>
+        /// То же значение под именем, которым его читают плееры (029, 021, 022)
+        /// </summary>
+        public T Data
+        {
+            get { return Value; }
+            set { Value = value; }
+        }
     }
 }

@@ -86,7 +86,7 @@ namespace Campus.Learning.UniversalPlayer
         /// <summary>
         /// Ctor
         /// </summary>
-        public ccUniversalPlayer(Common.TController Controller)
+        public ccUniversalPlayer(Common.TController Controller) : this()
         {
             this.Controller = Controller;
         }

@@ -23,7 +23,7 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.SL
 		{
 			Container = new Panel();
 
-			if (menuItems.Length == 0 && menuItems.Length > 2)
+			if (menuItems.Length == 0 || menuItems.Length > 2)
 			{
 				throw new TracedException("Структура меню не соответствует формату слайд лекции.");
 			}

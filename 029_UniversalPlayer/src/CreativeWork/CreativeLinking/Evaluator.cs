@@ -37,7 +37,7 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.CreativeWork
             int StudyContractSubKindID = (int)StudyContractInfoTable.Rows[0]["StudyContractID"];
             bool IsBinaryMark = Convert.ToBoolean(StudyContractInfoTable.Rows[0]["IsBinaryMark"]);
             Object FinalStageID = ProgressRegister.ExecuteScalar(string.Format("select FinalStageID from StudyContract where StudyContractID = {0}", StudyContractSubKindID));
-            int SelectedCriteriaID = Convert.ToInt32(IsBinaryMark) * 2 + ((int)(FinalStageID ?? 0) == 4 ? 1 : 0);
+            int SelectedCriteriaID = Convert.ToInt32(IsBinaryMark) * 2 + ((FinalStageID == null || FinalStageID == DBNull.Value ? 0 : Convert.ToInt32(FinalStageID)) == 4 ? 1 : 0);
             DataTable MarkDefinationTable = ProgressDoc.ExecuteTable(string.Format("select distinct MinValue, MaxValue, MarkKindID from lst_CriteriaDefinition where CriteriaID = {0}", CriteriaIDs[SelectedCriteriaID]));
             Dictionary<int, Range<int>> result = MarkDefinationTable.Select().Select(
                 row => new { MinValue = (int)row["MinValue"], MaxValue = (int)row["MaxValue"], MarkKindID = (int)row["MarkKindID"] })

@@ -464,7 +464,7 @@ namespace Campus.Learning.UniversalPlayer
 
         protected virtual string htmlProcess(string indata, int width = 0, bool skipImageConvert = false)
         {
-            return Controller.Services.GetService<IHTMLUrlParser>().ProcessHTMLText(indata, StudySession, width, false);
+            return Controller.Services.GetService<IHTMLUrlParser>().ProcessHTMLText(indata, StudySession, width, skipImageConvert);
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Campus.Learning.UniversalPlayer.Nodes.DummyQuestion
         }
         public override decimal GetUserResult()
         {
-            return 1;
+            return 0;
         }
         public override decimal CheckQuestion(object userAnswer)
         {
@@ -57,7 +57,7 @@ namespace Campus.Learning.UniversalPlayer.Nodes.DummyQuestion
                 if(HttpContext.Current.Request.Files.Count == 0)
                     throw new Exception("Не передан файл звука.");
                 wavFile = Path.Combine(baseDir,
-                        _menuItem.MenuNodeID.ToString().Substring(0, 2) + @"\" + _menuItem.MenuNodeID.ToString().Substring(2, 2) + @"\" + _menuItem.MenuNodeID + ".wav");
+                        _menuItem.MenuNodeID.ToString().Substring(0, 2), _menuItem.MenuNodeID.ToString().Substring(2, 2), _menuItem.MenuNodeID + ".wav");
 
                 if (!Directory.Exists(Path.GetDirectoryName(wavFile)))
                     Directory.CreateDirectory(Path.GetDirectoryName(wavFile));
@@ -74,7 +74,7 @@ namespace Campus.Learning.UniversalPlayer.Nodes.DummyQuestion
             else if (additionalDataId == "getAudio")
             {
                 wavFile = Path.Combine(baseDir,
-                    _menuItem.MenuNodeID.ToString().Substring(0, 2) + @"\" + _menuItem.MenuNodeID.ToString().Substring(2, 2) + @"\" + _menuItem.MenuNodeID + ".wav");
+                    _menuItem.MenuNodeID.ToString().Substring(0, 2), _menuItem.MenuNodeID.ToString().Substring(2, 2), _menuItem.MenuNodeID + ".wav");
                 return File.ReadAllBytes(wavFile);
             }
             return null;

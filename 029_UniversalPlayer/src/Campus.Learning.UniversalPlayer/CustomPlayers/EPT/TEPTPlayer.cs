@@ -87,7 +87,7 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.EPT
                                          maxResult += nodeController.GetMaxResult();
                                          missedExists |= !m.IsAnswered;
                                      });
-                if (maxResult == 0 || (userResult / maxResult) * 100 > _minMark && !missedExists)
+                if (maxResult == 0 || (userResult / maxResult) * 100 >= _minMark && !missedExists)
                 {
                     SetEnableTree(wrongMenu, true);
                     _dataProvider.Update(_dsUniversal.MenuNode);
@@ -115,7 +115,7 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.EPT
 
 		protected override string htmlProcess(string indata, int width = 0, bool skipImageConvert = false)
 		{
-			return Controller.Services.GetService<IHTMLUrlParser>().ProcessHTMLText(indata, StudySession, 700, false);
+			return Controller.Services.GetService<IHTMLUrlParser>().ProcessHTMLText(indata, StudySession, 700, skipImageConvert);
 		}
 
         private void SetEnableTree(IMenuItem workMenu, bool value)

@@ -105,7 +105,7 @@ namespace Campus.Learning.UniversalPlayer.Navigation
                 throw new Exception("Пункт меню не найден");
             while (currentIndex < AllNodes.Count && !IsAllowSelect(AllNodes[currentIndex]))
                 currentIndex++;
-            if (currentIndex <= AllNodes.Count)
+            if (currentIndex < AllNodes.Count)
                 InnerMove(currentIndex);
         }
         /// <summary>

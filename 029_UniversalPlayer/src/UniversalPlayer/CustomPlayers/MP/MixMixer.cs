@@ -15,7 +15,7 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.MP
 			var root = (from i in dsStorage.Node.AsEnumerable() where i.IsParentNodeIDNull() select i).First();
 			var nodes = root.GetNodeRows().ToList();
 			var number = 0;
-			for (var i = 0; i < nodes.Count; i += 2)
+			for (var i = 0; i + 1 < nodes.Count; i += 2)
 			{
 
 				var groupNode = dsUniversal.MenuNode.NewMenuNodeRow();

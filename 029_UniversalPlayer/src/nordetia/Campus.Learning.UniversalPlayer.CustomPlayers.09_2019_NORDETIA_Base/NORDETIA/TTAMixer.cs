@@ -78,7 +78,7 @@ public class TTAMixer : TT.TMixerWithAttempts
 			var rand = new Random();
 			while (mixedQuestionsCount > questionsCount)
 			{
-				var similarContentSource = sourceNodes.OrderBy(i => i.ChildNodes.Count).Take(Math.Min(sourceNodes.Count, mixedQuestionsCount - questionsCount)).ToList();
+				var similarContentSource = sourceNodes.Where(i => mixedNodes.First(m => m.NodeID == i.NodeID).ChildNodes.Count > 0).OrderBy(i => i.ChildNodes.Count).Take(Math.Min(sourceNodes.Count, mixedQuestionsCount - questionsCount)).ToList();
 				similarContentSource.ForEach(i =>
 				  mixedNodes.First(m => m.NodeID == i.NodeID).ChildNodes.RemoveAt(rand.Next(mixedNodes.First(m => m.NodeID == i.NodeID).ChildNodes.Count)));
 				mixedQuestionsCount = mixedNodes.Sum(i => i.ChildNodes.Count);
@@ -86,11 +86,15 @@ public class TTAMixer : TT.TMixerWithAttempts
 			while (mixedQuestionsCount < questionsCount)
 			{
 				var similarContentSource =
-					sourceNodes.OrderBy(i => i.ChildNodes.Count).
+					sourceNodes.Where(i => i.ChildNodes.Any(c => !mixedNodes.First(m => m.NodeID == i.NodeID).ChildNodes.Any(m => m.NodeID == c.NodeID))).OrderBy(i => i.ChildNodes.Count).
 					ThenBy(i => Guid.NewGuid()).
 					Take(Math.Min(sourceNodes.Count, questionsCount - mixedQuestionsCount)).ToList();
 				similarContentSource.ForEach(i =>
-					mixedNodes.First(m => m.NodeID == i.NodeID).ChildNodes.Add(new SourceNode(i.ChildNodes[rand.Next(i.ChildNodes.Count)])));
+				{
+					var mixed = mixedNodes.First(m => m.NodeID == i.NodeID).ChildNodes;
+					var free = i.ChildNodes.Where(c => !mixed.Any(m => m.NodeID == c.NodeID)).ToList();
+					mixed.Add(new SourceNode(free[rand.Next(free.Count)]));
+				});
 				mixedQuestionsCount = mixedNodes.Sum(i => i.ChildNodes.Count);
 			}
 

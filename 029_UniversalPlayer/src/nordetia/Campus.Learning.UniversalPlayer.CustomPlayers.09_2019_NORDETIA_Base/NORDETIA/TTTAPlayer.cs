@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Campus.Learning.UniversalPlayer.Data;
 using Campus.Learning.Common;
@@ -39,7 +40,16 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.TTA
 		public void GetAdaptiveQuestion()
 		{
 			var mixer = this._testMixer as TTAMixer;
-			IMenuItem nextNode= mixer.GetNextAdaptiveNode();
+			IMenuItem nextNode;
+			try
+			{
+				nextNode = mixer.GetNextAdaptiveNode();
+			}
+			catch (Exception ex) when (ex is NoMoreThemeException || ex is NoMoreQuestionException)
+			{
+				// вопросы для адаптивной части закончились - тест завершается
+				nextNode = null;
+			}
 
 			if (nextNode == null)
 			{

@@ -34,7 +34,7 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.SL
                     NextIndex = CurrentIndex + 1;
                     AllNodes[NextIndex].IsEnabled = true;
                     InnerMove(NextIndex);
-                    RefreshSlideEnabled(NextIndex, currentNode);
+                    RefreshSlideEnabled(Array.IndexOf(currentNode.ParentItem.Children, AllNodes[NextIndex]), currentNode);
                     return;
                 }
             }

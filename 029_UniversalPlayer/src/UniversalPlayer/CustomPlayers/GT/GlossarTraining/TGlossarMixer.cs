@@ -57,7 +57,7 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.GT
 
 			msrTraining = dsUniversal.MenuNode.NewMenuNodeRow();
 			msrTraining.NodeID = Guid.NewGuid();
-			msrTraining.IsActiveNode = true;
+			msrTraining.IsActiveNode = false;
 			msrTraining.IsEnabled = true;
 			msrTraining.MenuNodeID = Guid.NewGuid();
 			msrTraining.OrderNumber = 0;

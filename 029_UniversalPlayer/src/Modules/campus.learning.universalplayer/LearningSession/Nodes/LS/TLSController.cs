@@ -149,6 +149,7 @@ namespace Campus.Learning.UniversalPlayer.Nodes.LS
                     iWrong++;
             });
 
+            if (trSourceLinks.Count + iWrong == 0) return 1;
             return Convert.ToDecimal(iRight) / Convert.ToDecimal(trSourceLinks.Count + iWrong);
         }
 

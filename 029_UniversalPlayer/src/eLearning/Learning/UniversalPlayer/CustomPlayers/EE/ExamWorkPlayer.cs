@@ -202,7 +202,7 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.EE
 			{
 				var minGoodPercent = Controller.Services.GetService<IMarkEvaluator>().GetMinGoodPercent(StudySession);
 				
-				if(StudySession.ProcComplete > minGoodPercent)
+				if(StudySession.ProcComplete >= minGoodPercent)
 					return ;
 
 				var nodes = _dsUniversal.MenuNode.Where(i => i.NodeType != "группа");

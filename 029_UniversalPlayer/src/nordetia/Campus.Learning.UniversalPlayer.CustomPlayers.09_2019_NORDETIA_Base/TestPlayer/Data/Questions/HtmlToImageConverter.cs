@@ -57,7 +57,7 @@ namespace Campus.Learning.UniversalPlayer.HtmlToImage
 		{
 			var id = md5.Split('_')[1];
 			var organization_id = md5.Split('_')[0];
-			return System.IO.Path.Combine(RootPath, organization_id + @"\" + md5 + ".jpg");
+			return System.IO.Path.Combine(RootPath, organization_id, md5 + ".jpg");
 		}
 	}
 
