@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Campus.Catalog.Converter.Scorm.Data;
 using Campus.Learning.UniversalPlayer.Data;
-using Campus.Learning.WebLib;
 using System.Linq;
 using Campus.Catalog.Converter.Common;
 namespace Campus.Learning.UniversalPlayer.Navigation
@@ -106,7 +105,7 @@ namespace Campus.Learning.UniversalPlayer.Navigation
                 throw new Exception("Пункт меню не найден");
             while (currentIndex < AllNodes.Count && !IsAllowSelect(AllNodes[currentIndex]))
                 currentIndex++;
-            if (currentIndex <= AllNodes.Count)
+            if (currentIndex < AllNodes.Count)
                 InnerMove(currentIndex);
         }
         /// <summary>
