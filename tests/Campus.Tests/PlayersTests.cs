@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -15,6 +16,7 @@ using Campus.BaseEngine.Utils;
 using Campus.BaseEngine.Utils.Settings;
 using Campus.Catalog.Converter.Common;
 using Campus.Catalog.Converter.Common.Data;
+using Campus.Catalog.Converter.Scorm.Data;
 using Campus.Learning.Controls.CompareSounds.Common;
 using Campus.Learning.Controls.CompareSounds.Common.FFT;
 using Campus.Learning.Common;
@@ -45,14 +47,17 @@ namespace Campus.Tests
   <LearningProductPlayerFactory>
     <add key='137' value='Campus.Learning.Review.ReviewPlayer Campus.Learning.Review' />
     <add key='160,1' value='Campus.Learning.SpokenReport.SpokenReportPlayer Campus.Learning.SpokenReport' />
+    <add key='170' value='Campus.Learning.WorkBook.TWorkBookPlayer Campus.Learning.WorkBook' />
   </LearningProductPlayerFactory>
   <LearningProductPlayerControls>
     <add key='137' value='Campus.Learning.Review.ReviewControl Campus.Learning.Review' />
     <add key='160,1' value='Campus.Learning.SpokenReport.SpokenReportControl Campus.Learning.SpokenReport' />
+    <add key='170' value='Campus.Learning.WorkBook.ccWorkBook Campus.Learning.WorkBook' />
   </LearningProductPlayerControls>
   <SessionResultRenderer>
     <add key='1' value='Campus.Learning.Review.ReviewResultRenderer Campus.Learning.Review' />
     <add key='2,3' value='Campus.Learning.SpokenReport.SpokenReportResultRendered Campus.Learning.SpokenReport' />
+    <add key='4' value='Campus.Learning.WorkBook.WorkBookResultRenderer Campus.Learning.WorkBook' />
   </SessionResultRenderer>
   <PipeLineSection>
     <ProductLoader Version='1'>
@@ -72,7 +77,7 @@ namespace Campus.Tests
                 .Replace("</configSections>",
                     "  <section name='LearningProductPlayerControls' type='System.Configuration.DictionarySectionHandler' />\n" +
                     "    <section name='PipeLineSection' type='Campus.Catalog.Converter.Common.PipeLine.TPipeLineConfigSectionHandler, Campus.Catalog.Converter.Common' />\n  </configSections>")
-                .Replace("</GlobalSettings>", "  <add key='ReviewEtalonDelictLessonSubKinds' value='137,150' />\n  </GlobalSettings>");
+                .Replace("</GlobalSettings>", "  <add key='ReviewEtalonDelictLessonSubKinds' value='137,150' />\n    <add key='TrimPages' value='false' />\n    <add key='TrimExceptTPKindIDs' value='' />\n  </GlobalSettings>");
             File.WriteAllText(Profile.ConfigFile, config);
 
             string db = Path.Combine(Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, "dbProgressRegister.mdb");
@@ -96,7 +101,7 @@ namespace Campus.Tests
     }
 
     /// <summary>
-    /// Плееры учебных работ (023, 027) и ссылки на сервер отчетов (034) в контроллере сайта. Тесты с контроллером на
+    /// Плееры учебных работ (023, 027, 033), сравнение звуков (016) и ссылки на сервер отчетов (034) в контроллере сайта. Тесты с контроллером на
     /// профиле LIC идут по очереди (одна коллекция): профиль контроллер находит по переменной APPDATA процесса.
     /// </summary>
     [Collection("LIC profile")]
@@ -201,6 +206,47 @@ namespace Campus.Tests
         }
 
         [Fact]
+        public void WorkBookPlayerListsAndServesTheProductDocuments()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                // договор загружается при входе учащегося (страница входа)
+                ((IStudyContractLoader)c.Services.GetService<IDataLoadersManager>()[c.dsProgressRegister.StudyContract]).FindStudyContracts(LicProfile.ContractNumber, "", "");
+                IStudySession session = LearningCommonTests.StartSession(c, 203);
+                // распакованный продукт "рабочий учебник", как его описывает конвертер бинарных продуктов (012 TCreateXmlDescription)
+                string content = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "wb" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(content);
+                var storage = new NorlavexScormData();
+                storage.Merge(new NorlavexAdditionalFiles());
+                var node = storage.Node.AddNodeRow(Guid.NewGuid().ToString(), storage.NodeType.FindOrAddNew("Бинарные данные"), null, 1, "Рабочий учебник по алгебре", 0, 0);
+                DataRow file = storage.Tables["AdditionalFile"].NewRow();
+                file["NodeID"] = node.NodeID;
+                file["FileName"] = "algebra.pdf";
+                storage.Tables["AdditionalFile"].Rows.Add(file);
+                storage.WriteXml(Path.Combine(content, "dsStorage.xml"));
+                File.WriteAllText(Path.Combine(content, "algebra.pdf"), "%PDF-1.4 учебник");
+                session.TrainingProduct.Content = content;
+
+                var player = (Campus.Learning.WorkBook.TWorkBookPlayer)CreatePlayer(c, session);
+                player.Start();
+                var served = (TWebResource)player.GetAdditionalData("algebra.pdf");
+                string html = RenderPage(c, player, ControlType(c, session));
+                player.Finish();
+                return new[]
+                {
+                    (int)session.StudySessionStatus + " " + string.Join(",", player.GetData().Documents.Select(d => d.Caption + ":" + d.FileName)),
+                    served.FileName + " " + Encoding.UTF8.GetString(served.Content),
+                    (html.Contains("data-fileName='algebra.pdf' href='getblob.aspx?sessionid=" + session.StudySessionID + "&id=algebra.pdf'") ? "link" : html)
+                        + " " + (html.Contains("var pass=decodeURI(") && html.Contains("tpFileName='10.zip'") ? "pass" : "") + " " + (html.Contains("workBook.css") ? "css" : ""),
+                    session.ProcComplete + " " + CreateRenderer(c, player, 4).GetMarkText(session)
+                };
+            });
+            Assert.Equal(new[] { "2 Рабочий учебник по алгебре:algebra.pdf", "algebra.pdf %PDF-1.4 учебник", "link pass css", "100 Рабочий учебник выдан" }, result);
+        }
+
+        [Fact]
         public void ReportLinkCarriesTheParametersPackedWithTheMachineKey()
         {
             string[] result = host.Run(h =>
@@ -282,6 +328,52 @@ namespace Campus.Tests
         }
 
         /// <summary>
+        /// Страница прохождения занятия (LearningProduct.aspx): элемент плеера создается по типу из конфигурации с
+        /// конструктором (контроллер), размещается в форме страницы, затем получает плеер. Возвращает HTML страницы.
+        /// </summary>
+        internal static string RenderPage(TController c, ILearningProductPlayer player, Type controlType)
+        {
+            var output = new StringWriter();
+            var context = new HttpContext(new FormRequest("LearningProduct.aspx", "sessionid=" + player.StudySession.StudySessionID, null, output));
+            HttpContext.Current = context;
+            try
+            {
+                context.Application["Controller"] = c;
+                new PlayerPage { Controller = c, Player = player, ControlType = controlType, AppRelativeVirtualPath = "~/LearningProduct.aspx" }.ProcessRequest(context);
+                context.Response.Flush();
+                return output.ToString();
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        private class PlayerPage : Page
+        {
+            public TController Controller;
+            public ILearningProductPlayer Player;
+            public Type ControlType;
+            private System.Web.UI.HtmlControls.HtmlForm form;
+
+            protected override void FrameworkInitialize()
+            {
+                base.FrameworkInitialize();
+                Controls.Add(new System.Web.UI.HtmlControls.HtmlHead());
+                form = new System.Web.UI.HtmlControls.HtmlForm { ID = "form1" };
+                Controls.Add(form);
+            }
+
+            protected override void OnLoad(EventArgs e)
+            {
+                base.OnLoad(e);
+                var control = (ccBaseLearningPlayerControl)Activator.CreateInstance(ControlType, Controller);
+                form.Controls.Add(control);
+                control.player = Player;
+            }
+        }
+
+        /// <summary>
         /// Запрос POST к обработчику сайта (web.config httpHandlers) с ASP.NET-сессией пользователя;
         /// Application["Controller"] задан, как в Global.asax. Возвращает код ответа.
         /// </summary>
@@ -327,16 +419,18 @@ namespace Campus.Tests
             public FormRequest(string page, string query, string form, TextWriter output)
                 : base(page, query, output)
             {
-                body = Encoding.UTF8.GetBytes(form);
+                body = form == null ? null : Encoding.UTF8.GetBytes(form);
             }
 
             public override string GetHttpVerbName()
             {
-                return "POST";
+                return body == null ? "GET" : "POST";
             }
 
             public override string GetKnownRequestHeader(int index)
             {
+                if (body == null)
+                    return base.GetKnownRequestHeader(index);
                 if (index == HeaderContentType)
                     return "application/x-www-form-urlencoded; charset=utf-8";
                 if (index == HeaderContentLength)
@@ -351,7 +445,7 @@ namespace Campus.Tests
 
             public override bool IsEntireEntityBodyIsPreloaded()
             {
-                return true;
+                return body != null;
             }
         }
     }

@@ -55,6 +55,13 @@ namespace Campus.Learning.Common.Data
                 get { return Table.Columns.Contains("IsBaseSchool") && !IsNull("IsBaseSchool") && (bool)this["IsBaseSchool"]; }
             }
 
+            // и колонки IsVUZPartner нет: договор не вуза-партнера (файлы продукта берутся из общей папки, не FileOwner_2)
+            bool IStudyContract.IsVUZPartner
+            {
+                get { return Table.Columns.Contains("IsVUZPartner") && !IsNull("IsVUZPartner") && (bool)this["IsVUZPartner"]; }
+                set { this["IsVUZPartner"] = value; }
+            }
+
             public IStudySession[] GetSessions()
             {
                 throw new NotSupportedException("Сессии договора загружает IStudySessionLoader (GetUnFinishedForContract, GetFinishedForContract).");

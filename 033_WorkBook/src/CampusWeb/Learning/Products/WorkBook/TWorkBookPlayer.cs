@@ -57,6 +57,7 @@ namespace Campus.Learning.WorkBook
                     _dsStorage.Merge(new NorlavexText());
                     _dsStorage.Merge(new NorlavexTextPair());
                     _dsStorage.Merge(new Campus.Catalog.Converter.SlideLection.Data.NorlavexSlide());
+                    foreach (DataTable table in _dsStorage.Tables) if (table.TableName == "AdditionalFile" && table.PrimaryKey.Length == 0) table.PrimaryKey = new DataColumn[] { table.Columns[0] };
                     _dsStorage.ReadXml(fileDataset, XmlReadMode.InferSchema);
                 }
                 return _dsStorage;
@@ -78,7 +79,7 @@ namespace Campus.Learning.WorkBook
                 
         public object GetAdditionalData(string AdditionalDataID)
         {
-            string file = GetContentPath() + "\\" + Regex.Replace(AdditionalDataID, @"(^[^_0-9a-zа-я]*)|(:)|(\.\.)", "", RegexOptions.IgnoreCase);
+            string file = Path.Combine(GetContentPath(), Regex.Replace(AdditionalDataID, @"(^[^_0-9a-zа-я]*)|(:)|(\.\.)", "", RegexOptions.IgnoreCase));
             if (File.Exists(file))
             {                
                 FileInfo fi = new FileInfo(file);
