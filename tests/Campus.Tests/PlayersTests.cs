@@ -48,11 +48,15 @@ namespace Campus.Tests
     <add key='137' value='Campus.Learning.Review.ReviewPlayer Campus.Learning.Review' />
     <add key='160,1' value='Campus.Learning.SpokenReport.SpokenReportPlayer Campus.Learning.SpokenReport' />
     <add key='170' value='Campus.Learning.WorkBook.TWorkBookPlayer Campus.Learning.WorkBook' />
+    <add key='180' value='Campus.Learning.MultipleProduct.MultipleProductPlayer Campus.Learning.MultipleProduct' />
+    <add key='190' value='Campus.Learning.Practic.StartPracticPlayer Campus.Learning.Practic' />
   </LearningProductPlayerFactory>
   <LearningProductPlayerControls>
     <add key='137' value='Campus.Learning.Review.ReviewControl Campus.Learning.Review' />
     <add key='160,1' value='Campus.Learning.SpokenReport.SpokenReportControl Campus.Learning.SpokenReport' />
     <add key='170' value='Campus.Learning.WorkBook.ccWorkBook Campus.Learning.WorkBook' />
+    <add key='180' value='Campus.Learning.MultipleProduct.ccMultipleProductPlayer Campus.Learning.MultipleProduct' />
+    <add key='190' value='Campus.Learning.Practic.ccStartPracticPlayer Campus.Learning.Practic' />
   </LearningProductPlayerControls>
   <SessionResultRenderer>
     <add key='1' value='Campus.Learning.Review.ReviewResultRenderer Campus.Learning.Review' />
@@ -77,7 +81,7 @@ namespace Campus.Tests
                 .Replace("</configSections>",
                     "  <section name='LearningProductPlayerControls' type='System.Configuration.DictionarySectionHandler' />\n" +
                     "    <section name='PipeLineSection' type='Campus.Catalog.Converter.Common.PipeLine.TPipeLineConfigSectionHandler, Campus.Catalog.Converter.Common' />\n  </configSections>")
-                .Replace("</GlobalSettings>", "  <add key='ReviewEtalonDelictLessonSubKinds' value='137,150' />\n    <add key='TrimPages' value='false' />\n    <add key='TrimExceptTPKindIDs' value='' />\n  </GlobalSettings>");
+                .Replace("</GlobalSettings>", "  <add key='ReviewEtalonDelictLessonSubKinds' value='137,150' />\n    <add key='TrimPages' value='false' />\n    <add key='MaxDeleteChildSessionCount' value='2' />\n    <add key='TrimExceptTPKindIDs' value='' />\n  </GlobalSettings>");
             File.WriteAllText(Profile.ConfigFile, config);
 
             string db = Path.Combine(Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, "dbProgressRegister.mdb");
@@ -244,6 +248,76 @@ namespace Campus.Tests
                 };
             });
             Assert.Equal(new[] { "2 Рабочий учебник по алгебре:algebra.pdf", "algebra.pdf %PDF-1.4 учебник", "link pass css", "100 Рабочий учебник выдан" }, result);
+        }
+
+        [Fact]
+        public void MultipleProductOffersToContinueOrChangeTheChosenLessonType()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession parent = LearningCommonTests.StartSession(c, 204);
+                var player = (Campus.Learning.MultipleProduct.MultipleProductPlayer)CreatePlayer(c, parent);
+                player.Start();
+                // выбор типа занятия (btSelect_Click) и дочерняя сессия выбранного занятия (LearningProductPresenter)
+                player.SetSelectedProduct("10_1_205_170");
+                IStudySession child = LearningCommonTests.StartSession(c, 205);
+                child.StudySessionStatus = EStudySessionStatus.Started;
+                c.Services.GetService<IStudySessionLoader>().SaveSession(child);
+                player.SaveDoublePlayerMap(parent.StudySessionID, child.StudySessionID);
+
+                Type control = ControlType(c, parent);
+                string first = RenderPage(c, player, control);
+                player.IncreaseAttemptCount();
+                player.IncreaseAttemptCount();
+                string exhausted = RenderPage(c, player, control);
+                // дочернее занятие пройдено
+                child.StudySessionStatus = EStudySessionStatus.Finished;
+                child.EndTime = DateTime.Now;
+                c.Services.GetService<IStudySessionLoader>().SaveSession(child);
+                string done = RenderPage(c, player, control);
+                Func<string, string, string> has = (html, text) => html.Contains(text) ? "+" : "-";
+                return new[]
+                {
+                    (int)parent.StudySessionStatus + " " + player.GetSelectedFromMultiple_Params() + " " + player.GetAttemptCount(),
+                    has(first, "Выбранный ранее тип занятия:") + has(first, "Работа с рабочим учебником") + has(first, "LearningProduct.aspx?sessionID=" + child.StudySessionID) + has(first, "Изменить тип можно еще 2 раз."),
+                    has(exhausted, "Вы исчерпали лимит смены типов занятий.") + has(exhausted, "disabled"),
+                    has(done, "LearningResult.aspx?sessionid=" + child.StudySessionID)
+                };
+            });
+            Assert.Equal(new[] { "2 10_1_205_170 2", "++++", "++", "+" }, result);
+        }
+
+        [Fact]
+        public void StartPracticPlayerRunsWithoutMenuOrTimeLimit()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = LearningCommonTests.StartSession(c, 206);
+                // распакованный продукт практики: профиль, темы (узлы профиля) и задания тем
+                string content = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "pr" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(content);
+                string profile = Guid.NewGuid().ToString(), theme = Guid.NewGuid().ToString();
+                File.WriteAllText(Path.Combine(content, "dsStorage.xml"), "<NorlavexScormData><Node><NodeID>" + profile + "</NodeID><Caption>Профиль</Caption></Node>" +
+                    "<Node><NodeID>" + theme + "</NodeID><ParentNodeID>" + profile + "</ParentNodeID><Caption>Тема 1</Caption></Node>" +
+                    "<Profile><NodeID>" + profile + "</NodeID></Profile><Task><TaskID>" + Guid.NewGuid() + "</TaskID><NodeID>" + theme + "</NodeID><TaskText>Описать предприятие</TaskText></Task></NorlavexScormData>");
+                session.TrainingProduct.Content = content;
+
+                var player = (Campus.Learning.Practic.StartPracticPlayer)CreatePlayer(c, session);
+                int finished = 0;
+                player.OnLearningFinished += (s, e) => finished++;
+                player.Start();
+                string started = (int)session.StudySessionStatus + " " + (DateTime.Now - session.StartTime < TimeSpan.FromMinutes(1));
+                // профиль, его темы и задания тем - как их разбирает GenerateTaskImage
+                DataRow task = player.dsStorage.Tables["Task"].Select("NodeID = '" + theme + "'").Single();
+                string read = player.dsStorage.Tables["Profile"].Rows.Count + " " + player.dsStorage.Node.Select("ParentNodeID = '" + profile + "'").Length + " " + task["TaskText"];
+                player.Finish();
+                return new[] { started, read, player.GetMenuData().Length + " " + player.GetRemainingTime() + " " + (player.GetAdditionalData("x") == null), session.ProcComplete + " " + finished };
+            });
+            Assert.Equal(new[] { "2 True", "1 1 Описать предприятие", "0 -1 True", "100 1" }, result);
         }
 
         [Fact]

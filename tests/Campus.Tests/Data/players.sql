@@ -3,9 +3,17 @@
 insert into edu_LessonSubkind values (137, 'Экспертная оценка', 'Студенческая экспертная оценка реферата', 2);
 insert into edu_LessonSubkind values (160, 'Устный отчет', 'Оценивание устных отчетов', 2);
 insert into edu_LessonSubkind values (170, 'Рабочий учебник', 'Работа с рабочим учебником', 2);
+insert into edu_LessonSubkind values (180, 'Выбор типа', 'Выбор типа занятия', 2);
+insert into edu_LessonSubkind values (190, 'Практика', 'Начало практики', 2);
 insert into PersonalLesson values (201, 201, 4, 137, 1, '1001', 1);
 insert into PersonalLesson values (202, 202, 5, 160, 1, '1001', 1);
 insert into TrainingProduct_Lesson values (201, 201, 10, 0);
 insert into TrainingProduct_Lesson values (202, 202, 10, 0);
 insert into PersonalLesson values (203, 203, 6, 170, 1, '1001', 1);
 insert into TrainingProduct_Lesson values (203, 203, 10, 0);
+insert into PersonalLesson values (204, 204, 7, 180, 1, '1001', 1);
+insert into TrainingProduct_Lesson values (204, 204, 10, 0);
+insert into PersonalLesson values (205, 205, 8, 170, 1, '1001', 1);
+insert into TrainingProduct_Lesson values (205, 205, 10, 0);
+insert into PersonalLesson values (206, 206, 9, 190, 1, '1001', 1);
+insert into TrainingProduct_Lesson values (206, 206, 10, 0);

@@ -13,16 +13,12 @@ using Campus.BaseEngine.DataAccess;
 using Campus.BaseEngine.DataAccess.Common;
 using Campus.BaseEngine.Interfaces.Configurators;
 using Campus.BaseEngine.Utils.Settings;
-using Campus.Catalog.Converter.Common.Parser;
-using Campus.Learning.UniversalPlayer.ScormUtils;
 using Campus.Learning.UniversalPlayer;
 using Campus.Learning.UniversalPlayer.Navigation;
-using Campus.Learning.UniversalPlayer.Utils;
 using Campus.Learning.Common.TableLoaders;
 using Campus.Utils.Core.Reports;
 using Campus.Learning.UniversalPlayer.HtmlToImage;
-using Campus.Learning.Common.Data.NorlavexProgressRegister;
-using Campus.BaseEngine.Utils.Globalization;
+using static Campus.Learning.Common.Data.NorlavexProgressRegister;
 using System.Web.Security;
 using System.Data.SqlClient;
 
@@ -93,7 +89,7 @@ namespace Campus.Learning.Practic
             {
                 _dsStorage = new NorlavexScormData();
 
-                string dataFilePath = Path.Combine(StudySession.TrainingProduct.Content, "dsStorage.xml");
+                string dataFilePath = Path.Combine((string)StudySession.TrainingProduct.Content, "dsStorage.xml");
                 if (!File.Exists(dataFilePath))
                     throw new TracedException("Файл '{0}' не найден, вероятно настройка распаковщика данных осталась старой.", dataFilePath);
 

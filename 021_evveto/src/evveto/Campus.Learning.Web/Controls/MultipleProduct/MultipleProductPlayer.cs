@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using Campus.BaseEngine.DataAccess;
 using Campus.BaseEngine.DataAccess.Common;
-using Campus.BaseEngine.DataAccess.RowCopiers;
 using Campus.BaseEngine.Interfaces;
 using Campus.BaseEngine.Utils;
 using Campus.BaseEngine.Utils.Settings;
@@ -13,15 +12,11 @@ using Campus.Catalog.Converter.Scorm.Data;
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Common.TableLoaders;
-using Campus.Learning.Common.TableLoaders.Helpers;
 using Campus.Learning.UniversalPlayer;
 using Campus.Learning.UniversalPlayer.Helpers;
-using Campus.Learning.UniversalPlayer.Indicator;
 using Campus.Learning.UniversalPlayer.Navigation;
-using Campus.Learning.UniversalPlayer.ProductXml;
 using Campus.Learning.UniversalPlayer.TestChecker;
-using Campus.Utils.Core.ValueConverters;
-using Campus.Learning.Common.Data.NorlavexProgressRegister;
+using static Campus.Learning.Common.Data.NorlavexProgressRegister;
 using System.Data;
 using System.Data.SqlClient;
 using System.Collections;
@@ -259,7 +254,7 @@ namespace Campus.Learning.MultipleProduct
             if (_dsStorage == null)
             {
                 _dsStorage = new NorlavexScormData();
-                string filePath = Path.Combine(StudySession.TrainingProduct.Content, "dsStorage.xml");
+                string filePath = Path.Combine((string)StudySession.TrainingProduct.Content, "dsStorage.xml");
                 if (!File.Exists(filePath))
                     throw new TracedException("Файл '{0}' не найден, вероятно настройка распаковщика данных осталась старой.", filePath);
                 _dsStorage.Merge(new NorlavexAccessories());
