@@ -6,6 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Campus.Learning.UniversalPlayer.Controls;
 using Campus.Learning.UniversalPlayer.Menu;
+using Campus.Learning.Web.Controls.LearningProduct;
 #endregion
 
 
@@ -85,7 +86,7 @@ namespace Campus.Learning.UniversalPlayer
         /// <summary>
         /// Ctor
         /// </summary>
-        public ccUniversalPlayer(Common.TController Controller)
+        public ccUniversalPlayer(Common.TController Controller) : this()
         {
             this.Controller = Controller;
         }

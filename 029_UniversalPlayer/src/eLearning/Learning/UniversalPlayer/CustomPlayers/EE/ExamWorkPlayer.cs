@@ -14,7 +14,7 @@ using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Common.Evaluators;
 using Campus.Learning.UniversalPlayer;
-using Campus.Learning.UniversalPlayer.Data.NorlavexUniversal;
+using static Campus.Learning.UniversalPlayer.Data.NorlavexUniversal;
 using Campus.Learning.UniversalPlayer.TestChecker;
 using Campus.Learning.UniversalPlayer.TestMixers;
 
@@ -202,7 +202,7 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.EE
 			{
 				var minGoodPercent = Controller.Services.GetService<IMarkEvaluator>().GetMinGoodPercent(StudySession);
 				
-				if(StudySession.ProcComplete > minGoodPercent)
+				if(StudySession.ProcComplete >= minGoodPercent)
 					return ;
 
 				var nodes = _dsUniversal.MenuNode.Where(i => i.NodeType != "группа");
