@@ -6,7 +6,7 @@
 -- Пакет: каталог с imsmanifest.xml
 create table PackageItem (
     Id integer not null primary key autoincrement,
-    Location nvarchar(1024) not null unique
+    Location nvarchar(1024) not null             -- снимок пакета на момент создания попытки
 );
 
 -- Пункт пакета (item манифеста): ActivityIdFromManifest - идентификатор пункта ("Node_<NodeID>"),
