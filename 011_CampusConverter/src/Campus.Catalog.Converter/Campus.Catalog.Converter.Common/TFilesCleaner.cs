@@ -41,7 +41,7 @@ namespace Campus.Catalog.Converter.Common
                         
 
                         try {
-                            if (!Regex.IsMatch(path, @".{8}-.{4}-.{4}-.{4}-.{12}[\\/]?$")) return;
+                            if (!Regex.IsMatch(path, @".{8}-.{4}-.{4}-.{4}-.{12}[\\/]?$")) continue;
 
                             Trace.WriteLine("Удаляю временный путь :" + path);
                             DeletePath(path);

@@ -84,12 +84,12 @@ namespace Campus.Catalog.Converter.Common
                 }
                 if (PipeLineArguments != null)
                 {
-                    PipeLineArguments.Add("ZipSize", zipsize);
+                    PipeLineArguments["ZipSize"] = zipsize;
                 }
             }
             catch (Exception e)
             {
-                throw new TracedException(rsErrors.ZipException, strInPutFile, strOutPutFile, e);
+                throw new TracedException(rsErrors.ZipException, strInPutFile, e.Message, e);
             }
             finally
             {
