@@ -61,9 +61,9 @@ namespace Campus.Catalog.Converter.Common.PipeLine
         {
             get
             {
-                foreach (TProductLoaderPipeLineDescriptor descr in this.ProductLoader)
+                foreach (TProductLoaderPipeLineDescriptor descr in this.ProductLoader ?? new TProductLoaderPipeLineDescriptor[0])
                 {
-                    foreach (int j in descr.TPKindID)
+                    foreach (int j in descr.TPKindID ?? new int[0])
                     {
                         if (j == TPKindID) return descr;
                     }
