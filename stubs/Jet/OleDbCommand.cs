@@ -31,7 +31,21 @@ namespace System.Data.OleDb
         public override bool DesignTimeVisible { get; set; }
         public override UpdateRowSource UpdatedRowSource { get; set; }
         public new OleDbConnection Connection { get; set; }
-        public new OleDbTransaction Transaction { get; set; }
+        private OleDbTransaction transaction;
+
+        /// <summary>
+        /// Транзакция команды; завершенная (Commit/Rollback) транзакция, как у OleDbCommand .NET, не возвращается
+        /// </summary>
+        public new OleDbTransaction Transaction
+        {
+            get
+            {
+                if (transaction != null && transaction.IsCompleted)
+                    transaction = null;
+                return transaction;
+            }
+            set { transaction = value; }
+        }
 
         protected override DbConnection DbConnection
         {

@@ -101,10 +101,15 @@ namespace System.Data.OleDb
             Inner = inner;
         }
 
-        protected override DbConnection DbConnection { get { return connection; } }
+        /// <summary>
+        /// Транзакция подтверждена или отменена: у нее больше нет соединения
+        /// </summary>
+        internal bool IsCompleted { get; private set; }
+
+        protected override DbConnection DbConnection { get { return IsCompleted ? null : connection; } }
         public override IsolationLevel IsolationLevel { get { return Inner.IsolationLevel; } }
-        public override void Commit() { Inner.Commit(); }
-        public override void Rollback() { Inner.Rollback(); }
+        public override void Commit() { Inner.Commit(); IsCompleted = true; }
+        public override void Rollback() { Inner.Rollback(); IsCompleted = true; }
     }
 
     internal sealed class OleDbDataAdapter : DbDataAdapter

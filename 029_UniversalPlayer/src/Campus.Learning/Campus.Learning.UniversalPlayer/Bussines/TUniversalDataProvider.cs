@@ -60,7 +60,7 @@ namespace Campus.Learning.UniversalPlayer.Bussines
 
             DataBase.TableAdapterBuilder.BuildAdapter(false, DataBase.ObjectFactory, false, dda, Table);
 
-            dda.UpdateBatchSize = 0;
+            if (dda is System.Data.SqlClient.SqlDataAdapter) dda.UpdateBatchSize = 0; // пакетную запись умеет только адаптер MS SQL (у OleDb/Jet - исключение)
             dda.InsertCommand.UpdatedRowSource = System.Data.UpdateRowSource.None;
             dda.UpdateCommand.UpdatedRowSource = System.Data.UpdateRowSource.None;
             dda.DeleteCommand.UpdatedRowSource = System.Data.UpdateRowSource.None;

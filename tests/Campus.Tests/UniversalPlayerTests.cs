@@ -1,0 +1,393 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.SessionState;
+using Campus.BaseEngine.Utils;
+using Campus.BaseEngine.Utils.Settings;
+using Campus.Catalog.Converter.Scorm.Data;
+using Campus.Learning.Common;
+using Campus.Learning.Common.Data;
+using Campus.Learning.UniversalPlayer;
+using Campus.Learning.UniversalPlayer.CustomPlayers.TT;
+using Campus.Learning.UniversalPlayer.Data;
+using Campus.Learning.UniversalPlayer.HtmlToImage;
+using Campus.Learning.UniversalPlayer.TestChecker;
+using Mono.Data.Sqlite;
+using Xunit;
+
+namespace Campus.Tests
+{
+    /// <summary>
+    /// Профиль LIC для универсального плеера: таблицы плеера в dbBELRONOResult (поставляемый скрипт),
+    /// в web.config - плееры по подтипу занятия, секция CDN и настройки обработки HTML.
+    /// </summary>
+    public class UniversalPlayerFixture : IDisposable
+    {
+        public readonly LicProfile Profile;
+        public readonly ControllerHost Host;
+
+        public UniversalPlayerFixture()
+        {
+            Profile = new LicProfile(
+@"<LearningProductPlayerFactory>
+    <add key='1' value='Campus.Learning.UniversalPlayer.TUniversalPlayer Campus.Learning.UniversalPlayer' />
+    <add key='2' value='Campus.Learning.UniversalPlayer.CustomPlayers.TT.TTestTrainingPlayer Campus.Learning.UniversalPlayer' />
+  </LearningProductPlayerFactory>
+  <CDNSection>
+    <cdnSetting CDNPath='http://cdn.example/products' />
+  </CDNSection>");
+            string db = Path.Combine(Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, "dbBELRONOResult.mdb");
+            using (var connection = new SqliteConnection("Data Source=" + db))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema", "NorlavexUniversal.sql"));
+                    command.ExecuteNonQuery();
+                }
+            }
+            string config = File.ReadAllText(Profile.ConfigFile)
+                .Replace("</configSections>", "<section name='CDNSection' type='Campus.Learning.Common.CDN.TCDNSectionHandler, Campus.Learning.Common' />\n  </configSections>")
+                .Replace("</GlobalSettings>",
+                    "<add key='AllowHtmlToImage' value='false' />\n" +
+                    "<add key='SkipConvertTPKindIDs' value='' />\n" +
+                    "<add key='RootHtmlToImageCache' value='" + Path.Combine(Profile.Root, "HtmlToImage") + "' />\n" +
+                    "</GlobalSettings>");
+            File.WriteAllText(Profile.ConfigFile, config);
+            Host = Profile.StartHost();
+        }
+
+        public void Dispose()
+        {
+            Host.Stop();
+            Profile.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Универсальный плеер (029) на профиле LIC: продукт dsStorage.xml, сессия, ответы, проверка и результат.
+    /// </summary>
+    public class UniversalPlayerTests : IClassFixture<UniversalPlayerFixture>
+    {
+        private readonly ControllerHost host;
+
+        public UniversalPlayerTests(UniversalPlayerFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        [Fact]
+        public void PlayerStartsMixesNavigatesAndRestoresTheSession()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 101);
+                var player = (TUniversalPlayer)CreatePlayer(c, session);
+                player.Start();
+                IMenuItem[] menu = player.GetMenuData();
+                string start = menu.Length + " " + Status(session) + " " + (player.Navigator.GetCurrent() == menu[0]) + " " + menu.Count(i => i.IsActiveNode);
+
+                player.Navigator.MoveNext();
+                Guid second = player.Navigator.GetCurrent().MenuNodeID;
+                player.Navigator.MovePrev();
+                player.Navigator.MoveItem(second);
+
+                // та же сессия, открытая заново (новая страница): меню и текущий узел из БД
+                var reopened = (TUniversalPlayer)CreatePlayer(c, session);
+                reopened.Start();
+                IMenuItem[] menu2 = reopened.GetMenuData();
+                return new[]
+                {
+                    start,
+                    (second == menu[1].MenuNodeID).ToString(),
+                    menu2.Length + " " + string.Join(",", menu2.Select(i => i.MenuNodeType.ToString()).OrderBy(i => i)),
+                    (reopened.Navigator.GetCurrent().MenuNodeID == second).ToString(),
+                };
+            });
+            Assert.Equal(new[]
+            {
+                "4 Started True 1",
+                "True",
+                "4 QuestionManyMany,QuestionOneMany,QuestionOpen,QuestionOrder",
+                "True",
+            }, result);
+        }
+
+        [Fact]
+        public void AnswersAreStoredCheckedAndTheSessionIsScored()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 101);
+                var player = (TUniversalPlayer)CreatePlayer(c, session);
+                player.Start();
+                TTestCheckResult checkResult = null;
+                player.onResultReady += (s, e) => checkResult = e.Data;
+
+                // правильно на вопросы с выбором одного, вводом слова и упорядочиванием, неправильно - с выбором нескольких
+                foreach (IMenuItem item in player.GetMenuData())
+                {
+                    player.Navigator.MoveItem(item);
+                    INodeController controller = player.GetNodeController(player.Navigator.GetCurrent());
+                    controller.Prepare();
+                    controller.SetUserAnswer(Answer(controller, item.MenuNodeType != EMenuNodeType.QuestionManyMany));
+                }
+                // ответы прочитаны из БД новым плеером той же сессии
+                var reopened = (TUniversalPlayer)CreatePlayer(c, session);
+                reopened.Start();
+                string answered = string.Join(",", reopened.GetMenuData().Select(i => i.IsAnswered));
+                string results = string.Join(",", reopened.GetMenuData().OrderBy(i => i.MenuNodeType.ToString())
+                    .Select(i => i.MenuNodeType + "=" + reopened.GetNodeController(i).GetUserResult().ToString("0")));
+
+                player.Finish();
+                string html = player.GetResultHTML();
+                return new[]
+                {
+                    answered,
+                    results,
+                    checkResult.ProcComplite + " " + checkResult.UserResult.ToString("0") + "/" + checkResult.MaxResult.ToString("0") + " " + checkResult.MissedCount,
+                    Status(session) + " " + session.ProcComplete,
+                    html.Contains("выполненных верно</td><td>3<") + " " + html.Contains("Алгебра") + " " + html.Contains("Геометрия"),
+                };
+            });
+            Assert.Equal(new[]
+            {
+                "True,True,True,True",
+                "QuestionManyMany=0,QuestionOneMany=1,QuestionOpen=1,QuestionOrder=1",
+                "75 3/4 0",
+                "Finished 75",
+                "True True True",
+            }, result);
+        }
+
+        [Fact]
+        public void CheckerTellsRightFromWrongAnswers()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 101);
+                var player = (TUniversalPlayer)CreatePlayer(c, session);
+                player.Start();
+                return player.GetMenuData().OrderBy(i => i.MenuNodeType.ToString()).Select(item =>
+                {
+                    INodeController controller = player.GetNodeController(item);
+                    controller.Prepare();
+                    return item.MenuNodeType + " " + controller.CheckQuestion(Answer(controller, true)).ToString("0") + controller.CheckQuestion(Answer(controller, false)).ToString("0")
+                        + " " + controller.GetUserResult().ToString("0") + "/" + controller.GetMaxResult().ToString("0");
+                }).ToArray();
+            });
+            Assert.Equal(new[]
+            {
+                "QuestionManyMany 10 0/1",
+                "QuestionOneMany 10 0/1",
+                "QuestionOpen 10 0/1",
+                "QuestionOrder 10 0/1",
+            }, result);
+        }
+
+        [Fact]
+        public void TestTrainingGivesAttemptsAndShowsResultsBeforeFinishing()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 103);
+                var player = (TTestTrainingPlayer)CreatePlayer(c, session);
+                player.Start();
+                IMenuItem first = player.Navigator.GetCurrent();
+                string attempts = string.Join(",", player.GetMenuData().Select(i => i.AttemptsRemaining).Distinct());
+
+                // проверка ответа, как по кнопке "Проверить": попытка уменьшается
+                INodeController controller = player.GetNodeController(first);
+                controller.Prepare();
+                controller.SetUserAnswer(Answer(controller, true));
+                player.SetCurrentAttemptCount((byte)(first.AttemptsRemaining - 1));
+
+                // "Закончить": сначала просмотр с результатами, затем завершение
+                bool review = player.DoShowResultOrFinish();
+                TTestCheckResult testResult = player.GetTestResult();
+                string state = review + " " + player.IsTestReview() + " " + Status(session);
+                bool secondClick = player.DoShowResultOrFinish();
+                return new[]
+                {
+                    attempts,
+                    first.AttemptsRemaining + " " + first.IsAnswered,
+                    state,
+                    testResult.ProcComplite + " " + testResult.MissedCount + " " + session.MarkKindName,
+                    secondClick + " " + Status(session) + " " + session.ProcComplete,
+                };
+            });
+            Assert.Equal(new[]
+            {
+                "3",
+                "2 True",
+                "True True Started",
+                "25 3 неудовлетворительно",
+                "False Finished 25",
+            }, result);
+        }
+
+        [Fact]
+        public void HtmlIsRenderedToACachedJpegImage()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                // так конвертер создает Global.asax веб-оболочки
+                string root = c.Services.GetService<IConfigSettings>().GetStringItem("GlobalSettings", "RootHtmlToImageCache");
+                var converter = new HtmlToImageConverter(root);
+                ImageInfo info = converter.ConvertHtmlToImage("<p>Вопрос <b>1</b>: x<sup>2</sup> = 4</p>", 300, 0, 10);
+                string file = converter.GetFileName(info.ID);
+                byte[] jpeg = File.ReadAllBytes(file);
+                DateTime written = File.GetLastWriteTimeUtc(file);
+                ImageInfo again = converter.ConvertHtmlToImage("<p>Вопрос <b>1</b>: x<sup>2</sup> = 4</p>", 300, 0, 10);
+                return new[]
+                {
+                    Path.GetFileName(Path.GetDirectoryName(file)) + " " + info.ID.StartsWith("10_") + " " + info.width,
+                    (jpeg.Length > 100 && jpeg[0] == 0xFF && jpeg[1] == 0xD8).ToString(),
+                    (again.ID == info.ID && File.GetLastWriteTimeUtc(file) == written).ToString(),
+                };
+            });
+            Assert.Equal(new[] { "10 True 300", "True", "True" }, result);
+        }
+
+        #region Данные и помощники (выполняются в домене сайта)
+
+        /// <summary>
+        /// Начатая сессия занятия с распакованным продуктом (TrainingProduct.Content - папка с dsStorage.xml),
+        /// как ее получает плеер на странице прохождения; контекст запроса страницы с сессией ASP.NET.
+        /// </summary>
+        private static IStudySession StartSession(TController c, int personalLessonID)
+        {
+            SetRequestContext();
+            IStudySession session = LearningCommonTests.StartSession(c, personalLessonID);
+            session.TrainingProduct.Content = WriteProduct(Path.Combine(c.ApplicationBasePath, "..", "products", "TP10"));
+            return session;
+        }
+
+        /// <summary>
+        /// Плеер по подтипу занятия из секции LearningProductPlayerFactory, как его создает TAbstractFactory
+        /// </summary>
+        private static ILearningProductPlayer CreatePlayer(TController c, IStudySession session)
+        {
+            Hashtable players = c.Services.GetService<IConfigSettings>().GetSectionValues("LearningProductPlayerFactory");
+            Type type = TTypeLoader.LoadType((string)players[session.LessonSubKindID.ToString()]);
+            return (ILearningProductPlayer)Activator.CreateInstance(type, new object[] { session, c });
+        }
+
+        private static string Status(IStudySession session)
+        {
+            return session.StudySessionStatus == EStudySessionStatus.Started ? "Started"
+                : session.StudySessionStatus == EStudySessionStatus.Finished ? "Finished" : session.StudySessionStatus.ToString();
+        }
+
+        private static void SetRequestContext()
+        {
+            var context = new HttpContext(new HttpRequest("LearningProduct.aspx", "http://localhost/LearningProduct.aspx", ""), new HttpResponse(TextWriter.Null));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            context.Session["StdAttributeID"] = -1000;
+            HttpContext.Current = context;
+        }
+
+        /// <summary>
+        /// Продукт-тест, как его пишет конвертер: корневая группа, две темы, по два вопроса
+        /// (один из многих, ввод слова; упорядочивание, несколько из многих).
+        /// </summary>
+        private static string WriteProduct(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            var ds = new NorlavexScormData();
+            ds.Merge(new NorlavexManyFromMany());
+            var group = ds.NodeType.AddNodeTypeRow("g", "группа");
+            var root = AddNode(ds, group, null, "Математика", 0);
+            var algebra = AddNode(ds, group, root, "Алгебра", 0);
+            var geometry = AddNode(ds, group, root, "Геометрия", 1);
+
+            var oneMany = AddNode(ds, ds.NodeType.AddNodeTypeRow("1", "1"), algebra, "Вопрос 1", 0);
+            AddQuestion(ds, oneMany, "Сколько будет 2+2?", "4", true, "5", false, "3", false);
+            var open = AddNode(ds, ds.NodeType.AddNodeTypeRow("4", "4"), algebra, "Вопрос 2", 1);
+            AddQuestion(ds, open, "Столица России?", "Москва", true);
+            var order = AddNode(ds, ds.NodeType.AddNodeTypeRow("5", "5"), geometry, "Вопрос 3", 0);
+            AddQuestion(ds, order, "Расставьте по возрастанию", "первый", true, "второй", true, "третий", true);
+            var manyMany = AddNode(ds, ds.NodeType.AddNodeTypeRow("2", "2"), geometry, "Вопрос 4", 1);
+            AddQuestion(ds, manyMany, "Какие фигуры - многоугольники?", "квадрат", true, "треугольник", true, "круг", false);
+
+            ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
+            return folder;
+        }
+
+        private static NorlavexScormData.NodeRow AddNode(NorlavexScormData ds, NorlavexScormData.NodeTypeRow type, NorlavexScormData.NodeRow parent, string caption, int orderNumber)
+        {
+            var node = ds.Node.NewNodeRow();
+            node.NodeID = Guid.NewGuid().ToString();
+            node.NodeTypeRow = type;
+            if (parent != null)
+                node.ParentNodeID = parent.NodeID;
+            node.Caption = caption;
+            node.Weight = 1;
+            node.OrderNumber = orderNumber;
+            ds.Node.AddNodeRow(node);
+            return node;
+        }
+
+        /// <summary>
+        /// Вопрос и варианты ответа (текст, правильный ли) в порядке правильного места
+        /// </summary>
+        private static void AddQuestion(NorlavexScormData ds, NorlavexScormData.NodeRow node, string text, params object[] answers)
+        {
+            DataRow question = ds.Tables["Question"].NewRow();
+            question["NodeID"] = new Guid(node.NodeID);
+            question["QuestionText"] = "<p>" + text + "</p>";
+            ds.Tables["Question"].Rows.Add(question);
+            for (int i = 0; i < answers.Length / 2; i++)
+            {
+                DataRow answer = ds.Tables["Answer"].NewRow();
+                answer["AnswerID"] = Guid.NewGuid();
+                answer["NodeID"] = new Guid(node.NodeID);
+                answer["AnswerText"] = answers[2 * i];
+                answer["IsRight"] = answers[2 * i + 1];
+                answer["Position"] = i;
+                ds.Tables["Answer"].Rows.Add(answer);
+            }
+        }
+
+        /// <summary>
+        /// Ответ учащегося на вопрос по данным узла: правильный или неправильный
+        /// </summary>
+        private static object Answer(INodeController controller, bool right)
+        {
+            object data = controller.GetNodeData();
+            if (data is TManyManyQuestion)
+            {
+                var answers = ((TManyManyQuestion)data).Answers;
+                return new TManyManyUserAnswer
+                {
+                    Items = answers.Select(a => new TManyManyUserAnswerItem { AnswerID = a.AnswerID, IsChecked = right ? a.IsRight : !a.IsRight }).ToArray()
+                };
+            }
+            if (data is TOpenQuestion)
+                return right ? " москва " : "Киев";
+            if (data is TOrderQuestion)
+            {
+                string[] rank = { "первый", "второй", "третий" };
+                var ordered = ((TOrderQuestion)data).Answers.OrderBy(a => Array.IndexOf(rank, a.AnswerText));
+                var order = (right ? ordered : ordered.Reverse()).Select(a => a.OrderNumber.ToString());
+                return string.Join("_", order);
+            }
+            throw new NotSupportedException(data.GetType().Name);
+        }
+
+        #endregion
+    }
+}
