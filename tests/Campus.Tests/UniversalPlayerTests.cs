@@ -70,6 +70,8 @@ namespace Campus.Tests
     /// <summary>
     /// Универсальный плеер (029) на профиле LIC: продукт dsStorage.xml, сессия, ответы, проверка и результат.
     /// </summary>
+    // профили LIC задают процессу APPDATA (его читает вход учащегося): классы с профилем идут по очереди
+    [Collection("LIC profile")]
     public class UniversalPlayerTests : IClassFixture<UniversalPlayerFixture>
     {
         private readonly ControllerHost host;
@@ -261,6 +263,56 @@ namespace Campus.Tests
             Assert.Equal(new[] { "10 True 300", "True", "True" }, result);
         }
 
+        [Fact]
+        public void SlideLectureShowsSlidesInTimeOrderThenTheFinalTest()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 101);
+                session.TrainingProduct.Content = WriteSlideLecture(Path.Combine(c.ApplicationBasePath, "..", "products", "SL10"));
+                var player = new Campus.Learning.UniversalPlayer.CustomPlayers.SL.SlideLectionPlayer(session, c);
+                player.Start();
+                IMenuItem[] menu = player.GetMenuData();
+                string shape = string.Join(" | ", menu.Select(g => g.Caption + ": " + string.Join(",", g.Children.Select(i => i.Caption).OrderBy(i => i))));
+                string warning = (string)player.GetAdditionalData("startSliderLectionWarning");
+
+                // слайды по порядку, затем вопросы итогового теста
+                var slides = new System.Collections.Generic.List<string> { player.Navigator.GetCurrent().Caption };
+                for (int i = 0; i < 2; i++)
+                {
+                    player.Navigator.MoveNext();
+                    slides.Add(player.Navigator.GetCurrent().Caption);
+                }
+                string slideHtml = (string)player.GetNodeController(player.Navigator.GetCurrent()).GetNodeData();
+                foreach (IMenuItem question in menu[1].Children)
+                {
+                    player.Navigator.MoveItem(question);
+                    INodeController controller = player.GetNodeController(question);
+                    controller.Prepare();
+                    controller.SetUserAnswer(Answer(controller, question.Caption == "Вопрос 1"));
+                }
+                player.Finish();
+                return new[]
+                {
+                    shape,
+                    string.Join(",", slides),
+                    slideHtml.Contains("src=\"http://cdn.example/products/10/slide3.jpg\"").ToString(),
+                    (!string.IsNullOrEmpty(warning)).ToString(),
+                    session.ProcComplete.ToString(),
+                };
+            });
+            Assert.Equal(new[]
+            {
+                "Лекция: Слайд 1,Слайд 2,Слайд 3 | Итоговый тест: Вопрос 1,Вопрос 2",
+                "Слайд 1,Слайд 2,Слайд 3",
+                "True",
+                "True",
+                "50",
+            }, result);
+        }
+
         #region Данные и помощники (выполняются в домене сайта)
 
         /// <summary>
@@ -323,6 +375,31 @@ namespace Campus.Tests
             var manyMany = AddNode(ds, ds.NodeType.AddNodeTypeRow("2", "2"), geometry, "Вопрос 4", 1);
             AddQuestion(ds, manyMany, "Какие фигуры - многоугольники?", "квадрат", true, "треугольник", true, "круг", false);
 
+            ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
+            return folder;
+        }
+
+        /// <summary>
+        /// Слайд-лекция, как ее пишет конвертер 013: группа слайдов (секунда звука каждого слайда) и группа итогового теста
+        /// </summary>
+        private static string WriteSlideLecture(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            var ds = new NorlavexScormData();
+            ds.Merge(new NorlavexManyFromMany());
+            ds.Merge(new Campus.Catalog.Converter.SlideLection.Data.NorlavexSlide());
+            var group = ds.NodeType.AddNodeTypeRow("g", "группа");
+            var slide = ds.NodeType.AddNodeTypeRow("s", "слайд");
+            var lecture = AddNode(ds, group, null, "Лекция", 0);
+            var test = AddNode(ds, group, null, "Итоговый тест", 1);
+            for (int i = 3; i >= 1; i--)
+            {
+                var node = AddNode(ds, slide, lecture, "Слайд " + i, i);
+                ds.Tables["Slide"].Rows.Add(new Guid(node.NodeID), "slide" + i + ".jpg", (i - 1) * 10);
+            }
+            var type = ds.NodeType.AddNodeTypeRow("1", "1");
+            AddQuestion(ds, AddNode(ds, type, test, "Вопрос 1", 0), "Сколько будет 2+2?", "4", true, "5", false);
+            AddQuestion(ds, AddNode(ds, type, test, "Вопрос 2", 1), "Сколько будет 3+3?", "6", true, "7", false);
             ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
             return folder;
         }

@@ -43,7 +43,13 @@ namespace Campus.Learning.UniversalPlayer.TestChecker
                 m.NodeResult = nodeResult;
             });
           
-            return null;
+            return new TTestCheckResult
+            {
+                ProcComplite = maxResult == 0 ? 100 : (int)(100 * userResult / maxResult),
+                UserResult = userResult,
+                MaxResult = maxResult,
+                MissedCount = missedCount
+            };
         }
     }
 
