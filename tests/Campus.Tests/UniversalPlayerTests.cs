@@ -219,6 +219,10 @@ namespace Campus.Tests
                 bool review = player.DoShowResultOrFinish();
                 TTestCheckResult testResult = player.GetTestResult();
                 string state = review + " " + player.IsTestReview() + " " + Status(session);
+                // результаты теста, как их показывает элемент управления в режиме просмотра
+                var writer = new StringWriter();
+                new ccTestResults(session, player.GetNeededPercent()) { TestCheckResult = testResult }.RenderControl(new System.Web.UI.HtmlTextWriter(writer));
+                string html = writer.ToString();
                 bool secondClick = player.DoShowResultOrFinish();
                 return new[]
                 {
@@ -226,6 +230,7 @@ namespace Campus.Tests
                     first.AttemptsRemaining + " " + first.IsAnswered,
                     state,
                     testResult.ProcComplite + " " + testResult.MissedCount + " " + session.MarkKindName,
+                    html.Contains("<td>25%</td>") + " " + html.Contains("<td>неудовлетворительно</td>") + " " + html.Contains("<td>50%</td>"),
                     secondClick + " " + Status(session) + " " + session.ProcComplete,
                 };
             });
@@ -235,6 +240,7 @@ namespace Campus.Tests
                 "2 True",
                 "True True Started",
                 "25 3 неудовлетворительно",
+                "True True True",
                 "False Finished 25",
             }, result);
         }
