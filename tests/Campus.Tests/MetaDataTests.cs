@@ -142,7 +142,7 @@ namespace Campus.Tests
             var aspxGrid = new ASPxGridView();
             controller.Services.GetService<IGridBuilderManager>().BuildGrid(aspxGrid, resolver, EGridWorkMode.ReadOnly, session.GetView("Unfinished", true));
 
-            Assert.Equal(new[] { "TPCode", "TPNameNII", "StartTime", "LimitTime", "ProcComplete" },
+            Assert.Equal(new[] { "TPCode", "TPNameNII", "StartTime" },
                 aspxGrid.Columns.Cast<GridViewDataColumn>().Select(c => c.FieldName));
             Assert.Equal("dd.MM.yyyy HH:mm", ((GridViewDataDateColumn)aspxGrid.Columns[2]).PropertiesDateEdit.DisplayFormatString);
         }

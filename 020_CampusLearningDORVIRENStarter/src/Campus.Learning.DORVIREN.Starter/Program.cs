@@ -54,7 +54,7 @@ namespace Campus.Learning.DORVIREN.Starter
                 }
 
                 // запуск сервиса пакетов, если еще не запущен
-                WebRequest request = WebRequest.Create("http://localhost:6651/default.aspx");
+                WebRequest request = WebRequest.Create("http://localhost:6651/Default.aspx");
                 try { request.GetResponse(); }
                 catch(Exception)
                 {

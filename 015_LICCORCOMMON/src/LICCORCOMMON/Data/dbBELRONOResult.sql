@@ -62,6 +62,14 @@ create table Schedule (
 );
 create index IX_Schedule_StudyContractID on Schedule (StudyContractID);
 
+-- Справочник плееров: LearningProductPresenter записывает в новую сессию PlayerTypeID плеера, который создала фабрика
+-- (в LIC всегда TScormPlayer); загружается после входа вместе со справочниками профиля (TStudyContractLoader).
+create table PlayerType (
+    PlayerTypeID int not null primary key,
+    PlayerClassName nvarchar(255) not null
+);
+insert into PlayerType (PlayerTypeID, PlayerClassName) values (1, 'Campus.Learning.Scorm.Common.TScormPlayer');
+
 create table dbInfo (
     [Key] nvarchar(50) not null primary key,
     [Value] nvarchar(255) null

@@ -99,6 +99,7 @@ namespace Campus.Learning.Common.TableLoaders
 						DataLoader[ds.lang_ModuleName].GetItems("");
 						DataLoader[ds.lang_TPKind].GetItems("");
 						DataLoader[ds.edu_Evaluation].GetItems("");
+						DataLoader[ds.PlayerType].GetItems("");
 					}
 					finally
 					{

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Campus.Tests
+{
+    /// <summary>
+    /// Страницы веб-оболочки (032) с их презентерами на сайте, запущенном как его запускает стартер, на профиле LIC.
+    /// </summary>
+    public class WebShellTests : IClassFixture<SiteHost>
+    {
+        private readonly SiteHost site;
+
+        public WebShellTests(SiteHost site)
+        {
+            this.site = site;
+        }
+
+        private Browser LoggedIn()
+        {
+            return new Browser(site).Login(LicProfile.ContractNumber);
+        }
+
+        [Fact]
+        public void LoginByContractNumberOpensStudentPage()
+        {
+            var browser = LoggedIn();
+            Assert.EndsWith("/Default.aspx", browser.Url);
+            Assert.Contains("Иванов Иван Иванович", browser.Text);
+            Assert.Contains("Номер договора: " + LicProfile.ContractNumber, browser.Text);
+        }
+
+        [Fact]
+        public void LoginWithUnknownContractShowsErrorAndStaysOnLoginPage()
+        {
+            var browser = new Browser(site).Login("K-404");
+            Assert.Contains("/Login.aspx", browser.Url);
+            Assert.Contains("Не удалось войти в систему", browser.Text);
+            Assert.Contains("K-404", browser.Text);
+            Assert.Contains("/Login.aspx", browser.Get("Default.aspx").Url);
+        }
+
+        [Fact]
+        public void SelectProductListsLessonsWithStatesAndStartsOne()
+        {
+            var browser = LoggedIn().Get("SelectProduct.aspx");
+            Assert.Contains("Дисциплина: Математика Состояние: Не выполнено Модуль: Алгебра", browser.Text);
+            // тесты с одной попыткой спрашивают подтверждение, лекция - нет
+            var starts = Regex.Matches(System.Net.WebUtility.HtmlDecode(browser.Page), "StartClick\\((\\d+),\"[^\"]*\",\"([^\"]*)\"\\)");
+            Assert.Equal(3, starts.Count);
+            Assert.Equal("Занятие можно пройти только один раз. Начать?", starts[0].Groups[2].Value);
+            Assert.Equal("", starts[2].Groups[2].Value);
+
+            browser.Post(new Dictionary<string, string> { { "RowIndex", starts[2].Groups[1].Value } });
+            Assert.Contains("/LearningProduct.aspx?sessionID=", browser.Url);
+            Assert.Contains("TP10 Алгебра", browser.Get("UnfinishedSessions.aspx").Text); // начатое занятие - в незаконченных
+        }
+
+        /// <summary>Занятия графика на странице Schedule (неделя с сегодняшним днем или следующая).</summary>
+        private static bool ScheduleShowsLessons(Browser browser)
+        {
+            Assert.EndsWith("/Schedule.aspx", browser.Url);
+            if (browser.Text.Contains("Математика Алгебра"))
+                return true;
+            browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", browser.FieldName("SchedulerOne") }, { "__EVENTARGUMENT", "FORWARD" } });
+            return browser.Text.Contains("Математика Алгебра");
+        }
+
+        [Fact]
+        public void ScheduleCreatedFromWeekScheduleShowsLessons()
+        {
+            var browser = LoggedIn().Get("ScheduleCreate.aspx");
+            browser.Post(new Dictionary<string, string>
+            {
+                { "DateEditFrom", DateTime.Today.ToString("dd.MM.yyyy") },
+                { "DateEditTo", DateTime.Today.AddDays(14).ToString("dd.MM.yyyy") },
+                // понедельник..пятница, с 9:00 по 12:00 (шаг - час от 8:00)
+                { "ws_UcWeekSchedule_state", "[{dayNumber: 0, start: 1, length: 3},{dayNumber: 1, start: 1, length: 3},{dayNumber: 2, start: 1, length: 3},{dayNumber: 3, start: 1, length: 3},{dayNumber: 4, start: 1, length: 3}]" },
+                { "ButtonApply", "Построить" }
+            });
+            Assert.True(ScheduleShowsLessons(browser), browser.Text);
+        }
+
+        [Fact]
+        public void ScheduleBuiltFromDefaultWorkDaysShowsLessons()
+        {
+            var browser = LoggedIn().Get("ScheduleBuild.aspx");
+            Assert.Matches("Начало Окончание \\d\\d\\.\\d\\d\\.\\d{4} 09:00", browser.Text); // рабочие дни по умолчанию
+            browser.Post(new Dictionary<string, string> { { "ButtonBuild", "Построить" } });
+            Assert.True(ScheduleShowsLessons(browser), browser.Text);
+        }
+
+        [Fact]
+        public void ModuleReportListsModulesOfStudyPlan()
+        {
+            var browser = LoggedIn().Get("ModuleReport.aspx");
+            Assert.Contains("MATH Математика 5 ", browser.Text);
+        }
+
+        [Fact]
+        public void HelpListsDocumentsAndDownloadsOne()
+        {
+            var browser = LoggedIn().Get("Help.aspx");
+            Assert.Contains("Руководство студента", browser.Text);
+            var download = browser.Get("Help.aspx?id=" + Uri.EscapeDataString("Руководство студента"));
+            Assert.StartsWith("PK", download.Page); // документ .docx - zip-архив
+        }
+
+        [Fact]
+        public void VersionPageShowsDatabaseVersions()
+        {
+            var browser = LoggedIn().Get("BelroNoVersion.aspx");
+            Assert.Contains("dbProgressRegister 3.0.0.1 dbBELRONOResult 3.0.0.1 dbCatalog 3.0.0.1", browser.Text);
+        }
+
+        [Fact]
+        public void LogOutEndsTheSession()
+        {
+            var browser = LoggedIn().Get("LogOut.aspx");
+            Assert.Contains("/Login.aspx", browser.Get("SelectProduct.aspx").Url);
+        }
+    }
+}
