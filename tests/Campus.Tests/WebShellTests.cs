@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Mono.Data.Sqlite;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -39,6 +41,33 @@ namespace Campus.Tests
             Assert.Contains("Не удалось войти в систему", browser.Text);
             Assert.Contains("K-404", browser.Text);
             Assert.Contains("/Login.aspx", browser.Get("Default.aspx").Url);
+        }
+
+        [Fact]
+        public void LoginWithSeveralContractsAsksSurnameAndGroupThenOffersChoice()
+        {
+            // профиль K-2002: два договора с этим номером у двух студентов с одной фамилией и группой
+            string profile = Path.Combine(site.Profile.AppData, "SYDALOR", "LIC", "K-2002");
+            Directory.CreateDirectory(profile);
+            foreach (string db in new[] { "dbProgressRegister.mdb", "dbBELRONOResult.mdb" })
+                File.Copy(Path.Combine(site.Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, db), Path.Combine(profile, db));
+            using (var connection = new SqliteConnection("Data Source=" + Path.Combine(profile, "dbProgressRegister.mdb")))
+            {
+                connection.Open();
+                var command = connection.CreateCommand();
+                command.CommandText = "insert into Student values ('S2', 'Иванов', 'Петр', 'Иванович', '1991-01-01 00:00:00', null, null, null);" +
+                    "insert into StudyContract values ('2001', 'K-2002', 'S1', 'Г-1', null);" +
+                    "insert into StudyContract values ('2002', 'K-2002', 'S2', 'Г-1', null);";
+                command.ExecuteNonQuery();
+            }
+
+            var browser = new Browser(site).Login("K-2002");
+            Assert.Contains("Фамилия, группа", browser.Text);
+            browser.Post(new Dictionary<string, string> { { "txtLastName", "Иванов" }, { "txtStudyGroup", "Г-1" }, { "btLogin", "Войти" } });
+            Assert.Contains("Иванов Петр Иванович", browser.Text);
+            browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", browser.FieldName("txtLogin").Replace("txtLogin", "gvContracts") }, { "__EVENTARGUMENT", "Select$1" } });
+            Assert.EndsWith("/Default.aspx", browser.Url);
+            Assert.Contains("ФИО: Иванов Петр Иванович", browser.Text);
         }
 
         [Fact]

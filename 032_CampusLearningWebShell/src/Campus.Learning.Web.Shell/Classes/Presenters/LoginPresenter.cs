@@ -40,6 +40,7 @@ namespace Campus.Learning.Web
                             {
                                 CheckIPAccess(sc);
                                 Page.SessionData.CurrentStudyContract = sc;
+                                if (Controller.workMode != Common.EWorkMode.BELRONO) Common.TKeyManager.Initialize(sc.StudyContractID);
                                 FormsAuthentication.RedirectFromLoginPage(Page.Login, false);
                                 break;
                             }
