@@ -26,7 +26,7 @@ namespace Aspose.Words
         public LoadFormat LoadFormat { get; set; }
     }
 
-    public enum NodeType { Paragraph }
+    public enum NodeType { Paragraph, FieldStart }
 
     public static class ControlChar
     {
@@ -73,10 +73,30 @@ namespace Aspose.Words
         public Document(Stream stream, LoadOptions loadOptions) { throw Unlicensed(); }
         public int PageCount { get { throw Unlicensed(); } }
         public void UpdateFields() { throw Unlicensed(); }
+        public void UpdateWordCount() { throw Unlicensed(); }
+        public Properties.BuiltInDocumentProperties BuiltInDocumentProperties { get { throw Unlicensed(); } }
         public NodeCollection GetChildNodes(NodeType nodeType, bool isDeep) { throw Unlicensed(); }
         public void Save(Stream stream, SaveFormat saveFormat) { throw Unlicensed(); }
         public void Save(Stream stream, Saving.SaveOptions saveOptions) { throw Unlicensed(); }
         public void Save(string fileName, Saving.SaveOptions saveOptions) { throw Unlicensed(); }
+    }
+}
+
+namespace Aspose.Words.Fields
+{
+    public enum FieldType { FieldNone, FieldHyperlink }
+
+    public class FieldStart : Node
+    {
+        public FieldType FieldType { get { throw Unlicensed(); } }
+    }
+}
+
+namespace Aspose.Words.Properties
+{
+    public class BuiltInDocumentProperties
+    {
+        public int CharactersWithSpaces { get { throw Node.Unlicensed(); } }
     }
 }
 

@@ -50,6 +50,7 @@ namespace Campus.Tests
     <add key='170' value='Campus.Learning.WorkBook.TWorkBookPlayer Campus.Learning.WorkBook' />
     <add key='180' value='Campus.Learning.MultipleProduct.MultipleProductPlayer Campus.Learning.MultipleProduct' />
     <add key='190' value='Campus.Learning.Practic.StartPracticPlayer Campus.Learning.Practic' />
+    <add key='127' value='Campus.Learning.Summary.TSummaryPlayer Campus.Learning.Summary' />
   </LearningProductPlayerFactory>
   <LearningProductPlayerControls>
     <add key='137' value='Campus.Learning.Review.ReviewControl Campus.Learning.Review' />
@@ -66,6 +67,22 @@ namespace Campus.Tests
   <PipeLineSection>
     <ProductLoader Version='1'>
       <TPKindID>1</TPKindID>
+      <command>
+        <ClassName>Campus.Learning.Review.EmptyLoader</ClassName>
+        <AssemblyName>Campus.Learning.Review</AssemblyName>
+        <InitializeString></InitializeString>
+      </command>
+    </ProductLoader>
+    <ProductLoader Version='1'>
+      <TPKindID>2</TPKindID>
+      <command>
+        <ClassName>Campus.Learning.Summary.SummaryLoader</ClassName>
+        <AssemblyName>Campus.Learning.Summary</AssemblyName>
+        <InitializeString>EmptyLoader</InitializeString>
+      </command>
+    </ProductLoader>
+    <ProductLoader Version='1'>
+      <TPKindID>3</TPKindID>
       <command>
         <ClassName>Campus.Learning.Review.EmptyLoader</ClassName>
         <AssemblyName>Campus.Learning.Review</AssemblyName>
@@ -105,7 +122,7 @@ namespace Campus.Tests
     }
 
     /// <summary>
-    /// Плееры учебных работ (023, 027, 033), сравнение звуков (016) и ссылки на сервер отчетов (034) в контроллере сайта. Тесты с контроллером на
+    /// Плееры учебных работ (021-023, 027, 028, 033), сравнение звуков (016) и ссылки на сервер отчетов (034) в контроллере сайта. Тесты с контроллером на
     /// профиле LIC идут по очереди (одна коллекция): профиль контроллер находит по переменной APPDATA процесса.
     /// </summary>
     [Collection("LIC profile")]
@@ -318,6 +335,61 @@ namespace Campus.Tests
                 return new[] { started, read, player.GetMenuData().Length + " " + player.GetRemainingTime() + " " + (player.GetAdditionalData("x") == null), session.ProcComplete + " " + finished };
             });
             Assert.Equal(new[] { "2 True", "1 1 Описать предприятие", "0 -1 True", "100 1" }, result);
+        }
+
+        [Fact]
+        public void SummaryPlayerKeepsTheDocumentAndGivesTheTemplate()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = LearningCommonTests.StartSession(c, 207);
+                var player = (Campus.Learning.Summary.TSummaryPlayer)CreatePlayer(c, session);
+                player.Start();
+                bool before = player.HasDoc();
+                player.SaveDoc(Encoding.UTF8.GetBytes("конспект"));
+                var template = (TWebResource)player.GetAdditionalData("template");
+                string text = Encoding.UTF8.GetString(template.Content);
+                return new[]
+                {
+                    player.GetType().Name + " " + (int)session.StudySessionStatus,
+                    before + " " + player.HasDoc() + " " + Encoding.UTF8.GetString(c.Services.GetService<IStudySessionLoader>().GetState(session.StudySessionID, 1)),
+                    template.FileName + " " + (text.Contains("w:wordDocument") && text.Contains("Основные данные о работе") && text.Contains("Фамилия студента"))
+                };
+            });
+            Assert.Equal(new[] { "TSummaryPlayer 2", "False True конспект", "Шаблон_штудирования.doc True" }, result);
+        }
+
+        [Fact]
+        public void SummaryLoaderPreloadsTheModuleMaterials()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                // материал модуля, распакованный предыдущими командами конвейера (здесь EmptyLoader отдает эту папку)
+                string unpacked = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "m" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Path.Combine(unpacked, "images"));
+                File.WriteAllText(Path.Combine(unpacked, "lesson.doc"), "учебник");
+                File.WriteAllText(Path.Combine(unpacked, "dsStorage.xml"), "<NorlavexScormData />");
+                File.WriteAllText(Path.Combine(unpacked, "images", "p1.png"), "png");
+                string summary = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "Summary", "30");
+                if (Directory.Exists(summary))
+                    Directory.Delete(summary, true);
+
+                var loaders = c.Services.GetService<IDataLoadersManager>();
+                var product = (ITrainingProduct)loaders[c.dsProgressRegister.TrainingProduct].GetItem<DataRow>(20);
+                var lesson = (IPersonalLesson)loaders[c.dsProgressRegister.PersonalLesson].GetItem<DataRow>(207);
+                object content = c.Services.GetService<IAbstractFactory>().GetProductLoader(product.TPKindID).GetProduct(product, null,
+                    new Dictionary<string, object> { { "Prefix", "internal" }, { "ProductResultPath", unpacked }, { "personalLesson", lesson } });
+                return new[]
+                {
+                    content == null ? "null" : content.ToString(),
+                    string.Join(",", Directory.GetFiles(summary, "*", SearchOption.AllDirectories).Select(f => f.Substring(summary.Length + 1).Replace('\\', '/')).OrderBy(f => f)),
+                    Directory.Exists(unpacked).ToString()
+                };
+            });
+            Assert.Equal(new[] { "null", "images/p1.png,lesson.doc", "False" }, result);
         }
 
         [Fact]

@@ -17,7 +17,6 @@ using DevExpress.Web.ASPxEditors;
 using System.Text;
 using Campus.BaseEngine.Utils.Settings;
 using System.Net.Security;
-using Campus.BaseEngine.Interfaces.Services;
 using DevExpress.Web.ASPxUploadControl;
 using System.Globalization;
 

@@ -17,3 +17,11 @@ insert into PersonalLesson values (205, 205, 8, 170, 1, '1001', 1);
 insert into TrainingProduct_Lesson values (205, 205, 10, 0);
 insert into PersonalLesson values (206, 206, 9, 190, 1, '1001', 1);
 insert into TrainingProduct_Lesson values (206, 206, 10, 0);
+-- штудирование (028): продукт штудирования TP 20 и учебный материал модуля TP 30 на занятии штудирования модуля
+insert into ctg_TPKind values (2, 'SUMMARY', 'Штудирование', 'Штудирование', 127);
+insert into ctg_TPKind values (3, 'MATERIAL', 'Учебный материал', 'Материал', null);
+insert into TrainingProduct values (20, 'TP20', 2, 'Алгебра, штудирование', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into TrainingProduct values (30, 'TP30', 3, 'Алгебра, учебник', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into edu_LessonSubkind values (127, 'Штудирование', 'Штудирование учебного модуля', 2);
+insert into PersonalLesson values (207, 207, 10, 127, 1, '1001', 1);
+insert into TrainingProduct_Lesson values (207, 207, 30, 0);

@@ -336,7 +336,7 @@ namespace Campus.Learning.Summary
 
             using (var stream = new MemoryStream(docbody))
             {
-                var doc = new Document(stream, new LoadOptions() { LoadFormat = LoadFormat.Doc });
+                var doc = new Document(stream, new Aspose.Words.LoadOptions() { LoadFormat = LoadFormat.Doc });
                 cnt = doc.BuiltInDocumentProperties.CharactersWithSpaces;
                 //проверка символов
                 int minCount = 5400;
