@@ -10,29 +10,6 @@ using System.Threading;
 
 namespace Campus.Learning.VoiceRecognition.Component
 {
-    [ComVisibleAttribute(true),
-    InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface ITTextToSpeech
-    {
-
-        /// <summary>
-        /// Синхронно озвучить переданный текст
-        /// </summary>
-        /// <param name="Text">текст, который нужно озвучить</param>
-        void Play(string Text);
-
-        /// <summary>
-        /// Асинхронно озвучить переданный текст
-        /// </summary>
-        /// <param name="Text">текст, который нужно озвучить</param>
-        void PlayAsync(string Text);
-
-        /// <summary>
-        /// Возникает в случае ошибки в момент озвучки сообщения
-        /// </summary>
-        event onError OnError;
-    }
-
     [Guid("FDFAA094-AFCD-4018-BD24-4B9337AA243F"),
     ComVisibleAttribute(true),
     ProgId("Campus.Learning.VoiceRecognition.TTextToSpeech")]
@@ -160,7 +137,7 @@ namespace Campus.Learning.VoiceRecognition.Component
                     {
                         ManualResetEvent mre = new ManualResetEvent(false);
                         st.PadWithZeroes = false;
-                        waveOut.PlaybackStopped += (object sender, EventArgs args) => { mre.Set(); };
+                        waveOut.PlaybackStopped += (sender, args) => { mre.Set(); };
                         waveOut.Init(st);
                         waveOut.Play();
                         mre.WaitOne();

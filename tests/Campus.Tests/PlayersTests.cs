@@ -427,6 +427,73 @@ namespace Campus.Tests
             Assert.True(other < 0.8, other.ToString());
         }
 
+        [Fact]
+        public void SpokenAnswerFragmentsAreRecognizedCountedAndKept()
+        {
+            // фрагменты ответа, как их создает ucSplitSound (030) по найденным паузам; распознаватель - заданный ответ службы
+            var recognizer = new AnswerRecognizer();
+            var sentences = new Campus.Learning.VoiceRecognition.ActiveX.Common.SentencesContainer();
+            int changes = 0;
+            sentences.onListChangedSync += (s, e) => changes++;
+            sentences.Add(new Campus.Learning.VoiceRecognition.ActiveX.Common.Sentence(recognizer, Wav(1.5, 440)));
+            sentences.Insert(0, new Campus.Learning.VoiceRecognition.ActiveX.Common.Sentence(recognizer, Wav(2, 0)));
+            DateTime limit = DateTime.Now.AddSeconds(20);
+            while (sentences.Any(x => x.State == Campus.Learning.VoiceRecognition.ActiveX.Common.ESentenceState.Filled || x.State == Campus.Learning.VoiceRecognition.ActiveX.Common.ESentenceState.Recognizing) && DateTime.Now < limit)
+                System.Threading.Thread.Sleep(20);
+
+            // список сохраняется в файл и читается обратно (ucSplitSound.FileName)
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            var stored = new MemoryStream();
+            formatter.Serialize(stored, sentences);
+            stored.Position = 0;
+            var restored = (Campus.Learning.VoiceRecognition.ActiveX.Common.SentencesContainer)formatter.Deserialize(stored);
+            foreach (var sentence in restored)
+            {
+                sentence.recognizer = recognizer;
+                sentence.InitislizeReader();
+            }
+            Func<Campus.Learning.VoiceRecognition.ActiveX.Common.SentencesContainer, string> describe = list =>
+                string.Join("|", list.Select(x => x.OrderNumber + " " + x.StateName + " " + x.RecognizedText));
+            Assert.Equal("2 Can't recognize text. |1 Recognized добрый день", describe(sentences));
+            Assert.Equal(3.5, sentences.GetSumTime().TotalSeconds, 2);
+            Assert.True(changes >= 2);
+            Assert.Equal(describe(sentences), describe(restored));
+            Assert.Equal(3.5, restored.GetSumTime().TotalSeconds, 2);
+        }
+
+        /// <summary>
+        /// Ответ службы распознавания: тон - "добрый день", тишина - не распознано.
+        /// </summary>
+        private class AnswerRecognizer : Campus.Learning.VoiceRecognition.ActiveX.Common.ISentenceRecognizer
+        {
+            public NAudio.Wave.WaveFormat audioFormat { get; set; }
+
+            public Campus.Learning.VoiceRecognition.ActiveX.Common.TRecognizeResult Recognize(byte[] wavData)
+            {
+                bool silent = wavData.Skip(44).All(b => b == 0);
+                return new Campus.Learning.VoiceRecognition.ActiveX.Common.TRecognizeResult
+                {
+                    status = silent ? Campus.Learning.VoiceRecognition.ActiveX.Common.ERecognizeStatus.NonRecognized : Campus.Learning.VoiceRecognition.ActiveX.Common.ERecognizeStatus.Recognized,
+                    hypotheses = silent ? new List<Campus.Learning.VoiceRecognition.ActiveX.Common.THypothese>()
+                        : new List<Campus.Learning.VoiceRecognition.ActiveX.Common.THypothese> { new Campus.Learning.VoiceRecognition.ActiveX.Common.THypothese { confidence = 0.9, utterance = "добрый день" } }
+                };
+            }
+        }
+
+        /// <summary>
+        /// WAV 8 кГц, 16 бит, моно заданной длительности: тон частоты freq (0 - тишина), как пишет его TSplitSound.
+        /// </summary>
+        private static byte[] Wav(double seconds, double freq)
+        {
+            var stream = new MemoryStream();
+            using (var writer = new NAudio.Wave.WaveFileWriter(new NAudio.Utils.IgnoreDisposeStream(stream), new NAudio.Wave.WaveFormat(8000, 16, 1)))
+            {
+                for (int i = 0; i < (int)(seconds * 8000); i++)
+                    writer.WriteSample(freq == 0 ? 0f : (float)(0.5 * Math.Sin(2 * Math.PI * freq * i / 8000)));
+            }
+            return stream.ToArray();
+        }
+
         /// <summary>
         /// Секунда звука 8 кГц: сумма тонов, первая половина - первый тон, вторая - все.
         /// </summary>

@@ -545,6 +545,9 @@ namespace Campus.Learning.VoiceRecognition.Component {
        
     }
 
+    [Guid("C74B36CE-1306-4AEC-8E8B-31F1051E1C04")]
+    [ComVisible(true)]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface ISplitSound
     {
         /// <summary>

@@ -87,7 +87,7 @@ namespace Campus.Learning.VoiceRecognition.Common
             CurrentWavStream = new MemoryStream();
             writer = new WaveFileWriter(CurrentWavStream, waveIn.WaveFormat);
             waveIn.DataAvailable += new EventHandler<WaveInEventArgs>(waveIn_DataAvailable);
-            waveIn.RecordingStopped += new EventHandler(waveIn_RecordingStopped);
+            waveIn.RecordingStopped += waveIn_RecordingStopped;
             IsRecording = true;
             waveIn.StartRecording();
         }
@@ -130,7 +130,7 @@ namespace Campus.Learning.VoiceRecognition.Common
             //Добавляем к текущему аудиопотоку полученные данные
             writer.Write(e.Buffer, 0, e.Buffer.Length);
             //Для обновления заголовков.
-            writer.UpdateHeader();
+            writer.Flush();
             
             float[] LastData = GetSampleDataFromWriter(CurrentWavStream);
             if ((int)(SentenceSplitLenght * waveIn.WaveFormat.SampleRate) < LastData.Length)
@@ -172,7 +172,7 @@ namespace Campus.Learning.VoiceRecognition.Common
                 using (var tw = new WaveFileWriter(tempM, waveIn.WaveFormat))
                 {
                     tw.Write(buffer, 0, buffer.Length);
-                    tw.UpdateHeader();
+                    tw.Flush();
                     return GetSampleDataFromWriter(tempM);
                 }
             }
