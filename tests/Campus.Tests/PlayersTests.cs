@@ -50,6 +50,7 @@ namespace Campus.Tests
     <add key='170' value='Campus.Learning.WorkBook.TWorkBookPlayer Campus.Learning.WorkBook' />
     <add key='180' value='Campus.Learning.MultipleProduct.MultipleProductPlayer Campus.Learning.MultipleProduct' />
     <add key='190' value='Campus.Learning.Practic.StartPracticPlayer Campus.Learning.Practic' />
+    <add key='127' value='Campus.Learning.Summary.TSummaryPlayer Campus.Learning.Summary' />
   </LearningProductPlayerFactory>
   <LearningProductPlayerControls>
     <add key='137' value='Campus.Learning.Review.ReviewControl Campus.Learning.Review' />
@@ -66,6 +67,22 @@ namespace Campus.Tests
   <PipeLineSection>
     <ProductLoader Version='1'>
       <TPKindID>1</TPKindID>
+      <command>
+        <ClassName>Campus.Learning.Review.EmptyLoader</ClassName>
+        <AssemblyName>Campus.Learning.Review</AssemblyName>
+        <InitializeString></InitializeString>
+      </command>
+    </ProductLoader>
+    <ProductLoader Version='1'>
+      <TPKindID>2</TPKindID>
+      <command>
+        <ClassName>Campus.Learning.Summary.SummaryLoader</ClassName>
+        <AssemblyName>Campus.Learning.Summary</AssemblyName>
+        <InitializeString>EmptyLoader</InitializeString>
+      </command>
+    </ProductLoader>
+    <ProductLoader Version='1'>
+      <TPKindID>3</TPKindID>
       <command>
         <ClassName>Campus.Learning.Review.EmptyLoader</ClassName>
         <AssemblyName>Campus.Learning.Review</AssemblyName>
@@ -105,7 +122,7 @@ namespace Campus.Tests
     }
 
     /// <summary>
-    /// Плееры учебных работ (023, 027, 033), сравнение звуков (016) и ссылки на сервер отчетов (034) в контроллере сайта. Тесты с контроллером на
+    /// Плееры учебных работ (021-023, 027, 028, 033), сравнение звуков (016) и ссылки на сервер отчетов (034) в контроллере сайта. Тесты с контроллером на
     /// профиле LIC идут по очереди (одна коллекция): профиль контроллер находит по переменной APPDATA процесса.
     /// </summary>
     [Collection("LIC profile")]
@@ -321,6 +338,61 @@ namespace Campus.Tests
         }
 
         [Fact]
+        public void SummaryPlayerKeepsTheDocumentAndGivesTheTemplate()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = LearningCommonTests.StartSession(c, 207);
+                var player = (Campus.Learning.Summary.TSummaryPlayer)CreatePlayer(c, session);
+                player.Start();
+                bool before = player.HasDoc();
+                player.SaveDoc(Encoding.UTF8.GetBytes("конспект"));
+                var template = (TWebResource)player.GetAdditionalData("template");
+                string text = Encoding.UTF8.GetString(template.Content);
+                return new[]
+                {
+                    player.GetType().Name + " " + (int)session.StudySessionStatus,
+                    before + " " + player.HasDoc() + " " + Encoding.UTF8.GetString(c.Services.GetService<IStudySessionLoader>().GetState(session.StudySessionID, 1)),
+                    template.FileName + " " + (text.Contains("w:wordDocument") && text.Contains("Основные данные о работе") && text.Contains("Фамилия студента"))
+                };
+            });
+            Assert.Equal(new[] { "TSummaryPlayer 2", "False True конспект", "Шаблон_штудирования.doc True" }, result);
+        }
+
+        [Fact]
+        public void SummaryLoaderPreloadsTheModuleMaterials()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                // материал модуля, распакованный предыдущими командами конвейера (здесь EmptyLoader отдает эту папку)
+                string unpacked = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "m" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Path.Combine(unpacked, "images"));
+                File.WriteAllText(Path.Combine(unpacked, "lesson.doc"), "учебник");
+                File.WriteAllText(Path.Combine(unpacked, "dsStorage.xml"), "<NorlavexScormData />");
+                File.WriteAllText(Path.Combine(unpacked, "images", "p1.png"), "png");
+                string summary = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "Summary", "30");
+                if (Directory.Exists(summary))
+                    Directory.Delete(summary, true);
+
+                var loaders = c.Services.GetService<IDataLoadersManager>();
+                var product = (ITrainingProduct)loaders[c.dsProgressRegister.TrainingProduct].GetItem<DataRow>(20);
+                var lesson = (IPersonalLesson)loaders[c.dsProgressRegister.PersonalLesson].GetItem<DataRow>(207);
+                object content = c.Services.GetService<IAbstractFactory>().GetProductLoader(product.TPKindID).GetProduct(product, null,
+                    new Dictionary<string, object> { { "Prefix", "internal" }, { "ProductResultPath", unpacked }, { "personalLesson", lesson } });
+                return new[]
+                {
+                    content == null ? "null" : content.ToString(),
+                    string.Join(",", Directory.GetFiles(summary, "*", SearchOption.AllDirectories).Select(f => f.Substring(summary.Length + 1).Replace('\\', '/')).OrderBy(f => f)),
+                    Directory.Exists(unpacked).ToString()
+                };
+            });
+            Assert.Equal(new[] { "null", "images/p1.png,lesson.doc", "False" }, result);
+        }
+
+        [Fact]
         public void ReportLinkCarriesTheParametersPackedWithTheMachineKey()
         {
             string[] result = host.Run(h =>
@@ -353,6 +425,73 @@ namespace Campus.Tests
             double other = comparer.Compare(card(new[] { 1000.0, 2600.0 }), card(new[] { 3800.0, 2000.0 }));
             Assert.Equal(1.0, same, 6);
             Assert.True(other < 0.8, other.ToString());
+        }
+
+        [Fact]
+        public void SpokenAnswerFragmentsAreRecognizedCountedAndKept()
+        {
+            // фрагменты ответа, как их создает ucSplitSound (030) по найденным паузам; распознаватель - заданный ответ службы
+            var recognizer = new AnswerRecognizer();
+            var sentences = new Campus.Learning.VoiceRecognition.ActiveX.Common.SentencesContainer();
+            int changes = 0;
+            sentences.onListChangedSync += (s, e) => changes++;
+            sentences.Add(new Campus.Learning.VoiceRecognition.ActiveX.Common.Sentence(recognizer, Wav(1.5, 440)));
+            sentences.Insert(0, new Campus.Learning.VoiceRecognition.ActiveX.Common.Sentence(recognizer, Wav(2, 0)));
+            DateTime limit = DateTime.Now.AddSeconds(20);
+            while (sentences.Any(x => x.State == Campus.Learning.VoiceRecognition.ActiveX.Common.ESentenceState.Filled || x.State == Campus.Learning.VoiceRecognition.ActiveX.Common.ESentenceState.Recognizing) && DateTime.Now < limit)
+                System.Threading.Thread.Sleep(20);
+
+            // список сохраняется в файл и читается обратно (ucSplitSound.FileName)
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            var stored = new MemoryStream();
+            formatter.Serialize(stored, sentences);
+            stored.Position = 0;
+            var restored = (Campus.Learning.VoiceRecognition.ActiveX.Common.SentencesContainer)formatter.Deserialize(stored);
+            foreach (var sentence in restored)
+            {
+                sentence.recognizer = recognizer;
+                sentence.InitislizeReader();
+            }
+            Func<Campus.Learning.VoiceRecognition.ActiveX.Common.SentencesContainer, string> describe = list =>
+                string.Join("|", list.Select(x => x.OrderNumber + " " + x.StateName + " " + x.RecognizedText));
+            Assert.Equal("2 Can't recognize text. |1 Recognized добрый день", describe(sentences));
+            Assert.Equal(3.5, sentences.GetSumTime().TotalSeconds, 2);
+            Assert.True(changes >= 2);
+            Assert.Equal(describe(sentences), describe(restored));
+            Assert.Equal(3.5, restored.GetSumTime().TotalSeconds, 2);
+        }
+
+        /// <summary>
+        /// Ответ службы распознавания: тон - "добрый день", тишина - не распознано.
+        /// </summary>
+        private class AnswerRecognizer : Campus.Learning.VoiceRecognition.ActiveX.Common.ISentenceRecognizer
+        {
+            public NAudio.Wave.WaveFormat audioFormat { get; set; }
+
+            public Campus.Learning.VoiceRecognition.ActiveX.Common.TRecognizeResult Recognize(byte[] wavData)
+            {
+                bool silent = wavData.Skip(44).All(b => b == 0);
+                return new Campus.Learning.VoiceRecognition.ActiveX.Common.TRecognizeResult
+                {
+                    status = silent ? Campus.Learning.VoiceRecognition.ActiveX.Common.ERecognizeStatus.NonRecognized : Campus.Learning.VoiceRecognition.ActiveX.Common.ERecognizeStatus.Recognized,
+                    hypotheses = silent ? new List<Campus.Learning.VoiceRecognition.ActiveX.Common.THypothese>()
+                        : new List<Campus.Learning.VoiceRecognition.ActiveX.Common.THypothese> { new Campus.Learning.VoiceRecognition.ActiveX.Common.THypothese { confidence = 0.9, utterance = "добрый день" } }
+                };
+            }
+        }
+
+        /// <summary>
+        /// WAV 8 кГц, 16 бит, моно заданной длительности: тон частоты freq (0 - тишина), как пишет его TSplitSound.
+        /// </summary>
+        private static byte[] Wav(double seconds, double freq)
+        {
+            var stream = new MemoryStream();
+            using (var writer = new NAudio.Wave.WaveFileWriter(new NAudio.Utils.IgnoreDisposeStream(stream), new NAudio.Wave.WaveFormat(8000, 16, 1)))
+            {
+                for (int i = 0; i < (int)(seconds * 8000); i++)
+                    writer.WriteSample(freq == 0 ? 0f : (float)(0.5 * Math.Sin(2 * Math.PI * freq * i / 8000)));
+            }
+            return stream.ToArray();
         }
 
         /// <summary>
