@@ -26,25 +26,52 @@ namespace Campus.Tests
             while (!Directory.Exists(Path.Combine(root, "032_CampusLearningWebShell")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
             CopyDirectory(Path.Combine(root, "032_CampusLearningWebShell", "site"), Profile.AppBase);
+            CopyDirectory(Path.Combine(root, "032_CampusLearningWebShell", "ScormPlayer"), Path.Combine(Profile.Root, "ScormPlayer"));
+            File.Delete(Path.Combine(Profile.Root, "ScormPlayer", "App_Data", "dbScormPlayer.mdb")); // хранилище попыток - новое
             string catalog = Path.Combine(Profile.AppBase, "App_Data", "catalog");
             Directory.CreateDirectory(catalog);
             File.Copy(Path.Combine(Profile.Root, "catalog", "catalog.sga"), Path.Combine(catalog, "catalog.sga"), true);
 
+            // проигрыватель SCORM (../ScormPlayer) - на свободном порту вместо 6651 из web.config
+            int playerPort = FreePort();
+            PlayerUrl = "http://localhost:" + playerPort + "/";
+            string config = Path.Combine(Profile.AppBase, "web.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("http://localhost:6651/", PlayerUrl));
+            string cassini = Path.Combine(root, "stubs", "Cassini", "bin", "ProgramFiles", "UltiDev", "Cassini Web Server for ASP.NET 2.0", "UltiDevCassinWebServer2.exe");
+            player = Start(cassini, Path.Combine(Profile.Root, "ScormPlayer"), playerPort);
+            int port = FreePort();
+            server = Start(cassini, Profile.AppBase, port);
+            BaseUrl = "http://127.0.0.1:" + port + "/";
+            Root = root;
+        }
+
+        public readonly string Root;
+        public readonly string PlayerUrl;
+        private readonly Process player;
+
+        private static int FreePort()
+        {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            string cassini = Path.Combine(root, "stubs", "Cassini", "bin", "ProgramFiles", "UltiDev", "Cassini Web Server for ASP.NET 2.0", "UltiDevCassinWebServer2.exe");
-            var start = new ProcessStartInfo("mono", "\"" + cassini + "\" /run \"" + Profile.AppBase + "\" Default.aspx " + port + " nobrowser")
+            return port;
+        }
+
+        private Process Start(string cassini, string dir, int port)
+        {
+            var start = new ProcessStartInfo("mono", "\"" + cassini + "\" /run \"" + dir + "\" Default.aspx " + port + " nobrowser")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
-                WorkingDirectory = Profile.AppBase // стартер запускает сервер из папки сайта
+                WorkingDirectory = Profile.AppBase // стартер запускает серверы из папки сайта
             };
             start.EnvironmentVariables["APPDATA"] = Profile.AppData;
-            server = Process.Start(start);
-            server.StandardOutput.ReadLine(); // сервер пишет строку, когда слушает порт
-            BaseUrl = "http://127.0.0.1:" + port + "/";
+            // временные файлы (кэш пакетов продуктов, компиляция ASP.NET) - свои у каждого сайта тестов
+            start.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(Path.Combine(Profile.Root, "tmp")).FullName;
+            Process process = Process.Start(start);
+            process.StandardOutput.ReadLine(); // сервер пишет строку, когда слушает порт
+            return process;
         }
 
         private static void CopyDirectory(string from, string to)
@@ -58,8 +85,11 @@ namespace Campus.Tests
 
         public void Dispose()
         {
-            server.Kill();
-            server.WaitForExit();
+            foreach (Process process in new[] { server, player })
+            {
+                process.Kill();
+                process.WaitForExit();
+            }
             Profile.Dispose();
         }
     }

@@ -164,14 +164,14 @@ namespace Campus.Learning.Common.Data
             }
 
             /// <summary>
-            /// Сброс результатов сессии: состояний, процента выполнения и оценки
+            /// Сброс данных сессии в памяти (состояний) после сохранения: GetState читает их снова из базы.
+            /// Процент и оценка остаются: обработчики завершения (LearningProductPresenter) сохраняют сессию
+            /// после ClearData еще раз.
             /// </summary>
             public void ClearData()
             {
                 lock (studySessionStates)
                     studySessionStates.Clear();
-                SetProcCompleteNull();
-                SetMarkKindIDNull();
             }
 
             public string GetProductDescription()
