@@ -35,7 +35,8 @@ namespace UltiDev.Cassini
             if (!File.Exists(copy) || !File.ReadAllBytes(copy).SequenceEqual(File.ReadAllBytes(self)))
                 File.Copy(self, copy, true);
 
-            while (true)
+            bool restart = false;
+            for (int failures = 0; ; )
             {
                 Host host;
                 try
@@ -45,10 +46,18 @@ namespace UltiDev.Cassini
                 }
                 catch (Exception ex)
                 {
+                    // after a restart the unloaded domain's listener may still hold the port for a moment
+                    if (restart && ++failures < 20)
+                    {
+                        Thread.Sleep(500);
+                        continue;
+                    }
                     Console.Error.WriteLine("UltiDev Cassini: " + dir + " на порту " + port + ": " + ex.Message);
                     return 1;
                 }
                 Console.WriteLine("UltiDev Cassini: http://127.0.0.1:{0}/ -> {1} (pid {2})", port, dir, System.Diagnostics.Process.GetCurrentProcess().Id);
+                restart = true;
+                failures = 0;
 
                 // ASP.NET unloads the application's domain when web.config or bin changes: a new one is made then.
                 try

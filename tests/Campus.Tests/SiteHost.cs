@@ -49,6 +49,15 @@ namespace Campus.Tests
         public readonly string PlayerUrl;
         private readonly Process player;
 
+        /// <summary>Ждет, пока сервер сайта не поднимет приложение заново (после изменения web.config).</summary>
+        public void WaitForRestart()
+        {
+            string line;
+            do
+                line = server.StandardOutput.ReadLine();
+            while (line != null && !line.StartsWith("UltiDev Cassini:"));
+        }
+
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

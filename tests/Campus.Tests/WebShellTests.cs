@@ -144,6 +144,27 @@ namespace Campus.Tests
         }
 
         [Fact]
+        public void AdminPageFirstLoginSetsTheAccessThenChecksIt()
+        {
+            string config = Path.Combine(site.Profile.AppBase, "web.config");
+            try
+            {
+                new Browser(site).Get("admin/Default.aspx").Post(new Dictionary<string, string> { { "txtLogin", "admin" }, { "txtPassword", "secret" }, { "btLogin", "Войти" } });
+            }
+            catch (Exception)
+            {
+                // ответ на первый вход может не дойти: сохранение web.config перезапускает приложение
+            }
+            Assert.Contains("key=\"AdminAccess\" value=\"" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("admin\nsecret")) + "\"", File.ReadAllText(config));
+            site.WaitForRestart();
+
+            var admin = new Browser(site).Get("admin/Default.aspx").Post(new Dictionary<string, string> { { "txtLogin", "admin" }, { "txtPassword", "secret" }, { "btLogin", "Войти" } });
+            Assert.Contains("value=\"ftp://localhost/products\"", admin.Page); // настройки сайта
+            var intruder = new Browser(site).Get("admin/Default.aspx").Post(new Dictionary<string, string> { { "txtLogin", "admin" }, { "txtPassword", "wrong" }, { "btLogin", "Войти" } });
+            Assert.DoesNotContain("ftp://localhost/products", intruder.Page);
+        }
+
+        [Fact]
         public void LogOutEndsTheSession()
         {
             var browser = LoggedIn().Get("LogOut.aspx");
