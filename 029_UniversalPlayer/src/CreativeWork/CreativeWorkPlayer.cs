@@ -1,4 +1,5 @@
 using System;
+using Campus.Learning.Review;
 using System.IO;
 
 using System.Collections.Generic;

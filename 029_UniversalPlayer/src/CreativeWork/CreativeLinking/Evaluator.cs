@@ -1,6 +1,7 @@
 using Campus.BaseEngine.DataAccess;
 using Campus.BaseEngine.Interfaces;
 using System;
+using Campus.Learning.Review;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
