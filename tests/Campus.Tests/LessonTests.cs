@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using Mono.Data.Sqlite;
 using Xunit;
 
 namespace Campus.Tests
@@ -25,19 +23,6 @@ namespace Campus.Tests
         [Fact]
         public void LessonIsPlayedAndFinishedWithTheMarkOfTheAnswers()
         {
-            // продукт примера (10 вопросов, верные ответы - a1) в каталоге сайта, как README велит его положить
-            string catalog = Path.Combine(site.Profile.AppBase, "App_Data", "catalog");
-            var pack = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(site.Root, "examples", "ScormProduct", "pack.sh") + "\" 10 TP10 \"" +
-                Path.Combine(site.Root, "examples", "ScormProduct", "product") + "\" \"" + catalog + "\"") { UseShellExecute = false });
-            pack.WaitForExit();
-            using (var connection = new SqliteConnection("Data Source=" + Path.Combine(catalog, "catalog.sga")))
-            {
-                connection.Open();
-                var command = connection.CreateCommand();
-                command.CommandText = "insert into FileType values (1); insert into FileInfo values (1, 10, 1, 1);";
-                command.ExecuteNonQuery();
-            }
-
             var browser = new Browser(site).Login(LicProfile.ContractNumber).Get("SelectProduct.aspx");
             string row = Regex.Match(System.Net.WebUtility.HtmlDecode(browser.Page), "StartClick\\((\\d+),").Groups[1].Value;
             browser.Post(new Dictionary<string, string> { { "RowIndex", row } });

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
 
 namespace Campus.Tests
 {
@@ -31,6 +32,17 @@ namespace Campus.Tests
             string catalog = Path.Combine(Profile.AppBase, "App_Data", "catalog");
             Directory.CreateDirectory(catalog);
             File.Copy(Path.Combine(Profile.Root, "catalog", "catalog.sga"), Path.Combine(catalog, "catalog.sga"), true);
+            // продукт примера (10 вопросов, верные ответы - a1) в каталоге сайта, как README велит его положить
+            var pack = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(root, "examples", "ScormProduct", "pack.sh") + "\" 10 TP10 \"" +
+                Path.Combine(root, "examples", "ScormProduct", "product") + "\" \"" + catalog + "\"") { UseShellExecute = false });
+            pack.WaitForExit();
+            using (var connection = new SqliteConnection("Data Source=" + Path.Combine(catalog, "catalog.sga")))
+            {
+                connection.Open();
+                var command = connection.CreateCommand();
+                command.CommandText = "insert into FileType values (1); insert into FileInfo values (1, 10, 1, 1);";
+                command.ExecuteNonQuery();
+            }
 
             // проигрыватель SCORM (../ScormPlayer) - на свободном порту вместо 6651 из web.config
             int playerPort = FreePort();
