@@ -648,7 +648,7 @@ left outer join dbDictionary.dbo.prg_MarkKind mk (nolock) on isnull( r.MarkKindI
 
                     // для errAnno
                     if ( result.Error && result.InvalidNodes == null )
-                        result.InvalidNodes = new[] { new Common.Tuple<XmlNode, string>( ( DocPart as TDocPart ).Node, string.Join( ";", result.Description ) ) };
+                        result.InvalidNodes = new[] { new System.Tuple<XmlNode, string>( ( DocPart as TDocPart ).Node, string.Join( ";", result.Description ) ) };
 
                     res.Add( result );
                 }
@@ -666,7 +666,7 @@ left outer join dbDictionary.dbo.prg_MarkKind mk (nolock) on isnull( r.MarkKindI
 
                     // для errAnno
                     if ( result.Error && result.InvalidNodes == null )
-                        result.InvalidNodes = new[] { new Common.Tuple<XmlNode, string>( ( DocPart as TDocPart ).Node, string.Join( ";", result.Description ) ) };
+                        result.InvalidNodes = new[] { new System.Tuple<XmlNode, string>( ( DocPart as TDocPart ).Node, string.Join( ";", result.Description ) ) };
 
                     res.Add( result );
                 }

@@ -58,7 +58,7 @@ namespace Campus.CheckRequirements.Common
                 SaveToFile(ds, TempPath + xmlFileName);
                 string batFileName = TempPath + "zip.bat";
                 CreateBatFile(batFileName,
-                  new string[] { "@echo off", "\"" + Zip7zExePath + "\">nul a -y -p" 
+                  new string[] { "@echo off", "\"" + (String.IsNullOrEmpty(Zip7zExePath) ? ZipExeFileName : Path.Combine(Zip7zExePath, "7z.exe")) + "\">nul a -y -p" 
                                     + Password + " tmp.7z " + xmlFileName});
                 ExecuteProcess(TempPath, "zip.bat");
                 CopyRetrance(TempPath + "tmp.7z", FileName);
@@ -238,7 +238,7 @@ namespace Campus.CheckRequirements.Common
         /// </summary>
         /// <param name="SourceFileName">Исходный файл</param>
         /// <param name="TargetFileName">Конечный файл</param>
-        private static void CopyRetrance(string SourceFileName, string TargetFileName)
+        internal static void CopyRetrance(string SourceFileName, string TargetFileName)
         {
             Copy(SourceFileName, TargetFileName, RetranceXorPassword);
         }
@@ -252,8 +252,8 @@ namespace Campus.CheckRequirements.Common
             using (Process p = new Process())
             {
                 p.StartInfo.WorkingDirectory = TempPath;
-                p.StartInfo.FileName = FileName;
-                p.StartInfo.Arguments = "";
+                p.StartInfo.FileName = Path.DirectorySeparatorChar == '\\' ? FileName : "sh"; // пакетный файл вне Windows выполняет sh
+                p.StartInfo.Arguments = Path.DirectorySeparatorChar == '\\' ? "" : FileName;
                 p.StartInfo.UseShellExecute = true;
                 p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 p.Start();
@@ -289,7 +289,7 @@ namespace Campus.CheckRequirements.Common
         /// <param name="path">Путь</param>
         public static string GetQualifiedPath(string path)
         {
-            return path + (path.EndsWith(@"\") ? "" : @"\");
+            return path + (path.EndsWith(Path.DirectorySeparatorChar.ToString()) ? "" : Path.DirectorySeparatorChar.ToString());
         }
         /// <summary>
         /// Запись набора данных ds в файл FileName

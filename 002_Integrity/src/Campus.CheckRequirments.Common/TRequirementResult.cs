@@ -13,7 +13,7 @@ namespace Campus.CheckRequirements.Common
         /// <summary>
         /// Конструктор
         /// </summary>
-        public TRequirementResult(bool error, string result, string[] description, Tuple<XmlNode, string>[] nodes = null)
+        public TRequirementResult(bool error, string result, string[] description = null, Tuple<XmlNode, string>[] nodes = null)
         {
             this.error = error;
             this.result = result;
@@ -37,21 +37,6 @@ namespace Campus.CheckRequirements.Common
         {
             get { return invalidNodes; }
             set { invalidNodes = value; }
-        }
-    }
-
-    /// <summary>
-    /// Кортеж
-    /// </summary>
-    public class Tuple<T1, T2>
-    {
-        public T1 Item1 { get; private set; }
-        public T2 Item2 { get; private set; }
-
-        public Tuple(T1 first, T2 second)
-        {
-            Item1 = first;
-            Item2 = second;
         }
     }
 }

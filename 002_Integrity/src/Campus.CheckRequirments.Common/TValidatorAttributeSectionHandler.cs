@@ -61,7 +61,7 @@ namespace Campus.CheckRequirements.Common
         /// <summary>
         /// Установка атрибутов
         /// </summary>
-        public static void Set(TValidatorAttributeDescriptor[] ValidatorAttribute)
+        public static void Set(params TValidatorAttributeDescriptor[] ValidatorAttribute)
         {
             if (instance == null)
             { 

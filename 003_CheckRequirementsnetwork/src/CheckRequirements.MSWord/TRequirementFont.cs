@@ -111,7 +111,7 @@ namespace Campus.CheckRequirements.MSWord
             foreach (XmlElement p in paragraphs)
             {
                 var subnodes = TRootDocPart.GetNodes(p, "w:r");
-                foreach (var sn in subnodes)
+                foreach (XmlNode sn in subnodes)
                 {
                     TRootDocPart.TNode_r run = new TRootDocPart.TNode_r(sn, ns);
                     if (!run.IsFootnote)

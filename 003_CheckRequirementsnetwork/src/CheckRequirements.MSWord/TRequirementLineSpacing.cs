@@ -36,7 +36,7 @@ namespace Campus.CheckRequirements.MSWord
 
             int CorrectSpacingCount = r.LineSpacings.Where(p => p.Key == need_spacing).Sum(p => p.Value);
             int IncorrectSpacingCount = r.LineSpacings.Where(p => p.Key != need_spacing).Sum(p => p.Value);
-            string[] spacings = (from p in r.LineSpacings where p.Key != need_spacing select "" + (p.Key / 240) + "").ToArray();
+            string[] spacings = (from p in r.LineSpacings where p.Key != need_spacing select "" + (p.Key / 240m) + "").ToArray();
 
             bool errmax = (max_count > 0 && IncorrectSpacingCount > max_count) || max_percent > 0 && IncorrectSpacingCount * 100 > max_percent * (CorrectSpacingCount + IncorrectSpacingCount);
             string[] messages = !errmax ? null : new string[] {
@@ -88,7 +88,7 @@ namespace Campus.CheckRequirements.MSWord
                     if (lineSpacing != spacing)
                     {
                         InvalidNodes.Add(new Tuple<XmlNode, string>(p, string.Format("недопустимый межстрочный интервал абзаца: {0}",
-                                                                    (lineSpacing / 240))));
+                                                                    (lineSpacing / 240m))));
                     }
                 }
             }

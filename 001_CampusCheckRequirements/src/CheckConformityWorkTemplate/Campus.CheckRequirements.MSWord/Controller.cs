@@ -502,9 +502,9 @@ left outer join dbDictionary.dbo.prg_MarkKind mk (nolock) on isnull( r.MarkKindI
                     AddMessage(DS, Requirement, RequirementResult);
                     if (RequirementResult.Error && RequirementResult.InvalidNodes == null)
                     {
-                        RequirementResult.InvalidNodes = new Common.Tuple<XmlNode, string>[] 
+                        RequirementResult.InvalidNodes = new System.Tuple<XmlNode, string>[] 
 							  {
-								  new Common.Tuple<XmlNode,string>( ((TDocPart)DocPart).Node, string.Join(";",RequirementResult.Description))
+								  new System.Tuple<XmlNode,string>( ((TDocPart)DocPart).Node, string.Join(";",RequirementResult.Description))
 							  };
                     }
                     Result.Add(RequirementResult);
@@ -527,9 +527,9 @@ left outer join dbDictionary.dbo.prg_MarkKind mk (nolock) on isnull( r.MarkKindI
                     AddMessage(DS, Requirement, RequirementResult);
                     if (RequirementResult.Error && RequirementResult.InvalidNodes == null)
                     {
-                        RequirementResult.InvalidNodes = new Common.Tuple<XmlNode, string>[] 
+                        RequirementResult.InvalidNodes = new System.Tuple<XmlNode, string>[] 
 							  {
-								  new Common.Tuple<XmlNode,string>( ((TDocPart)DocPart).Node, string.Join(";",RequirementResult.Description))
+								  new System.Tuple<XmlNode,string>( ((TDocPart)DocPart).Node, string.Join(";",RequirementResult.Description))
 							  };
                     }
                     Result.Add(RequirementResult);

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Campus.CheckRequirements.Common;
 using Aspose.Words.Saving;
 using Aspose.Words;
-using Aspose.Words.Markup;
-using Aspose.Words.Tables;
 using Aspose.Words.Fields;
 
 namespace Campus.CheckRequirements.MSWord

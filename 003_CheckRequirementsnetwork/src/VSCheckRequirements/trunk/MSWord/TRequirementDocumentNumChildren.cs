@@ -44,7 +44,7 @@ namespace Campus.CheckRequirements.MSWord
             FakeChecker fc = new FakeChecker(ManagerWord);
             if (!fc.Check(((TDocPart)DocPart).Node))
             {
-                return new TRequirementResult(true, Parameter.ToString(), new string[] { "отсутствует значимый текст" }, new Tuple<XmlNode, string>[]{
+                return new TRequirementResult(true, ParameterValue, new string[] { "отсутствует значимый текст" }, new Tuple<XmlNode, string>[]{
                     new Tuple<XmlNode, string>(((TDocPart)DocPart).Node, "отсутствует значимый текст")});
             }
             return CreateMinMaxRequirementResult(DocPart.GetChildren().Length, ParameterValue, "глав в основной части документа");            

@@ -35,8 +35,10 @@ namespace Campus.CheckRequirements.Common {
 
         public static Result Check(string FileName, string zipExePath = "")
         {
-            var extractor = new SevenZip.SevenZipExtractor(FileName, SerialDS.Password);
-            string extractDir = "d:\\temp\\11";
+            string plainFileName = SerialDS.TmpPath + Path.GetRandomFileName();
+            SerialDS.CopyRetrance(FileName, plainFileName); // пакет - архив 7z, сложенный по модулю 2 с паролем
+            var extractor = new SevenZip.SevenZipExtractor(plainFileName, SerialDS.Password);
+            string extractDir = SerialDS.TmpPath;
             string extractRoot = Path.GetFullPath(extractDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             foreach (var entry in extractor.ArchiveFileData)
             {
@@ -44,7 +46,7 @@ namespace Campus.CheckRequirements.Common {
                 if (!target.StartsWith(extractRoot, System.StringComparison.OrdinalIgnoreCase))
                     throw new InvalidSFFIntegrityException("Нарушена целостность файла Нормоконтроля ");
             }
-            extractor.ExtractArchive(extractDir);
+            File.Delete(plainFileName);
             string[] Files = SerialDS.Unzip(FileName, zipExePath);
             if (Files.Length == 0)
                 throw new InvalidSFFIntegrityException("Нарушена целостность файла Нормоконтроля ");
