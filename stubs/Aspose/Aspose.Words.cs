@@ -1,7 +1,9 @@
-// Stand-in for Aspose.Words (a paid library that can't be had here): only the members that 015, 023 and 028 call.
+// Stand-in for Aspose.Words (a paid library that can't be had here): only the members that 003, 015, 023 and 028 call.
 // There is no licence file and none is made: License.SetLicense always refuses, so the code that the
-// project runs behind that check (PageTrimmer, Word2PdfConverter) never reaches the document members,
-// which therefore refuse as well.
+// project runs behind that check (PageTrimmer, Word2PdfConverter, 003 TDocProvider) never reaches the document members.
+// Those that 003 calls (load from a stream, PageCount, save as WordML) work on a Word 2003 XML (WordML) document,
+// one of the formats Word and Aspose read: it is kept as it is, and PageCount is the page count that Word stored
+// in its properties (o:DocumentProperties/o:Pages). Other formats and the other members refuse.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,16 +71,49 @@ namespace Aspose.Words
     public class Document : Node
     {
         public Document(string fileName) { throw Unlicensed(); }
-        public Document(Stream stream) { throw Unlicensed(); }
+        private readonly System.Xml.XmlDocument wordML;
+
+        public Document(Stream stream)
+        {
+            wordML = new System.Xml.XmlDocument();
+            try
+            {
+                wordML.Load(stream);
+            }
+            catch (System.Xml.XmlException)
+            {
+                throw new NotSupportedException("Aspose.Words (заменитель): читается только документ WordML (XML Word 2003).");
+            }
+            if (wordML.DocumentElement.NamespaceURI != WordMLNamespace)
+                throw new NotSupportedException("Aspose.Words (заменитель): читается только документ WordML (XML Word 2003).");
+        }
+
+        private const string WordMLNamespace = "http://schemas.microsoft.com/office/word/2003/wordml";
         public Document(Stream stream, LoadOptions loadOptions) { throw Unlicensed(); }
-        public int PageCount { get { throw Unlicensed(); } }
+        public int PageCount
+        {
+            get
+            {
+                var ns = new System.Xml.XmlNamespaceManager(wordML.NameTable);
+                ns.AddNamespace("o", "urn:schemas-microsoft-com:office:office");
+                System.Xml.XmlNode pages = wordML.SelectSingleNode("//o:DocumentProperties/o:Pages", ns);
+                if (pages == null)
+                    throw new NotSupportedException("Aspose.Words (заменитель): в документе нет числа страниц (o:Pages), разметку страниц заменитель не строит.");
+                return int.Parse(pages.InnerText);
+            }
+        }
         public void UpdateFields() { throw Unlicensed(); }
         public void UpdateWordCount() { throw Unlicensed(); }
         public Properties.BuiltInDocumentProperties BuiltInDocumentProperties { get { throw Unlicensed(); } }
         public NodeCollection GetChildNodes(NodeType nodeType, bool isDeep) { throw Unlicensed(); }
         public void Save(Stream stream, SaveFormat saveFormat) { throw Unlicensed(); }
         public void Save(Stream stream, Saving.SaveOptions saveOptions) { throw Unlicensed(); }
-        public void Save(string fileName, Saving.SaveOptions saveOptions) { throw Unlicensed(); }
+        public void Save(string fileName, Saving.SaveOptions saveOptions)
+        {
+            if (saveOptions.SaveFormat != SaveFormat.WordML)
+                throw Unlicensed();
+            wordML.Save(fileName);
+        }
     }
 }
 

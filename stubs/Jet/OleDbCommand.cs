@@ -1,6 +1,7 @@
 // Stand-in for System.Data.OleDb.OleDbCommand (Jet 4.0 provider): see OleDbConnection.cs.
 // Runs a Jet statement on the SQLite file: parameters ("?" or "@name") are bound by position, as Jet binds them;
-// the Jet SQL that SQLite lacks is translated (TOP n, '{guid}' literals, 0x.. literals, which stay binary columns);
+// the Jet SQL that SQLite lacks is translated (TOP n, '{guid}' literals, 0x.. literals, which stay binary columns;
+// the binding and the translation are JetSql's, shared with the SqlClient stand-in, stubs/SqlServer);
 // "EXEC name args" runs a saved query, which the file keeps in MSysQueries (Name, Parameters, SQL).
 using System;
 using System.Collections.Generic;
@@ -9,6 +10,7 @@ using System.Data.Common;
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
+using Campus.Stubs.Jet;
 using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
@@ -73,7 +75,7 @@ namespace System.Data.OleDb
         public override object ExecuteScalar()
         {
             using (SqliteCommand command = Translate())
-                return OleDbDataReader.ToJet(command.ExecuteScalar());
+                return JetSql.ToInt32(command.ExecuteScalar());
         }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
@@ -84,7 +86,6 @@ namespace System.Data.OleDb
 
         private static readonly Regex Exec = new Regex(@"^\s*exec(ute)?\s+\[?([\w.]+)\]?\s*(.*?)[\s;]*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex BinaryColumn = new Regex(@"\b0x[0-9a-f]+\s+as\s+\[?(\w+)\]?", RegexOptions.IgnoreCase);
-        private static readonly Regex Top = new Regex(@"^(\s*select\s+(distinct\s+)?)top\s+(\d+)\s+(.*?)[\s;]*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         /// <summary>Инструкция Jet в виде команды SQLite с привязанными значениями параметров.</summary>
         private SqliteCommand Translate()
@@ -107,12 +108,9 @@ namespace System.Data.OleDb
             if (exec.Success)
                 text = SavedQuery(exec.Groups[2].Value, exec.Groups[3].Value, values, command);
             else
-                text = Bind(text, values, null, command);
+                text = JetSql.Bind(text, values, null, command);
 
-            Match top = Top.Match(text);
-            if (top.Success)
-                text = top.Groups[1].Value + top.Groups[4].Value + " LIMIT " + top.Groups[3].Value;
-            command.CommandText = text;
+            command.CommandText = JetSql.Top(text);
             return command;
         }
 
@@ -146,14 +144,14 @@ namespace System.Data.OleDb
                 if (arg == "?" || arg.StartsWith("@"))
                 {
                     if (position >= values.Count)
-                        throw MissingValue();
+                        throw JetSql.MissingValue();
                     value = values[position++];
                 }
                 else
                     value = Literal(arg);
                 named[names[i].Trim()] = value;
             }
-            return Bind(body, null, named, command);
+            return JetSql.Bind(body, null, named, command);
         }
 
         private static List<string> SplitArguments(string arguments)
@@ -194,91 +192,6 @@ namespace System.Data.OleDb
             if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out integer))
                 return integer;
             return double.Parse(text, CultureInfo.InvariantCulture);
-        }
-
-        private static Exception MissingValue()
-        {
-            return new InvalidOperationException("Отсутствует значение для одного или нескольких требуемых параметров.");
-        }
-
-        /// <summary>
-        /// Заменяет маркеры параметров ("?" и "@имя") на параметры SQLite, а литералы Jet - на литералы SQLite.
-        /// Позиционные значения (values) идут по порядку маркеров, повтор имени берет то же значение;
-        /// именованные (named) - по имени.
-        /// </summary>
-        private static string Bind(string text, List<object> values, Dictionary<string, object> named, SqliteCommand command)
-        {
-            var result = new StringBuilder();
-            var positions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            int i = 0;
-            while (i < text.Length)
-            {
-                char c = text[i];
-                int end = i + 1;
-                if (c == '\'')
-                {
-                    while (end < text.Length && (text[end] != '\'' || (end + 1 < text.Length && text[end + 1] == '\'')))
-                        end += text[end] == '\'' ? 2 : 1;
-                    end = Math.Min(end + 1, text.Length);
-                    string literal = text.Substring(i, end - i);
-                    Guid guid;
-                    if (literal.Length > 4 && literal[1] == '{' && Guid.TryParse(literal.Substring(1, literal.Length - 2), out guid))
-                        literal = "'" + guid.ToString() + "'";
-                    result.Append(literal);
-                }
-                else if (c == '[')
-                {
-                    end = text.IndexOf(']', i) + 1;
-                    if (end == 0) end = text.Length;
-                    result.Append(text, i, end - i);
-                }
-                else if (c == '/' && i + 1 < text.Length && text[i + 1] == '*')
-                {
-                    end = text.IndexOf("*/", i + 2);
-                    end = end < 0 ? text.Length : end + 2;
-                    result.Append(text, i, end - i);
-                }
-                else if (c == '0' && i + 2 < text.Length && (text[i + 1] == 'x' || text[i + 1] == 'X') && (i == 0 || !char.IsLetterOrDigit(text[i - 1])))
-                {
-                    end = i + 2;
-                    while (end < text.Length && Uri.IsHexDigit(text[end]))
-                        end++;
-                    string hex = text.Substring(i + 2, end - i - 2);
-                    result.Append("X'").Append(hex.Length % 2 == 1 ? "0" + hex : hex).Append("'");
-                }
-                else if (c == '?' || (c == '@' && i + 1 < text.Length && (char.IsLetter(text[i + 1]) || text[i + 1] == '_')))
-                {
-                    if (c == '@')
-                        while (end < text.Length && (char.IsLetterOrDigit(text[end]) || text[end] == '_'))
-                            end++;
-                    string name = c == '?' ? null : text.Substring(i, end - i);
-                    string sqliteName;
-                    if (name == null || !positions.TryGetValue(name, out sqliteName))
-                    {
-                        object value;
-                        if (named != null)
-                        {
-                            if (name == null || !named.TryGetValue(name, out value))
-                                throw MissingValue();
-                        }
-                        else
-                        {
-                            if (command.Parameters.Count >= values.Count)
-                                throw MissingValue();
-                            value = values[command.Parameters.Count];
-                        }
-                        sqliteName = "@p" + command.Parameters.Count;
-                        command.Parameters.Add(new SqliteParameter(sqliteName, value ?? DBNull.Value));
-                        if (name != null)
-                            positions[name] = sqliteName;
-                    }
-                    result.Append(sqliteName);
-                }
-                else
-                    result.Append(c);
-                i = end;
-            }
-            return result.ToString();
         }
     }
 }

@@ -1,10 +1,11 @@
 // Stand-in for System.Data.OleDb with the Microsoft Jet 4.0 OLE DB provider (Mono's OleDb throws
 // NotImplementedException). Only the members that 004 calls. A Jet ".mdb"/".sga" file here is an SQLite file,
-// opened through Mono.Data.Sqlite; a Windows path in "Data Source" is mapped onto this file system.
+// opened through Mono.Data.Sqlite; a Windows path in "Data Source" is mapped onto this file system (JetSql.cs).
 using System;
 using System.Data;
 using System.Data.Common;
 using System.IO;
+using Campus.Stubs.Jet;
 using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
@@ -26,21 +27,7 @@ namespace System.Data.OleDb
         }
 
         /// <summary>Файл базы данных (Data Source строки подключения) в файловой системе этой машины.</summary>
-        public override string DataSource
-        {
-            get
-            {
-                var builder = new DbConnectionStringBuilder();
-                builder.ConnectionString = connectionString;
-                object source;
-                if (!builder.TryGetValue("Data Source", out source))
-                    return "";
-                string path = ((string)source).Trim('"').Replace("|DataDirectory|", AppDomain.CurrentDomain.GetData("DataDirectory") as string + "\\").Replace('\\', '/');
-                if (path.Length > 1 && path[1] == ':')
-                    path = path.Substring(2);
-                return path;
-            }
-        }
+        public override string DataSource { get { return JetSql.DataSource(connectionString); } }
 
         public override string Database { get { return Path.GetFileNameWithoutExtension(DataSource); } }
         public override string ServerVersion { get { return "04.00.0000"; } }
@@ -48,16 +35,7 @@ namespace System.Data.OleDb
 
         public override void Open()
         {
-            string file = DataSource;
-            if (!File.Exists(file))
-                throw new FileNotFoundException("Не удается найти файл '" + file + "'.", file);
-            Inner = new SqliteConnection("Data Source=" + file + ";Version=3;BinaryGUID=False;Pooling=False");
-            Inner.Open();
-            using (var pragma = Inner.CreateCommand())
-            {
-                pragma.CommandText = "PRAGMA foreign_keys = ON";
-                pragma.ExecuteNonQuery();
-            }
+            Inner = JetSql.Open(DataSource);
         }
 
         public override void Close()

@@ -10,7 +10,9 @@ using Campus.BaseEngine.Utils.Settings;
 using Campus.Catalog.Converter.Scorm.Data;
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
+using Campus.Learning.Common.TableLoaders;
 using Campus.Learning.UniversalPlayer;
+using Campus.Learning.UniversalPlayer.CustomPlayers.CreativeWork;
 using Campus.Learning.UniversalPlayer.CustomPlayers.TT;
 using Campus.Learning.UniversalPlayer.Data;
 using Campus.Learning.UniversalPlayer.HtmlToImage;
@@ -35,6 +37,7 @@ namespace Campus.Tests
 @"<LearningProductPlayerFactory>
     <add key='1' value='Campus.Learning.UniversalPlayer.TUniversalPlayer Campus.Learning.UniversalPlayer' />
     <add key='2' value='Campus.Learning.UniversalPlayer.CustomPlayers.TT.TTestTrainingPlayer Campus.Learning.UniversalPlayer' />
+    <add key='4' value='Campus.Learning.UniversalPlayer.CustomPlayers.CreativeWork.CreativeWorkPlayer Campus.Learning.UniversalPlayer' />
   </LearningProductPlayerFactory>
   <CDNSection>
     <cdnSetting CDNPath='http://cdn.example/products' />
@@ -57,7 +60,31 @@ namespace Campus.Tests
                     "<add key='RootHtmlToImageCache' value='" + Path.Combine(Profile.Root, "HtmlToImage") + "' />\n" +
                     "</GlobalSettings>");
             File.WriteAllText(Profile.ConfigFile, config);
+
+            // творческая работа: подвид занятия 4, тема учащегося, база шаблонов работ dbProgressDoc (MS SQL; здесь файл SQLite)
+            string doc = Path.Combine(Profile.Root, "doc", "dbProgressDoc.mdb");
+            Directory.CreateDirectory(Path.GetDirectoryName(doc));
+            LicProfile.CreateDb(doc, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema", "dbProgressDoc.sql"));
+            Profile.ExtendConfig("", "<DataBase DataBaseName='dbProgressDoc' ProviderType='SqlClient' ConnectionString='Data Source=" + doc + "' />", "");
+            Execute(Path.Combine(Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, "dbProgressRegister.mdb"),
+                "insert into edu_LessonSubkind values (4, 'Творческая работа', 'Творческая работа', 2);" +
+                "insert into PersonalLesson values (104, 4, 4, 4, 1, '1001', 1);" +
+                "insert into TrainingProduct_Lesson values (4, 104, 10, 0);");
+            Execute(db, "insert into TermTopicStudent values ('1001', 1, 7, 'Линейные уравнения');");
             Host = Profile.StartHost();
+        }
+
+        private static void Execute(string file, string sql)
+        {
+            using (var connection = new SqliteConnection("Data Source=" + file))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = sql;
+                    command.ExecuteNonQuery();
+                }
+            }
         }
 
         public void Dispose()
@@ -325,6 +352,32 @@ namespace Campus.Tests
         /// Начатая сессия занятия с распакованным продуктом (TrainingProduct.Content - папка с dsStorage.xml),
         /// как ее получает плеер на странице прохождения; контекст запроса страницы с сессией ASP.NET.
         /// </summary>
+        [Fact]
+        public void CreativeWorkIsCheckedByTheNormocontrolUpToTheAsposeLicence()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 104);
+                var player = (CreativeWorkPlayer)CreatePlayer(c, session);
+                player.Start();
+                string error = "";
+                try
+                {
+                    player.ProcessDocument(System.Text.Encoding.UTF8.GetBytes("<w:wordDocument />"), "work.doc");
+                }
+                catch (Exception ex)
+                {
+                    error = ex.GetType().Name + ": " + ex.Message;
+                }
+                IStudySession saved = c.Services.GetService<IStudySessionLoader>().GetStudySession(session.StudySessionID);
+                return new[] { error, BitConverter.ToInt32(saved.GetState((int)CustomStateRecord.CreativeWorkTheme), 0).ToString() };
+            });
+            // тема определена и сохранена в сессии, версия БД допустима; проверка документа остановилась на лицензии Aspose
+            Assert.Equal(new[] { "InvalidOperationException: Aspose.Words: лицензия 'Aspose.Words.lic' не установлена.", "7" }, result);
+        }
+
         private static IStudySession StartSession(TController c, int personalLessonID)
         {
             SetRequestContext();

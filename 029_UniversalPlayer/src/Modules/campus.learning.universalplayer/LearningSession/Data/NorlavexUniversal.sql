@@ -67,3 +67,15 @@ create table OrderAnswer (
     UserOrderNumber int not null default -1
 );
 create index IX_OrderAnswer_MenuNodeID on OrderAnswer (MenuNodeID);
+
+-- Тема творческой работы учащегося по дисциплине модуля (CreativeWorkPlayer.GetCurrentTheme):
+-- "exec pr_GetCreativeWorkTheme @StudyContractID, @LessonID, @LessonSubKindID, @TPID, @ModDiscipID" - Theme, TermTopicID.
+create table TermTopicStudent (
+    StudyContractID nvarchar(20) not null,
+    ModDiscipID int not null,
+    TermTopicID int null,
+    Theme nvarchar(255) not null,
+    primary key (StudyContractID, ModDiscipID)
+);
+insert into MSysQueries (Name, Parameters, SQL) values ('pr_GetCreativeWorkTheme', '@StudyContractID, @LessonID, @LessonSubKindID, @TPID, @ModDiscipID',
+'select Theme, TermTopicID from TermTopicStudent where StudyContractID = @StudyContractID and ModDiscipID = @ModDiscipID');

@@ -1,0 +1,227 @@
+// Shared part of the stand-ins over SQLite files: System.Data.OleDb (Jet 4.0, stubs/Jet) and System.Data.SqlClient
+// (MS SQL Server, stubs/SqlServer). A ".mdb" file here is an SQLite file opened through Mono.Data.Sqlite; this file
+// holds what both need: the file of "Data Source", the SQLite connection, parameter binding with the literals that
+// SQLite lacks ('{guid}', 0x..), the TOP n rewrite, and rows with integers as Int32 (Jet's Long, SQL Server's int).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace Campus.Stubs.Jet
+{
+    internal static class JetSql
+    {
+        /// <summary>Файл базы данных (Data Source строки подключения) в файловой системе этой машины.</summary>
+        internal static string DataSource(string connectionString)
+        {
+            var builder = new DbConnectionStringBuilder();
+            builder.ConnectionString = connectionString;
+            object source;
+            if (!builder.TryGetValue("Data Source", out source))
+                return "";
+            string path = ((string)source).Trim('"').Replace("|DataDirectory|", AppDomain.CurrentDomain.GetData("DataDirectory") as string + "\\").Replace('\\', '/');
+            if (path.Length > 1 && path[1] == ':')
+                path = path.Substring(2);
+            return path;
+        }
+
+        /// <summary>Открытое соединение SQLite с существующим файлом (Guid - текстом, внешние ключи включены).</summary>
+        internal static SqliteConnection Open(string file)
+        {
+            if (!File.Exists(file))
+                throw new FileNotFoundException("Не удается найти файл '" + file + "'.", file);
+            var connection = new SqliteConnection("Data Source=" + file + ";Version=3;BinaryGUID=False;Pooling=False");
+            connection.Open();
+            using (var pragma = connection.CreateCommand())
+            {
+                pragma.CommandText = "PRAGMA foreign_keys = ON";
+                pragma.ExecuteNonQuery();
+            }
+            return connection;
+        }
+
+        /// <summary>Целое SQLite (Int64) - как Int32, если помещается.</summary>
+        internal static object ToInt32(object value)
+        {
+            if (value is long && (long)value >= int.MinValue && (long)value <= int.MaxValue)
+                return (int)(long)value;
+            return value;
+        }
+
+        private static readonly Regex TopClause = new Regex(@"^(\s*select\s+(distinct\s+)?)top\s+(\d+)\s+(.*?)[\s;]*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        /// <summary>Инструкция "select [distinct] top n ..." как "select [distinct] ... LIMIT n".</summary>
+        internal static string Top(string text)
+        {
+            Match top = TopClause.Match(text);
+            if (top.Success)
+                text = top.Groups[1].Value + top.Groups[4].Value + " LIMIT " + top.Groups[3].Value;
+            return text;
+        }
+
+        internal static Exception MissingValue()
+        {
+            return new InvalidOperationException("Отсутствует значение для одного или нескольких требуемых параметров.");
+        }
+
+        /// <summary>
+        /// Конец литерала '...', имени [...] или комментария /*...*/, который начинается в позиции i; -1 - там их нет.
+        /// </summary>
+        internal static int Opaque(string text, int i)
+        {
+            char c = text[i];
+            int end;
+            if (c == '\'')
+            {
+                end = i + 1;
+                while (end < text.Length && (text[end] != '\'' || (end + 1 < text.Length && text[end + 1] == '\'')))
+                    end += text[end] == '\'' ? 2 : 1;
+                return Math.Min(end + 1, text.Length);
+            }
+            if (c == '[')
+            {
+                end = text.IndexOf(']', i) + 1;
+                return end == 0 ? text.Length : end;
+            }
+            if (c == '/' && i + 1 < text.Length && text[i + 1] == '*')
+            {
+                end = text.IndexOf("*/", i + 2);
+                return end < 0 ? text.Length : end + 2;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// Заменяет маркеры параметров ("?" и "@имя") на параметры SQLite, а литералы Jet - на литералы SQLite.
+        /// Позиционные значения (values) идут по порядку маркеров, повтор имени берет то же значение;
+        /// именованные (named) - по имени.
+        /// </summary>
+        internal static string Bind(string text, List<object> values, Dictionary<string, object> named, SqliteCommand command)
+        {
+            var result = new StringBuilder();
+            var positions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            int i = 0;
+            while (i < text.Length)
+            {
+                char c = text[i];
+                int end = i + 1;
+                int opaque = Opaque(text, i);
+                if (opaque > 0)
+                {
+                    end = opaque;
+                    string token = text.Substring(i, end - i);
+                    Guid guid;
+                    if (c == '\'' && token.Length > 4 && token[1] == '{' && Guid.TryParse(token.Substring(1, token.Length - 2), out guid))
+                        token = "'" + guid.ToString() + "'";
+                    result.Append(token);
+                }
+                else if (c == '0' && i + 2 < text.Length && (text[i + 1] == 'x' || text[i + 1] == 'X') && (i == 0 || !char.IsLetterOrDigit(text[i - 1])))
+                {
+                    end = i + 2;
+                    while (end < text.Length && Uri.IsHexDigit(text[end]))
+                        end++;
+                    string hex = text.Substring(i + 2, end - i - 2);
+                    result.Append("X'").Append(hex.Length % 2 == 1 ? "0" + hex : hex).Append("'");
+                }
+                else if (c == '?' || (c == '@' && i + 1 < text.Length && (char.IsLetter(text[i + 1]) || text[i + 1] == '_')))
+                {
+                    if (c == '@')
+                        while (end < text.Length && (char.IsLetterOrDigit(text[end]) || text[end] == '_'))
+                            end++;
+                    string name = c == '?' ? null : text.Substring(i, end - i);
+                    string sqliteName;
+                    if (name == null || !positions.TryGetValue(name, out sqliteName))
+                    {
+                        object value;
+                        if (named != null)
+                        {
+                            if (name == null || !named.TryGetValue(name, out value))
+                                throw MissingValue();
+                        }
+                        else
+                        {
+                            if (command.Parameters.Count >= values.Count)
+                                throw MissingValue();
+                            value = values[command.Parameters.Count];
+                        }
+                        sqliteName = "@p" + command.Parameters.Count;
+                        command.Parameters.Add(new SqliteParameter(sqliteName, value ?? DBNull.Value));
+                        if (name != null)
+                            positions[name] = sqliteName;
+                    }
+                    result.Append(sqliteName);
+                }
+                else
+                    result.Append(c);
+                i = end;
+            }
+            return result.ToString();
+        }
+    }
+
+    /// <summary>
+    /// Строки SQLite, у которых целые (Int64) читаются как Int32, если помещаются; остальные типы - по объявленным
+    /// типам столбцов (Mono.Data.Sqlite: int, bit, datetime, guid, image...).
+    /// </summary>
+    internal class JetDataReader : DbDataReader
+    {
+        protected readonly DbDataReader Inner;
+
+        internal JetDataReader(DbDataReader inner)
+        {
+            Inner = inner;
+        }
+
+        public override Type GetFieldType(int ordinal)
+        {
+            Type type = Inner.GetFieldType(ordinal);
+            return type == typeof(long) ? typeof(int) : type;
+        }
+
+        public override object GetValue(int ordinal) { return JetSql.ToInt32(Inner.GetValue(ordinal)); }
+
+        public override int GetValues(object[] values)
+        {
+            int count = Inner.GetValues(values);
+            for (int i = 0; i < count; i++)
+                values[i] = JetSql.ToInt32(values[i]);
+            return count;
+        }
+
+        public override object this[int ordinal] { get { return GetValue(ordinal); } }
+        public override object this[string name] { get { return GetValue(GetOrdinal(name)); } }
+        public override int GetInt32(int ordinal) { return Convert.ToInt32(Inner.GetValue(ordinal)); }
+        public override int Depth { get { return Inner.Depth; } }
+        public override int FieldCount { get { return Inner.FieldCount; } }
+        public override bool HasRows { get { return Inner.HasRows; } }
+        public override bool IsClosed { get { return Inner.IsClosed; } }
+        public override int RecordsAffected { get { return Inner.RecordsAffected; } }
+        public override bool GetBoolean(int ordinal) { return Inner.GetBoolean(ordinal); }
+        public override byte GetByte(int ordinal) { return Inner.GetByte(ordinal); }
+        public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) { return Inner.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length); }
+        public override char GetChar(int ordinal) { return Inner.GetChar(ordinal); }
+        public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) { return Inner.GetChars(ordinal, dataOffset, buffer, bufferOffset, length); }
+        public override string GetDataTypeName(int ordinal) { return Inner.GetDataTypeName(ordinal); }
+        public override DateTime GetDateTime(int ordinal) { return Inner.GetDateTime(ordinal); }
+        public override decimal GetDecimal(int ordinal) { return Inner.GetDecimal(ordinal); }
+        public override double GetDouble(int ordinal) { return Inner.GetDouble(ordinal); }
+        public override IEnumerator GetEnumerator() { return new DbEnumerator(this); }
+        public override float GetFloat(int ordinal) { return Inner.GetFloat(ordinal); }
+        public override Guid GetGuid(int ordinal) { return Inner.GetGuid(ordinal); }
+        public override short GetInt16(int ordinal) { return Inner.GetInt16(ordinal); }
+        public override long GetInt64(int ordinal) { return Inner.GetInt64(ordinal); }
+        public override string GetName(int ordinal) { return Inner.GetName(ordinal); }
+        public override int GetOrdinal(string name) { return Inner.GetOrdinal(name); }
+        public override string GetString(int ordinal) { return Inner.GetString(ordinal); }
+        public override bool IsDBNull(int ordinal) { return Inner.IsDBNull(ordinal); }
+        public override bool NextResult() { return Inner.NextResult(); }
+        public override bool Read() { return Inner.Read(); }
+        public override DataTable GetSchemaTable() { return Inner.GetSchemaTable(); }
+        public override void Close() { Inner.Close(); }
+    }
+}
