@@ -53,7 +53,7 @@ namespace Campus.CheckRequirements
                                                   .Replace("{Name#}", dr.Name)
                                                   .Replace("{Parameter#}", dr.Value.ToString())
                                                   .Replace("{Field#}", dr.Valid?"+":"-");
-                    strBuilder.Append(gragmentResult);
+                    strBuilder.AppendLine(gragmentResult);
                 }
                 str = Regex.Replace(str, beginMarker + @"[\s|\S]*" + endMarker, strBuilder.ToString());
 

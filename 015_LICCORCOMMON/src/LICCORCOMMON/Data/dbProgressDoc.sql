@@ -94,7 +94,7 @@ create table WorkTemplate (
     unique (TPKindID, Version)
 );
 
--- Структурные части шаблона (дерево по ParentDocPartID; Number - порядковый номер части своего вида)
+-- Структурные части шаблона (дерево по ParentDocPartID; Number - порядковый номер части среди частей родителя)
 create table DocPart (
     DocPartID int not null primary key,
     WorkTemplateID int not null references WorkTemplate (WorkTemplateID),
