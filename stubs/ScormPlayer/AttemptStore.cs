@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Data.Common;
 using System.IO;
 using System.Web;
 using System.Xml;
@@ -25,7 +26,8 @@ namespace ScormPlayer
     }
 
     /// <summary>
-    /// The attempt store (App_Data/dbScormPlayer.mdb unless appSettings AttemptStore names another file)
+    /// The attempt store: the Data Source of appSettings learningComponentsConnnectionString (the key that 032's admin
+    /// page writes, AdminPresenter.SaveSimpleData), App_Data/dbScormPlayer.mdb without it
     /// </summary>
     public static class AttemptStore
     {
@@ -35,7 +37,7 @@ namespace ScormPlayer
         {
             get
             {
-                string name = ConfigurationManager.AppSettings["AttemptStore"] ?? "App_Data/dbScormPlayer.mdb";
+                string name = (string)new DbConnectionStringBuilder { ConnectionString = ConfigurationManager.AppSettings["learningComponentsConnnectionString"] ?? "Data Source=App_Data/dbScormPlayer.mdb" }["Data Source"];
                 return Path.Combine(HttpRuntime.AppDomainAppPath, name.Replace('\\', '/'));
             }
         }

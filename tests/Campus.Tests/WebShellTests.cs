@@ -160,6 +160,12 @@ namespace Campus.Tests
 
             var admin = new Browser(site).Get("admin/Default.aspx").Post(new Dictionary<string, string> { { "txtLogin", "admin" }, { "txtPassword", "secret" }, { "btLogin", "Войти" } });
             Assert.Contains("value=\"ftp://localhost/products\"", admin.Page); // настройки сайта
+            // «Сохранить» с показанными значениями: строка dbScormPlayer - и в web.config проигрывателя (../ScormPlayer)
+            string player = Path.Combine(site.Profile.Root, "ScormPlayer", "web.config");
+            string shown = Regex.Match(admin.Page, "value=\"([^\"]*)\"[^>]*name=\"txtdbScormPlayer\"").Groups[1].Value;
+            admin.Post(new Dictionary<string, string> { { "btSave", "Сохранить" } });
+            Assert.Contains("key=\"learningComponentsConnnectionString\" value=\"" + shown + "\"", File.ReadAllText(player));
+            site.WaitForRestart();
             var intruder = new Browser(site).Get("admin/Default.aspx").Post(new Dictionary<string, string> { { "txtLogin", "admin" }, { "txtPassword", "wrong" }, { "btLogin", "Войти" } });
             Assert.DoesNotContain("ftp://localhost/products", intruder.Page);
         }
