@@ -134,6 +134,7 @@ namespace Campus.Tests
             Assert.Contains("Руководство студента", browser.Text);
             var download = browser.Get("Help.aspx?id=" + Uri.EscapeDataString("Руководство студента"));
             Assert.StartsWith("PK", download.Page); // документ .docx - zip-архив
+            Assert.DoesNotContain("</html>", download.Page); // без разметки страницы после него
         }
 
         [Fact]

@@ -35,7 +35,7 @@ using Campus.Learning.Common.Data;
                         Response.AppendHeader("Content-Disposition", "attachment; filename*=UTF-8''" + HttpUtility.UrlEncode(Path.GetFileName(doc.FileName)));
                     }
                     Response.BinaryWrite(doc.Content);
-                    Response.Flush();
+                    Response.End();
                 }
 
                 Master.Caption = Resources.rsStrings.Help_Caption;
