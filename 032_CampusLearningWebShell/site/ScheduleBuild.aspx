@@ -11,7 +11,7 @@
         <dxe:ASPxCalendar ID="CalendarWT" runat="server" EnableMultiSelect="true" />
         <asp:Button ID="ButtonDatesChange" runat="server" Text="Применить" OnClick="ButtonDatesChange_Click" />
     </fieldset>
-    <asp:GridView ID="gvWorkTime" runat="server" DataSourceID="WorkTimeDS" AutoGenerateColumns="false" CssClass="DataTable">
+    <asp:GridView ID="gvWorkTime" runat="server" DataSourceID="WorkTimeDS" EnableViewState="false" AutoGenerateColumns="false" CssClass="DataTable">
         <Columns>
             <asp:BoundField DataField="Begin" HeaderText="Начало" DataFormatString="{0:dd.MM.yyyy HH:mm}" />
             <asp:BoundField DataField="End" HeaderText="Окончание" DataFormatString="{0:dd.MM.yyyy HH:mm}" />

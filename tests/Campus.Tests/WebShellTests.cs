@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Mono.Data.Sqlite;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -116,6 +117,10 @@ namespace Campus.Tests
         {
             var browser = LoggedIn().Get("ScheduleBuild.aspx");
             Assert.Matches("Начало Окончание \\d\\d\\.\\d\\d\\.\\d{4} 09:00", browser.Text); // рабочие дни по умолчанию
+            // «Применить» с 6 днями календаря (не сегодня): таблица - эти 6 дней
+            string days = string.Join(",", Regex.Match(browser.Page, "id=\"[^\"]*CalendarWT_S\" value=\"([^\"]*)\"").Groups[1].Value.Split(',').Where(d => d != DateTime.Today.ToString("yyyy-MM-dd")).Take(6));
+            browser.Post(new Dictionary<string, string> { { "CalendarWT", days }, { "ButtonDatesChange", "Применить" } });
+            Assert.Equal(6, Regex.Matches(browser.Text, "\\d\\d\\.\\d\\d\\.\\d{4} 09:00 \\d\\d\\.\\d\\d\\.\\d{4} 18:00").Count);
             browser.Post(new Dictionary<string, string> { { "ButtonBuild", "Построить" } });
             Assert.True(ScheduleShowsLessons(browser), browser.Text);
         }
