@@ -1,7 +1,7 @@
 <%@ Page Language="C#" MasterPageFile="~/BaseDesingPage.master" Inherits="Schedule" %>
 <%@ Register Assembly="DevExpress" Namespace="DevExpress.Web.ASPxScheduler" TagPrefix="dxwschs" %>
 <asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
-    <dxwschs:ASPxScheduler ID="SchedulerOne" runat="server" ClientInstanceName="SchedulerOne" ActiveViewType="WorkWeek"
+    <dxwschs:ASPxScheduler ID="SchedulerOne" runat="server" ClientInstanceName="SchedulerOne" ActiveViewType="Week"
         AppointmentDataSourceID="OneDS" OnPreparePopupMenu="Scheduler_PreparePopupMenu"
         OnBeforeExecuteCallbackCommand="Scheduler_BeforeExecuteCallbackCommand" OnQueryWorkTime="Scheduler_QueryWorkTime"
         OnAllowAppointmentConflicts="SchedulerOne_AllowAppointmentConflicts" OnPreRender="SchedulerOne_PreRender"

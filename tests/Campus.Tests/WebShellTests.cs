@@ -105,8 +105,8 @@ namespace Campus.Tests
             {
                 { "DateEditFrom", DateTime.Today.ToString("dd.MM.yyyy") },
                 { "DateEditTo", DateTime.Today.AddDays(14).ToString("dd.MM.yyyy") },
-                // понедельник..пятница, с 9:00 по 12:00 (шаг - час от 8:00)
-                { "ws_UcWeekSchedule_state", "[{dayNumber: 0, start: 1, length: 3},{dayNumber: 1, start: 1, length: 3},{dayNumber: 2, start: 1, length: 3},{dayNumber: 3, start: 1, length: 3},{dayNumber: 4, start: 1, length: 3}]" },
+                // только суббота, с 9:00 по 12:00 (шаг - час от 8:00): неделя графика - с выходными
+                { "ws_UcWeekSchedule_state", "[{dayNumber: 5, start: 1, length: 3}]" },
                 { "ButtonApply", "Построить" }
             });
             Assert.True(ScheduleShowsLessons(browser), browser.Text);
