@@ -35,6 +35,7 @@ namespace Campus.Tests
             CreateDb(Path.Combine(Root, "catalog", "catalog.sga"), Path.Combine(schema, "catalog.sql"));
 
             string ftpAccess = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ftp://files.example;ftpuser;ftppassword"));
+            // пакеты продуктов (%TEMP%\TempDirectoryName, кэш сайта) - в папке профиля, удаляемой с ним
             File.WriteAllText(ConfigFile,
 @"<configuration>
   <configSections>
@@ -44,7 +45,7 @@ namespace Campus.Tests
     <section name='SessionResultRenderer' type='System.Configuration.DictionarySectionHandler' />
   </configSections>
   <GlobalSettings>
-    <add key='TempDirectoryName' value='ProductTempCatalog' />
+    <add key='TempDirectoryName' value='" + Path.Combine(Root, "ProductTempCatalog") + @"' />
     <add key='FTPAccess' value='" + ftpAccess + @"' />
   </GlobalSettings>
   <DataBaseSection>

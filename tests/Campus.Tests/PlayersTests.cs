@@ -188,7 +188,7 @@ namespace Campus.Tests
                 ISessionResultRenderer renderer = CreateRenderer(c, CreatePlayer(c, session));
                 var loader = (TTrainingProductLoader)c.Services.GetService<IDataLoadersManager>()[c.dsProgressRegister.TrainingProduct];
                 var product = (ITrainingProduct)loader.GetItem(10);
-                string path = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "10");
+                string path = Path.Combine(ProductTemp(c), "10");
                 object content = c.Services.GetService<IAbstractFactory>().GetProductLoader(product.TPKindID)
                     .GetProduct(product, null, new Dictionary<string, object> { { "Prefix", "internal" }, { "ProductResultPath", path } });
                 return new[] { renderer.GetType().Name, renderer.GetMarkText(session).Substring(0, 30), string.Join(",", renderer.GetEtalonDelictLessonSubKinds()), (content as string) == path ? "path" : "other" };
@@ -237,7 +237,7 @@ namespace Campus.Tests
                 ((IStudyContractLoader)c.Services.GetService<IDataLoadersManager>()[c.dsProgressRegister.StudyContract]).FindStudyContracts(LicProfile.ContractNumber, "", "");
                 IStudySession session = LearningCommonTests.StartSession(c, 203);
                 // распакованный продукт "рабочий учебник", как его описывает конвертер бинарных продуктов (012 TCreateXmlDescription)
-                string content = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "wb" + Guid.NewGuid().ToString("N"));
+                string content = Path.Combine(ProductTemp(c), "wb" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(content);
                 var storage = new NorlavexScormData();
                 storage.Merge(new NorlavexAdditionalFiles());
@@ -315,7 +315,7 @@ namespace Campus.Tests
                 LearningCommonTests.ClearResults(c);
                 IStudySession session = LearningCommonTests.StartSession(c, 206);
                 // распакованный продукт практики: профиль, темы (узлы профиля) и задания тем
-                string content = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "pr" + Guid.NewGuid().ToString("N"));
+                string content = Path.Combine(ProductTemp(c), "pr" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(content);
                 string profile = Guid.NewGuid().ToString(), theme = Guid.NewGuid().ToString();
                 File.WriteAllText(Path.Combine(content, "dsStorage.xml"), "<NorlavexScormData><Node><NodeID>" + profile + "</NodeID><Caption>Профиль</Caption></Node>" +
@@ -368,12 +368,12 @@ namespace Campus.Tests
             {
                 TController c = h.Controller;
                 // материал модуля, распакованный предыдущими командами конвейера (здесь EmptyLoader отдает эту папку)
-                string unpacked = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "m" + Guid.NewGuid().ToString("N"));
+                string unpacked = Path.Combine(ProductTemp(c), "m" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(Path.Combine(unpacked, "images"));
                 File.WriteAllText(Path.Combine(unpacked, "lesson.doc"), "учебник");
                 File.WriteAllText(Path.Combine(unpacked, "dsStorage.xml"), "<NorlavexScormData />");
                 File.WriteAllText(Path.Combine(unpacked, "images", "p1.png"), "png");
-                string summary = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "Summary", "30");
+                string summary = Path.Combine(ProductTemp(c), "Summary", "30");
                 if (Directory.Exists(summary))
                     Directory.Delete(summary, true);
 
@@ -503,6 +503,12 @@ namespace Campus.Tests
             for (int i = 0; i < samples.Length; i++)
                 samples[i] = (short)(tones.Take(i < 4000 ? 1 : tones.Length).Sum(f => 6000 * Math.Sin(2 * Math.PI * f * i / 8000)));
             return samples;
+        }
+
+        /// <summary>Папка пакетов продуктов, как ее находит программа: %TEMP%\TempDirectoryName (у тестов - в профиле).</summary>
+        private static string ProductTemp(TController c)
+        {
+            return Path.Combine(Path.GetTempPath(), c.Services.GetService<IConfigSettings>().GetStringItem("GlobalSettings", "TempDirectoryName"));
         }
 
         /// <summary>

@@ -63,10 +63,6 @@ namespace Campus.Tests
     <InitializeServiceURL>http://localhost:6651/InitializeService.asmx</InitializeServiceURL>
   </ScormSection>
 ");
-            // пакет продукта 10 из кэша (%TEMP%\ProductTempCatalog) от прежних запусков сайта не берется
-            string cached = Path.Combine(Path.GetTempPath(), "ProductTempCatalog", "10");
-            if (Directory.Exists(cached))
-                Directory.Delete(cached, true);
             Host = Profile.StartHost();
         }
 

@@ -34,7 +34,8 @@ namespace Campus.Tests
             File.Copy(Path.Combine(Profile.Root, "catalog", "catalog.sga"), Path.Combine(catalog, "catalog.sga"), true);
             // продукт примера (10 вопросов, верные ответы - a1) в каталоге сайта, как README велит его положить
             var pack = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(root, "examples", "ScormProduct", "pack.sh") + "\" 10 TP10 \"" +
-                Path.Combine(root, "examples", "ScormProduct", "product") + "\" \"" + catalog + "\"") { UseShellExecute = false });
+                Path.Combine(root, "examples", "ScormProduct", "product") + "\" \"" + catalog + "\"") { UseShellExecute = false,
+                EnvironmentVariables = { ["TMPDIR"] = Directory.CreateDirectory(Path.Combine(Profile.Root, "tmp")).FullName } }); // архиватор пишет в %TEMP%\ProductTempCatalog
             pack.WaitForExit();
             using (var connection = new SqliteConnection("Data Source=" + Path.Combine(catalog, "catalog.sga")))
             {
