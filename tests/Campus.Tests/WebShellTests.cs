@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Mono.Data.Sqlite;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -104,8 +105,8 @@ namespace Campus.Tests
             {
                 { "DateEditFrom", DateTime.Today.ToString("dd.MM.yyyy") },
                 { "DateEditTo", DateTime.Today.AddDays(14).ToString("dd.MM.yyyy") },
-                // понедельник..пятница, с 9:00 по 12:00 (шаг - час от 8:00)
-                { "ws_UcWeekSchedule_state", "[{dayNumber: 0, start: 1, length: 3},{dayNumber: 1, start: 1, length: 3},{dayNumber: 2, start: 1, length: 3},{dayNumber: 3, start: 1, length: 3},{dayNumber: 4, start: 1, length: 3}]" },
+                // только суббота, с 9:00 по 12:00 (шаг - час от 8:00): неделя графика - с выходными
+                { "ws_UcWeekSchedule_state", "[{dayNumber: 5, start: 1, length: 3}]" },
                 { "ButtonApply", "Построить" }
             });
             Assert.True(ScheduleShowsLessons(browser), browser.Text);
@@ -116,6 +117,10 @@ namespace Campus.Tests
         {
             var browser = LoggedIn().Get("ScheduleBuild.aspx");
             Assert.Matches("Начало Окончание \\d\\d\\.\\d\\d\\.\\d{4} 09:00", browser.Text); // рабочие дни по умолчанию
+            // «Применить» с 6 днями календаря (не сегодня): таблица - эти 6 дней
+            string days = string.Join(",", Regex.Match(browser.Page, "id=\"[^\"]*CalendarWT_S\" value=\"([^\"]*)\"").Groups[1].Value.Split(',').Where(d => d != DateTime.Today.ToString("yyyy-MM-dd")).Take(6));
+            browser.Post(new Dictionary<string, string> { { "CalendarWT", days }, { "ButtonDatesChange", "Применить" } });
+            Assert.Equal(6, Regex.Matches(browser.Text, "\\d\\d\\.\\d\\d\\.\\d{4} 09:00 \\d\\d\\.\\d\\d\\.\\d{4} 18:00").Count);
             browser.Post(new Dictionary<string, string> { { "ButtonBuild", "Построить" } });
             Assert.True(ScheduleShowsLessons(browser), browser.Text);
         }
@@ -134,6 +139,7 @@ namespace Campus.Tests
             Assert.Contains("Руководство студента", browser.Text);
             var download = browser.Get("Help.aspx?id=" + Uri.EscapeDataString("Руководство студента"));
             Assert.StartsWith("PK", download.Page); // документ .docx - zip-архив
+            Assert.DoesNotContain("</html>", download.Page); // без разметки страницы после него
         }
 
         [Fact]
@@ -160,6 +166,12 @@ namespace Campus.Tests
 
             var admin = new Browser(site).Get("admin/Default.aspx").Post(new Dictionary<string, string> { { "txtLogin", "admin" }, { "txtPassword", "secret" }, { "btLogin", "Войти" } });
             Assert.Contains("value=\"ftp://localhost/products\"", admin.Page); // настройки сайта
+            // «Сохранить» с показанными значениями: строка dbScormPlayer - и в web.config проигрывателя (../ScormPlayer)
+            string player = Path.Combine(site.Profile.Root, "ScormPlayer", "web.config");
+            string shown = Regex.Match(admin.Page, "value=\"([^\"]*)\"[^>]*name=\"txtdbScormPlayer\"").Groups[1].Value;
+            admin.Post(new Dictionary<string, string> { { "btSave", "Сохранить" } });
+            Assert.Contains("key=\"learningComponentsConnnectionString\" value=\"" + shown + "\"", File.ReadAllText(player));
+            site.WaitForRestart();
             var intruder = new Browser(site).Get("admin/Default.aspx").Post(new Dictionary<string, string> { { "txtLogin", "admin" }, { "txtPassword", "wrong" }, { "btLogin", "Войти" } });
             Assert.DoesNotContain("ftp://localhost/products", intruder.Page);
         }
