@@ -26,6 +26,12 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
         }
 
 
+        // таблицу узла разбирает LoadNode целиком
+        public override int ParseNodeDataTable(NorlavexScormData.NodeRow Node, int index, IHTMLElement[] elements, string inFileName, ITrainingProduct TrainingProduct, string outputPath)
+        {
+            return LoadNode(Node, index, elements, inFileName, TrainingProduct, outputPath);
+        }
+
         public override int LoadNode(NorlavexScormData.NodeRow Node, int index, IHTMLElement[] elements, string inFileName, ITrainingProduct TrainingProduct, string outputPath)
         {
             ParamMissedException.CheckParam(Node, "LoadNode", "Node");

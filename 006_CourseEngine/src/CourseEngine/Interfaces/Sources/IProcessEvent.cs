@@ -19,6 +19,14 @@ namespace Campus.BaseEngine.Interfaces
         /// Предупреждение
         /// </summary>
         Warning = 2,
+        /// <summary>
+        /// Ход процесса (шаги конвертеров каталога 012, 013)
+        /// </summary>
+        Status = 3,
+        Info = 4,
+        Other = 5,
+        MesgEvent = 6,
+        etMessage = 7,
     }
 
     /// <summary>

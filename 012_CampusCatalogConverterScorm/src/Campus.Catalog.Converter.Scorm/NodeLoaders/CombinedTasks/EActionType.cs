@@ -4,22 +4,33 @@ using Campus.BaseEngine.Utils;
 
 namespace Campus.Catalog.Converter.Scorm.NodeLoaders.CombinedTasks
 {
-  public enum EActionType
+  public enum CombinedActionType
   {
-    Check,
+    Javascript,
     Message,
     AnswersContainer
   }
-  public enum ETaskType
+  public enum SpecificTypeLetters
   {
-    text,
-    radio,
-    check,
-    group,
-    order,
-    finderrors,
-    sound,
-    combinelist  
+    TextTask,
+    RadioTask,
+    CheckTask,
+    ClassifyTask,
+    OrderTask,
+    FindWordsTask,
+    SoundTask,
+    CombineListTask  
+  }
+
+  /// <summary>
+  /// Элемент составного задания: его HTML, свойства (action, message, answerscontainer, колонки задания и ответа)
+  /// и текст, которым он заменяется в задании после разбора
+  /// </summary>
+  public class TTaskItemDesc
+  {
+    public string htmlText;
+    public Dictionary<string, string> values = new Dictionary<string, string>();
+    public string Replacement;
   }
 
   internal interface ICombinedTask

@@ -1,0 +1,14 @@
+using System;
+using System.Xml;
+using Campus.Catalog.Converter.Scorm.Data;
+
+namespace Campus.Catalog.Converter.Scorm.OldFormatQuestions
+{
+    public static class TMatchParser
+    {
+        public static int Parse(NorlavexScormData.NodeRow node, XmlNodeList paras, int index, NorlavexScormData ds, XmlNamespaceManager nm, string sourceDir)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
