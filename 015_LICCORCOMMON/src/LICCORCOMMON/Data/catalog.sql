@@ -31,3 +31,36 @@ create table MSysQueries (
     Parameters text,
     SQL text not null
 );
+
+-- Конвертер каталога (012, 013): дисциплина продукта и темы дисциплины (TDiscipThemeCoordinator, IDiscipThemeCoordinator)
+create table Discip (
+    DiscipID int not null primary key,
+    Code nvarchar(50) not null,
+    Name nvarchar(255) not null
+);
+
+create table DiscipTheme (
+    DiscipThemeID int not null primary key,
+    DiscipID int not null references Discip (DiscipID),
+    Name nvarchar(255) not null
+);
+
+-- Продукты каталога, которые готовит конвертер (колонки TrainingProduct профиля и дисциплина продукта)
+create table TrainingProduct (
+    TPID int not null primary key,
+    TPCode nvarchar(50) not null,
+    TPKindID int not null,
+    TPName nvarchar(255) null,
+    TPNameNII nvarchar(255) null,
+    TPProducerCode nvarchar(50) null,
+    LoadDate datetime null,
+    DiscipID int null references Discip (DiscipID)
+);
+
+-- Вопросы вебинара (узел вебинара 012 TWebinarLoader через WebinarQuestionRepository, NorlavexWebinar)
+create table webinarQuestion (
+    Number smallint not null,
+    Url nvarchar(255) not null,
+    TPID int not null,
+    primary key (TPID, Number)
+);
