@@ -220,7 +220,7 @@ namespace Campus.Catalog.Converter.Scorm
             foreach (XmlNode tr in ResultTables[0].SelectNodes("w:tr", namespaceManager))
             {
                 string name = tr.SelectSingleNode("w:tc[position()=1]", namespaceManager).InnerText.Trim().ToLower();
-                string value = tr.SelectSingleNode("w:tc[position()=2]", namespaceManager).InnerText.Trim().ToLower();
+                string value = tr.SelectSingleNode("w:tc[position()=2]", namespaceManager).InnerText.Trim();
                 foreach (DataColumn col in dsScormData.Product.Columns)
                     if (col.Caption.ToLower() == name)
                     {
@@ -234,7 +234,7 @@ namespace Campus.Catalog.Converter.Scorm
 
             //Проверим структуру узлов          
             //Товарим проверку
-            int HierarchyLevel = 1;
+            Stack<int> HierarchyLevels = new Stack<int>();
             //Проходим до последнего элемента
             NorlavexScormData.NodeRow CurrRow = null;
             NorlavexScormData.NodeRow PrevRow = null;
@@ -303,25 +303,19 @@ namespace Campus.Catalog.Converter.Scorm
 
 
 
-                    if (iPos > HierarchyLevel)
+                    //Родитель - ближайший предыдущий узел уровнем выше (уровни могут меняться сразу на несколько)
+                    while (HierarchyLevels.Count > 0 && HierarchyLevels.Peek() >= iPos)
                     {
-                        PrevRow = CurrRow;
-
-                        ParentRows.Push(PrevRow);
-                        HierarchyLevel = iPos;
+                        ParentRows.Pop();
+                        HierarchyLevels.Pop();
                     }
-                    else
-                    {
-                        if (iPos < HierarchyLevel)
-                        {
-                            PrevRow = ParentRows.Pop();
-                            HierarchyLevel = iPos;
-                        }
-                    }
+                    PrevRow = ParentRows.Count > 0 ? ParentRows.Peek() : null;
 
 
                     //добавим в любом случае.
                     CurrRow = dsScormData.Node.AddNodeRow(Guid.NewGuid().ToString(), dsScormData.NodeType.FindOrAddNew(NodeTypeCaption), PrevRow, fWeight, spCaption, fUsageCount, fDiscipThemeID);
+                    ParentRows.Push(CurrRow);
+                    HierarchyLevels.Push(iPos);
 
 
                     //Нужно определить какими данными дополняется данные
