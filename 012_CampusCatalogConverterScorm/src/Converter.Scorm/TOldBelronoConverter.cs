@@ -323,8 +323,8 @@ namespace Campus.Catalog.Converter.Scorm
 
             IDiscipThemeCoordinator discipCoordinator = Controller.Services.GetService<IDiscipThemeCoordinator>();
 
-			ReadSchema( scormData, @"Data\NorlavexManyFromMany.xsd" );
-			ReadSchema( scormData, @"Data\NorlavexMatchList.xsd" );
+			ReadSchema( scormData, Path.Combine( "Data", "NorlavexManyFromMany.xsd" ) );
+			ReadSchema( scormData, Path.Combine( "Data", "NorlavexMatchList.xsd" ) );
 
 			// Формируем данные для вопросов
             String query = "/w:wordDocument/w:body/w:p";
@@ -351,6 +351,7 @@ namespace Campus.Catalog.Converter.Scorm
 
             // Разбираем первые строки документа ...
             i = ParseHeader( Pnodes, ProductRow, sbDescription, sbAuthors, nmManager );
+            ProductRow.Description = sbDescription.ToString();
             // ... и разбираем по тематике...
             i = ParseThemes( nmManager, TrainingProduct, scormData, discipCoordinator, Pnodes, i );
 
@@ -395,7 +396,7 @@ namespace Campus.Catalog.Converter.Scorm
                     if( paragraphStyleNode == null )
                     {
                         string errorString = "";
-                        if( NodeIndex > 1 )
+                        if( NodeIndex > 0 )
                         {
                             errorString = Pnodes[NodeIndex-1].InnerText;
                         }

@@ -32,8 +32,8 @@ namespace Campus.Catalog.Converter.Scorm
       
       //подгрузка схемы
       Common.IDiscipThemeCoordinator DisciplineTopicCoordinator = Controller.Services.GetService<Common.IDiscipThemeCoordinator>();
-      ReadSchema(dsStorage, @"Data\NorlavexManyFromMany.xsd");
-      ReadSchema(dsStorage, @"Data\NorlavexMatchList.xsd");
+      ReadSchema(dsStorage, System.IO.Path.Combine("Data", "NorlavexManyFromMany.xsd"));
+      ReadSchema(dsStorage, System.IO.Path.Combine("Data", "NorlavexMatchList.xsd"));
       //парсим Xml
       string XPath = @"/w:wordDocument/w:body/w:p";
       XPath += @" | /w:wordDocument/w:body/wx:sect/w:p";
@@ -58,6 +58,7 @@ namespace Campus.Catalog.Converter.Scorm
       StringBuilder ThemeStringBuilder = new StringBuilder();
       int HeaderSize = 0;
       HeaderSize = ParseHeader(selectNodes, TestTrainingRow, ProductDescription, ThemeStringBuilder, nmManager);
+      TestTrainingRow.Description = ProductDescription.ToString();
       dsStorage.Product.AddProductRow(TestTrainingRow);
       RootGroupNode = dsStorage.Node.AddNodeRow(Guid.NewGuid().ToString(), GetTypeNode(dsStorage, "группа"), null, -1, @"Задания", 0, 0);
       ParseQuestions(nmManager, dsStorage, selectNodes, HeaderSize, SourceFileName);

@@ -34,7 +34,7 @@ namespace Campus.Catalog.Converter.Scorm
             // получить сервис IDiscipThemeCoordinator - связь конкретной дисциплины и темы с ID объекта библиотеки
             Controller.Services.GetService<IDiscipThemeCoordinator>();
             // начитать схему
-            ReadSchema(dsStorage, @"Data\NorlavexMatchList.xsd");
+            ReadSchema(dsStorage, System.IO.Path.Combine("Data", "NorlavexMatchList.xsd"));
 
             string SQuery = "/w:wordDocument/w:body/w:p[not(descendant::w:hdr)]";
             SQuery += " | /w:wordDocument/w:body/wx:sect/w:p[not(descendant::w:hdr)]";
@@ -59,6 +59,7 @@ namespace Campus.Catalog.Converter.Scorm
             // парсим заголовок
             int i = 0;
             i = ParseHeader(nl, drProduct, sProductDescription, sProductExplainDescription, nmManager);
+            drProduct.Description = sProductDescription.ToString();
             // добавляем инфу о продукте
             dsStorage.Product.AddProductRow(drProduct);
             // для совместимости
