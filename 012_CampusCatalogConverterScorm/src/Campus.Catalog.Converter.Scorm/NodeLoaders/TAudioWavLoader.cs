@@ -18,7 +18,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
         public override void InitializeDataSetStructure(DataSet dataSet)
         {
             DataSet ds = new DataSet();
-            ds.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, @"Data\NorlavexAdditionalFiles.xsd"));            
+            ds.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexAdditionalFiles.xsd"));            
             dataSet.Merge(ds);
         }
 

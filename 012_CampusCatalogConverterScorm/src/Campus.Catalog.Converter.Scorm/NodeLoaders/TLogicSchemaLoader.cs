@@ -22,7 +22,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
         public override void InitializeDataSetStructure(DataSet dataSet)
         {
             DataSet ds = new DataSet();
-            ds.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, @"Data\NorlavexLogicSchema.xsd"));
+            ds.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexLogicSchema.xsd"));
             dataSet.Merge(ds);
         }
 

@@ -23,7 +23,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
         public override void InitializeDataSetStructure(DataSet dataSet)
         {
             DataSet ds = new DataSet();
-            ds.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, @"Data\NorlavexManyFromMany.xsd"));
+            ds.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexManyFromMany.xsd"));
             dataSet.Merge(ds);
         }
 

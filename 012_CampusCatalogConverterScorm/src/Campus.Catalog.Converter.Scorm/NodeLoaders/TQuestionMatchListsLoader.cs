@@ -21,7 +21,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
         public override void InitializeDataSetStructure(DataSet dataSet)
         {
             DataSet ds = new DataSet();
-            ds.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, @"Data\NorlavexMatchList.xsd"));
+            ds.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexMatchList.xsd"));
             dataSet.Merge(ds);
         }
 

@@ -33,10 +33,11 @@ namespace Campus.Catalog.Converter.Scorm
           throw new TracedException(rsErrors.FileNotFound, DSScormPath);
 
         NorlavexScormData dsStorage = new NorlavexScormData();
-        AddSchema(dsStorage, @"Data\NorlavexAdditionalFiles.xsd");
-        AddSchema(dsStorage, @"Data\NorlavexManyFromMany.xsd");
-        AddSchema(dsStorage, @"Data\NorlavexMatchList.xsd");
-        AddSchema(dsStorage, @"Data\NorlavexText.xsd");
+        AddSchema(dsStorage, Path.Combine("Data", "NorlavexAdditionalFiles.xsd"));
+        AddSchema(dsStorage, Path.Combine("Data", "NorlavexManyFromMany.xsd"));
+        AddSchema(dsStorage, Path.Combine("Data", "NorlavexMatchList.xsd"));
+        AddSchema(dsStorage, Path.Combine("Data", "NorlavexText.xsd"));
+        dsStorage.Tables["Question"].PrimaryKey = new DataColumn[] { dsStorage.Tables["Question"].Columns["NodeID"] }; // вопрос узла ищется по NodeID (Rows.Find)
         
         dsStorage.ReadXml(DSScormPath, XmlReadMode.InferSchema);
 

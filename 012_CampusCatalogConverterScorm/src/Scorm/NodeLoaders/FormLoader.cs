@@ -96,7 +96,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                         SB.Length = 0;
                         for (rcounter = ifrom; rcounter <= ito; rcounter++)
                             SB.Append(((FormParagraph)paragraphs[rcounter]).Text);
-                        AddBlock(Node, ++qnumber, ref ansnumber, M.Value, true);
+                        AddBlock(Node, ++qnumber, ref ansnumber, SB.ToString(), true);
                         lastend = ito;
                     }
                     SB.Length = 0;
@@ -104,7 +104,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                         SB.Append(((FormParagraph)paragraphs[rcounter]).Text);
                     AddBlock(Node, ++qnumber, ref ansnumber, SB.ToString(), false);
                     {
-                        int CorAnsCnt = ansnumber;
+                        int CorAnsCnt = ansnumber - 1;
                         {
                             // в оставшихся строчках ищем неправильные ответы
                             {
@@ -126,7 +126,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                                                     WrAnsCnt++;
                                                 }
                                             }
-                                            if ((CorAnsCnt * 2) < WrAnsCnt)
+                                            if ((CorAnsCnt * 2) > WrAnsCnt)
                                                 throw new TracedException(string.Format("Недостаточное количество неправильных ответов: правильных - {0}, неправильных - {1}", CorAnsCnt, WrAnsCnt));
                                         }
                                     }
@@ -154,7 +154,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
         {
             DataSet DS = new DataSet();
 
-            DS.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, @"Data\NorlavexForm.xsd"));
+            DS.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexForm.xsd"));
 
             dataSet.Merge(DS);
         }

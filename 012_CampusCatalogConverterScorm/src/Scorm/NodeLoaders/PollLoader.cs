@@ -14,7 +14,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
         {
             System.Data.DataSet DS = new DataSet();
 
-            DS.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, @"Data\NorlavexPoll.xsd"));
+            DS.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexPoll.xsd"));
 
             dataSet.Merge(DS);
         }
@@ -82,7 +82,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                             {
                                 lines = Convert.ToInt32(sLines);
                             }
-                            catch (InvalidCastException E)
+                            catch (FormatException E)
                             {
                                 throw new TracedException(rsErrors.WrongAnswerCellLinesType, E);
                             }
@@ -103,7 +103,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                                 {
                                     nextquestion = Convert.ToInt32(sNextQuestion);
                                 }
-                                catch (InvalidCastException E)
+                                catch (FormatException E)
                                 {
                                     throw new TracedException(rsErrors.WrongAnswerCellLinesType, E);
                                 }
@@ -168,7 +168,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
         public override void InitializeDataSetStructure(DataSet dataSet)
         {
             DataSet DS = new DataSet();
-            DS.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, @"Data\NorlavexPoll.xsd"));
+            DS.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexPoll.xsd"));
             dataSet.Merge(DS);
         }
 
@@ -208,7 +208,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                             {
                                 lines = Convert.ToInt32(sLines);
                             }
-                            catch (InvalidCastException E)
+                            catch (FormatException E)
                             {
                                 throw new TracedException(rsErrors.WrongAnswerCellLinesType, E);
                             }
@@ -270,7 +270,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
         public override void InitializeDataSetStructure(DataSet dataSet)
         {
             DataSet DS = new DataSet();
-            DS.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, @"Data\NorlavexPoll.xsd"));
+            DS.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexPoll.xsd"));
             dataSet.Merge(DS);
         }
 
@@ -311,7 +311,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                             {
                                 lines = Convert.ToInt32(sLines);
                             }
-                            catch (InvalidCastException E)
+                            catch (FormatException E)
                             {
                                 throw new TracedException(rsErrors.WrongAnswerCellLinesType, E);
                             }

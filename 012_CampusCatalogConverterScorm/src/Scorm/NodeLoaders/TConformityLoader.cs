@@ -16,7 +16,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
 			DataSet tables = new DataSet();
 
 			tables.ReadXmlSchema(
-				Path.Combine(Controller.ApplicationBasePath, "Data\\NorlavexTextPair.xsd")
+				Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexTextPair.xsd")
 			);
 
 			dataSet.Merge(tables);

@@ -39,8 +39,8 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                     RowNumber++; 
                     if (row.cells.length != 2)
                     {
-                        throw new TracedException("строка '{0}' содержит {2} стоблцов, должно быть 2.",
-                            (row as IHTMLElement).innerText, RowNumber);
+                        throw new TracedException("строка '{0}' содержит {1} стоблцов, должно быть 2.",
+                            (row as IHTMLElement).innerText, row.cells.length);
                     }
 
                     _norlavexWebinar.WebinarQuestion.AddWebinarQuestionRow(
