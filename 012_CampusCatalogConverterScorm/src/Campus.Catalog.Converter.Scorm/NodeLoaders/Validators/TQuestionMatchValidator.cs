@@ -18,7 +18,7 @@ namespace Campus.Catalog.Converter.Scorm.Validators
         throw new TracedException("Таблица Answer не найдена.");
 
       DataRow[] rows = dtAnswer.Select("NodeID='" + node.NodeID.ToString() + "'");
-      if (rows.Length == 0)
+      if (rows.Length <= 2)
         throw new TracedException("Вопрос '{0}' не содержит ответов.", GetQuestionText(node));
 
       List<string> answers = new List<string>();
