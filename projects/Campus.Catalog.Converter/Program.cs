@@ -53,8 +53,13 @@ namespace Campus.Catalog.Converter
                 var events = (IProcessEvent)pipeLine;
                 events.onProcess += (sender, e) => Console.WriteLine("[" + e.EventType + "] " + e.Message + (e.MaximumPosition > 0 ? " (" + e.CurrentPosition + "/" + e.MaximumPosition + ")" : ""));
                 var cleaner = new TFilesCleaner();
-                object result = pipeLine.GetProduct(products[0], args[1], new Dictionary<string, object> { { "Prefix", "internal" }, { "Cleaner", cleaner } });
+                var arguments = new Dictionary<string, object> { { "Prefix", "internal" }, { "Cleaner", cleaner } };
+                object result = pipeLine.GetProduct(products[0], args[1], arguments);
                 Console.WriteLine("Результат: " + result);
+                // версия шаблона и размер архива, которые команды оставили в аргументах конвейера (для записи в каталог)
+                foreach (string key in new[] { "TemplateVersion", "ZipSize" })
+                    if (arguments.ContainsKey(key))
+                        Console.WriteLine(key + ": " + arguments[key]);
                 return 0;
             }
             catch (Exception ex)

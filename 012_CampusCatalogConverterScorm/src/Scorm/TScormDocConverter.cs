@@ -148,7 +148,7 @@ namespace Campus.Catalog.Converter.Scorm {
                     if (files.Length > 1) {
                         if (files.Length - incorrectFiles.Length == 1) {
                             foreach (string str in files) {
-                                if (!str.StartsWith("~$")) {
+                                if (!Path.GetFileName(str).StartsWith("~$")) {
                                     wordSourceFile = str;
                                     break;
                                 }

@@ -35,7 +35,7 @@ namespace Campus.Catalog.Converter.Scorm
             {
                 NorlavexScormData storage = new NorlavexScormData();
                 DataSet templateSchema = new DataSet();
-                templateSchema.ReadXmlSchema("Data\\NorlavexLogicSchema.xsd");
+                templateSchema.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexLogicSchema.xsd"));
                 storage.Merge(templateSchema, true, MissingSchemaAction.Add);
                 storage.ReadXml(StoragePath, XmlReadMode.InferSchema);
 
@@ -56,7 +56,7 @@ namespace Campus.Catalog.Converter.Scorm
                 XmlNode rootnode = xmlDoc.CreateElement("course");
                 AddAttribute(xmlDoc, rootnode, "name", DisciplinName);
                 AddAttribute(xmlDoc, rootnode, "discipline", DisciplinName);
-                AddAttribute(xmlDoc, rootnode, "code", TrainingProduct.IsTPNameNull() ? TrainingProduct.TPCode : TrainingProduct.TPNameNII);
+                AddAttribute(xmlDoc, rootnode, "code", string.IsNullOrEmpty(TrainingProduct.TPNameNII) ? TrainingProduct.TPCode : TrainingProduct.TPNameNII);
                 xmlDoc.AppendChild(rootnode);
                 int position = 1;
                 //Для каждого найденного узла, даобавим его внутрь

@@ -54,7 +54,7 @@ namespace Campus.Catalog.Converter.Scorm
                 System.Data.DataSet templateSchema = new System.Data.DataSet();
 
                 //Добавляем в хранилище необходимые таблицы и колонки
-                templateSchema.ReadXmlSchema(Path.Combine(this.Controller.ApplicationBasePath, "Data\\NorlavexAdditionalFiles.xsd"));
+                templateSchema.ReadXmlSchema(Path.Combine(this.Controller.ApplicationBasePath, "Data", "NorlavexAdditionalFiles.xsd"));
                 storage.Merge(templateSchema);
 
 

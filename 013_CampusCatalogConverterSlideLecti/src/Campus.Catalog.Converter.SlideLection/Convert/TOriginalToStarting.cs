@@ -92,6 +92,7 @@ namespace Campus.Catalog.Converter.SlideLection
 
 
                 int FilesCount = 0, AllFilesCount = files.Length;
+                Exception copyException = null;
                 foreach (FileInfo fi in files)
                     ThreadPool.QueueUserWorkItem(new WaitCallback((State) =>
                     {
@@ -101,6 +102,10 @@ namespace Campus.Catalog.Converter.SlideLection
 
                             KeyValuePair<string, string> pair = (KeyValuePair<string, string>)State;
                             File.Copy(pair.Key, pair.Value, true);
+                        }
+                        catch (Exception ex)
+                        {
+                            copyException = ex;
                         }
                         finally
                         {
@@ -113,6 +118,8 @@ namespace Campus.Catalog.Converter.SlideLection
 
                 while (FilesCount < files.Length)
                     Thread.Sleep(1);
+                if (copyException != null)
+                    throw copyException;
 
 
                 //конвертируем тест к новому формату

@@ -79,13 +79,13 @@ namespace Campus.Catalog.Converter.SlideLection
                     throw new TracedException(rsErrors.FileNotFound, TrainingProduct.TPNameNII.ToString() + ".USSF");
                 InputPathUSSF = UssfFiles[0];
 
-                ConvertedFiles.Add(InputPathUSSF);
+                ConvertedFiles.Add(Path.GetFileName(InputPathUSSF));
                 
                 String[] UsstFiles = Directory.GetFiles(SourcePath, "*.USST*");
                 if (UsstFiles.Length > 0)
                     InputPathUSST = UsstFiles[0];
 
-                ConvertedFiles.Add(InputPathUSST);
+                ConvertedFiles.Add(Path.GetFileName(InputPathUSST));
 
                 DataTable SlideLectionDataTable = CombineFiles(InputPathUSSF, InputPathUSST);
 
@@ -129,7 +129,7 @@ namespace Campus.Catalog.Converter.SlideLection
 
                 //Подключаем тип данных, описывающий слайды
                 DataSet SlidesNorlavex = new DataSet();
-                SlidesNorlavex.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, @"Data\NorlavexSlide.xsd"));
+                SlidesNorlavex.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexSlide.xsd"));
 
                 dsStorage.Merge(SlidesNorlavex);
 
@@ -323,7 +323,7 @@ namespace Campus.Catalog.Converter.SlideLection
                     DataSet dsUSST = new DataSet();
 
                     dsUSST.ReadXml(InputPathUSST);
-                    if (dsUSST.Tables[0] == null)
+                    if (dsUSST.Tables.Count == 0)
                         throw new TracedException(rsErrors.WrongUSSTFileFormat, InputPathUSST);
 
                     if (InputPathUSST == "")

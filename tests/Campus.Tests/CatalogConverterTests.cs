@@ -1,0 +1,188 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Campus.Catalog.PasswordGenerator;
+using Campus.Learning.Common.Data;
+using ICSharpCode.SharpZipLib.Zip;
+using Xunit;
+
+namespace Campus.Tests
+{
+    /// <summary>
+    /// Конвертер каталога (011-013) с его старта: Campus.Catalog.Converter.exe с поставляемым App.config во временной папке
+    /// с каталогом catalog.sga (схема 015 и продукты примера examples/CatalogConverter/products.sql).
+    /// </summary>
+    public class CatalogConverterTests : IDisposable
+    {
+        private readonly string Dir = Path.Combine(Path.GetTempPath(), "cc" + Guid.NewGuid().ToString("N"));
+        private readonly string Examples;
+
+        public CatalogConverterTests()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory, root = bin;
+            while (!Directory.Exists(Path.Combine(root, "examples")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            Examples = Path.Combine(root, "examples", "CatalogConverter");
+            Directory.CreateDirectory(Path.Combine(Dir, "tmp"));
+            LicProfile.CreateDb(Path.Combine(Dir, "catalog.sga"), Path.Combine(bin, "Schema", "catalog.sql"), Path.Combine(Examples, "products.sql"));
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(Dir, true); } catch (IOException) { }
+        }
+
+        private string Run(int tpid, string input, int exitCode = 0)
+        {
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Campus.Catalog.Converter.exe") + "\" " + tpid + " \"" + input + "\"")
+            { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Dir, StandardOutputEncoding = Encoding.UTF8 };
+            start.EnvironmentVariables["TMPDIR"] = Path.Combine(Dir, "tmp"); // временные папки команд
+            start.EnvironmentVariables["LANG"] = "C.UTF-8";
+            using (Process process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == exitCode, output);
+                return output;
+            }
+        }
+
+        /// <summary>
+        /// Архив результата, распакованный паролем продукта; скрипт продукта хранит тот же пароль
+        /// </summary>
+        private string Unzip(string output, int tpid)
+        {
+            var product = new NorlavexProgressRegister().TrainingProduct.NewTrainingProductRow();
+            product.TPID = tpid;
+            product.TPCode = "TP" + tpid;
+            string password = new TPasswordGenerator(null).Generate(product, "internal");
+            string zip = Regex.Match(output, "Результат: (.*)").Groups[1].Value.Trim(), dir = Path.Combine(Dir, "out" + tpid);
+            Assert.Contains("ZipSize: " + new FileInfo(zip).Length, output);
+            new FastZip { Password = password }.ExtractZip(zip, dir, "");
+            Assert.Equal("var ZipPassword = '" + Convert.ToBase64String(Encoding.Unicode.GetBytes(password)) + "'",
+                File.ReadAllText(Path.Combine(dir, "ProductScript.js"), Encoding.Unicode));
+            return dir;
+        }
+
+        private string CopyLecture()
+        {
+            string dir = Path.Combine(Dir, "lecture");
+            Directory.CreateDirectory(dir);
+            foreach (string file in Directory.GetFiles(Path.Combine(Examples, "lecture")))
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            return dir;
+        }
+
+        [Fact]
+        public void SlideLectureBecomesSlidesInTimeOrder()
+        {
+            string lecture = CopyLecture();
+            var random = new Random(1);
+            using (var bitmap = new Bitmap(500, 400)) // слайд больше 70 КБ сжимается
+            {
+                for (int x = 0; x < bitmap.Width; x++)
+                    for (int y = 0; y < bitmap.Height; y++)
+                        bitmap.SetPixel(x, y, Color.FromArgb(random.Next(256), random.Next(256), random.Next(256)));
+                bitmap.Save(Path.Combine(lecture, "s4.jpg"), ImageFormat.Jpeg);
+            }
+            File.AppendAllText(Path.Combine(lecture, "lection.USSF"), "s4.jpg||30\r\n");
+
+            string product = Unzip(Run(102, lecture), 102);
+            XDocument storage = XDocument.Load(Path.Combine(product, "dsStorage.xml"));
+            var slides = storage.Root.Elements("Slide").ToDictionary(s => s.Element("NodeID").Value);
+            Assert.Equal(new[] { "s1.jpg:0", "s4.jpg:30", "s2.jpg:60", "s3.jpg:120" }, storage.Root.Elements("Node")
+                .Where(n => slides.ContainsKey(n.Element("NodeID").Value)).OrderBy(n => (int)n.Element("OrderNumber"))
+                .Select(n => slides[n.Element("NodeID").Value]).Select(s => s.Element("SlideFileName").Value + ":" + s.Element("SlideSecond").Value));
+            Assert.True(new FileInfo(Path.Combine(product, "s4.jpg")).Length < new FileInfo(Path.Combine(lecture, "s4.jpg")).Length);
+            Assert.False(File.Exists(Path.Combine(product, "lection.USSF")));
+        }
+
+        [Theory]
+        [InlineData("Lection\r\ns1.jpg|0\r\n", null, "Неверное представление данных в файле " + "{0}lection.USSF")]
+        [InlineData("Lection\r\ns1.jpg||0\r\n", "<USST><Q><QN>1</QN><BTM>100</BTM></Q></USST>", "Неверное представление тайминга в файле {0}lection.USST: 100")]
+        [InlineData("Lection\r\ns1.jpg||0\r\n", "<USST />", "Неверное представление данных в файле {0}lection.USST")]
+        [InlineData("Lection\r\ns1.jpg||0\r\n", "<USST><Q><QN>x</QN><BTM>1:00</BTM></Q></USST>", "Неверное значение Qnumber x")]
+        [InlineData("Lection\r\ns1.jpg||0\r\n", "<USST><Q><QN>3</QN><BTM>1:00</BTM></Q></USST>", "Индекс 3 вне диапазона 1 - 0 для итоговых вопросов")]
+        public void WrongTimingFileGivesItsError(string ussf, string usst, string error)
+        {
+            string lecture = CopyLecture();
+            File.WriteAllText(Path.Combine(lecture, "lection.USSF"), ussf);
+            if (usst != null)
+                File.WriteAllText(Path.Combine(lecture, "lection.USST"), usst);
+            Assert.Contains(string.Format(error, lecture + "/"), Run(102, lecture, 1));
+        }
+
+        [Theory]
+        [InlineData(101, "тест.doc")]
+        [InlineData(102, "промежуточные вопросы.doc")]
+        [InlineData(107, "экзамен.doc")]
+        [InlineData(108, "тест-тренинг.doc")]
+        [InlineData(109, "глоссарий.doc")]
+        [InlineData(110, "курс.doc")]
+        public void WordDocumentConverterEndsAtWord(int tpid, string document)
+        {
+            string lecture = CopyLecture();
+            File.WriteAllText(Path.Combine(lecture, document), "документ Word");
+            Assert.Contains("Unmanaged activation is not supported", Run(tpid, lecture, 1));
+        }
+
+        [Fact]
+        public void OldTestsAreDecodedIntoQuestionDocument()
+        {
+            Assert.Contains("Unmanaged activation is not supported", Run(103, Path.Combine(Examples, "old"), 1));
+            string temp = Path.Combine(Dir, "tmp", "ProductTempCatalog");
+            // документ вопросов, который открывает Word, и слайды с таймингом вопросов - в папке результата
+            XDocument document = XDocument.Load(Directory.GetFiles(temp, "product.html", SearchOption.AllDirectories).Single());
+            Assert.Contains("TP103", document.Root.Element("body").Element("table").Value);
+            var questions = document.Root.Element("body").Elements("table").Skip(1).ToArray();
+            Assert.Equal(new[] { "тип1", "тип2" }, new[] { questions[0], questions[2] }.Select(t => t.Element("tr").Value));
+            Assert.Equal(new[] { "Сколько будет 2 + 2?", "+4", "\u00a05", "\u00a022" }, questions[1].Elements("tr").Select(r => r.Value));
+            string result = Directory.GetDirectories(temp, "103", SearchOption.AllDirectories).Single();
+            Assert.All(new[] { "lection.USSF", "s1.jpg", "s2.jpg" }, name => Assert.True(File.Exists(Path.Combine(result, name)), name));
+        }
+
+        [Fact]
+        public void WorkbookFileGetsXmlDescription()
+        {
+            string book = Path.Combine(Dir, "учебник.pdf");
+            File.WriteAllText(book, "%PDF-1.4");
+            string product = Unzip(Run(104, book), 104);
+            XDocument storage = XDocument.Load(Path.Combine(product, "dsStorage.xml"));
+            Assert.Equal("Бинарные данные", storage.Root.Element("NodeType").Element("TypeName").Value);
+            Assert.Equal("учебник.pdf", storage.Root.Element("AdditionalFile").Element("FileName").Value);
+            Assert.Equal("Математика", storage.Root.Element("Product").Element("DiscipName").Value);
+            Assert.True(File.Exists(Path.Combine(product, "учебник.pdf")));
+        }
+
+        [Fact]
+        public void LogicSchemeGoesToOldXmlAndPreview()
+        {
+            string output = Run(105, Path.Combine(Examples, "course"));
+            Assert.Contains("TemplateVersion: 2.1", output);
+            XElement course = XDocument.Load(Path.Combine(Dir, "TP105.xml")).Root;
+            Assert.Equal("TP105", (string)course.Attribute("code"));
+            Assert.Equal("010001000", course.Element("Scheme").Element("mask").Value);
+            string preview = File.ReadAllText(Regex.Match(output, "Результат: (.*)").Groups[1].Value.Trim());
+            Assert.Contains("<h2>Площадь фигуры (логическая схема)</h2>", preview);
+            Assert.Contains("<p>Сколько будет 2 + 2?</p><ol><li>+ 4</li><li>5</li></ol>", preview);
+        }
+
+        [Fact]
+        public void GroupsGetThemesOfCatalog()
+        {
+            string zip = Path.Combine(Dir, "106.zip");
+            new FastZip().CreateZip(zip, Path.Combine(Examples, "course"), false, "");
+            string output = Run(106, zip);
+            Assert.Contains("TemplateVersion: 2.1", output);
+            XDocument storage = XDocument.Load(Path.Combine(Unzip(output, 106), "dsStorage.xml"));
+            Assert.Equal(new[] { "Алгебра:11", "Геометрия:12" }, storage.Root.Elements("Node").Where(n => n.Element("DiscipThemeID") != null)
+                .Select(n => n.Element("Caption").Value + ":" + n.Element("DiscipThemeID").Value));
+        }
+    }
+}
