@@ -21,10 +21,16 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
         public override void InitializeDataSetStructure(DataSet dataSet)
         {
             DataSet ds = new DataSet();
-            ds.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, @"Data\NorlavexAdditionalFiles.xsd"));            
+            ds.ReadXmlSchema(Path.Combine(Controller.ApplicationBasePath, "Data", "NorlavexAdditionalFiles.xsd"));            
             dataSet.Merge(ds);
         }
 
+
+        // таблицу узла разбирает LoadNode целиком
+        public override int ParseNodeDataTable(NorlavexScormData.NodeRow Node, int index, IHTMLElement[] elements, string inFileName, ITrainingProduct TrainingProduct, string outputPath)
+        {
+            return LoadNode(Node, index, elements, inFileName, TrainingProduct, outputPath);
+        }
 
         public override int LoadNode(NorlavexScormData.NodeRow Node, int index, IHTMLElement[] elements, string inFileName, ITrainingProduct TrainingProduct, string outputPath)
         {
