@@ -35,7 +35,8 @@ using Campus.Learning.Common.Data;
                         Response.AppendHeader("Content-Disposition", "attachment; filename*=UTF-8''" + HttpUtility.UrlEncode(Path.GetFileName(doc.FileName)));
                     }
                     Response.BinaryWrite(doc.Content);
-                    Response.End();
+                    Response.Flush();
+                    Response.SuppressContent = true; // страница после документа не отдается
                 }
 
                 Master.Caption = Resources.rsStrings.Help_Caption;
