@@ -101,6 +101,8 @@ namespace Campus.Learning.Exchange.Common.Services
 
         private void ModifyStudySessionTable(DataTable table)
         {
+            table.DataSet.Clear(); // DataSet-ы общие для всех обменов контроллера: без строк и колонок прошлого обмена
+            if (!table.Columns.Contains("PlayerTypeID")) return;
             table.Columns.Remove("PlayerTypeID");
             table.Columns.Remove("LimitTime");
         }
@@ -578,14 +580,14 @@ namespace Campus.Learning.Exchange.Common.Services
             var tbl = manager["dbBELRONOResultTemp"].ExecuteTable("select * from StudySessionState");
             Array.ForEach(tbl.Select(), (row) =>
                 {
-                    string ssid = (string)row["StudySessionID"];
+                    string ssid = row["StudySessionID"].ToString();
                     Dictionary<string, byte[]> list;
                     if (!states.TryGetValue(ssid, out list))
                     {
                         list = new Dictionary<string, byte[]>();
                         states.Add(ssid, list);
                     }
-                    list.Add((string)row["StudySessionStateID"], (byte[])row["State"]);
+                    list.Add(((Guid)row["StudySessionStateID"]).ToString("B"), (byte[])row["State"]);
                 });
             var listDel = new List<Guid>();
             foreach (var state in states)
@@ -686,7 +688,7 @@ namespace Campus.Learning.Exchange.Common.Services
                 process = new System.Diagnostics.Process();
                 process.StartInfo = new System.Diagnostics.ProcessStartInfo()
                 {
-                    FileName = String.Format("\"{0}\"", Path.Combine(Location, "7z.exe")),
+                    FileName = Path.Combine(Location, "7z.exe"),
                     Arguments = sb.ToString(),
                     WorkingDirectory = Location,
                     CreateNoWindow = true,

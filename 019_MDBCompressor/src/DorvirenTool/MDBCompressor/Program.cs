@@ -77,7 +77,7 @@ namespace Campus.Learning.DORVIREN.MDBCompressor
             catch (Exception exceptionEnd)
             {
                 Console.Write(ErrorStackMessage.GetMessage(exceptionEnd));
-                iReturnValue = 5;
+                if (iReturnValue == 0) iReturnValue = 5;
             }
             finally
             {
