@@ -1,7 +1,7 @@
 // Shared part of the stand-ins over SQLite files: System.Data.OleDb (Jet 4.0, stubs/Jet) and System.Data.SqlClient
 // (MS SQL Server, stubs/SqlServer). A ".mdb" file here is an SQLite file opened through Mono.Data.Sqlite; this file
 // holds what both need: the file of "Data Source", the SQLite connection, parameter binding with the literals that
-// SQLite lacks ('{guid}', 0x..), the TOP n rewrite, and rows with integers as Int32 (Jet's Long, SQL Server's int).
+// SQLite lacks ('{guid}', 0x..), the TOP n rewrite, rows with integers as Int32 (Jet's Long, SQL Server's int) and the command parameters.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -223,5 +223,52 @@ namespace Campus.Stubs.Jet
         public override bool Read() { return Inner.Read(); }
         public override DataTable GetSchemaTable() { return Inner.GetSchemaTable(); }
         public override void Close() { Inner.Close(); }
+    }
+
+    /// <summary>Параметр команды замен OleDb и SqlClient</summary>
+    internal class JetParameter : DbParameter
+    {
+        public override DbType DbType { get; set; }
+        public override ParameterDirection Direction { get; set; }
+        public override bool IsNullable { get; set; }
+        public override string ParameterName { get; set; }
+        public override int Size { get; set; }
+        public override string SourceColumn { get; set; }
+        public override bool SourceColumnNullMapping { get; set; }
+        public override DataRowVersion SourceVersion { get; set; }
+        public override object Value { get; set; }
+        public override void ResetDbType() { }
+
+        public JetParameter()
+        {
+            Direction = ParameterDirection.Input;
+            SourceVersion = DataRowVersion.Current;
+        }
+    }
+
+    /// <summary>Параметры команды замен OleDb и SqlClient</summary>
+    internal class JetParameterCollection : DbParameterCollection
+    {
+        protected readonly List<DbParameter> items = new List<DbParameter>();
+
+        public override int Count { get { return items.Count; } }
+        public override object SyncRoot { get { return items; } }
+        public override int Add(object value) { items.Add((DbParameter)value); return items.Count - 1; }
+        public override void AddRange(Array values) { foreach (object value in values) Add(value); }
+        public override void Clear() { items.Clear(); }
+        public override bool Contains(object value) { return items.Contains((DbParameter)value); }
+        public override bool Contains(string value) { return IndexOf(value) >= 0; }
+        public override void CopyTo(Array array, int index) { ((ICollection)items).CopyTo(array, index); }
+        public override IEnumerator GetEnumerator() { return items.GetEnumerator(); }
+        protected override DbParameter GetParameter(int index) { return items[index]; }
+        protected override DbParameter GetParameter(string parameterName) { return items[IndexOf(parameterName)]; }
+        public override int IndexOf(object value) { return items.IndexOf((DbParameter)value); }
+        public override int IndexOf(string parameterName) { return items.FindIndex(p => p.ParameterName == parameterName); }
+        public override void Insert(int index, object value) { items.Insert(index, (DbParameter)value); }
+        public override void Remove(object value) { items.Remove((DbParameter)value); }
+        public override void RemoveAt(int index) { items.RemoveAt(index); }
+        public override void RemoveAt(string parameterName) { items.RemoveAt(IndexOf(parameterName)); }
+        protected override void SetParameter(int index, DbParameter value) { items[index] = value; }
+        protected override void SetParameter(string parameterName, DbParameter value) { items[IndexOf(parameterName)] = value; }
     }
 }
