@@ -47,7 +47,7 @@ namespace UltiDev.Cassini
                 catch (Exception ex)
                 {
                     // after a restart the unloaded domain's listener may still hold the port for a moment
-                    if (restart && ++failures < 20)
+                    if (restart && ++failures < 120)
                     {
                         Thread.Sleep(500);
                         continue;

@@ -169,7 +169,14 @@ namespace Campus.Tests
             // «Сохранить» с показанными значениями: строка dbScormPlayer - и в web.config проигрывателя (../ScormPlayer)
             string player = Path.Combine(site.Profile.Root, "ScormPlayer", "web.config");
             string shown = Regex.Match(admin.Page, "value=\"([^\"]*)\"[^>]*name=\"txtdbScormPlayer\"").Groups[1].Value;
-            admin.Post(new Dictionary<string, string> { { "btSave", "Сохранить" } });
+            try
+            {
+                admin.Post(new Dictionary<string, string> { { "btSave", "Сохранить" } });
+            }
+            catch (Exception)
+            {
+                // ответ может не дойти: сохранение web.config перезапускает приложение
+            }
             Assert.Contains("key=\"learningComponentsConnnectionString\" value=\"" + shown + "\"", File.ReadAllText(player));
             site.WaitForRestart();
             var intruder = new Browser(site).Get("admin/Default.aspx").Post(new Dictionary<string, string> { { "txtLogin", "admin" }, { "txtPassword", "wrong" }, { "btLogin", "Войти" } });
