@@ -54,7 +54,7 @@ namespace Campus.Catalog.Converter
                 events.onProcess += (sender, e) => Console.WriteLine("[" + e.EventType + "] " + e.Message + (e.MaximumPosition > 0 ? " (" + e.CurrentPosition + "/" + e.MaximumPosition + ")" : ""));
                 var cleaner = new TFilesCleaner();
                 var arguments = new Dictionary<string, object> { { "Prefix", "internal" }, { "Cleaner", cleaner } };
-                object result = pipeLine.GetProduct(products[0], args[1], arguments);
+                object result = pipeLine.GetProduct(products[0], System.IO.Path.GetFullPath(args[1]), arguments);
                 Console.WriteLine("Результат: " + result);
                 // версия шаблона и размер архива, которые команды оставили в аргументах конвейера (для записи в каталог)
                 foreach (string key in new[] { "TemplateVersion", "ZipSize" })

@@ -45,9 +45,17 @@ namespace Campus.Learning.Exchange
                 manager.Import(args[1], args[2]);
             else
             {
-                if (args.Length == 2)
-                    updater.SetPath(args[1]);
-                Console.WriteLine(updater.GetPath());
+                try
+                {
+                    if (args.Length == 2)
+                        updater.SetPath(args[1]);
+                    Console.WriteLine(updater.GetPath());
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Ошибка: {0}", ex.Message);
+                    result = 1;
+                }
             }
             return result;
         }

@@ -75,7 +75,7 @@ namespace Aspose.Words
 
         public Document(Stream stream)
         {
-            wordML = new System.Xml.XmlDocument();
+            wordML = new System.Xml.XmlDocument { PreserveWhitespace = true };
             try
             {
                 wordML.Load(stream);
@@ -86,6 +86,11 @@ namespace Aspose.Words
             }
             if (wordML.DocumentElement.NamespaceURI != WordMLNamespace)
                 throw new NotSupportedException("Aspose.Words (заменитель): читается только документ WordML (XML Word 2003).");
+            // текст пробегов (w:t) хранится как есть, с пробелами; пробелы между элементами - не текст документа
+            var ns = new System.Xml.XmlNamespaceManager(wordML.NameTable);
+            ns.AddNamespace("w", WordMLNamespace);
+            foreach (System.Xml.XmlNode space in wordML.SelectNodes("//text()[normalize-space() = '' and not(parent::w:t)]", ns))
+                space.ParentNode.RemoveChild(space);
         }
 
         private const string WordMLNamespace = "http://schemas.microsoft.com/office/word/2003/wordml";
@@ -112,6 +117,8 @@ namespace Aspose.Words
         {
             if (saveOptions.SaveFormat != SaveFormat.WordML)
                 throw Unlicensed();
+            // WordML, как его пишут Word и Aspose: без отступов, пробелы текста значимы (xml:space="preserve" у корня)
+            wordML.DocumentElement.SetAttribute("xml:space", "preserve");
             wordML.Save(fileName);
         }
     }

@@ -133,6 +133,23 @@ namespace Campus.Tests
         }
 
         [Fact]
+        public void BrokenSlideEndsTheRunWithItsError()
+        {
+            string lecture = CopyLecture();
+            File.WriteAllBytes(Path.Combine(lecture, "broken.jpg"), Enumerable.Repeat((byte)1, 80 * 1024).ToArray()); // не JPEG
+            File.AppendAllText(Path.Combine(lecture, "lection.USSF"), "broken.jpg||30\r\n");
+            Assert.Contains("При конвертации картинки '" + Path.Combine(lecture, "broken.jpg") + "' произошла ошибка.", Run(102, lecture, 1));
+        }
+
+        [Fact]
+        public void RelativeFolderWithDocumentInItsSubfolderReachesWord()
+        {
+            Directory.CreateDirectory(Path.Combine(Dir, "in", "k7", "экзамены"));
+            File.WriteAllText(Path.Combine(Dir, "in", "k7", "экзамены", "экзамен.doc"), "документ Word");
+            Assert.Contains("Unmanaged activation is not supported", Run(107, "in/k7", 1));
+        }
+
+        [Fact]
         public void OldTestsAreDecodedIntoQuestionDocument()
         {
             Assert.Contains("Unmanaged activation is not supported", Run(103, Path.Combine(Examples, "old"), 1));

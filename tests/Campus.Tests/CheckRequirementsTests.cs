@@ -72,7 +72,9 @@ namespace Campus.Tests
         [Fact]
         public void DocumentMeetingTheTemplatePassesEveryRequirement()
         {
-            CheckRequirementsController.TResult result = CheckBehindLicence(CreateDatabases(), ReadDocument());
+            // в тексте пробег из одного пробела (<w:t> </w:t>)
+            string document = Encoding.UTF8.GetString(ReadDocument()).Replace("<w:t>Цель работы</w:t></w:r>", "<w:t>Цель работы</w:t></w:r><w:r><w:t> </w:t></w:r>");
+            CheckRequirementsController.TResult result = CheckBehindLicence(CreateDatabases(), Encoding.UTF8.GetBytes(document));
 
             Assert.Equal(5, result.WorkTemplateID);
             string report = Assert.Single(result.HTML);

@@ -248,10 +248,12 @@ namespace Campus.Tests
                 AppDomain domain;
                 ExchangeHost host = ExchangeHost.Start(profile, out domain);
                 string before = host.CatalogPath(null);
+                string spaced = host.CatalogPath("/media/my cdrom/catalog"); // папка с пробелом, как Program Files
                 string after = host.CatalogPath("/media/cdrom/catalog");
                 AppDomain.Unload(domain);
 
                 Assert.Equal("App_Data/catalog/", before);
+                Assert.Equal("/media/my cdrom/catalog/", spaced);
                 Assert.Equal("/media/cdrom/catalog/", after);
                 Assert.Contains("<InitializeString>/media/cdrom/catalog</InitializeString>", File.ReadAllText(profile.ConfigFile));
             }

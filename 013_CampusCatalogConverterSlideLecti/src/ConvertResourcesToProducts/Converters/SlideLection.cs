@@ -264,6 +264,8 @@ namespace Campus.Catalog.Converter.SlideLection
                         throw execException;
                     Thread.Sleep(1);
                 }
+                if (execException != null)
+                    throw execException;
 
                 ProcessMessage("Копирование оставшихся файлов", CurrentPosition++, MaximumPosition);
 

@@ -21,7 +21,7 @@ namespace Campus.Learning.Exchange.Common.Services
             if (iter.MoveNext())
             {
                 string sourceString = iter.Current.GetAttribute("ConnectionString", string.Empty);
-                Match match = new Regex("Data Source=(\\S*)catalog.sga").Match(sourceString);
+                Match match = new Regex("Data Source=([^;]*)catalog.sga").Match(sourceString);
                 if (match.Groups.Count > 1 && match.Groups[1].Success)
                 {
                     return match.Groups[1].Value;
@@ -53,7 +53,7 @@ namespace Campus.Learning.Exchange.Common.Services
                 string sourceString = iter.Current.GetAttribute("ConnectionString", string.Empty);
 
                 string newString = Regex.Replace(sourceString,
-                    "Data Source=\\S*catalog.sga", string.Format("Data Source={0}", Path.Combine(path, "catalog.sga")));
+                    "Data Source=[^;]*catalog.sga", string.Format("Data Source={0}", Path.Combine(path, "catalog.sga")));
                 iter.Current.MoveToAttribute("ConnectionString", string.Empty);
                 iter.Current.SetValue(newString);
             }
