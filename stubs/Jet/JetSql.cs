@@ -1,12 +1,14 @@
 // Shared part of the stand-ins over SQLite files: System.Data.OleDb (Jet 4.0, stubs/Jet) and System.Data.SqlClient
 // (MS SQL Server, stubs/SqlServer). A ".mdb" file here is an SQLite file opened through Mono.Data.Sqlite; this file
 // holds what both need: the file of "Data Source", the SQLite connection, parameter binding with the literals that
-// SQLite lacks ('{guid}', 0x..), the TOP n rewrite, rows with integers as Int32 (Jet's Long, SQL Server's int) and the command parameters.
+// SQLite lacks ('{guid}', 0x..), the TOP n rewrite, saved queries (MSysQueries: Jet's queries, SQL Server's procedures),
+// rows with integers as Int32 (Jet's Long, SQL Server's int) and the command parameters.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -62,6 +64,116 @@ namespace Campus.Stubs.Jet
             if (top.Success)
                 text = top.Groups[1].Value + top.Groups[4].Value + " LIMIT " + top.Groups[3].Value;
             return text;
+        }
+
+        private static readonly Regex NamedArgument = new Regex(@"^(@\w+)\s*=\s*(.*)$", RegexOptions.Singleline);
+
+        /// <summary>
+        /// Сохраненный запрос name из MSysQueries (schema - "" или "база." присоединенной базы) с привязанными значениями:
+        /// его параметры (Parameters: "@a, @b = значение по умолчанию") получают аргументы EXEC по порядку или по имени
+        /// ("@a = значение"); аргумент - литерал или маркер параметра команды ("?" или "@имя": из values по порядку, как
+        /// в Jet, или из named по имени, как в SQL Server); параметр без аргумента берется из named по своему имени.
+        /// </summary>
+        internal static string SavedQuery(SqliteCommand command, string schema, string name, string arguments, List<object> values, Dictionary<string, object> named)
+        {
+            string declared, body;
+            using (var lookup = command.Connection.CreateCommand())
+            {
+                lookup.CommandText = "select Parameters, SQL from " + schema + "MSysQueries where Name = @name collate nocase";
+                lookup.Parameters.Add(new SqliteParameter("@name", name));
+                using (var reader = lookup.ExecuteReader())
+                {
+                    if (!reader.Read())
+                        throw new InvalidOperationException("Ядро базы данных не может найти запрос '" + name + "'.");
+                    declared = reader.IsDBNull(0) ? "" : reader.GetString(0);
+                    body = reader.GetString(1);
+                }
+            }
+
+            var result = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            var names = new List<string>();
+            foreach (string parameter in SplitArguments(declared))
+            {
+                Match withDefault = NamedArgument.Match(parameter);
+                names.Add(withDefault.Success ? withDefault.Groups[1].Value : parameter);
+                object value;
+                if (named != null && named.TryGetValue(names[names.Count - 1], out value))
+                    result[names[names.Count - 1]] = value;
+                else if (withDefault.Success)
+                    result[names[names.Count - 1]] = Literal(withDefault.Groups[2].Value.Trim());
+            }
+            List<string> args = SplitArguments(arguments);
+            int position = 0;
+            for (int i = 0; i < args.Count; i++)
+            {
+                string arg = args[i], target = i < names.Count ? names[i] : null;
+                Match byName = NamedArgument.Match(arg);
+                if (byName.Success)
+                {
+                    target = byName.Groups[1].Value;
+                    arg = byName.Groups[2].Value.Trim();
+                }
+                if (target == null)
+                    continue;
+                object value;
+                if (arg == "?" || arg.StartsWith("@"))
+                {
+                    if (named == null)
+                    {
+                        if (position >= values.Count)
+                            throw MissingValue();
+                        value = values[position++];
+                    }
+                    else if (!named.TryGetValue(arg, out value))
+                        throw MissingValue();
+                }
+                else
+                    value = Literal(arg);
+                result[target] = value;
+            }
+            return Bind(body, null, result, command);
+        }
+
+        private static List<string> SplitArguments(string arguments)
+        {
+            var result = new List<string>();
+            var current = new StringBuilder();
+            bool quoted = false;
+            foreach (char c in arguments)
+            {
+                if (c == '\'')
+                    quoted = !quoted;
+                if (c == ',' && !quoted)
+                {
+                    result.Add(current.ToString().Trim());
+                    current.Length = 0;
+                }
+                else
+                    current.Append(c);
+            }
+            if (current.ToString().Trim().Length > 0)
+                result.Add(current.ToString().Trim());
+            return result;
+        }
+
+        private static object Literal(string text)
+        {
+            if (text.StartsWith("N'"))
+                text = text.Substring(1);
+            if (text.StartsWith("'") && text.EndsWith("'") && text.Length >= 2)
+            {
+                string value = text.Substring(1, text.Length - 2).Replace("''", "'");
+                Guid guid;
+                if (value.StartsWith("{") && Guid.TryParse(value, out guid))
+                    return guid;
+                return value;
+            }
+            if (string.Equals(text, "null", StringComparison.OrdinalIgnoreCase))
+                return DBNull.Value;
+            int integer;
+            if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out integer))
+                return integer;
+            return double.Parse(text, CultureInfo.InvariantCulture);
         }
 
         internal static Exception MissingValue()
@@ -226,7 +338,7 @@ namespace Campus.Stubs.Jet
     }
 
     /// <summary>Параметр команды замен OleDb и SqlClient</summary>
-    internal class JetParameter : DbParameter
+    public class JetParameter : DbParameter
     {
         public override DbType DbType { get; set; }
         public override ParameterDirection Direction { get; set; }
@@ -247,7 +359,7 @@ namespace Campus.Stubs.Jet
     }
 
     /// <summary>Параметры команды замен OleDb и SqlClient</summary>
-    internal class JetParameterCollection : DbParameterCollection
+    public class JetParameterCollection : DbParameterCollection
     {
         protected readonly List<DbParameter> items = new List<DbParameter>();
 

@@ -106,92 +106,12 @@ namespace System.Data.OleDb
                 binaryColumns.Add(binary.Groups[1].Value);
             Match exec = Exec.Match(text);
             if (exec.Success)
-                text = SavedQuery(exec.Groups[2].Value, exec.Groups[3].Value, values, command);
+                text = JetSql.SavedQuery(command, "", exec.Groups[2].Value, exec.Groups[3].Value, values, null);
             else
                 text = JetSql.Bind(text, values, null, command);
 
             command.CommandText = JetSql.Top(text);
             return command;
-        }
-
-        /// <summary>
-        /// Сохраненный запрос: его параметры получают по порядку аргументы EXEC (значения или маркеры параметров команды).
-        /// </summary>
-        private string SavedQuery(string name, string arguments, List<object> values, SqliteCommand command)
-        {
-            string declared, body;
-            using (var lookup = Connection.Inner.CreateCommand())
-            {
-                lookup.CommandText = "select Parameters, SQL from MSysQueries where Name = @name collate nocase";
-                lookup.Parameters.Add(new SqliteParameter("@name", name));
-                using (var reader = lookup.ExecuteReader())
-                {
-                    if (!reader.Read())
-                        throw new InvalidOperationException("Ядро базы данных не может найти запрос '" + name + "'.");
-                    declared = reader.IsDBNull(0) ? "" : reader.GetString(0);
-                    body = reader.GetString(1);
-                }
-            }
-
-            var named = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            string[] names = declared.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            List<string> args = SplitArguments(arguments);
-            int position = 0;
-            for (int i = 0; i < names.Length && i < args.Count; i++)
-            {
-                string arg = args[i];
-                object value;
-                if (arg == "?" || arg.StartsWith("@"))
-                {
-                    if (position >= values.Count)
-                        throw JetSql.MissingValue();
-                    value = values[position++];
-                }
-                else
-                    value = Literal(arg);
-                named[names[i].Trim()] = value;
-            }
-            return JetSql.Bind(body, null, named, command);
-        }
-
-        private static List<string> SplitArguments(string arguments)
-        {
-            var result = new List<string>();
-            var current = new StringBuilder();
-            bool quoted = false;
-            foreach (char c in arguments)
-            {
-                if (c == '\'')
-                    quoted = !quoted;
-                if (c == ',' && !quoted)
-                {
-                    result.Add(current.ToString().Trim());
-                    current.Length = 0;
-                }
-                else
-                    current.Append(c);
-            }
-            if (current.ToString().Trim().Length > 0)
-                result.Add(current.ToString().Trim());
-            return result;
-        }
-
-        private static object Literal(string text)
-        {
-            if (text.StartsWith("'") && text.EndsWith("'") && text.Length >= 2)
-            {
-                string value = text.Substring(1, text.Length - 2).Replace("''", "'");
-                Guid guid;
-                if (value.StartsWith("{") && Guid.TryParse(value, out guid))
-                    return guid;
-                return value;
-            }
-            if (string.Equals(text, "null", StringComparison.OrdinalIgnoreCase))
-                return DBNull.Value;
-            int integer;
-            if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out integer))
-                return integer;
-            return double.Parse(text, CultureInfo.InvariantCulture);
         }
     }
 }

@@ -4,7 +4,10 @@
 // TOP, JetSql.Top); "declare @t table (...)" -> a temp table, "insert t" -> "insert into t"; the statements of one
 // text that follow each other without ";" (a new select or insert at parenthesis depth 0; not a select after
 // union/all/except/intersect or after the target of insert) get ";", and NextResult moves to the next result.
-// Parameters (@name) are bound by name, literals translated as for Jet (JetSql.Bind).
+// Parameters (@name) are bound by name, literals translated as for Jet (JetSql.Bind). A procedure - "exec [db.[dbo].]name
+// args" (arguments by position or "@a = value") or CommandType.StoredProcedure with the command's parameters - is a
+// saved query of its database's MSysQueries, as Jet's (JetSql.SavedQuery). Public in Campus.BaseEngine (SQLCLIENT_PUBLIC),
+// for the players (021, 022) that take it from TDbManager as SqlCommand; internal where 001 and 002 compile their own copy.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -16,11 +19,22 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.SqlClient
 {
-    internal sealed class SqlCommand : DbCommand
+#if SQLCLIENT_PUBLIC
+    public
+#else
+    internal
+#endif
+    sealed class SqlCommand : DbCommand
     {
         private readonly SqlParameterCollection parameters = new SqlParameterCollection();
+        private SqlTransaction transaction;
 
-        public SqlCommand(string cmdText, SqlConnection connection)
+        public SqlCommand()
+            : this(null, null)
+        {
+        }
+
+        internal SqlCommand(string cmdText, SqlConnection connection)
         {
             CommandText = cmdText;
             Connection = connection;
@@ -42,7 +56,17 @@ namespace System.Data.SqlClient
             set { Connection = (SqlConnection)value; }
         }
 
-        protected override DbTransaction DbTransaction { get; set; }
+        /// <summary>Транзакция команды; завершенная (Commit/Rollback) не возвращается</summary>
+        protected override DbTransaction DbTransaction
+        {
+            get
+            {
+                if (transaction != null && transaction.IsCompleted)
+                    transaction = null;
+                return transaction;
+            }
+            set { transaction = (SqlTransaction)value; }
+        }
         protected override DbParameterCollection DbParameterCollection { get { return parameters; } }
         protected override DbParameter CreateDbParameter() { return new SqlParameter(); }
         public override void Cancel() { }
@@ -60,7 +84,7 @@ namespace System.Data.SqlClient
                 return JetSql.ToInt32(command.ExecuteScalar());
         }
 
-        public new SqlDataReader ExecuteReader()
+        internal new SqlDataReader ExecuteReader()
         {
             return (SqlDataReader)ExecuteDbDataReader(CommandBehavior.Default);
         }
@@ -78,6 +102,7 @@ namespace System.Data.SqlClient
         private static readonly Regex TableVariable = new Regex(@"\bdeclare\s+@(\w+)\s+table\b", Options);
         private static readonly Regex Insert = new Regex(@"\binsert\s+(?!into\b)", Options);
         private static readonly Regex Boundary = new Regex(@"[();]|\b(select|insert)\b", Options);
+        private static readonly Regex Exec = new Regex(@"^\s*exec(ute)?\s+([\w.\[\]]+)\s*(.*?)[\s;]*$", Options);
         private static readonly Regex SelectContinues = new Regex(@"(\b(union|all|except|intersect)|^\s*insert\s+into\s+[^\s(]+(\s*\([^()]*\))?)\s*$", Options);
 
         /// <summary>Инструкции T-SQL в виде команды SQLite с привязанными по именам значениями параметров.</summary>
@@ -85,6 +110,19 @@ namespace System.Data.SqlClient
         {
             if (Connection == null || Connection.Inner == null)
                 throw new InvalidOperationException("ExecuteReader requires an open and available Connection. The connection's current state is closed.");
+
+            var command = Connection.Inner.CreateCommand();
+            if (DbTransaction != null)
+                command.Transaction = transaction.Inner;
+            Match exec = Exec.Match(CommandType == CommandType.StoredProcedure ? "exec " + CommandText : CommandText ?? "");
+            if (exec.Success)
+            {
+                // [база.][dbo.]имя: сохраненный запрос своей базы или присоединенной
+                string[] name = exec.Groups[2].Value.Replace("[", "").Replace("]", "").Split('.');
+                string schema = name.Length > 2 ? Connection.Prefix(name[0]) : "";
+                command.CommandText = JetSql.SavedQuery(command, schema, name[name.Length - 1], exec.Groups[3].Value, null, parameters.Values());
+                return command;
+            }
 
             // литералы, имена [...] и комментарии не переводятся: на время перевода они заменены метками
             string source = CommandText ?? "";
@@ -118,7 +156,6 @@ namespace System.Data.SqlClient
                 if (statement.Trim().Length > 0)
                     statements.Append(JetSql.Top(Hidden.Replace(statement, index => hidden[int.Parse(index.Groups[1].Value)]).Trim())).Append(";\n");
 
-            var command = Connection.Inner.CreateCommand();
             command.CommandText = JetSql.Bind(statements.ToString(), null, parameters.Values(), command);
             return command;
         }

@@ -4,7 +4,8 @@
 // "Data Source=/path/dbProgressDoc.mdb" or a Jet-style string (other keys - Provider, Initial Catalog - are ignored;
 // a Windows path is mapped onto this file system); another database that a statement names (dbDictionary..edu_Module)
 // is the file of that name with the same extension in the same folder, attached under its name.
-// Public: 002's public FullService.Create takes it; the other classes of the stand-in are internal.
+// Public: 002's public FullService.Create takes it, and the command that the players (021, 022) take from TDbManager
+// (004 TSqlObjectsFactory, which this stand-in serves in Campus.BaseEngine) has it; the adapter, reader and transaction are internal.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -78,7 +79,7 @@ namespace System.Data.SqlClient
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
-            throw new NotSupportedException();
+            return new SqlTransaction(this, Inner.BeginTransaction());
         }
 
         protected override DbCommand CreateDbCommand()
@@ -97,5 +98,25 @@ namespace System.Data.SqlClient
                 Close();
             base.Dispose(disposing);
         }
+    }
+
+    internal sealed class SqlTransaction : DbTransaction
+    {
+        private readonly SqlConnection connection;
+        internal readonly SqliteTransaction Inner;
+
+        internal SqlTransaction(SqlConnection connection, SqliteTransaction inner)
+        {
+            this.connection = connection;
+            Inner = inner;
+        }
+
+        /// <summary>Транзакция подтверждена или отменена: у нее больше нет соединения</summary>
+        internal bool IsCompleted { get; private set; }
+
+        protected override DbConnection DbConnection { get { return IsCompleted ? null : connection; } }
+        public override IsolationLevel IsolationLevel { get { return Inner.IsolationLevel; } }
+        public override void Commit() { Inner.Commit(); IsCompleted = true; }
+        public override void Rollback() { Inner.Rollback(); IsCompleted = true; }
     }
 }

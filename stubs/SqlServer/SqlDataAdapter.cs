@@ -6,6 +6,10 @@ namespace System.Data.SqlClient
 {
     internal sealed class SqlDataAdapter : DbDataAdapter
     {
+        public SqlDataAdapter()
+        {
+        }
+
         public SqlDataAdapter(string selectCommandText, SqlConnection selectConnection)
         {
             SelectCommand = new SqlCommand(selectCommandText, selectConnection);

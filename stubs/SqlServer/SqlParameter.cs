@@ -1,4 +1,5 @@
 // Stand-in for System.Data.SqlClient parameters: see SqlConnection.cs. SQL Server binds them by name (@name).
+// Public with the command (SQLCLIENT_PUBLIC): the players (021, 022) add them to a command of TDbManager (Parameters.Add(name, SqlDbType[, size])).
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -6,15 +7,38 @@ using Campus.Stubs.Jet;
 
 namespace System.Data.SqlClient
 {
-    internal sealed class SqlParameter : JetParameter
+#if SQLCLIENT_PUBLIC
+    public
+#else
+    internal
+#endif
+    sealed class SqlParameter : JetParameter
     {
+        public SqlDbType SqlDbType { get; set; }
     }
 
-    internal sealed class SqlParameterCollection : JetParameterCollection
+#if SQLCLIENT_PUBLIC
+    public
+#else
+    internal
+#endif
+    sealed class SqlParameterCollection : JetParameterCollection
     {
         public SqlParameter AddWithValue(string parameterName, object value)
         {
             var parameter = new SqlParameter { ParameterName = parameterName, Value = value };
+            items.Add(parameter);
+            return parameter;
+        }
+
+        public SqlParameter Add(string parameterName, SqlDbType sqlDbType)
+        {
+            return Add(parameterName, sqlDbType, 0);
+        }
+
+        public SqlParameter Add(string parameterName, SqlDbType sqlDbType, int size)
+        {
+            var parameter = new SqlParameter { ParameterName = parameterName, SqlDbType = sqlDbType, Size = size };
             items.Add(parameter);
             return parameter;
         }
