@@ -70,6 +70,22 @@ namespace Campus.Tests
         }
 
         /// <summary>
+        /// Базы MS SQL серверной редакции (файлы SQLite замены SqlClient по поставляемым скриптам Schema/имя.sql) в папке
+        /// профиля, рядом с базами, которые называет их SQL; строки DataBaseSection для них.
+        /// </summary>
+        public string ServerDatabases(params string[] names)
+        {
+            string entries = "";
+            foreach (string name in names)
+            {
+                string file = Path.Combine(AppData, "SYDALOR", "LIC", ContractNumber, name + ".mdb");
+                CreateDb(file, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema", name + ".sql"));
+                entries += "<DataBase DataBaseName='" + name + "' ProviderType='SqlClient' ConnectionString='Data Source=" + file + "' />\n";
+            }
+            return entries;
+        }
+
+        /// <summary>
         /// Файл базы (SQLite, как его открывает замена Jet) по поставляемому скрипту схемы
         /// </summary>
         public static void CreateDb(string file, params string[] scripts)
