@@ -2,7 +2,8 @@
 // Runs a Jet statement on the SQLite file: parameters ("?" or "@name") are bound by position, as Jet binds them;
 // the Jet SQL that SQLite lacks is translated (TOP n, '{guid}' literals, 0x.. literals, which stay binary columns;
 // the binding and the translation are JetSql's, shared with the SqlClient stand-in, stubs/SqlServer);
-// "EXEC name args" runs a saved query, which the file keeps in MSysQueries (Name, Parameters, SQL).
+// "EXEC name args" runs a saved query, which the file keeps in MSysQueries (Name, Parameters, SQL); "EXEC db.dbo.name args"
+// (the server edition's SQL, which 021 sends to dbProgressRegister) runs the saved query of the file db.mdb beside it, attached.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -106,7 +107,11 @@ namespace System.Data.OleDb
                 binaryColumns.Add(binary.Groups[1].Value);
             Match exec = Exec.Match(text);
             if (exec.Success)
-                text = JetSql.SavedQuery(command, "", exec.Groups[2].Value, exec.Groups[3].Value, values, null);
+            {
+                // "база.dbo.имя" (запрос серверной редакции, 021): сохраненный запрос файла базы рядом с этим
+                string[] name = exec.Groups[2].Value.Split('.');
+                text = JetSql.SavedQuery(command, name.Length > 2 ? Connection.Attach(name[0]) : "", name[name.Length - 1], exec.Groups[3].Value, values, null);
+            }
             else
                 text = JetSql.Bind(text, values, null, command);
 

@@ -43,6 +43,30 @@ namespace System.Data.OleDb
             if (Inner != null)
                 Inner.Dispose();
             Inner = null;
+            attached.Clear();
+        }
+
+        private readonly System.Collections.Generic.HashSet<string> attached = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Префикс "database." базы database - файла с тем же расширением рядом с этим; присоединяется при первом упоминании.
+        /// </summary>
+        internal string Attach(string database)
+        {
+            if (!attached.Contains(database))
+            {
+                string file = Path.Combine(Path.GetDirectoryName(DataSource), database + Path.GetExtension(DataSource));
+                if (!File.Exists(file))
+                    throw new FileNotFoundException("Не удается найти файл '" + file + "'.", file);
+                using (var attach = Inner.CreateCommand())
+                {
+                    attach.CommandText = "attach database @file as \"" + database + "\"";
+                    attach.Parameters.Add(new SqliteParameter("@file", file));
+                    attach.ExecuteNonQuery();
+                }
+                attached.Add(database);
+            }
+            return database + ".";
         }
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)

@@ -266,3 +266,27 @@ from PersonalLesson p
      left join lang_TPKind ltk on ltk.TPKindID = tk.TPKindID and ltk.LanguageID = lng.LanguageID
 where p.StudyContractID = @StudyContractID
 order by md.Name, p.LessonNumber, tpl.TrainingProduct_LessonID');
+
+-- Продукты на выбор у занятия "выбор типа занятия" (021 MultipleProductPlayer, серверная редакция): у занятия
+-- MultipleLessonID с продуктом MultipleTPID - занятия LessonID с продуктом TPID; NextRowID - строка, предварительным
+-- этапом которой служит эта (цепочка кончается строкой без NextRowID - самим выбираемым типом занятия).
+create table MultiplePlayerProduct (
+    RowID int not null primary key,
+    MultipleLessonID int not null,
+    MultipleTPID int not null,
+    LessonID int not null,
+    TPID int not null,
+    NextRowID int null references MultiplePlayerProduct (RowID)
+);
+
+-- 021 MultipleProductPlayer.GetMultipleTrainingProductList: "exec pr_Get_MultiplePlayerProducts @StudyContractID,
+-- @LessonID, @TPID" - продукты на выбор занятия LessonID с продуктом TPID, занятия которых есть в плане договора:
+-- RowID, NextRowID (int, null - выбираемый тип), TPID, TPKindID, LessonID, LessonSubkindID, LSKName (название подвида).
+insert into MSysQueries (Name, Parameters, SQL) values ('pr_Get_MultiplePlayerProducts', '@StudyContractID, @LessonID, @TPID',
+'select m.RowID, m.NextRowID, m.TPID, tp.TPKindID, m.LessonID, p.LessonSubkindID, lsk.FName as LSKName
+from MultiplePlayerProduct m
+     inner join PersonalLesson p on p.LessonID = m.LessonID and p.StudyContractID = @StudyContractID
+     inner join TrainingProduct tp on tp.TPID = m.TPID
+     inner join edu_LessonSubkind lsk on lsk.LessonSubkindID = p.LessonSubkindID
+where m.MultipleLessonID = @LessonID and m.MultipleTPID = @TPID
+order by m.RowID');

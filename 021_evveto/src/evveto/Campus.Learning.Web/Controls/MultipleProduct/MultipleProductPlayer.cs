@@ -75,7 +75,7 @@ namespace Campus.Learning.MultipleProduct
         public Object GetPersonalLessonID(int LessonID, int TPID, int StudyContractID)
         {
             Object retVal = Controller.Services.GetService<IDbManager>()["dbProgressRegister"]
-                .ExecuteScalar("select PersonalLessonID from PersonalLesson where StudyContractID=@StudyContractID AND LessonID=@LessonID AND TPID=@TPID",
+                .ExecuteScalar("select pl.PersonalLessonID from PersonalLesson pl inner join TrainingProduct_Lesson tpl on tpl.PersonalLessonID = pl.PersonalLessonID where pl.StudyContractID=@StudyContractID AND pl.LessonID=@LessonID AND tpl.TPID=@TPID",
                 new TParamInfo("@StudyContractID", StudyContractID),
                 new TParamInfo("@LessonID", LessonID),
                 new TParamInfo("@TPID", TPID));
