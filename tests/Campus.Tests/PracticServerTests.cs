@@ -13,7 +13,6 @@ using System.Web.Caching;
 using System.Web.Hosting;
 using System.Web.Security;
 using System.Web.SessionState;
-using System.Web.UI;
 using Campus.BaseEngine.DataAccess;
 using Campus.BaseEngine.DataManage;
 using Campus.BaseEngine.Interfaces;
