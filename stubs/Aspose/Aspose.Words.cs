@@ -1,9 +1,10 @@
 // Stand-in for Aspose.Words (a paid library that can't be had here): only the members that 003, 015, 023 and 028 call.
 // There is no licence file and none is made: License.SetLicense always refuses, so the code that the
 // project runs behind that check (PageTrimmer, Word2PdfConverter, 003 TDocProvider) never reaches the document members.
-// Those that 003 calls (load from a stream, PageCount, save as WordML) work on a Word 2003 XML (WordML) document,
-// one of the formats Word and Aspose read: it is kept as it is, and PageCount is the page count that Word stored
-// in its properties (o:DocumentProperties/o:Pages). Other formats and the other members refuse.
+// Those that 003 and 028 call (load from a stream, PageCount, CharactersWithSpaces, save as WordML) work on a Word 2003
+// XML (WordML) document, one of the formats Word and Aspose read: it is kept as it is, and PageCount and
+// CharactersWithSpaces are the statistics that Word stored in its properties (o:DocumentProperties/o:Pages,
+// o:CharactersWithSpaces). Other formats and the other members refuse.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -94,7 +95,11 @@ namespace Aspose.Words
         }
 
         private const string WordMLNamespace = "http://schemas.microsoft.com/office/word/2003/wordml";
-        public Document(Stream stream, LoadOptions loadOptions) { throw Unlicensed(); }
+        /// <summary>Документ потока в названном формате: заменитель читает только WordML (Word сохраняет его и под .doc).</summary>
+        public Document(Stream stream, LoadOptions loadOptions)
+            : this(stream)
+        {
+        }
         public int PageCount
         {
             get
@@ -109,7 +114,7 @@ namespace Aspose.Words
         }
         public void UpdateFields() { throw Unlicensed(); }
         public void UpdateWordCount() { throw Unlicensed(); }
-        public Properties.BuiltInDocumentProperties BuiltInDocumentProperties { get { throw Unlicensed(); } }
+        public Properties.BuiltInDocumentProperties BuiltInDocumentProperties { get { return new Properties.BuiltInDocumentProperties(wordML); } }
         public NodeCollection GetChildNodes(NodeType nodeType, bool isDeep) { throw Unlicensed(); }
         public void Save(Stream stream, SaveFormat saveFormat) { throw Unlicensed(); }
         public void Save(Stream stream, Saving.SaveOptions saveOptions) { throw Unlicensed(); }
@@ -136,9 +141,27 @@ namespace Aspose.Words.Fields
 
 namespace Aspose.Words.Properties
 {
+    /// <summary>Свойства документа, которые Word сохранил в нем (o:DocumentProperties)</summary>
     public class BuiltInDocumentProperties
     {
-        public int CharactersWithSpaces { get { throw Node.Unlicensed(); } }
+        private readonly System.Xml.XmlDocument wordML;
+
+        internal BuiltInDocumentProperties(System.Xml.XmlDocument wordML)
+        {
+            this.wordML = wordML;
+        }
+
+        /// <summary>Число знаков с пробелами (o:CharactersWithSpaces); нет свойства - 0, как у документа без статистики</summary>
+        public int CharactersWithSpaces
+        {
+            get
+            {
+                var ns = new System.Xml.XmlNamespaceManager(wordML.NameTable);
+                ns.AddNamespace("o", "urn:schemas-microsoft-com:office:office");
+                System.Xml.XmlNode count = wordML.SelectSingleNode("//o:DocumentProperties/o:CharactersWithSpaces", ns);
+                return count == null ? 0 : int.Parse(count.InnerText);
+            }
+        }
     }
 }
 

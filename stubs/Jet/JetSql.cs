@@ -74,7 +74,8 @@ namespace Campus.Stubs.Jet
         /// ("@a = значение"); аргумент - литерал или маркер параметра команды ("?" или "@имя": из values по порядку, как
         /// в Jet, или из named по имени, как в SQL Server); параметр без аргумента берется из named по своему имени.
         /// </summary>
-        internal static string SavedQuery(SqliteCommand command, string schema, string name, string arguments, List<object> values, Dictionary<string, object> named)
+        internal static string SavedQuery(SqliteCommand command, string schema, string name, string arguments, List<object> values, Dictionary<string, object> named,
+            Func<string, string> prefix = null)
         {
             string declared, body;
             using (var lookup = command.Connection.CreateCommand())
@@ -131,6 +132,9 @@ namespace Campus.Stubs.Jet
                     value = Literal(arg);
                 result[target] = value;
             }
+            // тело может назвать таблицы других баз, как SQL сервера (база..таблица)
+            if (prefix != null)
+                body = ServerNames(body, prefix);
             return Bind(body, null, result, command);
         }
 
@@ -174,6 +178,86 @@ namespace Campus.Stubs.Jet
             if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out integer))
                 return integer;
             return double.Parse(text, CultureInfo.InvariantCulture);
+        }
+
+        private static readonly Regex NoLock = new Regex(@"(\bwith\s*)?\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex ThreePart = new Regex(@"(?<![\w.@])(\w+)\.(dbo)?\.(?=[\w\[])", RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// Имена T-SQL в тексте вне литералов: "база..таблица" и "база.dbo.таблица" - через prefix ("" своей базы или
+        /// "база." присоединенной), "(nolock)" и "with (nolock)" опускаются. Так их понимает и Jet серверной редакции
+        /// (базы dbProgressRegister и dbBELRONOResult, которые контроллер всегда открывает через Jet).
+        /// </summary>
+        internal static string ServerNames(string text, Func<string, string> prefix)
+        {
+            var result = new StringBuilder();
+            int start = 0;
+            for (int i = 0; i <= text.Length; i++)
+            {
+                int end = i < text.Length ? Opaque(text, i) : -1;
+                if (end < 0 && i < text.Length)
+                    continue;
+                string code = NoLock.Replace(text.Substring(start, i - start), " ");
+                result.Append(ThreePart.Replace(code, name => prefix(name.Groups[1].Value)));
+                if (end > 0)
+                {
+                    result.Append(text, i, end - i);
+                    i = end - 1;
+                }
+                start = i + 1;
+            }
+            return result.ToString();
+        }
+
+        private static readonly Regex Plus = new Regex(@"\+");
+
+        /// <summary>
+        /// Сцепление строк "+" (Jet и T-SQL) рядом со строковым литералом ('...' + x, x + '...') - как "||" SQLite.
+        /// </summary>
+        internal static string Concatenation(string text)
+        {
+            var result = new StringBuilder();
+            int start = 0;
+            bool literalBefore = false;
+            for (int i = 0; i <= text.Length; i++)
+            {
+                int end = i < text.Length ? Opaque(text, i) : -1;
+                if (end < 0 && i < text.Length)
+                    continue;
+                string code = text.Substring(start, i - start);
+                bool literalAfter = end > 0 && text[i] == '\'';
+                bool before = literalBefore;
+                code = Plus.Replace(code, plus => (before && code.Substring(0, plus.Index).Trim().Length == 0)
+                    || (literalAfter && code.Substring(plus.Index + 1).Trim().Length == 0) ? "||" : "+");
+                result.Append(code);
+                if (end > 0)
+                {
+                    result.Append(text, i, end - i);
+                    literalBefore = text[i] == '\'';
+                    i = end - 1;
+                }
+                start = i + 1;
+            }
+            return result.ToString();
+        }
+
+        /// <summary>
+        /// Присоединяет к соединению базу database - файл с ее именем и расширением своего файла рядом с ним (один раз).
+        /// </summary>
+        internal static void Attach(SqliteConnection connection, string dataSource, HashSet<string> attached, string database)
+        {
+            if (attached.Contains(database))
+                return;
+            string file = Path.Combine(Path.GetDirectoryName(dataSource), database + Path.GetExtension(dataSource));
+            if (!File.Exists(file))
+                throw new InvalidOperationException("Database '" + database + "' does not exist. Make sure that the name is entered correctly.");
+            using (var attach = connection.CreateCommand())
+            {
+                attach.CommandText = "attach database @file as \"" + database + "\"";
+                attach.Parameters.Add(new SqliteParameter("@file", file));
+                attach.ExecuteNonQuery();
+            }
+            attached.Add(database);
         }
 
         internal static Exception MissingValue()

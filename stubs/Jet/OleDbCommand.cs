@@ -3,6 +3,9 @@
 // the Jet SQL that SQLite lacks is translated (TOP n, '{guid}' literals, 0x.. literals, which stay binary columns;
 // the binding and the translation are JetSql's, shared with the SqlClient stand-in, stubs/SqlServer);
 // "EXEC name args" runs a saved query, which the file keeps in MSysQueries (Name, Parameters, SQL).
+// String concatenation with "+" beside a literal becomes SQLite's "||"; the T-SQL names that the server edition's SQL
+// sends through the Jet databases of the controller (db..table, db.dbo.table, (nolock)) are read as by the SqlClient
+// stand-in: the other database is the file of its name beside this one, attached (JetSql.ServerNames).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -106,9 +109,9 @@ namespace System.Data.OleDb
                 binaryColumns.Add(binary.Groups[1].Value);
             Match exec = Exec.Match(text);
             if (exec.Success)
-                text = JetSql.SavedQuery(command, "", exec.Groups[2].Value, exec.Groups[3].Value, values, null);
+                text = JetSql.SavedQuery(command, "", exec.Groups[2].Value, exec.Groups[3].Value, values, null, Connection.Prefix);
             else
-                text = JetSql.Bind(text, values, null, command);
+                text = JetSql.Bind(JetSql.ServerNames(JetSql.Concatenation(text), Connection.Prefix), values, null, command);
 
             command.CommandText = JetSql.Top(text);
             return command;

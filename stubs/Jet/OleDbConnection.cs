@@ -2,6 +2,7 @@
 // NotImplementedException). Only the members that 004 calls. A Jet ".mdb"/".sga" file here is an SQLite file,
 // opened through Mono.Data.Sqlite; a Windows path in "Data Source" is mapped onto this file system (JetSql.cs).
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.IO;
@@ -14,6 +15,7 @@ namespace System.Data.OleDb
     {
         private string connectionString;
         internal SqliteConnection Inner;
+        private readonly HashSet<string> attached = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         public OleDbConnection(string connectionString)
         {
@@ -43,6 +45,19 @@ namespace System.Data.OleDb
             if (Inner != null)
                 Inner.Dispose();
             Inner = null;
+            attached.Clear();
+        }
+
+        /// <summary>
+        /// Префикс таблицы другой базы, названной в SQL серверной редакции (база..таблица): "база.", файл базы рядом
+        /// со своим присоединяется при первом упоминании (JetSql.Attach); у своей базы префикс пустой.
+        /// </summary>
+        internal string Prefix(string database)
+        {
+            if (string.Equals(database, Database, StringComparison.OrdinalIgnoreCase))
+                return "";
+            JetSql.Attach(Inner, DataSource, attached, database);
+            return database + ".";
         }
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)

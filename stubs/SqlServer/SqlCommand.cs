@@ -1,12 +1,12 @@
 // Stand-in for System.Data.SqlClient.SqlCommand: see SqlConnection.cs. Runs T-SQL on the SQLite files, translated:
 // db..table and db.dbo.table -> db.table (the database attached) or just table for the connection's own database;
-// (nolock) and with (nolock) dropped; isnull( -> ifnull(; select top n ... -> select ... limit n (a statement's own
+// (nolock) and with (nolock) dropped; isnull( -> ifnull(; "+" beside a string literal -> "||" (JetSql.Concatenation); select top n ... -> select ... limit n (a statement's own
 // TOP, JetSql.Top); "declare @t table (...)" -> a temp table, "insert t" -> "insert into t"; the statements of one
 // text that follow each other without ";" (a new select or insert at parenthesis depth 0; not a select after
 // union/all/except/intersect or after the target of insert) get ";", and NextResult moves to the next result.
 // Parameters (@name) are bound by name, literals translated as for Jet (JetSql.Bind). A procedure - "exec [db.[dbo].]name
 // args" (arguments by position or "@a = value") or CommandType.StoredProcedure with the command's parameters - is a
-// saved query of its database's MSysQueries, as Jet's (JetSql.SavedQuery). Public in Campus.BaseEngine (SQLCLIENT_PUBLIC),
+// saved query of its database's MSysQueries, as Jet's (JetSql.SavedQuery; its body may name db..table too). Public in Campus.BaseEngine (SQLCLIENT_PUBLIC),
 // for the players (021, 022) that take it from TDbManager as SqlCommand; internal where 001 and 002 compile their own copy.
 using System;
 using System.Collections.Generic;
@@ -120,12 +120,12 @@ namespace System.Data.SqlClient
                 // [база.][dbo.]имя: сохраненный запрос своей базы или присоединенной
                 string[] name = exec.Groups[2].Value.Replace("[", "").Replace("]", "").Split('.');
                 string schema = name.Length > 2 ? Connection.Prefix(name[0]) : "";
-                command.CommandText = JetSql.SavedQuery(command, schema, name[name.Length - 1], exec.Groups[3].Value, null, parameters.Values());
+                command.CommandText = JetSql.SavedQuery(command, schema, name[name.Length - 1], exec.Groups[3].Value, null, parameters.Values(), Connection.Prefix);
                 return command;
             }
 
             // литералы, имена [...] и комментарии не переводятся: на время перевода они заменены метками
-            string source = CommandText ?? "";
+            string source = JetSql.Concatenation(CommandText ?? "");
             var hidden = new List<string>();
             var code = new StringBuilder();
             for (int i = 0; i < source.Length; )

@@ -64,3 +64,41 @@ create table webinarQuestion (
     TPID int not null,
     primary key (TPID, Number)
 );
+
+-- Авторы продуктов серверного каталога dbCatalog (в серверной редакции - база MS SQL рядом с dbProgressRegister):
+-- ФИО автора - LastName + ' ' + FirstName + ' ' + MiddleName (028 ccSummaryControl, rsStrings.GetAutorsInfo;
+-- ReferatRecensePlayer.GetLinkInfo через dbProgressRegister: dbCatalog.dbo.AuthorTPMap, dbCatalog.dbo.Author)
+create table Author (
+    AuthorID int not null primary key,
+    LastName nvarchar(100) not null,
+    FirstName nvarchar(100) not null,
+    MiddleName nvarchar(100) not null
+);
+
+create table AuthorTPMap (
+    AuthorID int not null references Author (AuthorID),
+    TPID int not null,
+    primary key (AuthorID, TPID)
+);
+
+-- Интернет-ресурсы продукта (028 ccSummaryControl.BuildResourcesLinks: ссылки UrlLink с описанием Description,
+-- действующие - IsNotValid = 0; ReferatRecensePlayer.GetLinkInfo: материал реферат-рецензии и ссылка ресурса по ResourceID)
+create table Resource (
+    ResourceID int not null primary key,
+    TPID int not null,
+    UrlLink nvarchar(1000) not null,
+    Description nvarchar(1000) not null,
+    IsNotValid bit not null default 0
+);
+create index IX_Resource_TPID on Resource (TPID);
+
+-- Ресурсы продуктов ТКДБ (вид 145): ReferatRecensePlayer.GetLinkInfo выбирает из них материал (ResourceID, UrlLink,
+-- Description), SummaryHttpModule отдает файл UrlLink продукта штудирования модуля (путь к файлу на сервере)
+create table Resource_TKDB (
+    ResourceID int not null primary key,
+    TPID int not null,
+    UrlLink nvarchar(1000) not null,
+    Description nvarchar(1000) not null,
+    IsNotValid bit not null default 0
+);
+create index IX_Resource_TKDB_TPID on Resource_TKDB (TPID);

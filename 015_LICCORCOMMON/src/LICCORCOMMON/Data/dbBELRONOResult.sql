@@ -92,3 +92,43 @@ insert into MSysQueries (Name, Parameters, SQL) values ('pr_SaveDoublePlayerMap'
 -- удаляет дочерние сессии родительской; их состояния и связи DoublePlayerMap удаляются каскадом. Ничего не возвращает.
 insert into MSysQueries (Name, Parameters, SQL) values ('pr_DeleteChildSession', '@ParentStudySessionID',
 'delete from StudySession where StudySessionID in (select ChildStudySessionID from DoublePlayerMap where ParentStudySessionID = @ParentStudySessionID)');
+
+-- Серверная редакция: творческие работы (028, 029). Процедуры пишут в базы рядом (dbProgressDoc, dbDictionary),
+-- названные в теле как в SQL сервера (база..таблица).
+-- 029 CreativeWorkPlayer.ProcessDocument, 028 ReferatRecensePlayer.ProcessDocument_disableNorm:
+-- "EXEC pr_AddCreativeWork @StudySessionID, @Theme, @TermTopicID, @technolog, @roomnumber, @WorkTemplateID, @Report,
+-- @WorkFile, @WorkFileName, @MarkKindID, @OriginalityPercent, @APAttachmentReport" - сохраняет работу сессии
+-- (dbProgressDoc..CreativeWork) и возвращает ее CreativeWorkID.
+insert into MSysQueries (Name, Parameters, SQL) values ('pr_AddCreativeWork',
+'@StudySessionID, @Theme, @TermTopicID, @technolog, @roomnumber, @WorkTemplateID, @Report, @WorkFile, @WorkFileName, @MarkKindID, @OriginalityPercent, @APAttachmentReport',
+'insert into dbProgressDoc..CreativeWork (CreativeWorkID, StudySessionID, Theme, TermTopicID, Technolog, RoomNumber, WorkTemplateID, Report,
+    WorkFile, WorkFileName, MarkKindID, OriginalityPercent, APAttachmentReport)
+select lower(hex(randomblob(4)) || ''-'' || hex(randomblob(2)) || ''-4'' || substr(hex(randomblob(2)), 2) || ''-'' ||
+    substr(''89ab'', 1 + (abs(random()) % 4), 1) || substr(hex(randomblob(2)), 2) || ''-'' || hex(randomblob(6))),
+    @StudySessionID, @Theme, @TermTopicID, @technolog, @roomnumber, @WorkTemplateID, @Report, @WorkFile, @WorkFileName, @MarkKindID,
+    @OriginalityPercent, @APAttachmentReport;
+select CreativeWorkID from dbProgressDoc..CreativeWork where rowid = last_insert_rowid()');
+
+-- 028 ReferatRecensePlayer.ProcessDocument_disableNorm: "EXEC pr_SaveNewTermTopicFromReferat_v @Theme, @LessonID, @TPID" -
+-- тема реферат-рецензии (название материала) как новая тема справочника dbDictionary..fa_TermTopic; возвращает ее TermTopicID.
+insert into MSysQueries (Name, Parameters, SQL) values ('pr_SaveNewTermTopicFromReferat_v', '@Theme, @LessonID, @TPID',
+'insert into dbDictionary..fa_TermTopic (Name) values (@Theme);
+select last_insert_rowid() as TermTopicID');
+
+-- 028 ReferatRecensePlayer.ProcessDocument_disableNorm: "EXEC pr_Add_CreativeWorkResource_v @CreativeWorkID, @TPKindID, @ResourceID" -
+-- материал работы (вид продукта материала, продукт или ресурс каталога); ничего не возвращает.
+insert into MSysQueries (Name, Parameters, SQL) values ('pr_Add_CreativeWorkResource_v', '@CreativeWorkID, @TPKindID, @ResourceID',
+'insert into dbProgressDoc..CreativeWorkResource (CreativeWorkID, TPKindID, ResourceID) values (@CreativeWorkID, @TPKindID, @ResourceID)');
+
+-- Темы выпускных работ (подвиды занятий 121, 123, 124, 173, 177) с расширенной формулировкой: 029 CreativeWorkPlayer.GetExtendedTheme,
+-- "exec pr_GetDiplomExtendedTheme @StudyContractID, @LessonSubKindID, @TermTopicID" - Theme (тема справочника), TermTopicID, ExtendedTheme.
+create table DiplomTheme (
+    StudyContractID nvarchar(20) not null,
+    LessonSubKindID int not null,
+    TermTopicID int not null,
+    ExtendedTheme nvarchar(1000) not null,
+    primary key (StudyContractID, LessonSubKindID)
+);
+insert into MSysQueries (Name, Parameters, SQL) values ('pr_GetDiplomExtendedTheme', '@StudyContractID, @LessonSubKindID, @TermTopicID',
+'select t.Name as Theme, d.TermTopicID, d.ExtendedTheme from DiplomTheme d inner join dbDictionary..fa_TermTopic t on t.TermTopicID = d.TermTopicID
+where d.StudyContractID = @StudyContractID and d.LessonSubKindID = @LessonSubKindID and d.TermTopicID = @TermTopicID');

@@ -38,3 +38,10 @@ create table ec_Filial (
     FilialID int not null primary key,
     Name nvarchar(255) not null
 );
+
+-- Темы творческих работ (029 CreativeWorkPlayer.GetTheme: "select * from fa_TermTopic where TermTopicID=..." - Name;
+-- pr_GetDiplomExtendedTheme; 028 pr_SaveNewTermTopicFromReferat_v добавляет тему реферат-рецензии)
+create table fa_TermTopic (
+    TermTopicID integer not null primary key,
+    Name nvarchar(500) not null
+);

@@ -130,3 +130,45 @@ create table vwStudyContract (
     StudyGroup nvarchar(50) null,
     ContractNumber nvarchar(20) not null
 );
+
+-- Творческие работы учащихся: пишет pr_AddCreativeWork базы dbBELRONOResult (029 CreativeWorkPlayer.ProcessDocument,
+-- 028 ReferatRecensePlayer.ProcessDocument_disableNorm) - работа сессии, ее тема, шаблон, отчет нормоконтроля, файл,
+-- оценка, процент оригинальности и отчет антиплагиата.
+create table CreativeWork (
+    CreativeWorkID guid not null primary key,
+    StudySessionID guid not null,
+    Theme nvarchar(500) not null,
+    TermTopicID int null,
+    Technolog nvarchar(50) null,
+    RoomNumber nvarchar(50) null,
+    WorkTemplateID int null,
+    Report image null,
+    WorkFile image not null,
+    WorkFileName nvarchar(255) not null,
+    MarkKindID int null,
+    OriginalityPercent float null,
+    APAttachmentReport image null
+);
+
+-- Материал, по которому выполнена работа (pr_Add_CreativeWorkResource_v, 028 ReferatRecensePlayer): вид продукта
+-- материала (1, 145, 185, 212) и продукт или ресурс каталога.
+create table CreativeWorkResource (
+    CreativeWorkID guid not null references CreativeWork (CreativeWorkID),
+    TPKindID int not null,
+    ResourceID int null
+);
+
+-- Параметры работ (на сервере - представление): 028 ccSummaryControl.BuildSelfReviewHtml читает строки работ сессии
+-- ("select * from vwCreativeWorkParams where CreativeWorkID in (...)").
+create view vwCreativeWorkParams as
+select CreativeWorkID, StudySessionID, Theme, WorkFileName, MarkKindID from CreativeWork;
+
+-- Интервалы итоговой оценки (в процентах) по критериям оценки рецензии (Evaluator 028, 029: критерии 101-104 -
+-- оценка в баллах/зачет, итоговый этап 4 или нет): оценка MarkKindID, если процент в [MinValue, MaxValue].
+create table lst_CriteriaDefinition (
+    CriteriaID int not null,
+    MarkKindID int not null,
+    MinValue int not null,
+    MaxValue int not null,
+    primary key (CriteriaID, MarkKindID)
+);

@@ -266,3 +266,11 @@ from PersonalLesson p
      left join lang_TPKind ltk on ltk.TPKindID = tk.TPKindID and ltk.LanguageID = lng.LanguageID
 where p.StudyContractID = @StudyContractID
 order by md.Name, p.LessonNumber, tpl.TrainingProduct_LessonID');
+
+-- Серверная редакция (028, 029). Виды нарушений в работах: 028 ccSummaryControl.BuildSelfReviewHtml
+-- ("select * from cop_DelictType where DelictTypeID <> 21 AND DelictKindID = 1").
+create table cop_DelictType (
+    DelictTypeID int not null primary key,
+    DelictName nvarchar(255) not null,
+    DelictKindID int not null
+);

@@ -222,6 +222,7 @@ namespace Campus.Learning.Summary
                                 var resource = resourceArr[GetRand(resourceArr.Length)];
 
                                 linkInfo.ResourceID = resource.ResourceID;
+                                linkInfo.TPID = TPID;
                                 if (productKind == 185)
                                 {
                                     linkInfo.ThemeName = resource.Description;

@@ -38,7 +38,7 @@ namespace Campus.Learning.Summary
             var sid = (int)workParamTable.Rows[0]["StudyContractID"];
             var isbin = Convert.ToBoolean(workParamTable.Rows[0]["IsBinaryMark"]);
             var finalstageid = ProgressRegister.ExecuteScalar(string.Format("select FinalStageID from StudyContract where StudyContractID = {0}", sid));
-            var index = Convert.ToInt32(isbin) * 2 + Convert.ToInt32(((int?)finalstageid ?? 0) == 4);
+            var index = Convert.ToInt32(isbin) * 2 + Convert.ToInt32((finalstageid == null || finalstageid == DBNull.Value ? 0 : Convert.ToInt32(finalstageid)) == 4);
             var rangeTable = ProgressDoc.ExecuteTable(string
                 .Format(@"select distinct MinValue, MaxValue, MarkKindID from lst_CriteriaDefinition where CriteriaID = {0}", ids[index]));
             var ranges = rangeTable.Select()
