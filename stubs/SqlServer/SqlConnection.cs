@@ -61,19 +61,7 @@ namespace System.Data.SqlClient
         {
             if (string.Equals(database, Database, StringComparison.OrdinalIgnoreCase))
                 return "";
-            if (!attached.Contains(database))
-            {
-                string file = Path.Combine(Path.GetDirectoryName(DataSource), database + Path.GetExtension(DataSource));
-                if (!File.Exists(file))
-                    throw new InvalidOperationException("Database '" + database + "' does not exist. Make sure that the name is entered correctly.");
-                using (var attach = Inner.CreateCommand())
-                {
-                    attach.CommandText = "attach database @file as \"" + database + "\"";
-                    attach.Parameters.Add(new SqliteParameter("@file", file));
-                    attach.ExecuteNonQuery();
-                }
-                attached.Add(database);
-            }
+            JetSql.Attach(Inner, DataSource, attached, database);
             return database + ".";
         }
 
