@@ -213,6 +213,7 @@ namespace Campus.Tests
             {
                 TController c = h.Controller;
                 LearningCommonTests.ClearResults(c);
+                c.Services.GetService<IDbManager>()["dbProgressDoc"].ExecuteNonQuery("delete from CreativeWorkResource; delete from CreativeWork");
                 IStudySession session = StartSession(c, 302, 10);
                 var player = (ReferatRecensePlayer)PlayersTests.CreatePlayer(c, session);
                 player.Start();
@@ -220,13 +221,17 @@ namespace Campus.Tests
                 player.OnLearningFinished += (s, e) => finished++;
                 session.SetState(61, Encoding.UTF8.GetBytes(Rating));
                 c.Services.GetService<IStudySessionLoader>().SaveSession(session);
-                // реферат в 6120 знаков; загрузка и отправка - как по кнопке страницы, за проверкой лицензии Aspose.Words
-                byte[] referat = Encoding.UTF8.GetBytes(File.ReadAllText(Path.Combine(c.ApplicationBasePath, "..", "creative-work.xml"))
-                    .Replace("<o:CharactersWithSpaces>3317<", "<o:CharactersWithSpaces>6120<"));
+                // загрузка и отправка - как по кнопке страницы, за проверкой лицензии Aspose.Words: документ в 3317 знаков
+                // не принимается, в 6120 - принимается
+                string document = File.ReadAllText(Path.Combine(c.ApplicationBasePath, "..", "creative-work.xml"));
+                byte[] referat = Encoding.UTF8.GetBytes(document.Replace("<o:CharactersWithSpaces>3317<", "<o:CharactersWithSpaces>6120<"));
                 FieldInfo licence = typeof(ReferatRecensePlayer).GetField("LicenseLoaded", BindingFlags.NonPublic | BindingFlags.Static);
                 licence.SetValue(null, true);
+                string refused;
                 try
                 {
+                    try { player.SaveDoc(Encoding.UTF8.GetBytes(document), "short.doc"); refused = "accepted"; }
+                    catch (Exception ex) { refused = ex.Message; }
                     player.SaveDoc(referat, "referat.doc");
                     player.ProcessDocument_disableNorm(player.StudySession.GetState(1), "referat.doc");
                 }
@@ -245,6 +250,7 @@ namespace Campus.Tests
                     material["TPKindID"] + " " + material["ResourceID"] + " " + (new Guid(saved.GetState(101)) == (Guid)work["CreativeWorkID"]),
                     Regex.Match(Encoding.UTF8.GetString(saved.GetState(61)), "<review mark=\"\\d+\"").Value,
                     finished + " " + player.StudySession.ProcComplete + " " + player.StudySession.MarkKindID + " " + player.GetOriginalityPercent(),
+                    refused,
                 };
             });
             Assert.Equal(new[]
@@ -253,6 +259,7 @@ namespace Campus.Tests
                 "145 5 True",
                 "<review mark=\"2\"",
                 "1 100 1 70",
+                "Текст реферат-рецензии должен содержать минимум 5400 символов",
             }, result);
         }
 
