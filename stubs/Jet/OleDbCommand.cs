@@ -4,6 +4,9 @@
 // the binding and the translation are JetSql's, shared with the SqlClient stand-in, stubs/SqlServer);
 // "EXEC name args" runs a saved query, which the file keeps in MSysQueries (Name, Parameters, SQL); "EXEC db.dbo.name args"
 // (the server edition's SQL, which 021 sends to dbProgressRegister) runs the saved query of the file db.mdb beside it, attached.
+// String concatenation with "+" beside a literal becomes SQLite's "||"; the T-SQL names that the server edition's SQL
+// sends through the Jet databases of the controller (db..table, db.dbo.table, (nolock)) are read as by the SqlClient
+// stand-in: the other database is the file of its name beside this one, attached (JetSql.ServerNames).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -110,10 +113,10 @@ namespace System.Data.OleDb
             {
                 // "база.dbo.имя" (запрос серверной редакции, 021): сохраненный запрос файла базы рядом с этим
                 string[] name = exec.Groups[2].Value.Split('.');
-                text = JetSql.SavedQuery(command, name.Length > 2 ? Connection.Attach(name[0]) : "", name[name.Length - 1], exec.Groups[3].Value, values, null);
+                text = JetSql.SavedQuery(command, name.Length > 2 ? Connection.Prefix(name[0]) : "", name[name.Length - 1], exec.Groups[3].Value, values, null, Connection.Prefix);
             }
             else
-                text = JetSql.Bind(text, values, null, command);
+                text = JetSql.Bind(JetSql.ServerNames(JetSql.Concatenation(text), Connection.Prefix), values, null, command);
 
             command.CommandText = JetSql.Top(text);
             return command;

@@ -2,6 +2,7 @@
 // NotImplementedException). Only the members that 004 calls. A Jet ".mdb"/".sga" file here is an SQLite file,
 // opened through Mono.Data.Sqlite; a Windows path in "Data Source" is mapped onto this file system (JetSql.cs).
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.IO;
@@ -14,6 +15,7 @@ namespace System.Data.OleDb
     {
         private string connectionString;
         internal SqliteConnection Inner;
+        private readonly HashSet<string> attached = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         public OleDbConnection(string connectionString)
         {
@@ -46,26 +48,15 @@ namespace System.Data.OleDb
             attached.Clear();
         }
 
-        private readonly System.Collections.Generic.HashSet<string> attached = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
-
         /// <summary>
-        /// Префикс "database." базы database - файла с тем же расширением рядом с этим; присоединяется при первом упоминании.
+        /// Префикс таблицы другой базы, названной в SQL серверной редакции (база..таблица): "база.", файл базы рядом
+        /// со своим присоединяется при первом упоминании (JetSql.Attach); у своей базы префикс пустой.
         /// </summary>
-        internal string Attach(string database)
+        internal string Prefix(string database)
         {
-            if (!attached.Contains(database))
-            {
-                string file = Path.Combine(Path.GetDirectoryName(DataSource), database + Path.GetExtension(DataSource));
-                if (!File.Exists(file))
-                    throw new FileNotFoundException("Не удается найти файл '" + file + "'.", file);
-                using (var attach = Inner.CreateCommand())
-                {
-                    attach.CommandText = "attach database @file as \"" + database + "\"";
-                    attach.Parameters.Add(new SqliteParameter("@file", file));
-                    attach.ExecuteNonQuery();
-                }
-                attached.Add(database);
-            }
+            if (string.Equals(database, Database, StringComparison.OrdinalIgnoreCase))
+                return "";
+            JetSql.Attach(Inner, DataSource, attached, database);
             return database + ".";
         }
 

@@ -84,7 +84,8 @@ namespace Campus.Tests
                 {
                     foreach (string db in new[] { "dbMajor", "dbPractic", "ContingentC", "dbPlanningEvents" })
                         command.CommandText += "attach database '" + Path.Combine(folder, db + ".mdb") + "' as " + db + ";\n";
-                    command.CommandText += File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "practic-server.sql"));
+                    command.CommandText += File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema", "dbProgressRegister.server.sql")) +
+                        File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "practic-server.sql"));
                     command.ExecuteNonQuery();
                 }
             }

@@ -1,14 +1,15 @@
 -- Плееры серверной редакции (PracticServerTests): занятия договора 1001 с курсом TPID 10 в dbProgressRegister и строки
--- баз серверной редакции, присоединенных к нему под своими именами (dbMajor, dbPractic, ContingentC, dbPlanningEvents).
+-- баз серверной редакции, присоединенных к нему под своими именами (dbMajor, dbPractic, ContingentC, dbPlanningEvents);
+-- у занятия - продукт (TPID, колонка серверной редакции, dbProgressRegister.server.sql).
 insert into edu_LessonSubkind values (170, 'Рабочий учебник', 'Работа с рабочим учебником', 2);
 insert into edu_LessonSubkind values (180, 'Выбор типа', 'Выбор типа занятия', 2);
 insert into edu_LessonSubkind values (190, 'Практика', 'Начало практики', 2);
 insert into edu_LessonSubkind values (4, 'Творческая работа', 'Творческая работа', 2);
-insert into PersonalLesson values (301, 301, 11, 180, 1, '1001', 1);
-insert into PersonalLesson values (302, 302, 12, 170, 1, '1001', 1);
-insert into PersonalLesson values (303, 303, 13, 1, 1, '1001', 1);
-insert into PersonalLesson values (304, 304, 14, 4, 1, '1001', 1);
-insert into PersonalLesson values (305, 305, 15, 190, 1, '1001', 1);
+insert into PersonalLesson values (301, 301, 11, 180, 1, '1001', 1, 10);
+insert into PersonalLesson values (302, 302, 12, 170, 1, '1001', 1, 10);
+insert into PersonalLesson values (303, 303, 13, 1, 1, '1001', 1, 10);
+insert into PersonalLesson values (304, 304, 14, 4, 1, '1001', 1, 10);
+insert into PersonalLesson values (305, 305, 15, 190, 1, '1001', 1, 10);
 insert into TrainingProduct_Lesson values (301, 301, 10, 0);
 insert into TrainingProduct_Lesson values (302, 302, 10, 0);
 insert into TrainingProduct_Lesson values (303, 303, 10, 0);

@@ -1,6 +1,24 @@
--- Схема базы контингента ContingentC серверной редакции (MS SQL Server) для замены System.Data.SqlClient: файл
--- ContingentC.mdb - файл SQLite (DataBaseSection "ContingentC"; его же присоединяют запросы dbPractic, называющие
--- ContingentC..Event); создание: sqlite3 ContingentC.mdb < ContingentC.sql. Таблицы и колонки - те, что читает код.
+-- Схема базы контингента ContingentC (на сервере - MS SQL Server) для замены System.Data.SqlClient (stubs/SqlServer):
+-- файл ContingentC.mdb - файл SQLite (его же присоединяют запросы dbPractic, называющие ContingentC..Event);
+-- создание: sqlite3 ContingentC.mdb < ContingentC.sql
+-- Процедуры - сохраненные запросы MSysQueries (Name, Parameters, SQL), как их выполняет замена.
+
+create table MSysQueries (
+    Name text not null primary key,
+    Parameters text,
+    SQL text not null
+);
+
+-- Признак учащегося (тип пользователя) по договору: от него зависит сервер CDN материалов (CDNSection, UserTypeID).
+create table StdAttribute (
+    StudyContractID int not null primary key,
+    StdAttributeID int not null
+);
+
+-- 029 THTMLUrlParser.GetContentPath, TFlashVideoController.GetNodeData: "exec pr_GetStdAttribute <StudyContractID>" -
+-- признак учащегося (нет строки - нет признака).
+insert into MSysQueries (Name, Parameters, SQL) values ('pr_GetStdAttribute', '@StudyContractID',
+'select StdAttributeID from StdAttribute where StudyContractID = @StudyContractID');
 
 -- События договоров: 022 StartPracticPlayer.AllowPractic - практика разрешена, когда по событию практики договора
 -- (EventTypeID 119) издан приказ (OrderID).

@@ -290,3 +290,11 @@ from MultiplePlayerProduct m
      inner join edu_LessonSubkind lsk on lsk.LessonSubkindID = p.LessonSubkindID
 where m.MultipleLessonID = @LessonID and m.MultipleTPID = @TPID
 order by m.RowID');
+
+-- Серверная редакция (028, 029). Виды нарушений в работах: 028 ccSummaryControl.BuildSelfReviewHtml
+-- ("select * from cop_DelictType where DelictTypeID <> 21 AND DelictKindID = 1").
+create table cop_DelictType (
+    DelictTypeID int not null primary key,
+    DelictName nvarchar(255) not null,
+    DelictKindID int not null
+);
