@@ -134,6 +134,59 @@ namespace Campus.Stubs.Jet
             return Bind(body, null, result, command);
         }
 
+        private static readonly Regex OtherDatabase = new Regex(@"(?<![\w.@])(\w+)\.\.(?=[\w\[])");
+
+        /// <summary>
+        /// Таблицы и запросы другой базы "база..имя" (как в T-SQL) - "база.имя": файл база.mdb рядом с файлом соединения,
+        /// присоединенный при первом упоминании (вне литералов; своя база - без префикса).
+        /// </summary>
+        internal static string OtherDatabases(SqliteConnection connection, string text)
+        {
+            if (!OtherDatabase.IsMatch(text))
+                return text;
+            var files = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            using (var list = connection.CreateCommand())
+            {
+                list.CommandText = "pragma database_list";
+                using (var reader = list.ExecuteReader())
+                    while (reader.Read())
+                        files[reader.GetString(1)] = reader.IsDBNull(2) ? "" : reader.GetString(2);
+            }
+            var literals = new List<int[]>();
+            for (int i = 0; i < text.Length; i++)
+            {
+                int end = Opaque(text, i);
+                if (end > 0)
+                {
+                    literals.Add(new[] { i, end });
+                    i = end - 1;
+                }
+            }
+            string main = files["main"];
+            return OtherDatabase.Replace(text, name =>
+            {
+                string database = name.Groups[1].Value;
+                if (literals.Exists(range => range[0] <= name.Index && name.Index < range[1]))
+                    return name.Value;
+                if (string.Equals(database, Path.GetFileNameWithoutExtension(main), StringComparison.OrdinalIgnoreCase))
+                    return "";
+                if (!files.ContainsKey(database))
+                {
+                    string file = Path.Combine(Path.GetDirectoryName(main), database + Path.GetExtension(main));
+                    if (!File.Exists(file))
+                        throw new FileNotFoundException("Не удается найти файл '" + file + "'.", file);
+                    using (var attach = connection.CreateCommand())
+                    {
+                        attach.CommandText = "attach database @file as \"" + database + "\"";
+                        attach.Parameters.Add(new SqliteParameter("@file", file));
+                        attach.ExecuteNonQuery();
+                    }
+                    files[database] = file;
+                }
+                return database + ".";
+            });
+        }
+
         private static List<string> SplitArguments(string arguments)
         {
             var result = new List<string>();

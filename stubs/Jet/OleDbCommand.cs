@@ -2,7 +2,8 @@
 // Runs a Jet statement on the SQLite file: parameters ("?" or "@name") are bound by position, as Jet binds them;
 // the Jet SQL that SQLite lacks is translated (TOP n, '{guid}' literals, 0x.. literals, which stay binary columns;
 // the binding and the translation are JetSql's, shared with the SqlClient stand-in, stubs/SqlServer);
-// "EXEC name args" runs a saved query, which the file keeps in MSysQueries (Name, Parameters, SQL).
+// "EXEC name args" runs a saved query, which the file keeps in MSysQueries (Name, Parameters, SQL); "db..table" in a
+// statement or a saved query names a table of another database file beside this one (attached, JetSql.OtherDatabases).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -110,7 +111,7 @@ namespace System.Data.OleDb
             else
                 text = JetSql.Bind(text, values, null, command);
 
-            command.CommandText = JetSql.Top(text);
+            command.CommandText = JetSql.OtherDatabases(Connection.Inner, JetSql.Top(text));
             return command;
         }
     }

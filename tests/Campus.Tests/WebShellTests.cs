@@ -57,8 +57,8 @@ namespace Campus.Tests
                 connection.Open();
                 var command = connection.CreateCommand();
                 command.CommandText = "insert into Student values ('S2', 'Иванов', 'Петр', 'Иванович', '1991-01-01 00:00:00', null, null, null);" +
-                    "insert into StudyContract values ('2001', 'K-2002', 'S1', 'Г-1', null);" +
-                    "insert into StudyContract values ('2002', 'K-2002', 'S2', 'Г-1', null);";
+                    "insert into StudyContract values ('2001', 'K-2002', 'S1', 'Г-1', null, null);" +
+                    "insert into StudyContract values ('2002', 'K-2002', 'S2', 'Г-1', null, null);";
                 command.ExecuteNonQuery();
             }
 

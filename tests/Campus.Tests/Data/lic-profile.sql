@@ -2,7 +2,7 @@
 -- (1 и 2 - тесты, 3 - лекция; занятие 2 доступно после положительной оценки за занятие 1), курс SCORM TPID 10.
 -- Колонки Hash подписанных таблиц (edu_*) заполняет тест (TInnerRowGuard, ключ - значение первичного ключа).
 insert into Student values ('S1', 'Иванов', 'Иван', 'Иванович', '1990-01-01 00:00:00', null, null, null);
-insert into StudyContract values ('1001', 'K-1001', 'S1', 'Г-1', null);
+insert into StudyContract values ('1001', 'K-1001', 'S1', 'Г-1', null, null);
 insert into lng_Language values (1, 'ru-RU');
 insert into lng_Language values (2, 'en-US');
 insert into ctg_TPKind values (1, 'SCORM', 'Курс SCORM', 'Курс', 1);

@@ -130,3 +130,54 @@ create table vwStudyContract (
     StudyGroup nvarchar(50) null,
     ContractNumber nvarchar(20) not null
 );
+
+-- Творческие работы учащихся (023 CreativeWorkLoader: WorkFile - документ работы, выдаваемый рецензенту без данных
+-- автора; представления vwWorkParams, vwCreativeWorkParams): StudyContractID - договор автора, TermTopicID - тема
+-- (dbProgressRegister fa_TermTopic), DiscipName - дисциплина, IsBinaryMark - работа оценивается зачетом
+create table CreativeWork (
+    CreativeWorkID uniqueidentifier not null primary key,
+    StudyContractID int not null,
+    TermTopicID int null,
+    DiscipName nvarchar(255) null,
+    IsBinaryMark bit not null default 0,
+    WorkFile varbinary null
+);
+
+-- Параметры оценивания работы (023 ReviewHandler "initialize": CreativeWorkID, TermTopicID; Evaluator: StudyContractID,
+-- IsBinaryMark; dbProgressRegister spGetCreativeWorkForReview: StudyContractID)
+create view vwWorkParams as
+select CreativeWorkID, StudyContractID, TermTopicID, IsBinaryMark from CreativeWork;
+
+-- Параметры работы для рецензента (023 ReviewControl, ReviewHandler "initialize": DiscipName; dbProgressRegister
+-- spGetCreativeWorkForReview: DiscipName)
+create view vwCreativeWorkParams as
+select CreativeWorkID, DiscipName from CreativeWork;
+
+-- Учебный материал, по которому написана работа (pr_Get_CreativeWorkResource): TPID - продукт каталога или UrlLink - ссылка
+create table CreativeWorkResource (
+    CreativeWorkID uniqueidentifier not null primary key references CreativeWork (CreativeWorkID),
+    TPID int null,
+    UrlLink nvarchar(1024) null
+);
+
+-- Шкалы оценок рецензии (023 Evaluator: CriteriaID 101-104 - по зачету (IsBinaryMark) и последнему этапу обучения
+-- договора (StudyContract.FinalStageID = 4); оценка MarkKindID за баллы MinValue..MaxValue из 100)
+create table lst_CriteriaDefinition (
+    CriteriaID int not null,
+    MarkKindID int not null,
+    MinValue int not null,
+    MaxValue int not null,
+    primary key (CriteriaID, MarkKindID)
+);
+
+-- Процедуры - строки MSysQueries (EXEC имя аргументы: аргументы по порядку получают параметры из Parameters)
+create table MSysQueries (
+    Name text not null primary key,
+    Parameters text,
+    SQL text not null
+);
+
+-- 023 ReviewHandler ("initialize" самостоятельной работы, "resource"): "pr_Get_CreativeWorkResource '<CreativeWorkID>'" -
+-- учебный материал работы (TPID, UrlLink); нет строки - материала нет
+insert into MSysQueries (Name, Parameters, SQL) values ('pr_Get_CreativeWorkResource', '@CreativeWorkID',
+'select TPID, UrlLink from CreativeWorkResource where CreativeWorkID = @CreativeWorkID');

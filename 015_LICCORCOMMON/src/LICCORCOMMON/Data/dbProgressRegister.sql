@@ -266,3 +266,52 @@ from PersonalLesson p
      left join lang_TPKind ltk on ltk.TPKindID = tk.TPKindID and ltk.LanguageID = lng.LanguageID
 where p.StudyContractID = @StudyContractID
 order by md.Name, p.LessonNumber, tpl.TrainingProduct_LessonID');
+
+-- Серверная редакция (023, 027: контроллер открывает dbProgressRegister файлом профиля, TLICDbConfigurator). Таблицы
+-- других баз сохраненные запросы называют "база..имя": файлы база.mdb рядом с этим (замена Jet их присоединяет).
+
+-- Последний этап обучения договора (023 Evaluator: 4 - шкала оценок рецензии для последнего этапа; null - нет)
+alter table StudyContract add column FinalStageID int null;
+
+-- Виды нарушений в работах (023 ReviewControl, 027 SQL.GetDelictList: DelictKindID = 1 - нарушения в работах, кроме 21)
+create table cop_DelictType (
+    DelictTypeID int not null primary key,
+    DelictName nvarchar(255) not null,
+    DelictKindID int not null
+);
+
+-- Темы творческих работ (023 ReviewHandler "initialize": Name по TermTopicID работы, dbProgressDoc vwWorkParams)
+create table fa_TermTopic (
+    TermTopicID int not null primary key,
+    Name nvarchar(500) not null
+);
+
+-- 023 ReviewHandler "find": "exec spGetCreativeWorkForReview @StudyContractID = <договор>, @LessonID = <занятие>" -
+-- творческие работы (CreativeWorkID) других учащихся по дисциплине занятия рецензирования, не больше трех
+-- (вместе с эталонами и образцами нарушений рецензент получает пять работ)
+insert into MSysQueries (Name, Parameters, SQL) values ('spGetCreativeWorkForReview', '@StudyContractID, @LessonID',
+'select w.CreativeWorkID
+from dbProgressDoc..vwWorkParams w
+     inner join dbProgressDoc..vwCreativeWorkParams p on p.CreativeWorkID = w.CreativeWorkID
+where w.StudyContractID <> @StudyContractID
+  and p.DiscipName = (select md.Name from PersonalLesson l
+                          inner join lst_Module m on m.ModuleID = l.ModuleID
+                          inner join lst_ModDiscipVersion v on v.ModDiscipVersionID = m.ModDiscipVersionID
+                          inner join lst_ModDiscip md on md.ModDiscipID = v.ModDiscipID
+                      where l.StudyContractID = @StudyContractID and l.LessonID = @LessonID)
+order by w.CreativeWorkID
+limit 3');
+
+-- 027 SessionWorkLoader: "exec spGetWorksForReview @StudyContractID = <договор>, @LessonID = <занятие>" - работы
+-- (WorkID, dbReviewing vwWorkParams) других учащихся по дисциплине занятия оценивания, не больше десяти
+insert into MSysQueries (Name, Parameters, SQL) values ('spGetWorksForReview', '@StudyContractID, @LessonID',
+'select w.WorkID
+from dbReviewing..vwWorkParams w
+where w.StudyContractID <> @StudyContractID
+  and w.DiscipName = (select md.Name from PersonalLesson l
+                          inner join lst_Module m on m.ModuleID = l.ModuleID
+                          inner join lst_ModDiscipVersion v on v.ModDiscipVersionID = m.ModDiscipVersionID
+                          inner join lst_ModDiscip md on md.ModDiscipID = v.ModDiscipID
+                      where l.StudyContractID = @StudyContractID and l.LessonID = @LessonID)
+order by w.WorkID
+limit 10');

@@ -38,7 +38,7 @@ namespace Campus.Learning.Review {
 			var finalStageId = ProgressRegister.ExecuteScalar(string.Format("select FinalStageID from StudyContract where StudyContractID = {0}", studyContractId));
 
 
-			var criteriaKey = Convert.ToInt32(isBinaryMark) * 2 + Convert.ToInt32((int)(finalStageId ?? 0) == 4);
+			var criteriaKey = Convert.ToInt32(isBinaryMark) * 2 + Convert.ToInt32((finalStageId as int? ?? 0) == 4);
 			var markbounds = ProgressDoc.ExecuteTable(string.Format("select distinct MinValue, MaxValue, MarkKindID from lst_CriteriaDefinition where CriteriaID = {0}", Criterias[criteriaKey]));
 
 			var result = (from row in markbounds.Select()
