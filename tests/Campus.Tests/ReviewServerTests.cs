@@ -145,9 +145,13 @@ namespace Campus.Tests
                 player.SessionExpired = true;
                 string submit = Call(c, "", null, new Act { Run = () => player.ProcessData().ToString() });
                 var notice = c.Services.GetService<IDbManager>()["dbPlanningEvents"].ExecuteTable("select NotificationKind, StudyContractID from Notification").Rows[0];
-                return new[] { self["range"][0].Count() + " " + self["data"].Count(), submit + " " + session.ProcComplete + " " + session.MarkKind.MarkKindID, notice[0] + " " + notice[1] };
+
+                // новая рецензия берет те же файлы эталонов и нарушений: их строки Work не повторяются
+                Call(c, "session_id=" + LearningCommonTests.StartSession(c, 302).StudySessionID + "&action=find", null, new ReviewHandler());
+                object works = c.Services.GetService<IDbManager>()["dbReviewing"].ExecuteScalar("select count(*) from Work where Url like '%[137]%'");
+                return new[] { self["range"][0].Count() + " " + self["data"].Count(), submit + " " + session.ProcComplete + " " + session.MarkKind.MarkKindID, notice[0] + " " + notice[1], works.ToString() };
             });
-            Assert.Equal(new[] { "4 5", "200 True 0 4", "ExpertsDelictEvaluation 1001" }, result);
+            Assert.Equal(new[] { "4 5", "200 True 0 4", "ExpertsDelictEvaluation 1001", "4" }, result);
         }
 
         [Fact]
