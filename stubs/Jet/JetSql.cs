@@ -138,6 +138,7 @@ namespace Campus.Stubs.Jet
             return Bind(body, null, result, command);
         }
 
+
         private static List<string> SplitArguments(string arguments)
         {
             var result = new List<string>();

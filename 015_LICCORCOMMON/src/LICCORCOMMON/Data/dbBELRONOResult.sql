@@ -101,11 +101,12 @@ insert into MSysQueries (Name, Parameters, SQL) values ('pr_DeleteChildSession',
 -- (dbProgressDoc..CreativeWork) и возвращает ее CreativeWorkID.
 insert into MSysQueries (Name, Parameters, SQL) values ('pr_AddCreativeWork',
 '@StudySessionID, @Theme, @TermTopicID, @technolog, @roomnumber, @WorkTemplateID, @Report, @WorkFile, @WorkFileName, @MarkKindID, @OriginalityPercent, @APAttachmentReport',
-'insert into dbProgressDoc..CreativeWork (CreativeWorkID, StudySessionID, Theme, TermTopicID, Technolog, RoomNumber, WorkTemplateID, Report,
+'insert into dbProgressDoc..CreativeWork (CreativeWorkID, StudySessionID, StudyContractID, Theme, TermTopicID, Technolog, RoomNumber, WorkTemplateID, Report,
     WorkFile, WorkFileName, MarkKindID, OriginalityPercent, APAttachmentReport)
 select lower(hex(randomblob(4)) || ''-'' || hex(randomblob(2)) || ''-4'' || substr(hex(randomblob(2)), 2) || ''-'' ||
     substr(''89ab'', 1 + (abs(random()) % 4), 1) || substr(hex(randomblob(2)), 2) || ''-'' || hex(randomblob(6))),
-    @StudySessionID, @Theme, @TermTopicID, @technolog, @roomnumber, @WorkTemplateID, @Report, @WorkFile, @WorkFileName, @MarkKindID,
+    @StudySessionID, (select StudyContractID from StudySession where StudySessionID = @StudySessionID), @Theme, @TermTopicID,
+    @technolog, @roomnumber, @WorkTemplateID, @Report, @WorkFile, @WorkFileName, @MarkKindID,
     @OriginalityPercent, @APAttachmentReport;
 select CreativeWorkID from dbProgressDoc..CreativeWork where rowid = last_insert_rowid()');
 

@@ -1,6 +1,15 @@
 -- Схема базы событий плана обучения dbPlanningEvents (на сервере - MS SQL Server) для замены System.Data.SqlClient
 -- (stubs/SqlServer): файл dbPlanningEvents.mdb - файл SQLite; создание: sqlite3 dbPlanningEvents.mdb < dbPlanningEvents.sql
 -- Процедуры - сохраненные запросы MSysQueries (Name, Parameters, SQL), как их выполняет замена.
+-- Типы: int -> Int32, nvarchar(n) -> String, datetime -> DateTime.
+
+-- Уведомления, которые рассылает сервер событий: NotificationKind - вид, StudyContractID - договор учащегося
+create table Notification (
+    NotificationID integer not null primary key autoincrement,
+    NotificationKind nvarchar(100) not null,
+    StudyContractID int not null,
+    CreateDate datetime not null default (datetime('now', 'localtime'))
+);
 
 create table MSysQueries (
     Name text not null primary key,
@@ -40,3 +49,8 @@ create table CreativeWorkMarkNotification (
 insert into MSysQueries (Name, Parameters, SQL) values ('pr_CreativeWorkMark_Check_Notification', '@StudyContractID, @LessonID, @TPID',
 'select case when exists (select 1 from CreativeWorkMarkNotification where StudyContractID = @StudyContractID
     and LessonID = @LessonID and TPID = @TPID and Closed = 0) then 1 else 0 end');
+
+-- 023 ReviewPlayer.ProcessData: "exec pr_ExpertsDelictEvaluation_Notification <StudyContractID>" - рецензия учащегося
+-- не прошла проверку эталонами и образцами нарушений: уведомление экспертам о договоре
+insert into MSysQueries (Name, Parameters, SQL) values ('pr_ExpertsDelictEvaluation_Notification', '@StudyContractID',
+'insert into Notification (NotificationKind, StudyContractID) values (''ExpertsDelictEvaluation'', @StudyContractID)');

@@ -132,39 +132,53 @@ create table vwStudyContract (
 );
 
 -- Творческие работы учащихся: пишет pr_AddCreativeWork базы dbBELRONOResult (029 CreativeWorkPlayer.ProcessDocument,
--- 028 ReferatRecensePlayer.ProcessDocument_disableNorm) - работа сессии, ее тема, шаблон, отчет нормоконтроля, файл,
--- оценка, процент оригинальности и отчет антиплагиата.
+-- 028 ReferatRecensePlayer.ProcessDocument_disableNorm) - работа сессии, договор автора, ее тема, шаблон, отчет
+-- нормоконтроля, файл, оценка, процент оригинальности и отчет антиплагиата; читает 023 (CreativeWorkLoader: WorkFile -
+-- документ работы, выдаваемый рецензенту без данных автора; представления vwWorkParams, vwCreativeWorkParams):
+-- TermTopicID - тема (dbProgressRegister fa_TermTopic), DiscipName - дисциплина, IsBinaryMark - работа оценивается зачетом.
 create table CreativeWork (
-    CreativeWorkID guid not null primary key,
-    StudySessionID guid not null,
-    Theme nvarchar(500) not null,
+    CreativeWorkID uniqueidentifier not null primary key,
+    StudySessionID uniqueidentifier null,
+    StudyContractID int null,
+    Theme nvarchar(500) null,
     TermTopicID int null,
+    DiscipName nvarchar(255) null,
+    IsBinaryMark bit not null default 0,
     Technolog nvarchar(50) null,
     RoomNumber nvarchar(50) null,
     WorkTemplateID int null,
     Report image null,
-    WorkFile image not null,
-    WorkFileName nvarchar(255) not null,
+    WorkFile image null,
+    WorkFileName nvarchar(255) null,
     MarkKindID int null,
     OriginalityPercent float null,
     APAttachmentReport image null
 );
 
--- Материал, по которому выполнена работа (pr_Add_CreativeWorkResource_v, 028 ReferatRecensePlayer): вид продукта
--- материала (1, 145, 185, 212) и продукт или ресурс каталога.
+-- Учебный материал, по которому написана работа: пишет pr_Add_CreativeWorkResource_v (028 ReferatRecensePlayer: вид
+-- продукта материала 1, 145, 185, 212 и продукт или ресурс каталога), читает pr_Get_CreativeWorkResource (023: TPID -
+-- продукт каталога или UrlLink - ссылка).
 create table CreativeWorkResource (
-    CreativeWorkID guid not null references CreativeWork (CreativeWorkID),
-    TPKindID int not null,
-    ResourceID int null
+    CreativeWorkID uniqueidentifier not null references CreativeWork (CreativeWorkID),
+    TPKindID int null,
+    ResourceID int null,
+    TPID int null,
+    UrlLink nvarchar(1024) null
 );
 
--- Параметры работ (на сервере - представление): 028 ccSummaryControl.BuildSelfReviewHtml читает строки работ сессии
+-- Параметры оценивания работы (023 ReviewHandler "initialize": CreativeWorkID, TermTopicID; Evaluator: StudyContractID,
+-- IsBinaryMark; dbProgressRegister spGetCreativeWorkForReview: StudyContractID)
+create view vwWorkParams as
+select CreativeWorkID, StudyContractID, TermTopicID, IsBinaryMark from CreativeWork;
+
+-- Параметры работы (на сервере - представление): 023 ReviewControl, ReviewHandler "initialize" и dbProgressRegister
+-- spGetCreativeWorkForReview - DiscipName; 028 ccSummaryControl.BuildSelfReviewHtml читает строки работ сессии
 -- ("select * from vwCreativeWorkParams where CreativeWorkID in (...)").
 create view vwCreativeWorkParams as
-select CreativeWorkID, StudySessionID, Theme, WorkFileName, MarkKindID from CreativeWork;
+select CreativeWorkID, StudySessionID, Theme, WorkFileName, MarkKindID, DiscipName from CreativeWork;
 
--- Интервалы итоговой оценки (в процентах) по критериям оценки рецензии (Evaluator 028, 029: критерии 101-104 -
--- оценка в баллах/зачет, итоговый этап 4 или нет): оценка MarkKindID, если процент в [MinValue, MaxValue].
+-- Шкалы оценок рецензии (Evaluator 023, 028, 029: CriteriaID 101-104 - по зачету (IsBinaryMark) или баллам и
+-- последнему этапу обучения договора (StudyContract.FinalStageID = 4); оценка MarkKindID за процент MinValue..MaxValue из 100)
 create table lst_CriteriaDefinition (
     CriteriaID int not null,
     MarkKindID int not null,
@@ -172,3 +186,15 @@ create table lst_CriteriaDefinition (
     MaxValue int not null,
     primary key (CriteriaID, MarkKindID)
 );
+
+-- Процедуры - строки MSysQueries (EXEC имя аргументы: аргументы по порядку получают параметры из Parameters)
+create table MSysQueries (
+    Name text not null primary key,
+    Parameters text,
+    SQL text not null
+);
+
+-- 023 ReviewHandler ("initialize" самостоятельной работы, "resource"): "pr_Get_CreativeWorkResource '<CreativeWorkID>'" -
+-- учебный материал работы (TPID, UrlLink); нет строки - материала нет
+insert into MSysQueries (Name, Parameters, SQL) values ('pr_Get_CreativeWorkResource', '@CreativeWorkID',
+'select TPID, UrlLink from CreativeWorkResource where CreativeWorkID = @CreativeWorkID');
