@@ -1,6 +1,6 @@
 // Stand-in for System.Data.SqlClient.SqlCommand: see SqlConnection.cs. Runs T-SQL on the SQLite files, translated:
-// db..table and db.dbo.table -> db.table (the database attached) or just table for the connection's own database;
-// (nolock) and with (nolock) dropped; isnull( -> ifnull(; "+" beside a string literal -> "||" (JetSql.Concatenation); select top n ... -> select ... limit n (a statement's own
+// db..table and db.dbo.table -> db.table (the database attached) or just table for the connection's own database and
+// (nolock) and with (nolock) dropped, as by the Jet stand-in (JetSql.ServerNames); isnull( -> ifnull(; "+" beside a string literal -> "||" (JetSql.Concatenation); select top n ... -> select ... limit n (a statement's own
 // TOP, JetSql.Top); "declare @t table (...)" -> a temp table, "insert t" -> "insert into t"; N'...' -> '...'; newid() -> a
 // random GUID text; a batch with scalar variables (declare @x type [= value], set, select @x = ... from, if ... begin ... end)
 // runs its control statements one by one over a temp row of the variables (Batch); a procedure name as the first word
@@ -100,9 +100,7 @@ namespace System.Data.SqlClient
 
         private const RegexOptions Options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
         private static readonly Regex Hidden = new Regex("\x01(\\d+)\x02");
-        private static readonly Regex NoLock = new Regex(@"(\bwith\s*)?\(\s*nolock\s*\)", Options);
         private static readonly Regex IsNull = new Regex(@"\bisnull\s*\(", Options);
-        private static readonly Regex ThreePart = new Regex(@"(?<![\w.@\x02])(\w+)\.(dbo)?\.(?=[\w\x01])", Options);
         private static readonly Regex TableVariable = new Regex(@"\bdeclare\s+@(\w+)\s+table\b", Options);
         private static readonly Regex Insert = new Regex(@"\binsert\s+(?!into\b)", Options);
         private static readonly Regex Boundary = new Regex(@"[();]|\b(select|insert)\b", Options);
@@ -131,7 +129,7 @@ namespace System.Data.SqlClient
             }
 
             // литералы, имена [...] и комментарии не переводятся: на время перевода они заменены метками
-            string source = JetSql.Concatenation(CommandText ?? "");
+            string source = JetSql.ServerNames(JetSql.Concatenation(CommandText ?? ""), Connection.Prefix);
             var hidden = new List<string>();
             var code = new StringBuilder();
             for (int i = 0; i < source.Length; )
@@ -146,9 +144,8 @@ namespace System.Data.SqlClient
                 }
             }
 
-            string text = NoLock.Replace(code.ToString(), " ");
+            string text = code.ToString();
             text = IsNull.Replace(text, "ifnull(");
-            text = ThreePart.Replace(text, name => Connection.Prefix(name.Groups[1].Value));
             foreach (Match declare in TableVariable.Matches(text))
             {
                 string table = Hide("[@" + declare.Groups[1].Value + "]", hidden);
