@@ -422,6 +422,26 @@ namespace Campus.Stubs.Jet
         public override void Close() { Inner.Close(); }
     }
 
+    /// <summary>Транзакция замен OleDb и SqlClient (транзакция SQLite); завершенная (Commit/Rollback) - без соединения</summary>
+    internal class JetTransaction : DbTransaction
+    {
+        private readonly DbConnection connection;
+        internal readonly SqliteTransaction Inner;
+
+        internal JetTransaction(DbConnection connection, SqliteTransaction inner)
+        {
+            this.connection = connection;
+            Inner = inner;
+        }
+
+        internal bool IsCompleted { get; private set; }
+
+        protected override DbConnection DbConnection { get { return IsCompleted ? null : connection; } }
+        public override IsolationLevel IsolationLevel { get { return Inner.IsolationLevel; } }
+        public override void Commit() { Inner.Commit(); IsCompleted = true; }
+        public override void Rollback() { Inner.Rollback(); IsCompleted = true; }
+    }
+
     /// <summary>Параметр команды замен OleDb и SqlClient</summary>
     public class JetParameter : DbParameter
     {

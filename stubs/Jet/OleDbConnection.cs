@@ -83,26 +83,12 @@ namespace System.Data.OleDb
         }
     }
 
-    internal sealed class OleDbTransaction : DbTransaction
+    internal sealed class OleDbTransaction : JetTransaction
     {
-        private readonly OleDbConnection connection;
-        internal readonly SqliteTransaction Inner;
-
         internal OleDbTransaction(OleDbConnection connection, SqliteTransaction inner)
+            : base(connection, inner)
         {
-            this.connection = connection;
-            Inner = inner;
         }
-
-        /// <summary>
-        /// Транзакция подтверждена или отменена: у нее больше нет соединения
-        /// </summary>
-        internal bool IsCompleted { get; private set; }
-
-        protected override DbConnection DbConnection { get { return IsCompleted ? null : connection; } }
-        public override IsolationLevel IsolationLevel { get { return Inner.IsolationLevel; } }
-        public override void Commit() { Inner.Commit(); IsCompleted = true; }
-        public override void Rollback() { Inner.Rollback(); IsCompleted = true; }
     }
 
     internal sealed class OleDbDataAdapter : DbDataAdapter

@@ -88,23 +88,11 @@ namespace System.Data.SqlClient
         }
     }
 
-    internal sealed class SqlTransaction : DbTransaction
+    internal sealed class SqlTransaction : JetTransaction
     {
-        private readonly SqlConnection connection;
-        internal readonly SqliteTransaction Inner;
-
         internal SqlTransaction(SqlConnection connection, SqliteTransaction inner)
+            : base(connection, inner)
         {
-            this.connection = connection;
-            Inner = inner;
         }
-
-        /// <summary>Транзакция подтверждена или отменена: у нее больше нет соединения</summary>
-        internal bool IsCompleted { get; private set; }
-
-        protected override DbConnection DbConnection { get { return IsCompleted ? null : connection; } }
-        public override IsolationLevel IsolationLevel { get { return Inner.IsolationLevel; } }
-        public override void Commit() { Inner.Commit(); IsCompleted = true; }
-        public override void Rollback() { Inner.Rollback(); IsCompleted = true; }
     }
 }
