@@ -1,0 +1,89 @@
+-- Пример серверной редакции (examples/PlayerHost): занятия договора 1001 (K-1001, учащийся Иванов, данные
+-- tests/Campus.Tests/Data/lic-profile.sql) с плеерами web.config сайта и строки баз сервера. Выполняется в
+-- dbProgressRegister.mdb профиля (после dbProgressRegister.server.sql) с базами сервера, присоединенными под их именами.
+-- Продукты (кроме TPID 10) распакованы заранее: examples/PlayerHost/products/<TPID> ($TMPDIR/ProductTempCatalog).
+insert into edu_LessonSubkind values (150, 'Экспертная оценка', 'Экспертная оценка реферат-рецензий', 2);
+insert into edu_LessonSubkind values (160, 'Устный отчет', 'Оценивание устных отчетов', 2);
+insert into edu_LessonSubkind values (170, 'Рабочий учебник', 'Работа с рабочим учебником', 2);
+insert into edu_LessonSubkind values (180, 'Выбор типа', 'Выбор типа занятия', 2);
+insert into edu_LessonSubkind values (190, 'Практика', 'Начало практики', 2);
+insert into edu_LessonSubkind values (127, 'Штудирование', 'Штудирование учебного модуля', 2);
+insert into edu_LessonSubkind values (128, 'Реферат-рецензия', 'Реферат-рецензия', 2);
+insert into edu_LessonSubkind values (130, 'Творческая работа', 'Творческая работа', 2);
+insert into ctg_TPKind values (61, 'REVIEW', 'Рецензирование', 'Рецензирование', 150);
+insert into ctg_TPKind values (62, 'SPOKEN', 'Устный отчет', 'Устный отчет', 160);
+insert into ctg_TPKind values (63, 'WORKBOOK', 'Рабочий учебник', 'Рабочий учебник', 170);
+insert into ctg_TPKind values (64, 'PRACTIC', 'Практика', 'Практика', 190);
+insert into ctg_TPKind values (3, 'MATERIAL', 'Учебный материал', 'Материал', null);
+insert into ctg_TPKind values (40, 'CREATIVE', 'Творческая работа', 'Творческая работа', 130);
+insert into TrainingProduct values (61, 'TP61', 61, 'Алгебра, рецензирование', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into TrainingProduct values (62, 'TP62', 62, 'Алгебра, устный отчет', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into TrainingProduct values (63, 'TP63', 63, 'Алгебра, рабочий учебник', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into TrainingProduct values (64, 'TP64', 64, 'Экономика, практика', 'Экономика', 'P1', '2026-01-01 00:00:00');
+insert into TrainingProduct values (30, 'TP30', 3, 'Алгебра, учебник', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into TrainingProduct values (50, 'TP50', 40, 'Творческая работа по экономике', 'Экономика', 'P1', '2026-01-01 00:00:00');
+-- занятия (LessonID = PersonalLessonID) и их продукты
+insert into PersonalLesson values (401, 401, 11, 150, 1, '1001', 1, 61);
+insert into PersonalLesson values (402, 402, 12, 160, 1, '1001', 1, 62);
+insert into PersonalLesson values (403, 403, 13, 170, 1, '1001', 1, 63);
+insert into PersonalLesson values (404, 404, 14, 180, 1, '1001', 1, 10);
+insert into PersonalLesson values (405, 405, 15, 190, 1, '1001', 1, 64);
+insert into PersonalLesson values (406, 406, 16, 127, 1, '1001', 1, 30);
+insert into PersonalLesson values (407, 407, 17, 128, 1, '1001', 1, 30);
+insert into PersonalLesson values (408, 408, 18, 130, 1, '1001', 1, 50);
+insert into TrainingProduct_Lesson values (401, 401, 61, 0);
+insert into TrainingProduct_Lesson values (402, 402, 62, 0);
+insert into TrainingProduct_Lesson values (403, 403, 63, 0);
+insert into TrainingProduct_Lesson values (404, 404, 10, 0);
+insert into TrainingProduct_Lesson values (405, 405, 64, 0);
+insert into TrainingProduct_Lesson values (406, 406, 30, 0);
+insert into TrainingProduct_Lesson values (407, 407, 30, 0);
+insert into TrainingProduct_Lesson values (408, 408, 50, 0);
+-- оценка по завершении (IMarkEvaluator): условия оценивания подвидов - условие 1 профиля
+insert into edu_TestConditionMap values (3, 150, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (4, 160, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (5, 170, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (6, 180, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (7, 190, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (8, 127, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (9, 128, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (10, 130, 1, 1, 1, X'00');
+
+-- рецензирование (401): реферат-рецензия учащегося 1002 и своя работа учащегося 1001 (ее он не оценивает)
+insert into cop_DelictType values (1, 'Плагиат', 1);
+insert into cop_DelictType values (3, 'Несоответствие теме', 1);
+insert into cop_DelictType values (21, 'Прочее', 1);
+insert into fa_TermTopic values (7, 'Квадратные уравнения');
+insert into dbProgressDoc.CreativeWork (CreativeWorkID, StudyContractID, TermTopicID, DiscipName, IsBinaryMark, WorkFile) values ('a1000000-0000-0000-0000-000000000001', 1002, 7, 'Математика', 0,
+  cast('<?xml version="1.0"?><w:wordDocument xmlns:w="http://schemas.microsoft.com/office/word/2003/wordml" xmlns:o="urn:schemas-microsoft-com:office:office"><o:DocumentProperties><o:Author>Петров</o:Author><o:Pages>1</o:Pages></o:DocumentProperties><w:body><w:p><w:r><w:t>Реферат</w:t></w:r></w:p></w:body></w:wordDocument>' as blob));
+insert into dbProgressDoc.CreativeWork (CreativeWorkID, StudyContractID, TermTopicID, DiscipName, IsBinaryMark) values ('a1000000-0000-0000-0000-000000000002', 1001, 7, 'Математика', 0);
+insert into dbProgressDoc.CreativeWorkResource (CreativeWorkID, UrlLink) values ('a1000000-0000-0000-0000-000000000001', 'http://library.example/algebra.pdf');
+insert into dbProgressDoc.lst_CriteriaDefinition values (101, 4, 0, 39);
+insert into dbProgressDoc.lst_CriteriaDefinition values (101, 3, 40, 59);
+insert into dbProgressDoc.lst_CriteriaDefinition values (101, 2, 60, 79);
+insert into dbProgressDoc.lst_CriteriaDefinition values (101, 1, 80, 100);
+insert into dbReviewing.Criteria values (1, 'Профессионализм', 'professionalism', 0.6, 1);
+insert into dbReviewing.Criteria values (2, 'Коммуникативность', 'communication', 0.4, 2);
+insert into dbReviewing.Criteria values (3, 'Полезный совет', 'goodAdvice', null, 3);
+
+-- устные отчеты (402): отчет учащегося 1002 и свой отчет учащегося 1001; шкала и критерии оценки
+insert into dbReviewing.Work values ('b2000000-0000-0000-0000-000000000001', '/reports/1002.mp3', 'c3000000-0000-0000-0000-000000000001', 0, 0, 1002, 'Математика', 'Решение уравнений', 1);
+insert into dbReviewing.Work values ('b2000000-0000-0000-0000-000000000002', '/reports/1001.mp3', 'c3000000-0000-0000-0000-000000000002', 0, 0, 1001, 'Математика', 'Решение уравнений', 1);
+insert into dbReviewing.lst_EvaluationMarkKindMap values (1, 4, 0);
+insert into dbReviewing.lst_EvaluationMarkKindMap values (1, 3, 40);
+insert into dbReviewing.lst_EvaluationMarkKindMap values (1, 1, 80);
+insert into dbReviewing.lst_EvaluationCriteria values (1, 'content', 'Содержание', 0.7, 1);
+insert into dbReviewing.lst_EvaluationCriteria values (1, 'remark', 'Замечания', null, 2);
+
+-- выбор типа занятия (404): рабочий учебник (403) или творческая работа (408), оба открыты методистом
+insert into MultiplePlayerProduct values (1, 404, 10, 403, 63, null);
+insert into MultiplePlayerProduct values (2, 404, 10, 408, 50, null);
+insert into dbMajor.PersonalLessonAccess values (403, 1);
+insert into dbMajor.PersonalLessonAccess values (408, 1);
+
+-- практика (405): событие практики договора с приказом, практика по дисциплине 1 (сезон 3), пользователь учащегося
+insert into ContingentC.Event values ('3f2504e0-4f89-11d3-9a0c-0305e82c3301', 119, 55);
+insert into dbPractic.ContractPractice (ContractPracticeID, StudyContractID, ModDiscipID, LessonID, PracticeSeasonID, EventGUID)
+values (7, 1001, 1, 405, 3, '3f2504e0-4f89-11d3-9a0c-0305e82c3301');
+insert into dbPractic.dbInfo values ('basePracticTaskPath', 'App_Data/practic');
+insert into ContingentC.[User] values ('u1001', 'ivanov@example.com');

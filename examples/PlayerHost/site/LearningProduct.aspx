@@ -1,0 +1,11 @@
+<%@ Page Language="C#" Inherits="PlayerHost.PlayerPage" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>Campus: занятие</title></head>
+<body>
+    <form id="form1" runat="server" enctype="multipart/form-data">
+        <p><a href="Default.aspx">Занятия</a></p>
+        <asp:PlaceHolder ID="Content" runat="server" />
+    </form>
+</body>
+</html>
