@@ -53,7 +53,7 @@ namespace PlayerHost
             }
             catch (Exception ex)
             {
-                Content.Controls.Add(new Label { CssClass = "error", Text = HttpUtility.HtmlEncode(TExceptionTextBuilder.GetExceptionText(ex)) });
+                Content.Controls.Add(new Label { CssClass = "error", Text = HttpUtility.HtmlEncode(TExceptionTextBuilder.GetExceptionText(ex)) + "<!-- " + HttpUtility.HtmlEncode(ex.ToString()) + " -->" });
             }
         }
 

@@ -87,3 +87,15 @@ insert into dbPractic.ContractPractice (ContractPracticeID, StudyContractID, Mod
 values (7, 1001, 1, 405, 3, '3f2504e0-4f89-11d3-9a0c-0305e82c3301');
 insert into dbPractic.dbInfo values ('basePracticTaskPath', 'App_Data/practic');
 insert into ContingentC.[User] values ('u1001', 'ivanov@example.com');
+
+-- материал реферат-рецензии (407): продукт ТКДБ 40 другого занятия модуля (409) со статьей в каталоге или файл курса TPID 10
+insert into ctg_TPKind values (145, 'TKDB', 'ТКДБ', 'ТКДБ', null);
+insert into TrainingProduct values (40, 'TP40', 145, 'Линейные уравнения, ТКДБ', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into PersonalLesson values (409, 409, 19, 2, 1, '1001', 1, 40);
+insert into TrainingProduct_Lesson values (409, 409, 40, 0);
+insert into dbCatalog.Author values (1, 'Петров', 'Петр', 'Петрович');
+insert into dbCatalog.AuthorTPMap values (1, 10);
+insert into dbCatalog.AuthorTPMap values (1, 40);
+insert into dbCatalog.Resource values (5, 40, 'library.example/linear.pdf', 'Статья о линейных уравнениях', 0);
+insert into dbCatalog.Resource_TKDB values (5, 40, 'library.example/linear.pdf', 'Статья о линейных уравнениях', 0);
+insert into dbProgressDoc.lst_OriginalityPercent values (1, 70);
