@@ -1,7 +1,11 @@
 <%@ Page Language="C#" Inherits="PlayerHost.PlayerPage" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Campus: занятие</title></head>
+<head runat="server">
+    <title>Campus: занятие</title>
+    <script type="text/javascript" src="jquery/jquery.min.js"></script>
+    <script type="text/javascript" src="jquery/jquery-ui.js"></script>
+</head>
 <body>
     <form id="form1" runat="server" enctype="multipart/form-data">
         <p><a href="Default.aspx">Занятия</a></p>
