@@ -39,15 +39,15 @@ insert into TrainingProduct_Lesson values (405, 405, 64, 0);
 insert into TrainingProduct_Lesson values (406, 406, 30, 0);
 insert into TrainingProduct_Lesson values (407, 407, 30, 0);
 insert into TrainingProduct_Lesson values (408, 408, 50, 0);
--- оценка по завершении (IMarkEvaluator): условия оценивания подвидов - условие 1 профиля
-insert into edu_TestConditionMap values (3, 150, 1, 1, 1, X'00');
-insert into edu_TestConditionMap values (4, 160, 1, 1, 1, X'00');
-insert into edu_TestConditionMap values (5, 170, 1, 1, 1, X'00');
+-- оценка по завершении (IMarkEvaluator): условия оценивания подвидов с видами их продуктов - условие 1 профиля
+insert into edu_TestConditionMap values (3, 150, 61, 1, 1, X'00');
+insert into edu_TestConditionMap values (4, 160, 62, 1, 1, X'00');
+insert into edu_TestConditionMap values (5, 170, 63, 1, 1, X'00');
 insert into edu_TestConditionMap values (6, 180, 1, 1, 1, X'00');
-insert into edu_TestConditionMap values (7, 190, 1, 1, 1, X'00');
-insert into edu_TestConditionMap values (8, 127, 1, 1, 1, X'00');
-insert into edu_TestConditionMap values (9, 128, 1, 1, 1, X'00');
-insert into edu_TestConditionMap values (10, 130, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (7, 190, 64, 1, 1, X'00');
+insert into edu_TestConditionMap values (8, 127, 3, 1, 1, X'00');
+insert into edu_TestConditionMap values (9, 128, 3, 1, 1, X'00');
+insert into edu_TestConditionMap values (10, 130, 40, 1, 1, X'00');
 
 -- рецензирование (401): реферат-рецензия учащегося 1002 и своя работа учащегося 1001 (ее он не оценивает)
 insert into cop_DelictType values (1, 'Плагиат', 1);

@@ -26,18 +26,18 @@ SpokenReport.prototype.render = function (container) {
                 .text((i + 1) + '. ' + s.discipCaption + ': ' + work.discip + '. ' + s.themeCaption + ': ' + work.theme)));
             table.append('<tr><td colspan="4"><audio controls src="' + work.url + '"></audio> <a href="' + work.url + '">' + work.url + '</a></td></tr>');
             table.append('<tr><th>' + c.criteriaName + '</th><th>' + c.markArgument + '</th><th>' + c.weight + '</th><th>' + c.score + '</th></tr>');
+            // критерий: обоснование оценки (textValue, у критерия без веса - комментарий) и балл 2..5 у критерия с весом
+            // (балл 5 - "отлично", вид оценки 1, ..., 2 - "неудовлетворительно", вид 4; WorkParam.Evaluate: (сумма - 2) * 100 / 3)
             jQuery.each(work.criteria, function (k, criteria) {
                 var old = jQuery.grep(rating.criteria || [], function (r) { return r.name == criteria.name; })[0] || {};
-                var input = criteria.weight == null
-                    ? jQuery('<textarea rows="2"/>').val(old.textValue || '')
-                    : jQuery('<select><option value=""></option></select>');
-                if (criteria.weight != null)
-                    jQuery.each(SpokenReport.markNames, function (m, mark) {
-                        input.append(jQuery('<option/>').val(mark.key).text(mark.value).prop('selected', old.mark == mark.key));
-                    });
-                input.attr('data-criteria', criteria.name);
-                table.append(jQuery('<tr class="workRow"/>').append(jQuery('<td/>').text(criteria.caption),
-                    jQuery('<td/>').text(criteria.weight == null ? s.remarkCaption : ''), jQuery('<td/>').text(criteria.weight == null ? '' : criteria.weight), jQuery('<td/>').append(input)));
+                var text = jQuery('<textarea rows="2" data-text="1"/>').val(old.textValue || '').attr('title', criteria.weight == null ? s.remarkCaption : c.markArgument);
+                var mark = jQuery('<select data-mark="1"><option value=""></option></select>');
+                jQuery.each(SpokenReport.markNames, function (m, name) {
+                    mark.append(jQuery('<option/>').val(6 - name.key).text((6 - name.key) + ' (' + name.value + ')').prop('selected', old.mark == 6 - name.key));
+                });
+                table.append(jQuery('<tr class="workRow"/>').attr('data-criteria', criteria.name).append(jQuery('<td/>').text(criteria.caption),
+                    jQuery('<td/>').append(text), jQuery('<td/>').text(criteria.weight == null ? '' : criteria.weight),
+                    jQuery('<td/>').append(criteria.weight == null ? '' : mark)));
             });
             var delicts = jQuery('<select multiple="multiple" class="delicts"/>');
             jQuery.each(SpokenReport.delictList, function (d, delict) {
@@ -56,10 +56,9 @@ SpokenReport.prototype.render = function (container) {
 // оценка работы таблицы в виде Rating обработчика
 SpokenReport.prototype.rating = function (table) {
     var rating = { delicts: jQuery.map(table.find('select.delicts').val() || [], Number), criteria: [] };
-    table.find('[data-criteria]').each(function () {
-        var input = jQuery(this), value = input.val();
-        rating.criteria.push(input.is('textarea') ? { name: input.attr('data-criteria'), mark: null, textValue: value }
-            : { name: input.attr('data-criteria'), mark: value == '' ? null : Number(value), textValue: null });
+    table.find('tr[data-criteria]').each(function () {
+        var row = jQuery(this), mark = row.find('select[data-mark]').val();
+        rating.criteria.push({ name: row.attr('data-criteria'), mark: mark ? Number(mark) : null, textValue: row.find('textarea[data-text]').val() });
     });
     return rating;
 };
@@ -69,8 +68,9 @@ SpokenReport.prototype.submit = function (container) {
     var self = this, missing = [], tables = container.find('table.spokenReportWork'), left = tables.length;
     tables.each(function () {
         var table = jQuery(this);
-        table.find('select[data-criteria]').each(function () {
-            if (jQuery(this).val() == '') missing.push(jQuery(this).closest('tr').children().first().text());
+        table.find('tr[data-criteria]').each(function () {
+            var row = jQuery(this);
+            if (row.find('textarea[data-text]').val() == '' || row.find('select[data-mark]').val() == '') missing.push(row.children().first().text());
         });
     });
     if (missing.length) {
