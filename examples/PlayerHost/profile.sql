@@ -1,7 +1,8 @@
 -- Пример серверной редакции (examples/PlayerHost): занятия договора 1001 (K-1001, учащийся Иванов, данные
 -- tests/Campus.Tests/Data/lic-profile.sql) с плеерами web.config сайта и строки баз сервера. Выполняется в
 -- dbProgressRegister.mdb профиля (после dbProgressRegister.server.sql) с базами сервера, присоединенными под их именами.
--- Продукты (кроме TPID 10) распакованы заранее: examples/PlayerHost/products/<TPID> ($TMPDIR/ProductTempCatalog).
+-- Продукты распакованы заранее: examples/PlayerHost/products/<TPID> ($TMPDIR/ProductTempCatalog), TPID 10 - тест универсального плеера
+-- (вопрос с выбором ответа и вопрос с вводом ответа).
 insert into edu_LessonSubkind values (150, 'Экспертная оценка', 'Экспертная оценка реферат-рецензий', 2);
 insert into edu_LessonSubkind values (160, 'Устный отчет', 'Оценивание устных отчетов', 2);
 insert into edu_LessonSubkind values (170, 'Рабочий учебник', 'Работа с рабочим учебником', 2);
@@ -10,6 +11,7 @@ insert into edu_LessonSubkind values (190, 'Практика', 'Начало п�
 insert into edu_LessonSubkind values (127, 'Штудирование', 'Штудирование учебного модуля', 2);
 insert into edu_LessonSubkind values (128, 'Реферат-рецензия', 'Реферат-рецензия', 2);
 insert into edu_LessonSubkind values (130, 'Творческая работа', 'Творческая работа', 2);
+insert into edu_LessonSubkind values (131, 'Тест', 'Тестирование в универсальном плеере', 2);
 insert into ctg_TPKind values (61, 'REVIEW', 'Рецензирование', 'Рецензирование', 150);
 insert into ctg_TPKind values (62, 'SPOKEN', 'Устный отчет', 'Устный отчет', 160);
 insert into ctg_TPKind values (63, 'WORKBOOK', 'Рабочий учебник', 'Рабочий учебник', 170);
@@ -31,6 +33,7 @@ insert into PersonalLesson values (405, 405, 15, 190, 1, '1001', 1, 64);
 insert into PersonalLesson values (406, 406, 16, 127, 1, '1001', 1, 30);
 insert into PersonalLesson values (407, 407, 17, 128, 1, '1001', 1, 30);
 insert into PersonalLesson values (408, 408, 18, 130, 1, '1001', 1, 50);
+insert into PersonalLesson values (410, 410, 20, 131, 1, '1001', 1, 10);
 insert into TrainingProduct_Lesson values (401, 401, 61, 0);
 insert into TrainingProduct_Lesson values (402, 402, 62, 0);
 insert into TrainingProduct_Lesson values (403, 403, 63, 0);
@@ -39,6 +42,7 @@ insert into TrainingProduct_Lesson values (405, 405, 64, 0);
 insert into TrainingProduct_Lesson values (406, 406, 30, 0);
 insert into TrainingProduct_Lesson values (407, 407, 30, 0);
 insert into TrainingProduct_Lesson values (408, 408, 50, 0);
+insert into TrainingProduct_Lesson values (410, 410, 10, 0);
 -- оценка по завершении (IMarkEvaluator): условия оценивания подвидов с видами их продуктов - условие 1 профиля
 insert into edu_TestConditionMap values (3, 150, 61, 1, 1, X'00');
 insert into edu_TestConditionMap values (4, 160, 62, 1, 1, X'00');
@@ -48,6 +52,7 @@ insert into edu_TestConditionMap values (7, 190, 64, 1, 1, X'00');
 insert into edu_TestConditionMap values (8, 127, 3, 1, 1, X'00');
 insert into edu_TestConditionMap values (9, 128, 3, 1, 1, X'00');
 insert into edu_TestConditionMap values (10, 130, 40, 1, 1, X'00');
+insert into edu_TestConditionMap values (11, 131, 1, 1, 1, X'00');
 
 -- рецензирование (401): реферат-рецензия учащегося 1002 и своя работа учащегося 1001 (ее он не оценивает)
 insert into cop_DelictType values (1, 'Плагиат', 1);
@@ -88,7 +93,7 @@ values (7, 1001, 1, 405, 3, '3f2504e0-4f89-11d3-9a0c-0305e82c3301');
 insert into dbPractic.dbInfo values ('basePracticTaskPath', 'App_Data/practic');
 insert into ContingentC.[User] values ('u1001', 'ivanov@example.com');
 
--- материал реферат-рецензии (407): продукт ТКДБ 40 другого занятия модуля (409) со статьей в каталоге или файл курса TPID 10
+-- материал реферат-рецензии (407): продукт ТКДБ 40 другого занятия модуля (409) со статьей в каталоге
 insert into ctg_TPKind values (145, 'TKDB', 'ТКДБ', 'ТКДБ', null);
 insert into TrainingProduct values (40, 'TP40', 145, 'Линейные уравнения, ТКДБ', 'Алгебра', 'P1', '2026-01-01 00:00:00');
 insert into PersonalLesson values (409, 409, 19, 2, 1, '1001', 1, 40);
