@@ -126,7 +126,7 @@ namespace Campus.Learning.Summary
 
             if (session.Length == 0)
             {
-                linkInfo = new ReferatLinkInfo();
+                linkInfo = new ReferatLinkInfo { TPID = -1 }; // -1 - материал не найден (проверки ниже)
 
                 IEnumerable<DataRow> tbl = dbProgressRegister.ExecuteTable(
                     rsStrings.GetWorkBookProducts,
