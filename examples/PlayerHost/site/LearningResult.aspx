@@ -8,6 +8,7 @@
 </head>
 <body>
     <form id="form1" runat="server" enctype="multipart/form-data">
+        <asp:ScriptManager ID="ScriptManager" runat="server" EnablePartialRendering="false" />
         <p><a href="Default.aspx">Занятия</a></p>
         <asp:PlaceHolder ID="Content" runat="server" />
     </form>
