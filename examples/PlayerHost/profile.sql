@@ -104,3 +104,7 @@ insert into dbCatalog.AuthorTPMap values (1, 40);
 insert into dbCatalog.Resource values (5, 40, 'library.example/linear.pdf', 'Статья о линейных уравнениях', 0);
 insert into dbCatalog.Resource_TKDB values (5, 40, 'library.example/linear.pdf', 'Статья о линейных уравнениях', 0);
 insert into dbProgressDoc.lst_OriginalityPercent values (1, 70);
+
+-- штудирование (406): ресурс ТКДБ продукта штудирования - файл учебника, который отдает SummaryHttpModule
+-- (summary.aspx?action=getres&tpid=30&sid=<сессия>; путь - от папки сайта)
+insert into dbCatalog.Resource_TKDB values (6, 30, 'App_Data/tmp/ProductTempCatalog/30/lecture.pdf', 'Учебник по алгебре', 0);
