@@ -111,7 +111,9 @@ namespace PlayerHost
             Hashtable controls = controller.Services.GetService<IConfigSettings>().GetSectionValues("LearningProductPlayerControls");
             IStudySession s = player.StudySession;
             string type = new[] { s.PersonalLesson.LessonSubkindID + "," + s.TrainingProduct.TPKindID, s.PersonalLesson.LessonSubkindID.ToString(), "0" }
-                .Select(k => (string)controls[k]).First(t => t != null);
+                .Select(k => (string)controls[k]).FirstOrDefault(t => t != null);
+            if (type == null)
+                throw new TracedException("Элемент плеера для подвида занятия {0} не задан (LearningProductPlayerControls).", s.PersonalLesson.LessonSubkindID);
             var control = (ILearningProductControl)Activator.CreateInstance(TTypeLoader.LoadType(type), controller);
             Content.Controls.Add((Control)control);
             player.OnLearningFinished += Finished;

@@ -80,11 +80,11 @@ insert into dbReviewing.lst_EvaluationMarkKindMap values (1, 1, 80);
 insert into dbReviewing.lst_EvaluationCriteria values (1, 'content', 'Содержание', 0.7, 1);
 insert into dbReviewing.lst_EvaluationCriteria values (1, 'remark', 'Замечания', null, 2);
 
--- выбор типа занятия (404): рабочий учебник (403) или творческая работа (408), оба открыты методистом
+-- выбор типа занятия (404): рабочий учебник (403) или тест универсального плеера (410), оба открыты методистом
 insert into MultiplePlayerProduct values (1, 404, 10, 403, 63, null);
-insert into MultiplePlayerProduct values (2, 404, 10, 408, 50, null);
+insert into MultiplePlayerProduct values (2, 404, 10, 410, 10, null);
 insert into dbMajor.PersonalLessonAccess values (403, 1);
-insert into dbMajor.PersonalLessonAccess values (408, 1);
+insert into dbMajor.PersonalLessonAccess values (410, 1);
 
 -- практика (405): событие практики договора с приказом, практика по дисциплине 1 (сезон 3), пользователь учащегося
 insert into ContingentC.Event values ('3f2504e0-4f89-11d3-9a0c-0305e82c3301', 119, 55);
