@@ -213,6 +213,13 @@ namespace Campus.Learning.UniversalPlayer
             return new ccNavigateControl(Player);
         }
 
+        // менеджер скриптов с историей - отдельным методом: в System.Web.Extensions Mono нет EnableHistory, и JIT не
+        // компилировал бы весь BuildHeaders, даже когда менеджер уже есть на странице
+        private static ScriptManager HistoryScriptManager()
+        {
+            return new ScriptManager() { EnableHistory = true };
+        }
+
         /// <summary>
         /// add headers
         /// </summary>
@@ -225,7 +232,7 @@ namespace Campus.Learning.UniversalPlayer
             AddScript("~/scripts/jquery.countdown.js");
             if (ScriptManager.GetCurrent(Page) == null)
             {
-                Controls.Add(new ScriptManager() { EnableHistory = true });
+                Controls.Add(HistoryScriptManager());
             }
             if (Player.GetRemainingTime() > 0)
             {
