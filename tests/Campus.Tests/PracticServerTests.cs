@@ -92,13 +92,13 @@ namespace Campus.Tests
             Host = Profile.StartHost();
             Host.Run(h =>
             {
-                // службы Global.asax; фабрика плееров серверной редакции
+                // службы Global.asax; фабрика плееров серверной редакции (сайта примера examples/PlayerHost)
                 TController c = h.Controller;
                 c.Services.RegisterService(typeof(IHtmlToImageConverter),
                     new HtmlToImageConverter(c.Services.GetService<IConfigSettings>().GetStringItem("GlobalSettings", "RootHtmlToImageCache")));
                 var lic = c.Services.GetService<IAbstractFactory>();
                 c.Services.UnRegisterService(typeof(IAbstractFactory));
-                c.Services.RegisterService(typeof(IAbstractFactory), new ServerEditionFactory(lic));
+                c.Services.RegisterService(typeof(IAbstractFactory), new PlayerHost.ServerEditionFactory(lic));
                 return 0;
             });
         }
@@ -117,33 +117,6 @@ namespace Campus.Tests
             try { Host.Stop(); } catch (AppDomainUnloadedException) { } // домен приложения ASP.NET мог уже выгрузиться
             Profile.Dispose();
         }
-    }
-
-    /// <summary>
-    /// Фабрика плееров серверной редакции: контроллер LIC (workMode всегда LIC) отдает любой сессии TScormPlayer, вне
-    /// режима LIC TAbstractFactory создает плеер подвида занятия (FindLearningProductPlayerType); остальное - фабрика контроллера.
-    /// </summary>
-    public class ServerEditionFactory : IAbstractFactory
-    {
-        private readonly IAbstractFactory lic;
-
-        public ServerEditionFactory(IAbstractFactory lic)
-        {
-            this.lic = lic;
-        }
-
-        public IController Controller { get { return lic.Controller; } }
-
-        public ILearningProductPlayer LoadLearningProductPlayer(IStudySession session)
-        {
-            var type = (Type)typeof(TAbstractFactory).GetMethod("FindLearningProductPlayerType", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(lic, new object[] { session });
-            return (ILearningProductPlayer)Activator.CreateInstance(type, new object[] { session, Controller });
-        }
-
-        public IPipeLine GetProductLoader(int TPKindID) { return lic.GetProductLoader(TPKindID); }
-        public void RegisterPlayer(Type playerType, int LessonSubKindID, int TPKindID) { lic.RegisterPlayer(playerType, LessonSubKindID, TPKindID); }
-        public void ClearPlayer(IStudySession session) { lic.ClearPlayer(session); }
-        public ISessionResultRenderer GetSessionResultRenderer(IStudySession session) { return lic.GetSessionResultRenderer(session); }
     }
 
     /// <summary>
