@@ -32,7 +32,7 @@ namespace Campus.Tests
 
         private static string[] R(params string[] cells) { return cells; }
 
-        private static string Document(string countRow, string openType)
+        internal static string Document(string countRow, string openType)
         {
             return "<?xml version=\"1.0\" encoding=\"UTF-8\"?><w:wordDocument xmlns:w=\"http://schemas.microsoft.com/office/word/2003/wordml\""
                 + " xmlns:wx=\"http://schemas.microsoft.com/office/word/2003/auxHint\"><w:body><wx:sect>"
@@ -51,7 +51,7 @@ namespace Campus.Tests
         /// <summary>
         /// Вызывает разбор WordML (LoadXMLToDataSet) с каталогом приложения, где в Data лежат схемы 012
         /// </summary>
-        private static NorlavexScormData Load(string xml)
+        internal static NorlavexScormData Load(string xml)
         {
             string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(Path.Combine(root, "Data"));

@@ -110,7 +110,7 @@ namespace Campus.Tests
         /// <summary>
         /// Вопросы: "тема тип вес текст: ответы" (выбор: текст+/-, соответствие: текст1=текст2, открытый: текст@Position)
         /// </summary>
-        private static string[] Describe(NorlavexScormData ds)
+        internal static string[] Describe(NorlavexScormData ds)
         {
             return ds.Tables["Question"].Rows.Cast<DataRow>().Select(q =>
             {
@@ -131,7 +131,7 @@ namespace Campus.Tests
         /// <summary>
         /// Документ WordML 2003: строка - параграф ("#а)текст" - параграф нумерованного списка с меткой "а)"), string[][] - таблица
         /// </summary>
-        private static XmlDocument Doc(params object[] body)
+        internal static XmlDocument Doc(params object[] body)
         {
             var sb = new StringBuilder("<w:wordDocument xmlns:w='http://schemas.microsoft.com/office/word/2003/wordml' xmlns:wx='http://schemas.microsoft.com/office/word/2003/auxHint' xmlns:v='urn:schemas-microsoft-com:vml'><w:body><wx:sect>");
             foreach (object item in body)
@@ -171,14 +171,14 @@ namespace Campus.Tests
             return nm;
         }
 
-        private static ITrainingProduct Product()
+        internal static ITrainingProduct Product()
         {
             var product = new NorlavexProgressRegister().TrainingProduct.NewTrainingProductRow();
             product.TPCode = "EX-1";
             return product;
         }
 
-        private class OldConverter : TOldBelronoConverter
+        internal class OldConverter : TOldBelronoConverter
         {
             public NorlavexScormData Parse(XmlDocument doc, string file) { return WithController(this).ParseToScormData(doc, Nm(doc), file, Product()); }
         }
