@@ -422,6 +422,121 @@ namespace Campus.Stubs.Jet
         public override void Close() { Inner.Close(); }
     }
 
+    /// <summary>
+    /// Соединение замен OleDb и SqlClient: файл SQLite из Data Source строки подключения; другая база, названная в SQL
+    /// (база..таблица), - файл с ее именем рядом, присоединенный при первом упоминании (Prefix).
+    /// </summary>
+    public abstract class JetConnection : DbConnection
+    {
+        private string connectionString;
+        private readonly HashSet<string> attached = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        internal SqliteConnection Inner;
+
+        public override string ConnectionString
+        {
+            get { return connectionString; }
+            set { connectionString = value; }
+        }
+
+        /// <summary>Файл базы данных (Data Source строки подключения) в файловой системе этой машины.</summary>
+        public override string DataSource { get { return JetSql.DataSource(connectionString); } }
+
+        public override string Database { get { return Path.GetFileNameWithoutExtension(DataSource); } }
+        public override ConnectionState State { get { return Inner == null ? ConnectionState.Closed : Inner.State; } }
+
+        public override void Open()
+        {
+            Inner = JetSql.Open(DataSource);
+        }
+
+        public override void Close()
+        {
+            if (Inner != null)
+                Inner.Dispose();
+            Inner = null;
+            attached.Clear();
+        }
+
+        /// <summary>Префикс таблицы базы database: у своей базы пустой, у другой - "database." (файл присоединяется).</summary>
+        internal string Prefix(string database)
+        {
+            if (string.Equals(database, Database, StringComparison.OrdinalIgnoreCase))
+                return "";
+            JetSql.Attach(Inner, DataSource, attached, database);
+            return database + ".";
+        }
+
+        public override void ChangeDatabase(string databaseName)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                Close();
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>
+    /// Команда замен OleDb и SqlClient: выполняет свой текст, переведенный в команду SQLite (Translate), в транзакции команды.
+    /// </summary>
+    public abstract class JetCommand : DbCommand
+    {
+        private JetTransaction transaction;
+
+        protected JetCommand()
+        {
+            CommandType = CommandType.Text;
+            UpdatedRowSource = UpdateRowSource.Both;
+        }
+
+        public override string CommandText { get; set; }
+        public override int CommandTimeout { get; set; }
+        public override CommandType CommandType { get; set; }
+        public override bool DesignTimeVisible { get; set; }
+        public override UpdateRowSource UpdatedRowSource { get; set; }
+
+        /// <summary>Транзакция команды; завершенная (Commit/Rollback), как у команд .NET, не возвращается</summary>
+        protected override DbTransaction DbTransaction
+        {
+            get
+            {
+                if (transaction != null && transaction.IsCompleted)
+                    transaction = null;
+                return transaction;
+            }
+            set { transaction = (JetTransaction)value; }
+        }
+
+        public override void Cancel() { }
+        public override void Prepare() { }
+
+        public override int ExecuteNonQuery()
+        {
+            using (SqliteCommand command = Translate())
+                return command.ExecuteNonQuery();
+        }
+
+        public override object ExecuteScalar()
+        {
+            using (SqliteCommand command = Translate())
+                return JetSql.ToInt32(command.ExecuteScalar());
+        }
+
+        /// <summary>Команда SQLite соединения inner в транзакции этой команды</summary>
+        internal SqliteCommand CreateInner(SqliteConnection inner)
+        {
+            SqliteCommand command = inner.CreateCommand();
+            if (DbTransaction != null)
+                command.Transaction = transaction.Inner;
+            return command;
+        }
+
+        internal abstract SqliteCommand Translate();
+    }
+
     /// <summary>Транзакция замен OleDb и SqlClient (транзакция SQLite); завершенная (Commit/Rollback) - без соединения</summary>
     internal class JetTransaction : DbTransaction
     {

@@ -19,7 +19,7 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
-    internal sealed class OleDbCommand : DbCommand
+    internal sealed class OleDbCommand : JetCommand
     {
         private readonly OleDbParameterCollection parameters = new OleDbParameterCollection();
         private readonly HashSet<string> binaryColumns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -27,30 +27,14 @@ namespace System.Data.OleDb
         public OleDbCommand()
         {
             CommandText = "";
-            CommandType = CommandType.Text;
-            UpdatedRowSource = UpdateRowSource.Both;
         }
 
-        public override string CommandText { get; set; }
-        public override int CommandTimeout { get; set; }
-        public override CommandType CommandType { get; set; }
-        public override bool DesignTimeVisible { get; set; }
-        public override UpdateRowSource UpdatedRowSource { get; set; }
         public new OleDbConnection Connection { get; set; }
-        private OleDbTransaction transaction;
 
-        /// <summary>
-        /// Транзакция команды; завершенная (Commit/Rollback) транзакция, как у OleDbCommand .NET, не возвращается
-        /// </summary>
         public new OleDbTransaction Transaction
         {
-            get
-            {
-                if (transaction != null && transaction.IsCompleted)
-                    transaction = null;
-                return transaction;
-            }
-            set { transaction = value; }
+            get { return (OleDbTransaction)DbTransaction; }
+            set { DbTransaction = value; }
         }
 
         protected override DbConnection DbConnection
@@ -59,28 +43,8 @@ namespace System.Data.OleDb
             set { Connection = (OleDbConnection)value; }
         }
 
-        protected override DbTransaction DbTransaction
-        {
-            get { return Transaction; }
-            set { Transaction = (OleDbTransaction)value; }
-        }
-
         protected override DbParameterCollection DbParameterCollection { get { return parameters; } }
         protected override DbParameter CreateDbParameter() { return new OleDbParameter(); }
-        public override void Cancel() { }
-        public override void Prepare() { }
-
-        public override int ExecuteNonQuery()
-        {
-            using (SqliteCommand command = Translate())
-                return command.ExecuteNonQuery();
-        }
-
-        public override object ExecuteScalar()
-        {
-            using (SqliteCommand command = Translate())
-                return JetSql.ToInt32(command.ExecuteScalar());
-        }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
@@ -92,7 +56,7 @@ namespace System.Data.OleDb
         private static readonly Regex BinaryColumn = new Regex(@"\b0x[0-9a-f]+\s+as\s+\[?(\w+)\]?", RegexOptions.IgnoreCase);
 
         /// <summary>Инструкция Jet в виде команды SQLite с привязанными значениями параметров.</summary>
-        private SqliteCommand Translate()
+        internal override SqliteCommand Translate()
         {
             if (Connection == null || Connection.Inner == null)
                 throw new InvalidOperationException("Соединение с базой данных не открыто.");
@@ -100,9 +64,7 @@ namespace System.Data.OleDb
             foreach (DbParameter parameter in parameters)
                 values.Add(parameter.Value);
 
-            var command = Connection.Inner.CreateCommand();
-            if (Transaction != null)
-                command.Transaction = Transaction.Inner;
+            SqliteCommand command = CreateInner(Connection.Inner);
 
             string text = CommandText;
             binaryColumns.Clear();

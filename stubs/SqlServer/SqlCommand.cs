@@ -28,10 +28,9 @@ namespace System.Data.SqlClient
 #else
     internal
 #endif
-    sealed class SqlCommand : DbCommand
+    sealed class SqlCommand : JetCommand
     {
         private readonly SqlParameterCollection parameters = new SqlParameterCollection();
-        private SqlTransaction transaction;
 
         public SqlCommand()
             : this(null, null)
@@ -42,15 +41,8 @@ namespace System.Data.SqlClient
         {
             CommandText = cmdText;
             Connection = connection;
-            CommandType = CommandType.Text;
-            UpdatedRowSource = UpdateRowSource.Both;
         }
 
-        public override string CommandText { get; set; }
-        public override int CommandTimeout { get; set; }
-        public override CommandType CommandType { get; set; }
-        public override bool DesignTimeVisible { get; set; }
-        public override UpdateRowSource UpdatedRowSource { get; set; }
         public new SqlConnection Connection { get; set; }
         public new SqlParameterCollection Parameters { get { return parameters; } }
 
@@ -60,33 +52,8 @@ namespace System.Data.SqlClient
             set { Connection = (SqlConnection)value; }
         }
 
-        /// <summary>Транзакция команды; завершенная (Commit/Rollback) не возвращается</summary>
-        protected override DbTransaction DbTransaction
-        {
-            get
-            {
-                if (transaction != null && transaction.IsCompleted)
-                    transaction = null;
-                return transaction;
-            }
-            set { transaction = (SqlTransaction)value; }
-        }
         protected override DbParameterCollection DbParameterCollection { get { return parameters; } }
         protected override DbParameter CreateDbParameter() { return new SqlParameter(); }
-        public override void Cancel() { }
-        public override void Prepare() { }
-
-        public override int ExecuteNonQuery()
-        {
-            using (SqliteCommand command = Translate())
-                return command.ExecuteNonQuery();
-        }
-
-        public override object ExecuteScalar()
-        {
-            using (SqliteCommand command = Translate())
-                return JetSql.ToInt32(command.ExecuteScalar());
-        }
 
         internal new SqlDataReader ExecuteReader()
         {
@@ -109,14 +76,12 @@ namespace System.Data.SqlClient
         private static readonly Regex SelectContinues = new Regex(@"(\b(union|all|except|intersect)|^\s*insert\s+into\s+[^\s(]+(\s*\([^()]*\))?)\s*$", Options);
 
         /// <summary>Инструкции T-SQL в виде команды SQLite с привязанными по именам значениями параметров.</summary>
-        private SqliteCommand Translate()
+        internal override SqliteCommand Translate()
         {
             if (Connection == null || Connection.Inner == null)
                 throw new InvalidOperationException("ExecuteReader requires an open and available Connection. The connection's current state is closed.");
 
-            var command = Connection.Inner.CreateCommand();
-            if (DbTransaction != null)
-                command.Transaction = transaction.Inner;
+            SqliteCommand command = CreateInner(Connection.Inner);
             // процедура первой инструкцией пакета - и без exec ("pr_Name 'arg'"), как в T-SQL
             Match exec = Exec.Match(CommandType == CommandType.StoredProcedure || BareProcedure.IsMatch(CommandText ?? "") ? "exec " + CommandText : CommandText ?? "");
             if (exec.Success)

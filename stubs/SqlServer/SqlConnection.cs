@@ -16,54 +16,14 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.SqlClient
 {
-    public sealed class SqlConnection : DbConnection
+    public sealed class SqlConnection : JetConnection
     {
-        private string connectionString;
-        private readonly HashSet<string> attached = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        internal SqliteConnection Inner;
-
         public SqlConnection(string connectionString)
         {
             ConnectionString = connectionString;
         }
 
-        public override string ConnectionString
-        {
-            get { return connectionString; }
-            set { connectionString = value; }
-        }
-
-        /// <summary>Файл своей базы данных (Data Source строки подключения) в файловой системе этой машины.</summary>
-        public override string DataSource { get { return JetSql.DataSource(connectionString); } }
-
-        public override string Database { get { return Path.GetFileNameWithoutExtension(DataSource); } }
         public override string ServerVersion { get { return "10.00.0000"; } }
-        public override ConnectionState State { get { return Inner == null ? ConnectionState.Closed : Inner.State; } }
-
-        public override void Open()
-        {
-            Inner = JetSql.Open(DataSource);
-        }
-
-        public override void Close()
-        {
-            if (Inner != null)
-                Inner.Dispose();
-            Inner = null;
-            attached.Clear();
-        }
-
-        /// <summary>
-        /// Префикс имени таблицы базы database: у своей базы пустой, у другой - "database."; другая база (файл рядом
-        /// со своим) присоединяется при первом упоминании.
-        /// </summary>
-        internal string Prefix(string database)
-        {
-            if (string.Equals(database, Database, StringComparison.OrdinalIgnoreCase))
-                return "";
-            JetSql.Attach(Inner, DataSource, attached, database);
-            return database + ".";
-        }
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
@@ -73,18 +33,6 @@ namespace System.Data.SqlClient
         protected override DbCommand CreateDbCommand()
         {
             return new SqlCommand(null, this);
-        }
-
-        public override void ChangeDatabase(string databaseName)
-        {
-            throw new NotSupportedException();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-                Close();
-            base.Dispose(disposing);
         }
     }
 
