@@ -67,8 +67,8 @@ namespace Campus.Tests
                 databases, "");
 
             string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
-            Execute(Path.Combine(folder, "dbBELRONOResult.mdb"), File.ReadAllText(Path.Combine(schema, "NorlavexUniversal.sql")));
-            Execute(Path.Combine(folder, "dbProgressDoc.mdb"), Attach(folder, "dbDictionary", "dbExtraction") + File.ReadAllText(Path.Combine(data, "creative-work.sql")));
+            LicProfile.Execute(Path.Combine(folder, "dbBELRONOResult.mdb"), File.ReadAllText(Path.Combine(schema, "NorlavexUniversal.sql")));
+            LicProfile.Execute(Path.Combine(folder, "dbProgressDoc.mdb"), Attach(folder, "dbDictionary", "dbExtraction") + File.ReadAllText(Path.Combine(data, "creative-work.sql")));
             // колонки сервера, данные (с присоединенными базами; путь файла ресурса ТКДБ продукта штудирования), подпись профиля
             string script = Path.Combine(Profile.Root, "creative-server.sql");
             File.WriteAllText(script, File.ReadAllText(Path.Combine(schema, "dbProgressRegister.server.sql")) +
@@ -85,19 +85,6 @@ namespace Campus.Tests
         private static string Attach(string folder, params string[] names)
         {
             return string.Concat(names.Select(n => "attach database '" + Path.Combine(folder, n + ".mdb") + "' as " + n + ";\n"));
-        }
-
-        internal static void Execute(string file, string sql)
-        {
-            using (var connection = new SqliteConnection("Data Source=" + file))
-            {
-                connection.Open();
-                using (var command = connection.CreateCommand())
-                {
-                    command.CommandText = sql;
-                    command.ExecuteNonQuery();
-                }
-            }
         }
 
         public void Dispose()

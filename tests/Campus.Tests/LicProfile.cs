@@ -111,6 +111,22 @@ namespace Campus.Tests
         }
 
         /// <summary>
+        /// Текст SQL над файлом базы (SQLite)
+        /// </summary>
+        public static void Execute(string file, string sql)
+        {
+            using (var connection = new SqliteConnection("Data Source=" + file))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = sql;
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
+        /// <summary>
         /// Подпись строк справочника так, как их проверяет TSignedTableLoader.
         /// </summary>
         private static void Sign(SqliteConnection connection, DataTable table, string key)

@@ -30,8 +30,8 @@ namespace Campus.Tests
             Profile.ExtendConfig("<section name='PipeLineSection' type='Campus.Catalog.Converter.Common.PipeLine.TPipeLineConfigSectionHandler, Campus.Catalog.Converter.Common' />", "", "");
             string folder = Path.Combine(Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber), schema = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema");
             LicProfile.CreateDb(Path.Combine(folder, "dbCatalog.mdb"), Path.Combine(schema, "catalog.sql"));
-            CreativeServerFixture.Execute(Path.Combine(folder, "dbCatalog.mdb"), "insert into Resource_TKDB values (5, 40, 'library.example/linear.pdf', 'Статья о линейных уравнениях', 0);");
-            CreativeServerFixture.Execute(Path.Combine(folder, "dbProgressRegister.mdb"),
+            LicProfile.Execute(Path.Combine(folder, "dbCatalog.mdb"), "insert into Resource_TKDB values (5, 40, 'library.example/linear.pdf', 'Статья о линейных уравнениях', 0);");
+            LicProfile.Execute(Path.Combine(folder, "dbProgressRegister.mdb"),
                 "insert into edu_LessonSubkind values (128, 'Реферат-рецензия', 'Реферат-рецензия', 2);" +
                 "insert into ctg_TPKind values (3, 'MATERIAL', 'Учебный материал', 'Материал', null);" +
                 "insert into ctg_TPKind values (145, 'TKDB', 'ТКДБ', 'ТКДБ', null);" +

@@ -66,25 +66,12 @@ namespace Campus.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(doc));
             LicProfile.CreateDb(doc, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema", "dbProgressDoc.sql"));
             Profile.ExtendConfig("", "<DataBase DataBaseName='dbProgressDoc' ProviderType='SqlClient' ConnectionString='Data Source=" + doc + "' />", "");
-            Execute(Path.Combine(Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, "dbProgressRegister.mdb"),
+            LicProfile.Execute(Path.Combine(Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, "dbProgressRegister.mdb"),
                 "insert into edu_LessonSubkind values (4, 'Творческая работа', 'Творческая работа', 2);" +
                 "insert into PersonalLesson values (104, 4, 4, 4, 1, '1001', 1);" +
                 "insert into TrainingProduct_Lesson values (4, 104, 10, 0);");
-            Execute(db, "insert into TermTopicStudent values ('1001', 1, 7, 'Линейные уравнения');");
+            LicProfile.Execute(db, "insert into TermTopicStudent values ('1001', 1, 7, 'Линейные уравнения');");
             Host = Profile.StartHost();
-        }
-
-        private static void Execute(string file, string sql)
-        {
-            using (var connection = new SqliteConnection("Data Source=" + file))
-            {
-                connection.Open();
-                using (var command = connection.CreateCommand())
-                {
-                    command.CommandText = sql;
-                    command.ExecuteNonQuery();
-                }
-            }
         }
 
         public void Dispose()
