@@ -151,7 +151,7 @@ namespace Aspose.Words.Properties
             this.wordML = wordML;
         }
 
-        /// <summary>Число знаков с пробелами (o:CharactersWithSpaces); нет свойства - 0, как у документа без статистики</summary>
+        /// <summary>Число знаков с пробелами, которое Word сохранил в документе (o:CharactersWithSpaces); статистику заменитель не считает</summary>
         public int CharactersWithSpaces
         {
             get
@@ -159,7 +159,9 @@ namespace Aspose.Words.Properties
                 var ns = new System.Xml.XmlNamespaceManager(wordML.NameTable);
                 ns.AddNamespace("o", "urn:schemas-microsoft-com:office:office");
                 System.Xml.XmlNode count = wordML.SelectSingleNode("//o:DocumentProperties/o:CharactersWithSpaces", ns);
-                return count == null ? 0 : int.Parse(count.InnerText);
+                if (count == null)
+                    throw new NotSupportedException("Aspose.Words (заменитель): в документе нет числа знаков (o:CharactersWithSpaces), статистику заменитель не считает.");
+                return int.Parse(count.InnerText);
             }
         }
     }
