@@ -22,7 +22,16 @@ namespace PlayerHost
         {
             var controller = (TController)Application["Controller"];
             var loader = (IStudyContractLoader)controller.Services.GetService<IDataLoadersManager>()[controller.dsProgressRegister.StudyContract];
-            IStudyContract[] contracts = loader.FindStudyContracts(ContractNumber.Text, "", "");
+            IStudyContract[] contracts;
+            try
+            {
+                contracts = loader.FindStudyContracts(ContractNumber.Text, "", "");
+            }
+            catch (Exception)
+            {
+                // договор без профиля (LoginPresenter.CheckLogin так же перехватывает ошибку загрузчика)
+                contracts = new IStudyContract[0];
+            }
             if (contracts.Length != 1 || UserName.Text == "")
             {
                 Error.Text = "Неверный пользователь или номер договора.";
