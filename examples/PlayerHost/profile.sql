@@ -108,3 +108,15 @@ insert into dbProgressDoc.lst_OriginalityPercent values (1, 70);
 -- штудирование (406): ресурс ТКДБ продукта штудирования - файл учебника, который отдает SummaryHttpModule
 -- (summary.aspx?action=getres&tpid=30&sid=<сессия>; путь - от папки сайта)
 insert into dbCatalog.Resource_TKDB values (6, 30, 'App_Data/tmp/ProductTempCatalog/30/lecture.pdf', 'Учебник по алгебре', 0);
+
+-- творческая работа (408): тема учащегося по дисциплине модуля (pr_GetCreativeWorkTheme) и та же тема в справочнике
+-- dbDictionary, из которого плеер читает запомненную в сессии тему; шаблон работы вида 40 (документ Word 2003 XML:
+-- основные данные с версией шаблона и части работы) и пороговый процент оригинальности
+insert into dbDictionary.fa_TermTopic values (7, 'Квадратные уравнения');
+insert into dbBELRONOResult.TermTopicStudent values ('1001', 1, 7, 'Квадратные уравнения');
+insert into dbProgressDoc.WorkTemplate (WorkTemplateID, TPKindID, Version, Ready, Template) values (5, 40, 1, 1,
+  cast('<?xml version="1.0"?><?mso-application progid="Word.Document"?><w:wordDocument xmlns:w="http://schemas.microsoft.com/office/word/2003/wordml"><w:styles><w:style w:type="paragraph" w:styleId="Heading1"><w:name w:val="heading 1"/><w:pPr><w:pageBreakBefore/></w:pPr><w:rPr><w:b/></w:rPr></w:style></w:styles><w:body>' ||
+  '<w:p><w:r><w:t>Основные данные о работе</w:t></w:r></w:p><w:tbl><w:tr><w:tc><w:p><w:r><w:t>Тема работы</w:t></w:r></w:p></w:tc><w:tc><w:p/></w:tc></w:tr><w:tr><w:tc><w:p><w:r><w:t>Версия шаблона</w:t></w:r></w:p></w:tc><w:tc><w:p><w:r><w:t>1</w:t></w:r></w:p></w:tc></w:tr></w:tbl>' ||
+  '<w:p><w:pPr><w:pStyle w:val="Heading1"/></w:pPr><w:r><w:t>Аннотация</w:t></w:r></w:p><w:p><w:pPr><w:pStyle w:val="Heading1"/></w:pPr><w:r><w:t>Введение</w:t></w:r></w:p><w:p><w:pPr><w:pStyle w:val="Heading1"/></w:pPr><w:r><w:t>Основная часть</w:t></w:r></w:p>' ||
+  '<w:p><w:pPr><w:pStyle w:val="Heading1"/></w:pPr><w:r><w:t>Заключение</w:t></w:r></w:p><w:p><w:pPr><w:pStyle w:val="Heading1"/></w:pPr><w:r><w:t>Список использованных источников</w:t></w:r></w:p></w:body></w:wordDocument>' as blob));
+insert into dbProgressDoc.lst_OriginalityPercent values (40, 75);
