@@ -14,6 +14,8 @@ using Campus.Learning.Common.TableLoaders;
 using Campus.Learning.UniversalPlayer;
 using Campus.Learning.UniversalPlayer.CustomPlayers.CreativeWork;
 using Campus.Learning.UniversalPlayer.CustomPlayers.TT;
+using Campus.Learning.UniversalPlayer.CustomPlayers.TTA;
+using Campus.Learning.UniversalPlayer.CustomPlayers.TTALG2;
 using Campus.Learning.UniversalPlayer.Data;
 using Campus.Learning.UniversalPlayer.HtmlToImage;
 using Campus.Learning.UniversalPlayer.TestChecker;
@@ -333,6 +335,59 @@ namespace Campus.Tests
             }, result);
         }
 
+        [Fact]
+        public void TestTrainingAlg2KeepsTheProductOrder()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 103);
+                var player = new TTestTrainingALG2Player(session, c);
+                player.Start();
+                return player.GetMenuData().Select(i => i.Caption + " " + i.AttemptsRemaining).ToArray();
+            });
+            Assert.Equal(new[] { "Вопрос 1 3", "Вопрос 2 3", "Вопрос 3 3", "Вопрос 4 3" }, result);
+        }
+
+        [Fact]
+        public void AdaptiveTestAsksTheWeakestThemeAfterTheFirstPart()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 103);
+                session.TrainingProduct.Content = WriteThemes(Path.Combine(c.ApplicationBasePath, "..", "products", "TTA10"));
+                var player = new TTTAPlayer(session, c);
+                player.Start();
+                // условие занятия - 10 вопросов: 5 в первой части, 5 адаптивных; алгебра - правильно, геометрия - неправильно
+                Action answer = () =>
+                {
+                    INodeController controller = player.GetNodeController(player.Navigator.GetCurrent());
+                    controller.Prepare();
+                    controller.SetUserAnswer(Answer(controller, player.Navigator.GetCurrent().Caption.StartsWith("Алгебра")));
+                };
+                IMenuItem[] part1 = player.GetMenuData();
+                foreach (IMenuItem item in part1)
+                {
+                    player.Navigator.MoveItem(item);
+                    answer();
+                }
+                string first = part1.Length + " " + player.IsAllTrainingAnswered();
+                player.GetAdaptiveQuestion();
+                IMenuItem adaptive = player.Navigator.GetCurrent();
+                string next = adaptive.ParentItem.Caption + ": " + adaptive.Caption.Split(' ')[0] + " " + player.IsTraining();
+                while (session.StudySessionStatus != EStudySessionStatus.Finished)
+                {
+                    answer();
+                    player.GetAdaptiveQuestion();
+                }
+                return new[] { first, next, player.GetMenuData().Length + " " + session.ProcComplete };
+            });
+            Assert.Equal(new[] { "5 True", "Адаптивное тестирование: Геометрия False", "10 50" }, result);
+        }
+
         #region Данные и помощники (выполняются в домене сайта)
 
         /// <summary>
@@ -421,6 +476,26 @@ namespace Campus.Tests
             var manyMany = AddNode(ds, ds.NodeType.AddNodeTypeRow("2", "2"), geometry, "Вопрос 4", 1);
             AddQuestion(ds, manyMany, "Какие фигуры - многоугольники?", "квадрат", true, "треугольник", true, "круг", false);
 
+            ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
+            return folder;
+        }
+
+        /// <summary>
+        /// Продукт адаптивного теста: темы - группы верхнего уровня (Алгебра, Геометрия), по пять вопросов с выбором ответа
+        /// </summary>
+        private static string WriteThemes(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            var ds = new NorlavexScormData();
+            ds.Merge(new NorlavexManyFromMany());
+            var group = ds.NodeType.AddNodeTypeRow("g", "группа");
+            var type = ds.NodeType.AddNodeTypeRow("1", "1");
+            foreach (string theme in new[] { "Алгебра", "Геометрия" })
+            {
+                var node = AddNode(ds, group, null, theme, 0);
+                for (int i = 1; i <= 5; i++)
+                    AddQuestion(ds, AddNode(ds, type, node, theme + " " + i, i), "Сколько будет " + i + "+1?", (i + 1).ToString(), true, "0", false);
+            }
             ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
             return folder;
         }

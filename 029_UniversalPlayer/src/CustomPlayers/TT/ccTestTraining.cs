@@ -110,6 +110,7 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.TT
             {
                 Player.CurrentMenuSetShowAnswer();
                 _nodeControl.ShowWriteAnswer();
+                _navigateControl.ShowNextButton();
             }
             if (_menuControl != null)
                 _menuControl.Refresh(GetMenuData());

@@ -174,7 +174,7 @@ public class TTAMixer : TT.TMixerWithAttempts
 
 		public SourceNode GetAdaptiveNodeInner(List<SourceNode> sourceNodes, int minGoodPercent)
 		{
-			var theme = sourceNodes.Where(i => i.ChildNodes.Any(c => !c.IsInTest)).OrderByDescending(i =>
+			var theme = sourceNodes.Where(i => i.ChildNodes.Any(c => !c.IsInTest)).OrderBy(i =>
 			{
 				var inTestCount = i.ChildNodes.Sum(c => c.IsInTest ? 1 : 0);
 				return inTestCount > 0 ? i.ChildNodes.Sum(c => c.IsInTest ? c.Result : 0M) / inTestCount : 0M;
