@@ -108,3 +108,27 @@ insert into dbProgressDoc.lst_OriginalityPercent values (1, 70);
 -- штудирование (406): ресурс ТКДБ продукта штудирования - файл учебника, который отдает SummaryHttpModule
 -- (summary.aspx?action=getres&tpid=30&sid=<сессия>; путь - от папки сайта)
 insert into dbCatalog.Resource_TKDB values (6, 30, 'App_Data/tmp/ProductTempCatalog/30/lecture.pdf', 'Учебник по алгебре', 0);
+
+-- тест-тренинг (411, TPID 11), тест-тренинг в порядке продукта (412, TPID 12), адаптивный тест (413, TPID 13): вопросы с
+-- тремя попытками (продукты вида 1, как тест 10); адаптивному тесту - условие на 4 вопроса (2 первой части и 2 адаптивных)
+-- по двум темам продукта 13 (группы верхнего уровня по три вопроса)
+insert into edu_LessonSubkind values (201, 'Тест-тренинг', 'Тест-тренинг', 2);
+insert into edu_LessonSubkind values (202, 'Тест-тренинг ALG2', 'Тест-тренинг в порядке продукта', 2);
+insert into edu_LessonSubkind values (203, 'Адаптивный тест', 'Тест-тренинг с адаптивными вопросами', 2);
+insert into TrainingProduct values (11, 'TP11', 1, 'Алгебра, тест-тренинг', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into TrainingProduct values (12, 'TP12', 1, 'Геометрия, тест-тренинг', 'Геометрия', 'P1', '2026-01-01 00:00:00');
+insert into TrainingProduct values (13, 'TP13', 1, 'Математика, адаптивный тест', 'Математика', 'P1', '2026-01-01 00:00:00');
+insert into PersonalLesson values (411, 411, 21, 201, 1, '1001', 1, 11);
+insert into PersonalLesson values (412, 412, 22, 202, 1, '1001', 1, 12);
+insert into PersonalLesson values (413, 413, 23, 203, 1, '1001', 1, 13);
+insert into TrainingProduct_Lesson values (411, 411, 11, 0);
+insert into TrainingProduct_Lesson values (412, 412, 12, 0);
+insert into TrainingProduct_Lesson values (413, 413, 13, 0);
+insert into edu_TestCondition values (20, 4, 30, X'00');
+insert into edu_TestConditionMap values (20, 201, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (21, 202, 1, 1, 1, X'00');
+insert into edu_TestConditionMap values (22, 203, 1, 1, 20, X'00');
+insert into edu_Evaluation values (20, 20, 4, 0, X'00');
+insert into edu_Evaluation values (21, 20, 3, 50, X'00');
+insert into edu_Evaluation values (22, 20, 2, 70, X'00');
+insert into edu_Evaluation values (23, 20, 1, 90, X'00');
