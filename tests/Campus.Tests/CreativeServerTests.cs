@@ -9,6 +9,7 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
 using Campus.BaseEngine.DataAccess;
+using Campus.BaseEngine.Utils.Settings;
 using Campus.Catalog.Converter.Scorm.Data;
 using Campus.CheckRequirements.MSWord;
 using Campus.Learning.Common;
@@ -60,7 +61,8 @@ namespace Campus.Tests
                 "<DataBase DataBaseName='dbCatalog' ProviderType='SqlClient' ConnectionString='Data Source=" + Path.Combine(folder, "dbCatalog.mdb") + "' />");
             File.WriteAllText(Profile.ConfigFile, config.Replace("</GlobalSettings>",
                 "<add key='AllowHtmlToImage' value='false' />\n<add key='SkipConvertTPKindIDs' value='' />\n" +
-                "<add key='RootHtmlToImageCache' value='" + Path.Combine(Profile.Root, "HtmlToImage") + "' />\n</GlobalSettings>"));
+                "<add key='RootHtmlToImageCache' value='" + Path.Combine(Profile.Root, "HtmlToImage") + "' />\n" +
+                "<add key='exam_cryptKey' value='0123456789ABCDEF' />\n<add key='exam_cryptVector' value='FEDCBA9876543210' />\n</GlobalSettings>"));
             Profile.ExtendConfig(
                 "<section name='LearningProductPlayerControls' type='System.Configuration.DictionarySectionHandler' />\n" +
                 "<section name='CDNSection' type='Campus.Learning.Common.CDN.TCDNSectionHandler, Campus.Learning.Common' />\n",
@@ -299,6 +301,32 @@ namespace Campus.Tests
                     .Select(r => r["EventKind"] + " " + r["StudyContractID"] + " " + r["PersonalLessonID"] + " " + string.Concat(r["Text"].ToString().Split('\n').OrderBy(t => t))).ToArray();
             });
             Assert.Equal(new[] { "ExamNotPassed 1001 303 <li>Алгебра</li><li>Геометрия</li>" }, result);
+        }
+
+        [Fact]
+        public void AsessorsZeroMarkComesBackEncryptedAndTheExamNotPassedEventIsStoredBeforeThePageEndsTheRequest()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                c.Services.GetService<IDbManager>()["dbPlanningEvents"].ExecuteNonQuery("delete from PlanningEvent");
+                IStudySession session = StartSession(c, 303, 10);
+                session.TrainingProduct.Content = WriteProduct(c, "EX10", ds => AddNode(ds, "4", AddNode(ds, "группа", AddNode(ds, "группа", null, "Экзамен"), "Алгебра"), "Вопрос"));
+                var player = (ExamWorkPlayer)PlayersTests.CreatePlayer(c, session);
+                player.Start();
+                // служба асессирования вернула оценку 0 (не допущен), зашифрованную ключом и вектором GlobalSettings;
+                // завершение занятия сайт заканчивает переходом к результату (Response.Redirect прерывает запрос)
+                var settings = c.Services.GetService<IConfigSettings>();
+                string mark = ExamWorkPlayer.EncryptIt("{\"StudySessionID\":\"" + session.StudySessionID + "\",\"Mark\":0,\"TPLessonID\":0}",
+                    Encoding.UTF8.GetBytes(settings.GetStringItem("GlobalSettings", "exam_cryptKey")), Encoding.UTF8.GetBytes(settings.GetStringItem("GlobalSettings", "exam_cryptVector")));
+                player.OnLearningFinished += (s, e) => { throw new InvalidOperationException("переход к результату"); };
+                try { PlayersTests.RenderPage(c, player, typeof(ссExamWorkPlayer), "mark=" + HttpUtility.UrlEncode(mark)); }
+                catch (Exception) { }
+                return c.Services.GetService<IDbManager>()["dbPlanningEvents"].ExecuteTable("select * from PlanningEvent").Rows.Cast<DataRow>()
+                    .Select(r => r["EventKind"] + " " + r["PersonalLessonID"] + " " + r["Text"]).ToArray();
+            });
+            Assert.Equal(new[] { "ExamNotPassed 303 <li>Алгебра</li>" }, result);
         }
 
         [Fact]

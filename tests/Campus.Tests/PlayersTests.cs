@@ -549,11 +549,12 @@ namespace Campus.Tests
         /// <summary>
         /// Страница прохождения занятия (LearningProduct.aspx): элемент плеера создается по типу из конфигурации с
         /// конструктором (контроллер), размещается в форме страницы, затем получает плеер. Возвращает HTML страницы.
+        /// form - тело запроса POST (null - GET).
         /// </summary>
-        internal static string RenderPage(TController c, ILearningProductPlayer player, Type controlType)
+        internal static string RenderPage(TController c, ILearningProductPlayer player, Type controlType, string form = null)
         {
             var output = new StringWriter();
-            var context = new HttpContext(new FormRequest("LearningProduct.aspx", "sessionid=" + player.StudySession.StudySessionID, null, output));
+            var context = new HttpContext(new FormRequest("LearningProduct.aspx", "sessionid=" + player.StudySession.StudySessionID, form, output));
             HttpContext.Current = context;
             try
             {

@@ -185,12 +185,12 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.EE
             this._dataProvider.Update((System.Data.DataTable)this._dsUniversal.MenuNode);
             this.StudySession.ProcComplete = btchRes.ProcComplite;
             this.StudySession.Finish();
+			GeneratePlanningEvent();
             this.LearningFinish(new FinishSessionArgs()
             {
                 SkipRedirect = this.skipRedirect
             });
             this._onResultReady(btchRes);
-			GeneratePlanningEvent();
 		}
 
 		/// <summary>
@@ -258,8 +258,6 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.EE
 			if (selfNode.IsNodeResultNull())
 			{
 				UriBuilder finishUri = new UriBuilder(System.Web.HttpContext.Current.Request.Url);
-				finishUri.Scheme = Uri.UriSchemeHttps;
-				finishUri.Port = -1; // this removes the port.
 				
 				return this.SelfRecordRedirectUrl + "&returnPath=" + HttpUtility.UrlEncode(finishUri.ToString());
 			}
