@@ -14,6 +14,7 @@ using Campus.Catalog.Converter.Common.Data;
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Common.TableLoaders;
+using Campus.Learning.UniversalPlayer.CustomPlayers.EE;
 using Campus.Learning.Web.Controls;
 
 namespace PlayerHost
@@ -102,6 +103,10 @@ namespace PlayerHost
                     return;
                 }
                 player = controller.Services.GetService<IAbstractFactory>().LoadLearningProductPlayer(session);
+                // экзамен: служба асессирования, куда его элемент отправит учащегося за оценкой (GlobalSettings ExamAsessingUrl)
+                if (player is ExamWorkPlayer)
+                    ((ExamWorkPlayer)player).SelfRecordRedirectUrl = string.Format(controller.Services.GetService<IConfigSettings>().GetStringItem("GlobalSettings", "ExamAsessingUrl"),
+                        session.StudySessionID, session.PersonalLesson.TPLessonID);
                 var product = (ITrainingProduct)controller.Services.GetService<IDataLoadersManager>()[controller.dsProgressRegister.TrainingProduct].GetItem<DataRow>(session.TPID);
                 controller.Services.GetService<TInternalProductLoader>().LoadProduct(session.PersonalLesson, product);
                 player.Start();

@@ -108,3 +108,16 @@ insert into dbProgressDoc.lst_OriginalityPercent values (1, 70);
 -- штудирование (406): ресурс ТКДБ продукта штудирования - файл учебника, который отдает SummaryHttpModule
 -- (summary.aspx?action=getres&tpid=30&sid=<сессия>; путь - от папки сайта)
 insert into dbCatalog.Resource_TKDB values (6, 30, 'App_Data/tmp/ProductTempCatalog/30/lecture.pdf', 'Учебник по алгебре', 0);
+
+-- экзамен (418, ExamWorkPlayer): сначала служба асессирования (stubs/AssessmentService) ставит оценку практико-
+-- ориентированной части, затем три случайных вопроса продукта 18 (четыре вопроса двух тем) - условие 50
+insert into edu_LessonSubkind values (208, 'Экзамен', 'Экзамен с практико-ориентированной частью', 2);
+insert into TrainingProduct values (18, 'TP18', 1, 'Алгебра, экзамен', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into PersonalLesson values (418, 418, 28, 208, 1, '1001', 1, 18);
+insert into TrainingProduct_Lesson values (418, 418, 18, 0);
+insert into edu_TestCondition values (50, 3, 30, X'00');
+insert into edu_TestConditionMap values (50, 208, 1, 1, 50, X'00');
+insert into edu_Evaluation values (50, 50, 4, 0, X'00');
+insert into edu_Evaluation values (51, 50, 3, 50, X'00');
+insert into edu_Evaluation values (52, 50, 2, 70, X'00');
+insert into edu_Evaluation values (53, 50, 1, 90, X'00');
