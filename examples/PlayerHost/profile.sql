@@ -144,3 +144,16 @@ insert into edu_Evaluation values (20, 20, 4, 0, X'00');
 insert into edu_Evaluation values (21, 20, 3, 50, X'00');
 insert into edu_Evaluation values (22, 20, 2, 70, X'00');
 insert into edu_Evaluation values (23, 20, 1, 90, X'00');
+
+-- экзамен (418, ExamWorkPlayer): сначала служба асессирования (stubs/AssessmentService) ставит оценку практико-
+-- ориентированной части, затем три случайных вопроса продукта 18 (четыре вопроса двух тем) - условие 50
+insert into edu_LessonSubkind values (208, 'Экзамен', 'Экзамен с практико-ориентированной частью', 2);
+insert into TrainingProduct values (18, 'TP18', 1, 'Алгебра, экзамен', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into PersonalLesson values (418, 418, 28, 208, 1, '1001', 1, 18);
+insert into TrainingProduct_Lesson values (418, 418, 18, 0);
+insert into edu_TestCondition values (50, 3, 30, X'00');
+insert into edu_TestConditionMap values (50, 208, 1, 1, 50, X'00');
+insert into edu_Evaluation values (50, 50, 4, 0, X'00');
+insert into edu_Evaluation values (51, 50, 3, 50, X'00');
+insert into edu_Evaluation values (52, 50, 2, 70, X'00');
+insert into edu_Evaluation values (53, 50, 1, 90, X'00');
