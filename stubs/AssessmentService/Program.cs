@@ -5,6 +5,8 @@
 // the mark; the typed mark comes back as a form that posts the field `mark` to returnPath: the JSON of the player's
 // AsessingMark, encrypted by ExamWorkPlayer.EncryptIt with exam_cryptKey and exam_cryptVector of
 // AssessmentService.exe.config (the site's GlobalSettings of the same names), as ExamWorkPlayer decrypts it.
+// returnPath names the exam page behind the site's https front end (https, default port); the form posts to its path at
+// SiteUrl of the config, the site's own address.
 using System;
 using System.Configuration;
 using System.Diagnostics;
@@ -87,8 +89,15 @@ namespace Campus.Stubs.AssessmentService
             string json = new JavaScriptSerializer().Serialize(mark);
             string encrypted = ExamWorkPlayer.EncryptIt(json, Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["exam_cryptKey"]),
                 Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["exam_cryptVector"]));
-            Console.WriteLine("{0} -> {1}", json, form["returnPath"]);
-            return "<h2>Оценка " + mark.Mark + "% выставлена</h2><form method='post' action='" + HttpUtility.HtmlAttributeEncode(form["returnPath"]) + "'>" +
+            // returnPath - адрес страницы экзамена за https-фронтендом сайта (https, порт по умолчанию): у примера фронтенда
+            // нет, оценка уходит на собственный адрес сайта (SiteUrl)
+            var returnPath = new UriBuilder(form["returnPath"]);
+            var site = new Uri(ConfigurationManager.AppSettings["SiteUrl"]);
+            returnPath.Scheme = site.Scheme;
+            returnPath.Host = site.Host;
+            returnPath.Port = site.Port;
+            Console.WriteLine("{0} -> {1}", json, returnPath);
+            return "<h2>Оценка " + mark.Mark + "% выставлена</h2><form method='post' action='" + HttpUtility.HtmlAttributeEncode(returnPath.ToString()) + "'>" +
                 Hidden("mark", encrypted) + "<input type='submit' value='Вернуться к экзамену' /></form>";
         }
 

@@ -258,6 +258,8 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.EE
 			if (selfNode.IsNodeResultNull())
 			{
 				UriBuilder finishUri = new UriBuilder(System.Web.HttpContext.Current.Request.Url);
+				finishUri.Scheme = Uri.UriSchemeHttps;
+				finishUri.Port = -1; // this removes the port.
 				
 				return this.SelfRecordRedirectUrl + "&returnPath=" + HttpUtility.UrlEncode(finishUri.ToString());
 			}
