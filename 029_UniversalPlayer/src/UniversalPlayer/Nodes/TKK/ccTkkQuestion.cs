@@ -35,7 +35,7 @@ namespace Campus.Learning.UniversalPlayer.Nodes.TKK
 
       Controls.Add(new LiteralControl("<div class='tkkQuestion'>"));
 
-      _btSave = new Button() { CssClass = "button saveButton", Text = rsStrings.Сохранить };
+      _btSave = new Button() { ID = "save", CssClass = "button saveButton", Text = rsStrings.Сохранить };
       _btSave.Click += (sender, args) => nodeController.Refresh();
       Controls.Add(_btSave);
       Panel plContent = new Panel() { CssClass = "tkkContent" };
