@@ -108,3 +108,9 @@ insert into dbProgressDoc.lst_OriginalityPercent values (1, 70);
 -- штудирование (406): ресурс ТКДБ продукта штудирования - файл учебника, который отдает SummaryHttpModule
 -- (summary.aspx?action=getres&tpid=30&sid=<сессия>; путь - от папки сайта)
 insert into dbCatalog.Resource_TKDB values (6, 30, 'App_Data/tmp/ProductTempCatalog/30/lecture.pdf', 'Учебник по алгебре', 0);
+
+-- все виды вопросов универсального плеера (419): тест products/19 (вид продукта 1, условие 1 подвида 131) - выбор
+-- одного и нескольких, ввод, упорядочивание, слайд, логическая схема, ТКК
+insert into TrainingProduct values (19, 'TP19', 1, 'Алгебра, виды вопросов', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into PersonalLesson values (419, 419, 29, 131, 1, '1001', 1, 19);
+insert into TrainingProduct_Lesson values (419, 419, 19, 0);

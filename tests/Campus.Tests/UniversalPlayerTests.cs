@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -16,6 +17,8 @@ using Campus.Learning.UniversalPlayer.CustomPlayers.CreativeWork;
 using Campus.Learning.UniversalPlayer.CustomPlayers.TT;
 using Campus.Learning.UniversalPlayer.Data;
 using Campus.Learning.UniversalPlayer.HtmlToImage;
+using Campus.Learning.UniversalPlayer.Nodes.LS;
+using Campus.Learning.UniversalPlayer.Nodes.TKK;
 using Campus.Learning.UniversalPlayer.TestChecker;
 using Mono.Data.Sqlite;
 using Xunit;
@@ -333,6 +336,42 @@ namespace Campus.Tests
             }, result);
         }
 
+        [Fact]
+        public void LogicSchemeAndTextPairsAreCheckedAndScored()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 101);
+                session.TrainingProduct.Content = WriteSchemeAndTexts(Path.Combine(c.ApplicationBasePath, "..", "products", "LS10"));
+                var player = (TUniversalPlayer)CreatePlayer(c, session);
+                player.Start();
+                INodeController scheme = player.GetNodeController(player.GetMenuData().Single(i => i.MenuNodeType == EMenuNodeType.LS));
+                INodeController texts = player.GetNodeController(player.GetMenuData().Single(i => i.MenuNodeType == EMenuNodeType.TKK));
+                scheme.Prepare();
+                texts.Prepare();
+
+                // схема: первый термин - родитель двух других; неверная связь второго с третьим
+                Guid[] terms = ((LSNodeModel)scheme.GetNodeData()).Terms.OrderBy(t => t.Position).Select(t => t.ID).ToArray();
+                var right = new List<LSAnswerPair> { new LSAnswerPair { ParentID = terms[0], ChildID = terms[1] }, new LSAnswerPair { ParentID = terms[0], ChildID = terms[2] } };
+                var wrong = new List<LSAnswerPair> { right[0], new LSAnswerPair { ParentID = terms[1], ChildID = terms[2] } };
+                string checks = scheme.CheckQuestion(right).ToString("0.00") + " " + scheme.CheckQuestion(wrong).ToString("0.00");
+                scheme.SetUserAnswer(wrong);
+
+                // ТКК: задание выполнено, когда составлено 40 пар
+                texts.SetUserAnswer(Enumerable.Range(0, 39).Select(i => new TextPairItem { Text1 = "т" + i, Text2 = "t" + i }).ToArray());
+                string pairs = texts.GetUserResult().ToString("0");
+                texts.SetUserAnswer(Enumerable.Range(0, 40).Select(i => new TextPairItem { Text1 = "т" + i, Text2 = "t" + i }).ToArray());
+                pairs += " " + texts.GetUserResult().ToString("0");
+
+                player.Finish();
+                return new[] { checks, scheme.GetUserResult().ToString("0.00"), pairs, session.ProcComplete.ToString() };
+            });
+            // 1 верная связь из 2 и 1 лишняя: 1/3; итог - (1/3 + 1) / 2
+            Assert.Equal(new[] { "1.00 0.33", "0.33", "0 1", "66" }, result);
+        }
+
         #region Данные и помощники (выполняются в домене сайта)
 
         /// <summary>
@@ -446,6 +485,27 @@ namespace Campus.Tests
             var type = ds.NodeType.AddNodeTypeRow("1", "1");
             AddQuestion(ds, AddNode(ds, type, test, "Вопрос 1", 0), "Сколько будет 2+2?", "4", true, "5", false);
             AddQuestion(ds, AddNode(ds, type, test, "Вопрос 2", 1), "Сколько будет 3+3?", "6", true, "7", false);
+            ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
+            return folder;
+        }
+
+        /// <summary>
+        /// Логическая схема (термины - Answer, связи - AnswerLink: первый термин - родитель двух других) и задание ТКК (пара текстов)
+        /// </summary>
+        private static string WriteSchemeAndTexts(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            var ds = new NorlavexScormData();
+            ds.Merge(new NorlavexLogicSchema());
+            ds.Merge(new NorlavexTextPair());
+            var group = AddNode(ds, ds.NodeType.AddNodeTypeRow("g", "группа"), null, "Геометрия", 0);
+            var scheme = AddNode(ds, ds.NodeType.AddNodeTypeRow("ls", "логическая схема"), group, "Схема", 0);
+            DataRow[] terms = new[] { "Многоугольник", "Треугольник", "Четырехугольник" }
+                .Select((text, i) => ds.Tables["Answer"].Rows.Add(Guid.NewGuid(), new Guid(scheme.NodeID), text, i)).ToArray();
+            ds.Tables["AnswerLink"].Rows.Add(terms[0]["AnswerID"], terms[1]["AnswerID"]);
+            ds.Tables["AnswerLink"].Rows.Add(terms[0]["AnswerID"], terms[2]["AnswerID"]);
+            var texts = AddNode(ds, ds.NodeType.AddNodeTypeRow("tkk", "TKK"), group, "Тексты", 1);
+            ds.Tables["TextPair"].Rows.Add(new Guid(texts.NodeID), "<p>дом, кот</p>", "<p>house, cat</p>");
             ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
             return folder;
         }
