@@ -157,3 +157,9 @@ insert into edu_Evaluation values (50, 50, 4, 0, X'00');
 insert into edu_Evaluation values (51, 50, 3, 50, X'00');
 insert into edu_Evaluation values (52, 50, 2, 70, X'00');
 insert into edu_Evaluation values (53, 50, 1, 90, X'00');
+
+-- все виды вопросов универсального плеера (419): тест products/19 (вид продукта 1, условие 1 подвида 131) - выбор
+-- одного и нескольких, ввод, упорядочивание, слайд, логическая схема, ТКК
+insert into TrainingProduct values (19, 'TP19', 1, 'Алгебра, виды вопросов', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into PersonalLesson values (419, 419, 29, 131, 1, '1001', 1, 19);
+insert into TrainingProduct_Lesson values (419, 419, 19, 0);
