@@ -108,3 +108,18 @@ insert into dbProgressDoc.lst_OriginalityPercent values (1, 70);
 -- штудирование (406): ресурс ТКДБ продукта штудирования - файл учебника, который отдает SummaryHttpModule
 -- (summary.aspx?action=getres&tpid=30&sid=<сессия>; путь - от папки сайта)
 insert into dbCatalog.Resource_TKDB values (6, 30, 'App_Data/tmp/ProductTempCatalog/30/lecture.pdf', 'Учебник по алгебре', 0);
+
+-- БЭКП (414, TEPTPlayer: теория, предварительное тестирование, один вариант самостоятельной работы; продукт 14) и
+-- медиаплеер (415, MPPlayer: видео, затем его вопросы; продукт 15, видео - через CDNSection CDNPath)
+insert into edu_LessonSubkind values (204, 'БЭКП', 'Теория, предварительное тестирование и самостоятельная работа', 2);
+insert into edu_LessonSubkind values (205, 'Медиаплеер', 'Видео с вопросами', 2);
+insert into ctg_TPKind values (30, 'EPT', 'БЭКП', 'БЭКП', 204);
+insert into ctg_TPKind values (31, 'MP', 'Медиаплеер', 'Медиаплеер', 205);
+insert into TrainingProduct values (14, 'TP14', 30, 'Квадратные уравнения, БЭКП', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into TrainingProduct values (15, 'TP15', 31, 'Квадратные уравнения, видео', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into PersonalLesson values (414, 414, 24, 204, 1, '1001', 1, 14);
+insert into PersonalLesson values (415, 415, 25, 205, 1, '1001', 1, 15);
+insert into TrainingProduct_Lesson values (414, 414, 14, 0);
+insert into TrainingProduct_Lesson values (415, 415, 15, 0);
+insert into edu_TestConditionMap values (32, 204, 30, 1, 1, X'00');
+insert into edu_TestConditionMap values (33, 205, 31, 1, 1, X'00');
