@@ -13,6 +13,8 @@ using Campus.Learning.Common.Data;
 using Campus.Learning.Common.TableLoaders;
 using Campus.Learning.UniversalPlayer;
 using Campus.Learning.UniversalPlayer.CustomPlayers.CreativeWork;
+using Campus.Learning.UniversalPlayer.CustomPlayers.EPT;
+using Campus.Learning.UniversalPlayer.CustomPlayers.MP;
 using Campus.Learning.UniversalPlayer.CustomPlayers.TT;
 using Campus.Learning.UniversalPlayer.Data;
 using Campus.Learning.UniversalPlayer.HtmlToImage;
@@ -333,6 +335,80 @@ namespace Campus.Tests
             }, result);
         }
 
+        [Fact]
+        public void EptOpensThePreTestAfterTheTheoryReturnsToItOnFailureAndScoresOnlyTheWork()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 101);
+                session.TrainingProduct.Content = WriteEpt(Path.Combine(c.ApplicationBasePath, "..", "products", "EPT10"));
+                var player = new TEPTPlayer(session, c);
+                player.Start();
+                IMenuItem[] parts = player.GetMenuData()[0].Children;
+                Func<string> state = () => player.Navigator.GetCurrent().Caption + " " + string.Join("", parts.Select(i => i.IsEnabled ? 1 : 0));
+                Action<IMenuItem[], Func<IMenuItem, bool>> answer = (items, right) =>
+                {
+                    foreach (IMenuItem item in items)
+                    {
+                        player.Navigator.MoveItem(item);
+                        INodeController controller = player.GetNodeController(item);
+                        controller.Prepare();
+                        controller.SetUserAnswer(Answer(controller, right(item)));
+                        if (item.AttemptsRemaining > 0) // кнопка "Проверить" предварительного теста
+                            player.SetCurrentAttemptCount((byte)(item.AttemptsRemaining - 1));
+                    }
+                    player.Navigator.MoveNext();
+                };
+                string theory = state();
+                player.Navigator.MoveNext();
+                string read = state();
+                answer(parts[2].Children, i => false);
+                string failed = state() + " " + string.Join(",", parts[2].Children.Select(i => i.IsAnswered + " " + i.AttemptsRemaining));
+                answer(parts[2].Children, i => true);
+                string passed = state();
+                answer(parts[3].Children[0].Children, i => i.MenuNodeType == EMenuNodeType.QuestionOneMany);
+                player.Finish();
+                return new[] { theory, read, failed, passed, session.ProcComplete.ToString() };
+            });
+            Assert.Equal(new[] { "Теория 1 1100", "Теория 2 1110", "Теория 1 1110 False 3,False 3", "Вопрос 1 1111", "50" }, result);
+        }
+
+        [Fact]
+        public void MediaPlayerGroupsEachVideoWithItsQuestionsAndCountsOnlyTheQuestions()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 101);
+                session.TrainingProduct.Content = WriteMediaLecture(Path.Combine(c.ApplicationBasePath, "..", "products", "MP10"));
+                var player = new MPPlayer(session, c);
+                player.Start();
+                TTestCheckResult checkResult = null;
+                player.onResultReady += (s, e) => checkResult = e.Data;
+                IMenuItem[] groups = player.GetMenuData();
+                foreach (IMenuItem item in groups.SelectMany(g => g.Children).Where(i => i.MenuNodeType != EMenuNodeType.FlashVideo))
+                {
+                    INodeController controller = player.GetNodeController(item);
+                    controller.Prepare();
+                    controller.SetUserAnswer(Answer(controller, item.MenuNodeType == EMenuNodeType.QuestionOneMany));
+                }
+                player.Finish();
+                return new[]
+                {
+                    string.Join(" | ", groups.Select(g => g.Caption + ": " + string.Join(",", g.Children.Select(i => i.MenuNodeType)))),
+                    checkResult.ProcComplite + " " + checkResult.MissedCount,
+                };
+            });
+            Assert.Equal(new[]
+            {
+                "Алгебра: FlashVideo,QuestionOneMany,QuestionOpen | Геометрия: FlashVideo,QuestionOneMany,QuestionOpen",
+                "50 0",
+            }, result);
+        }
+
         #region Данные и помощники (выполняются в домене сайта)
 
         /// <summary>
@@ -446,6 +522,54 @@ namespace Campus.Tests
             var type = ds.NodeType.AddNodeTypeRow("1", "1");
             AddQuestion(ds, AddNode(ds, type, test, "Вопрос 1", 0), "Сколько будет 2+2?", "4", true, "5", false);
             AddQuestion(ds, AddNode(ds, type, test, "Вопрос 2", 1), "Сколько будет 3+3?", "6", true, "7", false);
+            ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
+            return folder;
+        }
+
+        /// <summary>
+        /// БЭКП: корневая группа, две страницы теории, группа предварительного теста и группа работы из двух вариантов
+        /// </summary>
+        private static string WriteEpt(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            var ds = new NorlavexScormData();
+            ds.Merge(new NorlavexManyFromMany());
+            NorlavexScormData.NodeTypeRow group = ds.NodeType.AddNodeTypeRow("g", "группа"), text = ds.NodeType.AddNodeTypeRow("t", "HTMLText"),
+                oneMany = ds.NodeType.AddNodeTypeRow("1", "1"), open = ds.NodeType.AddNodeTypeRow("4", "4");
+            var root = AddNode(ds, group, null, "Уравнения", 0);
+            AddNode(ds, text, root, "Теория 1", 0);
+            AddNode(ds, text, root, "Теория 2", 1);
+            var test = AddNode(ds, group, root, "Тест", 2);
+            var work = AddNode(ds, group, root, "Работа", 3);
+            for (int i = 1; i <= 2; i++)
+            {
+                AddQuestion(ds, AddNode(ds, oneMany, test, "Тест " + i, i), "Сколько будет 2+2?", "4", true, "5", false);
+                var variant = AddNode(ds, group, work, "Вариант " + i, i);
+                AddQuestion(ds, AddNode(ds, oneMany, variant, "Вопрос 1", 0), "Сколько будет 3+3?", "6", true, "7", false);
+                AddQuestion(ds, AddNode(ds, open, variant, "Вопрос 2", 1), "Столица России?", "Москва", true);
+            }
+            ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
+            return folder;
+        }
+
+        /// <summary>
+        /// Медиаплеер: под корневой группой по очереди видео и группа его вопросов
+        /// </summary>
+        private static string WriteMediaLecture(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            var ds = new NorlavexScormData();
+            ds.Merge(new NorlavexManyFromMany());
+            NorlavexScormData.NodeTypeRow group = ds.NodeType.AddNodeTypeRow("g", "группа"), video = ds.NodeType.AddNodeTypeRow("v", "FlashVideo"),
+                oneMany = ds.NodeType.AddNodeTypeRow("1", "1"), open = ds.NodeType.AddNodeTypeRow("4", "4");
+            var root = AddNode(ds, group, null, "Видеолекция", 0);
+            foreach (string theme in new[] { "Алгебра", "Геометрия" })
+            {
+                AddNode(ds, video, root, "Видео", 0);
+                var questions = AddNode(ds, group, root, theme, 0);
+                AddQuestion(ds, AddNode(ds, oneMany, questions, "Вопрос 1", 0), "Сколько будет 2+2?", "4", true, "5", false);
+                AddQuestion(ds, AddNode(ds, open, questions, "Вопрос 2", 1), "Столица России?", "Москва", true);
+            }
             ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
             return folder;
         }
