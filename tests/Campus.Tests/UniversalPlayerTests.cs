@@ -333,6 +333,30 @@ namespace Campus.Tests
             }, result);
         }
 
+        [Fact]
+        public void SlideLectureOpensTheFinalTestAfterTheLastSlide()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 101);
+                session.TrainingProduct.Content = WriteSlideLecture(Path.Combine(c.ApplicationBasePath, "..", "products", "SL11"));
+                var player = new Campus.Learning.UniversalPlayer.CustomPlayers.SL.SlideLectionPlayer(session, c);
+                player.Start();
+                // «Ответить» на каждом из трех слайдов (ccSlideLection: проверка ответа узла и его максимум)
+                for (int i = 0; i < 3; i++)
+                {
+                    INodeController slide = player.GetNodeController(player.Navigator.GetCurrent());
+                    player.ProcessMiddleAnswer(slide.CheckQuestion(true), slide.GetMaxResult());
+                }
+                IMenuItem[] menu = player.GetMenuData();
+                return new[] { menu[1].IsEnabled.ToString(), menu[1].Children.Contains(player.Navigator.GetCurrent()).ToString() };
+            });
+            // после последнего слайда открыто итоговое тестирование, текущий - его вопрос
+            Assert.Equal(new[] { "True", "True" }, result);
+        }
+
         #region Данные и помощники (выполняются в домене сайта)
 
         /// <summary>

@@ -324,6 +324,8 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.SL
 				}
 				Navigator.MoveItem(nextWithEnabledSlides);
 			}
+			else if (Navigator.GetCurrent() == GetMenuData()[0].Children.Last())
+				MoveToItog(); // слайды просмотрены: итоговое тестирование
 			else Navigator.MoveNext();
 		}
 
