@@ -41,3 +41,20 @@ jQuery(function () {
         key('left', function () { var prev = jQuery('input.movePrev'); if (prev.length) prev.click(); return false; });
     }
 });
+
+// Вопрос на соответствие (ccMatchListQuestion, ccGlossarQuestion): пункты списков ul.match (#matchList1 и #matchList2)
+// переставляются мышью (jQuery UI sortable), enable = false - списки неподвижны. Порядок обоих списков (data-id пунктов
+// через "_", списки через "|") пишется в скрытое поле UserAnswer (.matchHidden) - его элемент читает при отправке страницы.
+function DrawMatchList(enable) {
+    jQuery('ul.match').each(function () {
+        var list = jQuery(this);
+        if (list.data('ui-sortable')) list.sortable('destroy');
+        if (enable) list.sortable({ update: WriteMatchList });
+    });
+}
+
+function WriteMatchList() {
+    jQuery('.matchHidden').val(jQuery('ul.match').map(function () {
+        return jQuery(this).children('li').map(function () { return jQuery(this).attr('data-id'); }).get().join('_');
+    }).get().join('|'));
+}
