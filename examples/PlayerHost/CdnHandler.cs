@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Web;
 using Campus.BaseEngine.Utils.Settings;
 using Campus.Learning.Common;
@@ -23,7 +25,19 @@ namespace PlayerHost
             if (!file.StartsWith(root) || !File.Exists(file))
                 throw new HttpException(404, "Файл не найден.");
             context.Response.ContentType = MimeMapping.GetMimeMapping(file);
-            context.Response.TransmitFile(file);
+            // часть файла (Range: bytes=начало-[конец]), как ее отдает CDN: без нее браузер не перематывает звук и видео
+            long length = new FileInfo(file).Length, from = 0, to = length - 1;
+            Match range = Regex.Match(context.Request.Headers["Range"] ?? "", @"^bytes=(\d+)-(\d*)$");
+            if (range.Success)
+            {
+                from = long.Parse(range.Groups[1].Value);
+                if (range.Groups[2].Value != "")
+                    to = Math.Min(long.Parse(range.Groups[2].Value), to);
+                context.Response.StatusCode = 206;
+                context.Response.AddHeader("Content-Range", "bytes " + from + "-" + to + "/" + length);
+            }
+            context.Response.AddHeader("Accept-Ranges", "bytes");
+            context.Response.TransmitFile(file, from, to - from + 1);
         }
     }
 }

@@ -108,3 +108,18 @@ insert into dbProgressDoc.lst_OriginalityPercent values (1, 70);
 -- штудирование (406): ресурс ТКДБ продукта штудирования - файл учебника, который отдает SummaryHttpModule
 -- (summary.aspx?action=getres&tpid=30&sid=<сессия>; путь - от папки сайта)
 insert into dbCatalog.Resource_TKDB values (6, 30, 'App_Data/tmp/ProductTempCatalog/30/lecture.pdf', 'Учебник по алгебре', 0);
+
+-- глоссарный тренинг (416) и слайд-лекция (417): подвиды 206 и 207, продукты 16 (пары термин - определение) и 17
+-- (слайды со звуком и промежуточным вопросом, итоговое тестирование; слайды и звук - конвертер каталога, вид 2)
+insert into edu_LessonSubkind values (206, 'Глоссарный тренинг', 'Тренинг по глоссарию и контрольное тестирование', 2);
+insert into edu_LessonSubkind values (207, 'Слайд-лекция', 'Слайд-лекция с вопросами и итоговым тестированием', 2);
+insert into ctg_TPKind values (41, 'GLOSSARY', 'Глоссарный тренинг', 'Глоссарий', 206);
+insert into ctg_TPKind values (42, 'SLIDELECTION', 'Слайд-лекция', 'Слайд-лекция', 207);
+insert into TrainingProduct values (16, 'TP16', 41, 'Математика, глоссарий', 'Математика', 'P1', '2026-01-01 00:00:00');
+insert into TrainingProduct values (17, 'TP17', 42, 'Линейные уравнения, слайд-лекция', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into PersonalLesson values (416, 416, 26, 206, 1, '1001', 1, 16);
+insert into PersonalLesson values (417, 417, 27, 207, 1, '1001', 1, 17);
+insert into TrainingProduct_Lesson values (416, 416, 16, 0);
+insert into TrainingProduct_Lesson values (417, 417, 17, 0);
+insert into edu_TestConditionMap values (40, 206, 41, 1, 1, X'00');
+insert into edu_TestConditionMap values (41, 207, 42, 1, 1, X'00');
