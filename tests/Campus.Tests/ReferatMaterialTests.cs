@@ -40,10 +40,16 @@ namespace Campus.Tests
                 "insert into PersonalLesson values (302, 302, 12, 128, 1, '1001', 1);" +
                 "insert into TrainingProduct_Lesson values (302, 302, 30, 0);" +
                 "insert into PersonalLesson values (307, 307, 17, 2, 1, '1001', 1);" +
-                "insert into TrainingProduct_Lesson values (307, 307, 40, 0);");
+                "insert into TrainingProduct_Lesson values (307, 307, 40, 0);" +
+                "insert into TrainingProduct values (11, 'TP11', 1, 'Алгебра, рабочий учебник', 'Алгебра', 'P1', '2026-01-01 00:00:00');" +
+                "insert into PersonalLesson values (308, 308, 18, 2, 1, '1001', 1);" +
+                "insert into TrainingProduct_Lesson values (308, 308, 11, 0);");
             // курс TPID 10 распакован в папку пакетов продуктов (TempDirectoryName), документа в нем нет
             Directory.CreateDirectory(Path.Combine(Profile.Root, "ProductTempCatalog", "10"));
             File.WriteAllText(Path.Combine(Profile.Root, "ProductTempCatalog", "10", "dsStorage.xml"), "<NorlavexScormData />");
+            // второй продукт вида 1 (TPID 11) - с документом в своей папке
+            Directory.CreateDirectory(Path.Combine(Profile.Root, "ProductTempCatalog", "11"));
+            File.WriteAllText(Path.Combine(Profile.Root, "ProductTempCatalog", "11", "book.pdf"), "%PDF-1.4");
             Host = Profile.StartHost();
         }
 
@@ -65,8 +71,9 @@ namespace Campus.Tests
         }
 
         /// <summary>
-        /// Материал реферат-рецензии выбирается из продуктов модуля в случайном порядке их видов: вид без документа
-        /// (курс без .doc/.pdf) пропускается, материалом становится статья ТКДБ при любом порядке.
+        /// Материал реферат-рецензии выбирается из продуктов модуля в случайном порядке их видов и продуктов: продукт
+        /// без документа (курс без .doc/.pdf) пропускается, материалом становится статья ТКДБ или документ другого
+        /// продукта того же вида из его собственной папки при любом порядке.
         /// </summary>
         [Fact]
         public void ReferatMaterialSkipsAProductKindWithoutADocument()
@@ -74,7 +81,7 @@ namespace Campus.Tests
             string[] result = host.Run(h =>
             {
                 TController c = h.Controller;
-                var found = new string[8];
+                var found = new string[24];
                 for (int i = 0; i < found.Length; i++)
                 {
                     LearningCommonTests.ClearResults(c); // материал другой сессии занятия не берется
@@ -85,7 +92,7 @@ namespace Campus.Tests
                 }
                 return found;
             });
-            Assert.All(result, r => Assert.Equal("tkdb 40 5", r));
+            Assert.All(result, r => Assert.Contains(r, new[] { "tkdb 40 5", "workBook 11 0" }));
         }
     }
 }

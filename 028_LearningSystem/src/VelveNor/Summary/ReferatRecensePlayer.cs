@@ -173,7 +173,7 @@ namespace Campus.Learning.Summary
                                     throw new Exception("Продукт не найден. " + TPID);
                                 }
                                 linkInfo.ThemeName = productWB.TPName;
-                                destPath = Path.Combine(destPath, productWB.TPID.ToString());
+                                string productPath = Path.Combine(destPath, productWB.TPID.ToString());
                                 var pipeLine = Controller.Services.GetService<IAbstractFactory>().GetProductLoader(productWB.TPKindID);
                                 if (pipeLine == null)
                                 {
@@ -183,7 +183,7 @@ namespace Campus.Learning.Summary
                                 var content = pipeLine.GetProduct(productWB, null, new Dictionary<string, object>()
                                 {
                                     {"Prefix", "internal"},
-                                    {"ProductResultPath", destPath},
+                                    {"ProductResultPath", productPath},
                                     {"personalLesson", StudySession.PersonalLesson}
                                 }).ToString();
                                 productWB.Content = content;
