@@ -278,15 +278,25 @@ namespace Campus.Tests
                 var player = (Campus.Learning.MultipleProduct.MultipleProductPlayer)CreatePlayer(c, parent);
                 player.Start();
                 // выбор типа занятия (btSelect_Click) и дочерняя сессия выбранного занятия (LearningProductPresenter)
-                player.SetSelectedProduct("10_1_205_170");
-                IStudySession child = LearningCommonTests.StartSession(c, 205);
-                child.StudySessionStatus = EStudySessionStatus.Started;
-                c.Services.GetService<IStudySessionLoader>().SaveSession(child);
-                player.SaveDoublePlayerMap(parent.StudySessionID, child.StudySessionID);
+                Func<IStudySession> choose = () =>
+                {
+                    player.SetSelectedProduct("10_1_205_170");
+                    IStudySession started = LearningCommonTests.StartSession(c, 205);
+                    started.StudySessionStatus = EStudySessionStatus.Started;
+                    c.Services.GetService<IStudySessionLoader>().SaveSession(started);
+                    player.SaveDoublePlayerMap(parent.StudySessionID, started.StudySessionID);
+                    return started;
+                };
+                IStudySession dropped = choose();
 
                 Type control = ControlType(c, parent);
                 string first = RenderPage(c, player, control);
-                player.IncreaseAttemptCount();
+                // «Вернуться к выбору типа»: дочерняя сессия удаляется, страница снова предлагает типы занятия
+                string button = System.Text.RegularExpressions.Regex.Match(first, "name=\"([^\"]*btDeleteChildSession)\"").Groups[1].Value;
+                RenderPage(c, player, control, "__EVENTTARGET=" + HttpUtility.UrlEncode(button) + "&__EVENTARGUMENT=");
+                string back = RenderPage(c, player, control);
+                bool deleted = c.Services.GetService<IStudySessionLoader>().GetStudySession(dropped.StudySessionID) == null;
+                IStudySession child = choose();
                 player.IncreaseAttemptCount();
                 string exhausted = RenderPage(c, player, control);
                 // дочернее занятие пройдено
@@ -298,12 +308,13 @@ namespace Campus.Tests
                 return new[]
                 {
                     (int)parent.StudySessionStatus + " " + player.GetSelectedFromMultiple_Params() + " " + player.GetAttemptCount(),
-                    has(first, "Выбранный ранее тип занятия:") + has(first, "Работа с рабочим учебником") + has(first, "LearningProduct.aspx?sessionID=" + child.StudySessionID) + has(first, "Изменить тип можно еще 2 раз."),
+                    has(first, "Выбранный ранее тип занятия:") + has(first, "Работа с рабочим учебником") + has(first, "LearningProduct.aspx?sessionID=" + dropped.StudySessionID) + has(first, "Изменить тип можно еще 2 раз."),
+                    has(back, "Выберите тип занятия:") + has(back, "btSelect") + " " + deleted,
                     has(exhausted, "Вы исчерпали лимит смены типов занятий.") + has(exhausted, "disabled"),
                     has(done, "LearningResult.aspx?sessionid=" + child.StudySessionID)
                 };
             });
-            Assert.Equal(new[] { "2 10_1_205_170 2", "++++", "++", "+" }, result);
+            Assert.Equal(new[] { "2 10_1_205_170 2", "++++", "++ True", "++", "+" }, result);
         }
 
         [Fact]
@@ -550,10 +561,10 @@ namespace Campus.Tests
         /// Страница прохождения занятия (LearningProduct.aspx): элемент плеера создается по типу из конфигурации с
         /// конструктором (контроллер), размещается в форме страницы, затем получает плеер. Возвращает HTML страницы.
         /// </summary>
-        internal static string RenderPage(TController c, ILearningProductPlayer player, Type controlType)
+        internal static string RenderPage(TController c, ILearningProductPlayer player, Type controlType, string form = null)
         {
             var output = new StringWriter();
-            var context = new HttpContext(new FormRequest("LearningProduct.aspx", "sessionid=" + player.StudySession.StudySessionID, null, output));
+            var context = new HttpContext(new FormRequest("LearningProduct.aspx", "sessionid=" + player.StudySession.StudySessionID, form, output));
             HttpContext.Current = context;
             try
             {

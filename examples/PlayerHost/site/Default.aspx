@@ -5,6 +5,7 @@
     <title>Campus: занятие</title>
     <script type="text/javascript" src="jquery/jquery.min.js"></script>
     <script type="text/javascript" src="jquery/jquery-ui.js"></script>
+    <script type="text/javascript" src="scripts/multipleProduct.js"></script>
 </head>
 <body>
     <form id="form1" runat="server" enctype="multipart/form-data">

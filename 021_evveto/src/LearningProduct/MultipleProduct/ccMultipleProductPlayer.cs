@@ -233,6 +233,7 @@ namespace Campus.Learning.MultipleProduct
         private void btDeleteChildSession_Click(object sender, EventArgs e)
         {
             this.Controller.Services.GetService<IStudySessionLoader>().DeleteChildSession(this.player.StudySession.StudySessionID);
+            (this.player as MultipleProductPlayer).SetSelectedProduct(string.Empty);
 
             (this.player as MultipleProductPlayer).IncreaseAttemptCount();
 
