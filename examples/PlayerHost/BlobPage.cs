@@ -22,6 +22,11 @@ namespace PlayerHost
             ILearningProductPlayer player = controller.Services.GetService<IAbstractFactory>().LoadLearningProductPlayer(session);
             controller.Services.GetService<TInternalProductLoader>().LoadProduct(session.PersonalLesson, session.TrainingProduct);
             object blob = player.GetAdditionalData(Request.QueryString["id"]);
+            if (blob == null)
+            {
+                Response.StatusCode = 404; // у плеера нет данных с таким ид
+                return;
+            }
             var data = blob as TWebResource ?? new TWebResource { Content = (byte[])blob };
             if (!string.IsNullOrEmpty(data.ContentType))
                 Response.ContentType = data.ContentType;

@@ -362,14 +362,22 @@ namespace Campus.Tests
                 player.SaveDoc(Encoding.UTF8.GetBytes("конспект"));
                 var template = (TWebResource)player.GetAdditionalData("template");
                 string text = Encoding.UTF8.GetString(template.Content);
+                // материал в распакованном продукте (ссылка элемента - getblob.aspx?id=<FileName>) и файл рядом с его папкой
+                string content = Path.Combine(ProductTemp(c), "sm" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(content);
+                File.WriteAllText(Path.Combine(content, "lecture.pdf"), "учебник");
+                File.WriteAllText(Path.Combine(ProductTemp(c), "outside.pdf"), "чужой");
+                session.TrainingProduct.Content = content;
+                var material = (TWebResource)player.GetAdditionalData("lecture.pdf");
                 return new[]
                 {
                     player.GetType().Name + " " + (int)session.StudySessionStatus,
                     before + " " + player.HasDoc() + " " + Encoding.UTF8.GetString(c.Services.GetService<IStudySessionLoader>().GetState(session.StudySessionID, 1)),
-                    template.FileName + " " + (text.Contains("w:wordDocument") && text.Contains("Основные данные о работе") && text.Contains("Фамилия студента"))
+                    template.FileName + " " + (text.Contains("w:wordDocument") && text.Contains("Основные данные о работе") && text.Contains("Фамилия студента")),
+                    material.FileName + " " + Encoding.UTF8.GetString(material.Content) + " " + (player.GetAdditionalData("../outside.pdf") == null) + " " + (player.GetAdditionalData("missing.pdf") == null)
                 };
             });
-            Assert.Equal(new[] { "TSummaryPlayer 2", "False True конспект", "Шаблон_штудирования.doc True" }, result);
+            Assert.Equal(new[] { "TSummaryPlayer 2", "False True конспект", "Шаблон_штудирования.doc True", "lecture.pdf учебник True True" }, result);
         }
 
         [Fact]

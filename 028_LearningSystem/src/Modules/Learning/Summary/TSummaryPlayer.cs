@@ -149,6 +149,9 @@ namespace Campus.Learning.Summary
                     Content = rsStrings.Шаблон_штудирования,
                     FileName = "Шаблон_штудирования.doc"
                 };
+            string file = Path.Combine((string)StudySession.TrainingProduct.Content, Path.GetFileName(AdditionalDataID));
+            if (File.Exists(file))
+                return new TWebResource() { Content = File.ReadAllBytes(file), FileName = Path.GetFileName(file) };
 
             return null;
         }
