@@ -164,6 +164,11 @@ insert into TrainingProduct values (19, 'TP19', 1, 'Алгебра, виды в�
 insert into PersonalLesson values (419, 419, 29, 131, 1, '1001', 1, 19);
 insert into TrainingProduct_Lesson values (419, 419, 19, 0);
 
+-- бланк, задание, вопрос теста Голланда (тип 6) и речевой вопрос универсального плеера (420): тест products/20 (подвид 131)
+insert into TrainingProduct values (20, 'TP20', 1, 'Алгебра, бланк и задания', 'Алгебра', 'P1', '2026-01-01 00:00:00');
+insert into PersonalLesson values (420, 420, 30, 131, 1, '1001', 1, 20);
+insert into TrainingProduct_Lesson values (420, 420, 20, 0);
+
 -- БЭКП (414, TEPTPlayer: теория, предварительное тестирование, один вариант самостоятельной работы; продукт 14) и
 -- медиаплеер (415, MPPlayer: видео, затем его вопросы; продукт 15, видео - через CDNSection CDNPath)
 insert into edu_LessonSubkind values (204, 'БЭКП', 'Теория, предварительное тестирование и самостоятельная работа', 2);
