@@ -568,17 +568,21 @@ namespace Campus.Tests
         /// <summary>
         /// Страница прохождения занятия (LearningProduct.aspx): элемент плеера создается по типу из конфигурации с
         /// конструктором (контроллер), размещается в форме страницы, затем получает плеер. Возвращает HTML страницы.
-        /// form - тело запроса POST (null - GET).
+        /// form - тело запроса POST (null - GET), contentType - его тип (null - поля формы); ASP.NET-сессия текущего запроса
+        /// остается у страницы.
         /// </summary>
-        internal static string RenderPage(TController c, ILearningProductPlayer player, Type controlType, string form = null)
+        internal static string RenderPage(TController c, ILearningProductPlayer player, Type controlType, string form = null, string contentType = null)
         {
             var output = new StringWriter();
-            var context = new HttpContext(new FormRequest("LearningProduct.aspx", "sessionid=" + player.StudySession.StudySessionID, form, output));
+            var context = new HttpContext(new FormRequest("LearningProduct.aspx", "sessionid=" + player.StudySession.StudySessionID, form, output, contentType));
+            if (HttpContext.Current != null && HttpContext.Current.Session != null)
+                SessionStateUtility.AddHttpSessionStateToContext(context, SessionStateUtility.GetHttpSessionStateFromContext(HttpContext.Current));
             HttpContext.Current = context;
             try
             {
                 context.Application["Controller"] = c;
-                new PlayerPage { Controller = c, Player = player, ControlType = controlType, AppRelativeVirtualPath = "~/LearningProduct.aspx" }.ProcessRequest(context);
+                new PlayerPage { Controller = c, Player = player, ControlType = controlType, AppRelativeVirtualPath = "~/LearningProduct.aspx",
+                    EnableEventValidation = false }.ProcessRequest(context); // как в web.config сайтов (pages enableEventValidation)
                 context.Response.Flush();
                 return output.ToString();
             }
@@ -601,6 +605,7 @@ namespace Campus.Tests
                 Controls.Add(new System.Web.UI.HtmlControls.HtmlHead());
                 form = new System.Web.UI.HtmlControls.HtmlForm { ID = "form1" };
                 Controls.Add(form);
+                form.Controls.Add(new ScriptManager { EnablePartialRendering = false }); // как у страницы сайта примера
             }
 
             protected override void OnLoad(EventArgs e)
@@ -649,16 +654,18 @@ namespace Campus.Tests
         }
 
         /// <summary>
-        /// Запрос POST с телом формы (application/x-www-form-urlencoded).
+        /// Запрос POST с телом формы (application/x-www-form-urlencoded или contentType; тело - в Latin-1, байт на знак).
         /// </summary>
         private class FormRequest : SimpleWorkerRequest
         {
             private readonly byte[] body;
+            private readonly string contentType;
 
-            public FormRequest(string page, string query, string form, TextWriter output)
+            public FormRequest(string page, string query, string form, TextWriter output, string contentType = null)
                 : base(page, query, output)
             {
-                body = form == null ? null : Encoding.UTF8.GetBytes(form);
+                body = form == null ? null : contentType == null ? Encoding.UTF8.GetBytes(form) : Encoding.GetEncoding(28591).GetBytes(form);
+                this.contentType = contentType ?? "application/x-www-form-urlencoded; charset=utf-8";
             }
 
             public override string GetHttpVerbName()
@@ -671,7 +678,7 @@ namespace Campus.Tests
                 if (body == null)
                     return base.GetKnownRequestHeader(index);
                 if (index == HeaderContentType)
-                    return "application/x-www-form-urlencoded; charset=utf-8";
+                    return contentType;
                 if (index == HeaderContentLength)
                     return body.Length.ToString();
                 return base.GetKnownRequestHeader(index);

@@ -65,6 +65,7 @@ namespace Campus.Tests
                     "<add key='AllowHtmlToImage' value='false' />\n" +
                     "<add key='SkipConvertTPKindIDs' value='' />\n" +
                     "<add key='RootHtmlToImageCache' value='" + Path.Combine(Profile.Root, "HtmlToImage") + "' />\n" +
+                    "<add key='SpeechWavBasePath' value='" + Directory.CreateDirectory(Path.Combine(Profile.Root, "speech")).FullName + "' />\n" +
                     "</GlobalSettings>");
             File.WriteAllText(Profile.ConfigFile, config);
 
@@ -527,7 +528,53 @@ namespace Campus.Tests
             Assert.Equal(new[] { "True", "True" }, result);
         }
 
+        [Fact]
+        public void SpeechAnswerIsSentThroughTheControlAndServedBack()
+        {
+            string[] result = host.Run(h =>
+            {
+                TController c = h.Controller;
+                LearningCommonTests.ClearResults(c);
+                IStudySession session = StartSession(c, 101);
+                session.TrainingProduct.Content = WriteSpeechQuestion(Path.Combine(c.ApplicationBasePath, "..", "products", "SQ10"));
+                var player = (TUniversalPlayer)CreatePlayer(c, session);
+                player.Start();
+                IMenuItem item = player.Navigator.GetCurrent();
+                // «Отправить ответ» страницы занятия: форма multipart/form-data с полем файла audio (без файла, затем WAV)
+                byte[] wav = System.Text.Encoding.ASCII.GetBytes("RIFF$\0\0\0WAVEfmt ").Concat(Enumerable.Range(0, 256).Select(i => (byte)i)).ToArray();
+                string none = PlayersTests.RenderPage(c, player, typeof(ccUniversalPlayer), SpeechForm(null), "multipart/form-data; boundary=B");
+                SetRequestContext();
+                string sent = PlayersTests.RenderPage(c, player, typeof(ccUniversalPlayer), SpeechForm(wav), "multipart/form-data; boundary=B");
+
+                // ответ, как его отдает getblob.aspx?id=getAudio: плеер сессии, созданный заново
+                SetRequestContext();
+                var reopened = (TUniversalPlayer)CreatePlayer(c, session);
+                byte[] back = (byte[])reopened.GetAdditionalData("getAudio");
+                string id = item.MenuNodeID.ToString();
+                string root = c.Services.GetService<IConfigSettings>().GetStringItem("GlobalSettings", "SpeechWavBasePath");
+                return new[]
+                {
+                    none.Contains("showModal('Необходимо записать ответ');") + " " + none.Contains("<audio"),
+                    sent.Contains("<audio controls=\"controls\" src=\"/getblob.aspx?id=getAudio&sessionid=" + session.StudySessionID + "\">").ToString(),
+                    back.SequenceEqual(wav) + " " + File.ReadAllBytes(Path.Combine(root, id.Substring(0, 2), id.Substring(2, 2), id + ".wav")).SequenceEqual(wav),
+                    reopened.Navigator.GetCurrent().IsAnswered.ToString(),
+                };
+            });
+            Assert.Equal(new[] { "True False", "True", "True True", "True" }, result);
+        }
+
         #region Данные и помощники (выполняются в домене сайта)
+
+        /// <summary>
+        /// Тело формы с кнопкой «Отправить ответ» (sendAudio) и полем файла audio (null - файл не выбран), байт на знак
+        /// </summary>
+        private static string SpeechForm(byte[] wav)
+        {
+            return "--B\r\nContent-Disposition: form-data; name=\"__EVENTTARGET\"\r\n\r\n\r\n" +
+                "--B\r\nContent-Disposition: form-data; name=\"audio\"; filename=\"" + (wav == null ? "" : "answer.wav") + "\"\r\n" +
+                "Content-Type: " + (wav == null ? "application/octet-stream" : "audio/wav") + "\r\n\r\n" + (wav == null ? "" : System.Text.Encoding.GetEncoding(28591).GetString(wav)) + "\r\n" +
+                "--B\r\nContent-Disposition: form-data; name=\"sendAudio\"\r\n\r\nsend\r\n--B--\r\n";
+        }
 
         /// <summary>
         /// Начатая сессия занятия с распакованным продуктом (TrainingProduct.Content - папка с dsStorage.xml),
@@ -729,6 +776,20 @@ namespace Campus.Tests
                 AddQuestion(ds, AddNode(ds, oneMany, questions, "Вопрос 1", 0), "Сколько будет 2+2?", "4", true, "5", false);
                 AddQuestion(ds, AddNode(ds, open, questions, "Вопрос 2", 1), "Столица России?", "Москва", true);
             }
+            ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
+            return folder;
+        }
+
+        /// <summary>
+        /// Речевой вопрос: узел SpeechQuestion и его текст (TextData)
+        /// </summary>
+        private static string WriteSpeechQuestion(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            var ds = new NorlavexScormData();
+            ds.Merge(new NorlavexText());
+            var node = AddNode(ds, ds.NodeType.AddNodeTypeRow("sq", "SpeechQuestion"), null, "Устный ответ", 0);
+            ds.Tables["TextData"].Rows.Add(new Guid(node.NodeID), "<p>Прочитайте вслух: «Дважды два - четыре».</p>");
             ds.WriteXml(Path.Combine(folder, "dsStorage.xml"));
             return folder;
         }
