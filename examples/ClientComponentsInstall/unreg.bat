@@ -1,0 +1,1 @@
+echo "unreg.bat $(date -u +%H:%M:%S)" >> "$(dirname "$0")/ran.txt"
