@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Campus.BaseEngine.DataAccess;
 using Campus.BaseEngine.DataAccess.Common;
 using Campus.BaseEngine.Interfaces;
+using Campus.BaseEngine.Utils;
 using Campus.BaseEngine.Utils.Settings;
 using Campus.Catalog.Converter.Common;
 using Campus.Catalog.Converter.Common.PipeLine;
@@ -38,6 +39,8 @@ namespace Campus.Catalog.Converter
                 new TNodeLoadersConfigurator(nodeLoaders, controller).Configure();
                 controller.Services.RegisterService(typeof(INodeLoadersManager), nodeLoaders);
                 controller.Services.RegisterService(typeof(IWebinarQuestionRepository), new WebinarQuestionRepository(controller));
+                // ворд конвертеров документов - замена stubs/Word (LibreOffice)
+                controller.Services.RegisterService(typeof(TWordApplication), new TWordApplication(new Word.Application()));
 
                 // продукт каталога
                 var products = new NorlavexProgressRegister().TrainingProduct;

@@ -47,7 +47,7 @@ namespace Campus.BaseEngine.Utils
         TReflectorHelper.InvokeMethod(Application, "Quit",
           new object[] { False, empty, empty });
 
-        Marshal.ReleaseComObject(_Application);
+        if (Marshal.IsComObject(_Application)) Marshal.ReleaseComObject(_Application);
         _Application = null;
 
         Process[] processes = Process.GetProcessesByName("WinWord");
