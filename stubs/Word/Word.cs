@@ -4,11 +4,17 @@
 // application's Quit. The work is handed on to LibreOffice (Debian's libreoffice-writer-nogui):
 // `soffice --headless --convert-to <format> --outdir <temporary folder> <file>`, with a profile of its own in that folder;
 // the result is moved to the name asked for, the pictures of an HTML beside it (where its links point). HTML is
-// written as Word writes a Russian document, in windows-1251 (characters outside it as numeric references).
+// written as Word writes a Russian document, in windows-1251 (characters outside it as numeric references). In Word 2003
+// XML a paragraph's style is written as Word writes it, which the converters read (a heading's level, a paragraph with
+// no style): LibreOffice gives every paragraph an automatic style (P1, P2, ...) over its own (Heading_20_1, Standard, ...);
+// Word names a heading's style (Heading1) and writes no w:pStyle for a Normal paragraph. A Word 2003 XML document
+// without an XML declaration, which Word opens by its root, is opened with LibreOffice's filter of that name.
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml;
 
 namespace Word
 {
@@ -72,9 +78,11 @@ namespace Word
             string output = Path.Combine(temp, "out");
             try
             {
+                // документ WordML ворд узнает по корню, LibreOffice без объявления xml - только по фильтру
+                string input = File.ReadAllText(fileName).Contains("<w:wordDocument") ? "--infilter=\"MS Word 2003 XML\" " : "";
                 var start = new ProcessStartInfo("soffice", string.Format(
-                    "-env:UserInstallation=\"{0}\" --headless --convert-to \"{1}\" --outdir \"{2}\" \"{3}\"",
-                    new Uri(Path.Combine(temp, "profile")).AbsoluteUri, filter, output, fileName))
+                    "-env:UserInstallation=\"{0}\" --headless {1}--convert-to \"{2}\" --outdir \"{3}\" \"{4}\"",
+                    new Uri(Path.Combine(temp, "profile")).AbsoluteUri, input, filter, output, fileName))
                     { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
                 string messages;
                 using (Process soffice = Process.Start(start))
@@ -86,6 +94,8 @@ namespace Word
                 if (!File.Exists(result))
                     throw new IOException("Документ '" + fileName + "' не сохранен: " + messages.Trim());
 
+                if (extension == "xml")
+                    WriteParagraphStylesAsWord(result);
                 if (extension == "html")
                     File.WriteAllText(result, ToWindows1251(File.ReadAllText(result, Encoding.UTF8)), Encoding.GetEncoding(1251));
 
@@ -101,6 +111,30 @@ namespace Word
             {
                 Directory.Delete(temp, true);
             }
+        }
+
+        /// <summary>
+        /// Стили абзацев WordML, как их пишет ворд: у заголовка - HeadingN, у остальных абзацев w:pStyle нет
+        /// </summary>
+        private static void WriteParagraphStylesAsWord(string file)
+        {
+            const string w = "http://schemas.microsoft.com/office/word/2003/wordml";
+            var doc = new XmlDocument();
+            doc.Load(file);
+            var nm = new XmlNamespaceManager(doc.NameTable);
+            nm.AddNamespace("w", w);
+            foreach (XmlElement pStyle in doc.SelectNodes("//w:p/w:pPr/w:pStyle", nm))
+            {
+                // автоматический стиль LibreOffice (скрытый) - над своим стилем
+                string style = pStyle.GetAttribute("val", w);
+                var basedOn = (XmlElement)doc.SelectSingleNode("//w:styles/w:style[@w:styleId='" + style + "' and w:hidden]/w:basedOn", nm);
+                Match heading = Regex.Match(basedOn != null ? basedOn.GetAttribute("val", w) : style, @"^Heading_20_(\d)$");
+                if (heading.Success)
+                    pStyle.SetAttribute("val", w, "Heading" + heading.Groups[1].Value);
+                else
+                    pStyle.ParentNode.RemoveChild(pStyle);
+            }
+            doc.Save(file);
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace Campus.Catalog.Converter.Scorm
 
         public override void Initialize(string InitializeString)
         {
-            string[] ConfigParams = InitializeString.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] ConfigParams = InitializeString.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             if (ConfigParams.Length == 2)
             {
                 this.BasePath = ConfigParams[0].Trim();
