@@ -8,7 +8,9 @@
 // XML a paragraph's style is written as Word writes it, which the converters read (a heading's level, a paragraph with
 // no style): LibreOffice gives every paragraph an automatic style (P1, P2, ...) over its own (Heading_20_1, Standard, ...);
 // Word names a heading's style (Heading1) and writes no w:pStyle for a Normal paragraph. A Word 2003 XML document
-// without an XML declaration, which Word opens by its root, is opened with LibreOffice's filter of that name.
+// (Word opens it by its root; LibreOffice without an XML declaration only with its filter named) goes through a flat ODT
+// where its headings (paragraphs of an outline level) get LibreOffice's heading styles, so that they stay headings
+// (<hN> in HTML) as in Word; LibreOffice's Word 2003 XML import gives them styles of their own (w<styleId>).
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -65,12 +67,12 @@ namespace Word
         public void SaveAs(object FileName, object FileFormat, params object[] Others)
         {
             string target = Path.GetFullPath((string)FileName);
-            string extension, filter;
+            string filter;
             switch (Convert.ToInt32(FileFormat))
             {
-                case 0: extension = "doc"; filter = "doc:MS Word 97"; break;
-                case 10: extension = "html"; filter = "html:HTML (StarWriter)"; break;
-                case 11: extension = "xml"; filter = "xml:MS Word 2003 XML"; break;
+                case 0: filter = "doc:MS Word 97"; break;
+                case 10: filter = "html:HTML (StarWriter)"; break;
+                case 11: filter = "xml:MS Word 2003 XML"; break;
                 default: throw new NotSupportedException("Формат сохранения " + FileFormat + " не поддерживается.");
             }
 
@@ -78,25 +80,25 @@ namespace Word
             string output = Path.Combine(temp, "out");
             try
             {
-                // документ WordML ворд узнает по корню, LibreOffice без объявления xml - только по фильтру
-                string input = File.ReadAllText(fileName).Contains("<w:wordDocument") ? "--infilter=\"MS Word 2003 XML\" " : "";
-                var start = new ProcessStartInfo("soffice", string.Format(
-                    "-env:UserInstallation=\"{0}\" --headless {1}--convert-to \"{2}\" --outdir \"{3}\" \"{4}\"",
-                    new Uri(Path.Combine(temp, "profile")).AbsoluteUri, input, filter, output, fileName))
-                    { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-                string messages;
-                using (Process soffice = Process.Start(start))
+                string source = fileName;
+                // документ WordML ворд узнает по корню, LibreOffice без объявления xml - только по фильтру; его заголовки
+                // (абзацы уровня структуры) ворд сохраняет заголовками (h1 в HTML), LibreOffice - только абзацы своих
+                // стилей заголовков: документ - через плоский ODT, где заголовкам дан стиль Heading N
+                if (File.ReadAllText(fileName).Contains("<w:wordDocument"))
                 {
-                    messages = soffice.StandardOutput.ReadToEnd() + soffice.StandardError.ReadToEnd();
-                    soffice.WaitForExit();
+                    source = Soffice(fileName, "--infilter=\"MS Word 2003 XML\" ", "fodt", Path.Combine(temp, "flat"), temp);
+                    string flat = Regex.Replace(File.ReadAllText(source), "<text:h text:style-name=\"[^\"]*\" text:outline-level=\"(\\d)\"",
+                        "<text:h text:style-name=\"Heading_20_$1\" text:outline-level=\"$1\"");
+                    for (int level = 1; level <= 9; level++)
+                        flat = flat.Replace("<office:styles>", "<office:styles><style:style style:name=\"Heading_20_" + level
+                            + "\" style:display-name=\"Heading " + level + "\" style:family=\"paragraph\"/>");
+                    File.WriteAllText(source, flat);
                 }
-                string result = Path.Combine(output, Path.GetFileNameWithoutExtension(fileName) + "." + extension);
-                if (!File.Exists(result))
-                    throw new IOException("Документ '" + fileName + "' не сохранен: " + messages.Trim());
+                string result = Soffice(source, "", filter, output, temp);
 
-                if (extension == "xml")
+                if (filter.StartsWith("xml"))
                     WriteParagraphStylesAsWord(result);
-                if (extension == "html")
+                if (filter.StartsWith("html"))
                     File.WriteAllText(result, ToWindows1251(File.ReadAllText(result, Encoding.UTF8)), Encoding.GetEncoding(1251));
 
                 // картинки HTML - рядом с ним, как на них ссылается документ
@@ -111,6 +113,27 @@ namespace Word
             {
                 Directory.Delete(temp, true);
             }
+        }
+
+        /// <summary>
+        /// soffice --convert-to: файл результата в папке output (имя - как у источника, расширение - формата)
+        /// </summary>
+        private static string Soffice(string source, string input, string filter, string output, string temp)
+        {
+            var start = new ProcessStartInfo("soffice", string.Format(
+                "-env:UserInstallation=\"{0}\" --headless {1}--convert-to \"{2}\" --outdir \"{3}\" \"{4}\"",
+                new Uri(Path.Combine(temp, "profile")).AbsoluteUri, input, filter, output, source))
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            string messages;
+            using (Process soffice = Process.Start(start))
+            {
+                messages = soffice.StandardOutput.ReadToEnd() + soffice.StandardError.ReadToEnd();
+                soffice.WaitForExit();
+            }
+            string result = Path.Combine(output, Path.GetFileNameWithoutExtension(source) + "." + filter.Split(':')[0]);
+            if (!File.Exists(result))
+                throw new IOException("Документ '" + source + "' не сохранен: " + messages.Trim());
+            return result;
         }
 
         /// <summary>
