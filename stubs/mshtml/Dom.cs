@@ -44,14 +44,14 @@ namespace mshtml
   internal sealed class HtmlAnchorElement : HtmlElement, IHTMLAnchorElement
   {
     internal HtmlAnchorElement(HtmlNode n) : base(n) { }
-    public string href { get { return Dom.GetAttribute(Node, "href"); } set { Dom.SetAttribute(Node, "href", value); } }
+    public string href { get { return Dom.Href(Node, "href"); } set { Dom.SetAttribute(Node, "href", value); } }
   }
 
   internal sealed class HtmlImgElement : HtmlElement, IHTMLImgElement
   {
     internal HtmlImgElement(HtmlNode n) : base(n) { }
-    // В MSHTML href картинки — её src (полный адрес); вне браузера адреса документа нет, отдаём src как есть.
-    public string href { get { return Dom.GetAttribute(Node, "src"); } }
+    // В MSHTML href картинки — её src (полный адрес по url документа; без url - как есть).
+    public string href { get { return Dom.Href(Node, "src"); } }
     public string src { get { return Dom.GetAttribute(Node, "src"); } set { Dom.SetAttribute(Node, "src", value); } }
   }
 
@@ -239,6 +239,23 @@ namespace mshtml
     {
       string value = n.GetAttributeValue(name, null);
       return value == null ? "" : HtmlEntity.DeEntitize(value);
+    }
+
+    static readonly ConditionalWeakTable<HtmlDocument, string> urls = new ConditionalWeakTable<HtmlDocument, string>();
+
+    internal static void SetUrl(HtmlDocument doc, string url)
+    {
+      urls.Remove(doc);
+      if (url != null)
+        urls.Add(doc, url);
+    }
+
+    /// <summary>Адрес из атрибута, как его дает MSHTML: полный, относительно url документа.</summary>
+    internal static string Href(HtmlNode n, string name)
+    {
+      string value = GetAttribute(n, name), url;
+      Uri uri;
+      return value != "" && urls.TryGetValue(n.OwnerDocument, out url) && Uri.TryCreate(new Uri(url), value, out uri) ? uri.AbsoluteUri : value;
     }
 
     internal static void SetAttribute(HtmlNode n, string name, string value)

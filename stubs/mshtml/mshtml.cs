@@ -63,6 +63,7 @@ namespace mshtml
   public interface IHTMLDocument2
   {
     void write([In] params object[] psarray);
+    string url { get; set; }
   }
 
   /// <summary>Документ (в PIA — интерфейс с coclass). Содержимое задаётся через write, как вне браузера;
@@ -71,6 +72,7 @@ namespace mshtml
   {
     readonly StringBuilder source = new StringBuilder();
     HtmlDocument document;
+    string address;
 
     public void write([In] params object[] psarray)
     {
@@ -78,6 +80,14 @@ namespace mshtml
         foreach (object part in psarray)
           source.Append(part);
       document = Dom.Parse(source.ToString());
+      Dom.SetUrl(document, address);
+    }
+
+    /// <summary>Адрес документа (у браузера - файл, который он открыл): по нему href ссылок и картинок - полные адреса, как в MSHTML.</summary>
+    public string url
+    {
+      get { return address; }
+      set { address = value; if (document != null) Dom.SetUrl(document, value); }
     }
 
     public IHTMLElement body
