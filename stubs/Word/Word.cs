@@ -4,7 +4,8 @@
 // application's Quit. The work is handed on to LibreOffice (Debian's libreoffice-writer-nogui):
 // `soffice --headless --convert-to <format> --outdir <temporary folder> <file>`, with a profile of its own in that folder;
 // the result is moved to the name asked for, the pictures of an HTML beside it (where its links point). HTML is
-// written as Word writes a Russian document, in windows-1251 (characters outside it as numeric references). In Word 2003
+// written as Word writes a Russian document, in windows-1251 (characters outside it as numeric references), its body's
+// content in the section <div class="WordSection1">, which the converters read the document's elements from. In Word 2003
 // XML a paragraph's style is written as Word writes it, which the converters read (a heading's level, a paragraph with
 // no style): LibreOffice gives every paragraph an automatic style (P1, P2, ...) over its own (Heading_20_1, Standard, ...);
 // Word names a heading's style (Heading1) and writes no w:pStyle for a Normal paragraph. A Word 2003 XML document
@@ -91,7 +92,7 @@ namespace Word
                         "<text:h text:style-name=\"Heading_20_$1\" text:outline-level=\"$1\"");
                     for (int level = 1; level <= 9; level++)
                         flat = flat.Replace("<office:styles>", "<office:styles><style:style style:name=\"Heading_20_" + level
-                            + "\" style:display-name=\"Heading " + level + "\" style:family=\"paragraph\"/>");
+                            + "\" style:display-name=\"Heading " + level + "\" style:family=\"paragraph\" style:default-outline-level=\"" + level + "\"/>");
                     File.WriteAllText(source, flat);
                 }
                 string result = Soffice(source, "", filter, output, temp);
@@ -99,7 +100,9 @@ namespace Word
                 if (filter.StartsWith("xml"))
                     WriteParagraphStylesAsWord(result);
                 if (filter.StartsWith("html"))
-                    File.WriteAllText(result, ToWindows1251(File.ReadAllText(result, Encoding.UTF8)), Encoding.GetEncoding(1251));
+                    // ворд пишет содержимое тела в раздел <div class=WordSection1>, по нему идет разбор (TScormDocConverter.ParseTest)
+                    File.WriteAllText(result, ToWindows1251(Regex.Replace(File.ReadAllText(result, Encoding.UTF8), "<body[^>]*>", "$0<div class=\"WordSection1\">")
+                        .Replace("</body>", "</div></body>")), Encoding.GetEncoding(1251));
 
                 // картинки HTML - рядом с ним, как на них ссылается документ
                 foreach (string file in Directory.GetFiles(output))
