@@ -3,7 +3,7 @@
   Книга тестов (TOriginalToStarting): вопросы старого теста (NorlavexManyFromMany: Question, Answer) и заголовок TestHeader ->
   HTML-документ, который Word сохраняет как "промежуточные вопросы.doc"/"итоговые вопросы.doc". Документ - по шаблону,
   который читает TScormDocConverter: таблица заголовка продукта, затем на каждый вопрос заголовок, таблица атрибутов
-  (тип 1 - один правильный ответ, 2 - несколько) и таблица вопроса (строка вопроса, строки "признак правильности | ответ").
+  (тип 1 - один правильный ответ, 2 - несколько), пустой абзац и таблица вопроса (строка вопроса, строки "признак правильности | ответ").
 -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:key name="answers" match="Answer" use="NodeID" />
@@ -35,6 +35,8 @@
             </tr>
             <tr><td>вес</td><td>1</td></tr>
           </table>
+          <!-- таблицы разделены абзацем, иначе в документе Word они сливаются в одну -->
+          <p>&#160;</p>
           <table border="1">
             <tr><td colspan="2"><xsl:value-of select="QuestionText" /></td></tr>
             <xsl:for-each select="key('answers', NodeID)">
