@@ -88,6 +88,10 @@ namespace Word
 
                 if (extension == "html")
                     File.WriteAllText(result, ToWindows1251(File.ReadAllText(result, Encoding.UTF8)), Encoding.GetEncoding(1251));
+                // текст документа ворд пишет в раздел <div class=WordSection1> (его элементы разбирает 012 TScormDocConverter.ParseTest)
+                if (extension == "html")
+                    File.WriteAllText(result, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(result, Encoding.GetEncoding(1251)),
+                        @"(<body[^>]*>)([\s\S]*)(</body>)", "$1<div class=WordSection1>$2</div>$3"), Encoding.GetEncoding(1251));
 
                 // картинки HTML - рядом с ним, как на них ссылается документ
                 foreach (string file in Directory.GetFiles(output))

@@ -119,7 +119,6 @@ namespace Campus.Tests
         }
 
         [Theory]
-        [InlineData(101, "тест.doc")]
         [InlineData(102, "промежуточные вопросы.doc")]
         [InlineData(107, "экзамен.doc")]
         [InlineData(108, "тест-тренинг.doc")]
@@ -130,6 +129,51 @@ namespace Campus.Tests
             string lecture = CopyLecture();
             File.WriteAllText(Path.Combine(lecture, document), "документ Word");
             Assert.Contains("Unmanaged activation is not supported", Run(tpid, lecture, 1));
+        }
+
+        /// <summary>
+        /// Документ Word из текста примера examples/CatalogConverter/test, как в README (soffice); замена - тип узла
+        /// </summary>
+        private string WordDocument(string type = "5")
+        {
+            string html = Path.Combine(Dir, "тест.html"), doc = Path.Combine(Dir, "test");
+            File.WriteAllText(html, File.ReadAllText(Path.Combine(Examples, "test", "тест.html")).Replace("<td>тип</td><td>5</td>", "<td>тип</td><td>" + type + "</td>")
+                .Replace("href=\"звук/", "href=\"" + new Uri(Path.Combine(Examples, "test", "звук")).AbsoluteUri + "/")); // звук примера
+            using (Process soffice = Process.Start(new ProcessStartInfo("soffice", "-env:UserInstallation=" + new Uri(Path.Combine(Dir, "lo")).AbsoluteUri
+                + " --headless --convert-to doc:\"MS Word 97\" --outdir \"" + doc + "\" \"" + html + "\"") { UseShellExecute = false }))
+                soffice.WaitForExit();
+            return doc;
+        }
+
+        [Fact]
+        public void WordTestBecomesProductWithItsPictureAndSound()
+        {
+            string product = Unzip(Run(101, WordDocument()), 101);
+            XElement storage = XDocument.Load(Path.Combine(product, "dsStorage.xml")).Root;
+            var types = storage.Elements("NodeType").ToDictionary(t => t.Element("NodeTypeID").Value, t => t.Element("TypeName").Value);
+            var nodes = storage.Elements("Node").ToDictionary(n => n.Element("NodeID").Value, n => n.Element("Caption").Value);
+            Assert.Equal(new[] { "группа Алгебра ", "1 Сложение Алгебра", "2 Четные числа Алгебра", "группа Геометрия ", "3 Фигуры и углы Геометрия",
+                "4 Название фигуры Геометрия", "5 По числу сторон Геометрия", "htmltext Треугольник Геометрия" },
+                storage.Elements("Node").Select(n => types[n.Element("NodeTypeID").Value] + " " + n.Element("Caption").Value + " " + (n.Element("ParentNodeID") == null ? "" : nodes[n.Element("ParentNodeID").Value])));
+            Assert.Equal("TP101 Математика true", string.Join(" ", new[] { "TPCode", "DiscipName", "IsPT1" }.Select(c => storage.Element("Product").Element(c).Value)));
+            Assert.Equal(new[] { "Сложение: 4 true", "Сложение: 5 false", "Сложение: 22 false", "Четные числа: 2 true", "Четные числа: 4 true", "Четные числа: 3 false",
+                "Фигуры и углы: Треугольник 3", "Фигуры и углы: Квадрат 4", "Название фигуры: треугольник 0",
+                "По числу сторон: треугольник 0", "По числу сторон: квадрат 1", "По числу сторон: пятиугольник 2" },
+                storage.Elements("Answer").Select(a => nodes[a.Element("NodeID").Value] + ": " + string.Join(" ",
+                    a.Elements().Where(e => e.Name != "AnswerID" && e.Name != "NodeID").Select(e => e.Value.Trim()))));
+            // картинка документа - в images/, звук по ссылке - mp3 (lame) в папке своего имени
+            string text = storage.Element("TextData").Element("HTMLText").Value;
+            string picture = Regex.Match(text, "src=\"(images/[^\"]+)\"").Groups[1].Value;
+            Assert.True(File.Exists(Path.Combine(product, picture)), text);
+            Assert.Contains("href=\"звук\\сигнал.mp3\"", text);
+            byte[] mp3 = File.ReadAllBytes(Path.Combine(product, "звук", "сигнал.mp3"));
+            Assert.True(mp3[0] == 0xFF || Encoding.ASCII.GetString(mp3, 0, 3) == "ID3");
+        }
+
+        [Fact]
+        public void WordTestNodeOfUnknownTypeEndsTheRun()
+        {
+            Assert.Contains("Для узлов типа '6' не задан загрузчик", Run(101, WordDocument("6"), 1));
         }
 
         [Fact]

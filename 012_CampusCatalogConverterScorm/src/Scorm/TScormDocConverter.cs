@@ -316,8 +316,8 @@ namespace Campus.Catalog.Converter.Scorm {
                                         Directory.CreateDirectory(ResultPath);
                                     }
 
-                                    string path = HttpUtility.UrlDecode(element.href.Replace("file:///", "").Replace("/", "\\"));
-                                    string name = Regex.Match(Path.GetDirectoryName(path), @"\\([^\\]+$)").Groups[1].Value;
+                                    string path = new Uri(element.href).LocalPath;
+                                    string name = Path.GetFileName(Path.GetDirectoryName(path));
                                     string dir = Path.Combine(ResultPath, name);
                                     if (!Directory.Exists(dir)) {
                                         Directory.CreateDirectory(dir);
@@ -740,10 +740,7 @@ namespace Campus.Catalog.Converter.Scorm {
                 var curImage = image;
                 NorlavexScormData.BlobDataRow blobDataRow = storage.BlobData.NewBlobDataRow();
                 string path = curImage.href;
-                path = HttpUtility.UrlDecode(path.Replace("file:///", "").Replace("file://", "").Replace("/", "\\"));
-                if (!Regex.IsMatch(path, "^.*:\\\\")) {
-                    path = @"\\" + path;
-                }
+                path = new Uri(path).LocalPath;
 
                 string ext = System.IO.Path.GetExtension(path);
                 blobDataRow.BlobDataID = Guid.NewGuid().ToString();
