@@ -118,19 +118,6 @@ namespace Campus.Tests
             Assert.Contains(string.Format(error, lecture + "/"), Run(102, lecture, 1));
         }
 
-        [Theory]
-        [InlineData(102, "промежуточные вопросы.doc")]
-        [InlineData(107, "экзамен.doc")]
-        [InlineData(108, "тест-тренинг.doc")]
-        [InlineData(109, "глоссарий.doc")]
-        [InlineData(110, "курс.doc")]
-        public void WordDocumentConverterEndsAtWord(int tpid, string document)
-        {
-            string lecture = CopyLecture();
-            File.WriteAllText(Path.Combine(lecture, document), "документ Word");
-            Assert.Contains("Unmanaged activation is not supported", Run(tpid, lecture, 1));
-        }
-
         /// <summary>
         /// Документ Word из текста примера examples/CatalogConverter/test, как в README (soffice); замена - тип узла
         /// </summary>
@@ -185,27 +172,83 @@ namespace Campus.Tests
             Assert.Contains("При конвертации картинки '" + Path.Combine(lecture, "broken.jpg") + "' произошла ошибка.", Run(102, lecture, 1));
         }
 
-        [Fact]
-        public void RelativeFolderWithDocumentInItsSubfolderReachesWord()
+        /// <summary>
+        /// Документ Word из HTML примера examples/CatalogConverter, как в README (soffice), в папке folder под именем name
+        /// </summary>
+        private string ExampleDocument(string example, string folder, string name)
         {
-            Directory.CreateDirectory(Path.Combine(Dir, "in", "k7", "экзамены"));
-            File.WriteAllText(Path.Combine(Dir, "in", "k7", "экзамены", "экзамен.doc"), "документ Word");
-            Assert.Contains("Unmanaged activation is not supported", Run(107, "in/k7", 1));
+            using (Process soffice = Process.Start(new ProcessStartInfo("soffice", "-env:UserInstallation=" + new Uri(Path.Combine(Dir, "lo")).AbsoluteUri
+                + " --headless --convert-to doc:\"MS Word 97\" --outdir \"" + folder + "\" \"" + Path.Combine(Examples, example + ".html") + "\"") { UseShellExecute = false }))
+                soffice.WaitForExit();
+            File.Move(Path.Combine(folder, example + ".doc"), Path.Combine(folder, name));
+            return Path.Combine(folder, name);
+        }
+
+        /// <summary>
+        /// Вопросы продукта: "группа/узел: текст ответы" (выбор: текст+/-, соответствие: текст1=текст2, открытый: текст@Position)
+        /// </summary>
+        private static string[] Questions(string product)
+        {
+            XElement storage = XDocument.Load(Path.Combine(product, "dsStorage.xml")).Root;
+            var nodes = storage.Elements("Node").ToDictionary(n => n.Element("NodeID").Value);
+            Func<XElement, string, string> text = (e, name) => Regex.Replace(Regex.Replace((string)e.Element(name) ?? "", "<[^>]+>", ""), @"\s+", " ").Trim();
+            return storage.Elements("Question").Select(q =>
+            {
+                XElement node = nodes[q.Element("NodeID").Value];
+                return text(nodes[node.Element("ParentNodeID").Value], "Caption") + "/" + text(node, "Caption") + ": " + text(q, "QuestionText") + " "
+                    + string.Join(" ", storage.Elements("Answer").Where(a => a.Element("NodeID").Value == node.Element("NodeID").Value).Select(a =>
+                        a.Element("AnswerText1") != null ? text(a, "AnswerText1") + "=" + text(a, "AnswerText2")
+                        : a.Element("Position") != null ? text(a, "AnswerText") + "@" + text(a, "Position")
+                        : text(a, "AnswerText") + ((bool)a.Element("IsRight") ? "+" : "-")));
+            }).ToArray();
         }
 
         [Fact]
-        public void OldTestsAreDecodedIntoQuestionDocument()
+        public void OldExamInSubfolderOfRelativeFolderBecomesProduct()
         {
-            Assert.Contains("Unmanaged activation is not supported", Run(103, Path.Combine(Examples, "old"), 1));
-            string temp = Path.Combine(Dir, "tmp", "ProductTempCatalog");
-            // документ вопросов, который открывает Word, и слайды с таймингом вопросов - в папке результата
-            XDocument document = XDocument.Load(Directory.GetFiles(temp, "product.html", SearchOption.AllDirectories).Single());
-            Assert.Contains("TP103", document.Root.Element("body").Element("table").Value);
-            var questions = document.Root.Element("body").Elements("table").Skip(1).ToArray();
-            Assert.Equal(new[] { "тип1", "тип2" }, new[] { questions[0], questions[2] }.Select(t => t.Element("tr").Value));
-            Assert.Equal(new[] { "Сколько будет 2 + 2?", "+4", "\u00a05", "\u00a022" }, questions[1].Elements("tr").Select(r => r.Value));
-            string result = Directory.GetDirectories(temp, "103", SearchOption.AllDirectories).Single();
-            Assert.All(new[] { "lection.USSF", "s1.jpg", "s2.jpg" }, name => Assert.True(File.Exists(Path.Combine(result, name)), name));
+            Directory.CreateDirectory(Path.Combine(Dir, "in", "k7", "экзамены"));
+            ExampleDocument("exam", Path.Combine(Dir, "in", "k7", "экзамены"), "экзамен.doc");
+            Assert.Equal(new[] {
+                "Алгебра/Задание 1: Сколько будет 2+2? 4+ 5-",
+                "Алгебра/Задание 2: Какие числа четные? 2+ 3- 4+",
+                "Геометрия/Задание 3: Соотнесите фигуру и число углов Треугольник=3 Квадрат=4",
+                "Геометрия/Задание 4: Как называется фигура из точек, равноудаленных от центра? окружность@0 круг@1" },
+                Questions(Unzip(Run(107, "in/k7"), 107)));
+        }
+
+        [Fact]
+        public void OldTestsBecomeQuestionDocumentWithQuestionsBetweenSlides()
+        {
+            string[] lecture = { "Слайды/Вопрос 1: Сколько будет 2 + 2? 4+ 5- 22-", "Слайды/Вопрос 2: Какие числа чётные? 2+ 3- 4+" };
+            string product = Unzip(Run(103, Path.Combine(Examples, "old")), 103);
+            Assert.Equal(lecture, Questions(product));
+            // слайды и вопросы по времени: вопрос 1 - после первого слайда, вопрос 2 - после второго
+            XElement storage = XDocument.Load(Path.Combine(product, "dsStorage.xml")).Root;
+            Assert.Equal(new[] { "Слайд 1", "Вопрос 1", "Слайд 2", "Вопрос 2" }, storage.Elements("Node").Where(n => n.Element("ParentNodeID") != null)
+                .OrderBy(n => (int)n.Element("OrderNumber")).Select(n => n.Element("Caption").Value));
+
+            // документ вопросов вида 3 со слайдами и таймингом - папка слайд-лекции (вид 2)
+            string folder = Path.GetDirectoryName(Directory.GetFiles(Path.Combine(Dir, "tmp", "ProductTempCatalog"), "промежуточные вопросы.doc", SearchOption.AllDirectories).Single());
+            Assert.Equal(lecture, Questions(Unzip(Run(102, folder), 102)));
+        }
+
+        [Fact]
+        public void NewTemplateDocumentBecomesOldTemplateDocumentInCurrentFolder()
+        {
+            Directory.CreateDirectory(Path.Combine(Dir, "in"));
+            Run(110, ExampleDocument("template", Path.Combine(Dir, "in"), "курс.doc"));
+            string text;
+            using (Process soffice = Process.Start(new ProcessStartInfo("soffice", "-env:UserInstallation=" + new Uri(Path.Combine(Dir, "lo")).AbsoluteUri
+                + " --headless --cat \"" + Path.Combine(Dir, "TP110.doc") + "\"") { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 }))
+            {
+                text = soffice.StandardOutput.ReadToEnd();
+                soffice.WaitForExit();
+            }
+            Assert.Equal(new[] { "Дисциплина: Математика", "Тема", "Задания", "Алгебра", "1, 2", "Геометрия", "3",
+                "1. Тип задания: 1 Вес: 2", "Сколько будет 2+2?", "1)", "4", "2)", "5", "Ответ: 1",
+                "2. Тип задания: 4 Вес: 0", "Столица России?", "Ответ: Москва; г. Москва",
+                "3. Тип задания: 3 Вес: 0", "Соотнесите фигуру и число углов", "Треугольник", "3", "Квадрат", "4" },
+                text.Split('\n').Select(l => l.Trim().Trim('\uFEFF')).Where(l => l != ""));
         }
 
         [Fact]
