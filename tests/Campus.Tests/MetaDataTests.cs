@@ -240,7 +240,7 @@ namespace Campus.Tests
         /// <summary>
         /// X-сервер для WinForms: если DISPLAY не задан, запускается Xvfb; его останавливает сторож, когда завершится процесс тестов.
         /// </summary>
-        private static class XServer
+        internal static class XServer
         {
             private static readonly object sync = new object();
 

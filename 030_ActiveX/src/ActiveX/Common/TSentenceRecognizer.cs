@@ -32,7 +32,7 @@ namespace Campus.Learning.VoiceRecognition.ActiveX.Common
         private TRecognizeResult GoogleSpeechRequest(byte[] flac, int sampleRate)
         {
             //Создадим запрос к сервису Google
-            var request = WebRequest.Create("https://www.google.com/speech-api/v1/recognize?xjerr=1&client=chromium&lang=ru-RU");
+            var request = WebRequest.Create(Component.Properties.Settings.Default.SpeechRecognitionUrl);
             request.Method = "POST";
             byte[] byteArray = flac;
             request.ContentType = "audio/x-flac; rate=" + sampleRate;

@@ -22,5 +22,14 @@ namespace Campus.Learning.VoiceRecognition.Component.Properties {
                 return ((string)(this["Campus_Learning_VoiceRecognition_Component_Campus_Learning_SemanticNet_TextAnalystService"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.google.com/speech-api/v1/recognize?xjerr=1&client=chromium&lang=ru-RU")]
+        public string SpeechRecognitionUrl {
+            get {
+                return ((string)(this["SpeechRecognitionUrl"]));
+            }
+        }
     }
 }
