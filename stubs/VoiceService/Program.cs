@@ -1,0 +1,107 @@
+// Stand-in for the voice saver service (the WCF service IVoiceSaver of 030's VoiceService/Reference.cs), to which
+// 030's ucSplitSound uploads each recognised fragment of an answer (SaveAnswerFragment) and removes a deleted one
+// (RemoveAnswerFragment), and which can't be had here. `VoiceService.exe <port> <folder>` hosts IVoiceSaver with
+// Mono's ServiceHost at https://127.0.0.1:<port>/VoiceService, with the binding the control builds (WSHttpBinding,
+// Transport security; no limit on the message's size). A fragment is kept in <folder>/<studySessionID>/<nodeID>/ as
+// <orderNumber>.wav (its sound as sent; the extension is its commpressionCode, wav from the control) and
+// <orderNumber>.txt (the recognised text, then the question's text on the next line). The https certificate (CN and
+// IP 127.0.0.1, self-signed) is made at start by Debian's openssl into <temp>/VoiceService-<port>/.mono/httplistener/
+// <port>.cer and .pvk, where Mono's HttpListener looks for the certificate of a port (its ApplicationData folder,
+// XDG_CONFIG_HOME, is pointed there for this process). A client accepts it by its own
+// ServicePointManager.ServerCertificateValidationCallback (the certificate is not trusted).
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.ServiceModel;
+using System.Text;
+using Campus.Learning.VoiceRecognition.Component.VoiceService;
+
+namespace Campus.Stubs.VoiceService
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            int port;
+            if (args.Length != 2 || !int.TryParse(args[0], out port))
+            {
+                Console.Error.WriteLine("usage: VoiceService.exe <port> <folder>");
+                return 2;
+            }
+            string certificates = MakeCertificate(port);
+            var binding = new WSHttpBinding(SecurityMode.Transport) { MaxReceivedMessageSize = int.MaxValue, ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max };
+            var host = new ServiceHost(new VoiceSaver(Path.GetFullPath(args[1])), new Uri("https://127.0.0.1:" + port + "/VoiceService"));
+            host.AddServiceEndpoint(typeof(IVoiceSaver), binding, "");
+            host.Open();
+            Console.WriteLine("Voice service: https://127.0.0.1:{0}/VoiceService, fragments in {1}, certificate {2} (pid {3})",
+                port, Path.GetFullPath(args[1]), Path.Combine(certificates, port + ".cer"), Process.GetCurrentProcess().Id);
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+            return 0;
+        }
+
+        /// <summary>Самоподписанный сертификат порта в папке, где его ищет HttpListener Mono; возвращает эту папку</summary>
+        private static string MakeCertificate(int port)
+        {
+            string config = Path.Combine(Path.GetTempPath(), "VoiceService-" + port), folder = Path.Combine(config, ".mono", "httplistener");
+            Directory.CreateDirectory(folder);
+            string key = Path.Combine(config, "key.pem"), certificate = Path.Combine(config, "certificate.pem");
+            OpenSsl("req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1 -keyout \"" + key + "\" -out \"" + certificate + "\"");
+            OpenSsl("x509 -in \"" + certificate + "\" -outform DER -out \"" + Path.Combine(folder, port + ".cer") + "\"");
+            OpenSsl("rsa -in \"" + key + "\" -outform PVK -pvk-none -out \"" + Path.Combine(folder, port + ".pvk") + "\"");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            return folder;
+        }
+
+        private static void OpenSsl(string arguments)
+        {
+            var info = new ProcessStartInfo("openssl", arguments) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true };
+            using (Process process = Process.Start(info))
+            {
+                string error = process.StandardError.ReadToEnd() + process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                    throw new Exception("openssl " + arguments + ": код " + process.ExitCode + ": " + error);
+            }
+        }
+    }
+
+    /// <summary>Сервис сохранения фрагментов ответа: звук и текст каждого фрагмента - файлы в папке</summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    class VoiceSaver : IVoiceSaver
+    {
+        private readonly string folder;
+
+        public VoiceSaver(string folder)
+        {
+            this.folder = folder;
+        }
+
+        private string FragmentPath(Guid studySessionID, Guid nodeID, int orderNumber)
+        {
+            return Path.Combine(folder, studySessionID.ToString(), nodeID.ToString(), orderNumber.ToString());
+        }
+
+        public void SaveAnswerFragment(Guid studySessionID, Guid nodeID, byte[] soundData, int orderNumber, string commpressionCode, int bitrate, string recognizedText, string QuestionText)
+        {
+            string path = FragmentPath(studySessionID, nodeID, orderNumber);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path + "." + commpressionCode, soundData);
+            File.WriteAllText(path + ".txt", recognizedText + "\n" + QuestionText + "\n", new UTF8Encoding(false));
+            Console.WriteLine("saved {0}.{1} ({2} bytes, {3} Hz): {4}", path, commpressionCode, soundData.Length, bitrate, recognizedText);
+        }
+
+        public void RemoveAnswerFragment(Guid studySessionID, Guid nodeID, int orderNumber)
+        {
+            string path = FragmentPath(studySessionID, nodeID, orderNumber);
+            foreach (string file in Directory.Exists(Path.GetDirectoryName(path)) ? Directory.GetFiles(Path.GetDirectoryName(path), orderNumber + ".*") : new string[0])
+                File.Delete(file);
+            Console.WriteLine("removed {0}", path);
+        }
+
+        public void SaveWord(string word, byte[] Sound, Guid StudySessionID, string CommpressionCode, int Bitrate)
+        {
+            // ucSplitSound не вызывает
+            throw new NotSupportedException("SaveWord");
+        }
+    }
+}
