@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Configuration;
+using System.Linq;
 using System.Drawing;
 using System.Net;
 using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
 using Campus.Learning.VoiceRecognition.Component;
@@ -33,10 +38,11 @@ namespace Campus.Examples.VoiceRecorder
                 return 2;
             }
             var settings = ConfigurationManager.AppSettings;
-            // служба ответов (заменитель) работает по https с сертификатом, сделанным при ее запуске: он принимается для ее адреса
-            string voiceHost = new Uri(settings["VoiceServiceUrl"]).Host;
-            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
-                errors == SslPolicyErrors.None || (sender as HttpWebRequest) != null && ((HttpWebRequest)sender).RequestUri.Host == voiceHost;
+            // служба ответов (заменитель) работает по https с сертификатом, сделанным при ее запуске: принимается этот сертификат
+            string certificate = settings["VoiceServiceCertificate"];
+            string hash = File.Exists(certificate) ? new X509Certificate(certificate).GetCertHashString() : null;
+            ServicePointManager.ServerCertificateValidationCallback = (sender, received, chain, errors) =>
+                errors == SslPolicyErrors.None || received.GetCertHashString() == hash;
             speech.OnError += message => Show(message);
 
             var form = new Form { Text = settings["QuestionText"], Size = new Size(640, 480) };
@@ -56,6 +62,11 @@ namespace Campus.Examples.VoiceRecorder
                 form.Shown += (sender, e) => Record(form, seconds);
             Application.Run(form);
             return 0;
+        }
+
+        static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).First();
         }
 
         static Button Button(string text, Action click)
@@ -96,40 +107,58 @@ namespace Campus.Examples.VoiceRecorder
         }
 
         /// <summary>
-        /// Запись ответа заданное время (как кнопками элемента) и вызовы страницы по ее концу.
+        /// Запись ответа заданное время (как кнопками элемента) и вызовы страницы по ее концу: шаги по таймеру формы,
+        /// каждый - когда предыдущий закончен.
         /// </summary>
         static void Record(Form form, int seconds)
         {
-            recorder.FileName = "VoiceRecorder-" + recorder.GetHashCode() + ".bin";
+            recorder.FileName = "VoiceRecorder-" + Guid.NewGuid().ToString("N") + ".bin";
+            var list = Find<DataGridView>(recorder, "gvSentences");
+            var play = Find<Button>(recorder, "btPlay");
+            var watch = Stopwatch.StartNew();
             recorder.StartRecord();
             Show("Запись: " + seconds + " с");
             ShowText(); // текст, запрошенный до конца записи: элемент отказывает
-            var timer = new System.Windows.Forms.Timer { Interval = seconds * 1000 };
-            timer.Tick += (sender, e) =>
+            var steps = new Queue<Func<bool>>(new Func<bool>[]
             {
-                timer.Stop();
-                recorder.StopRecord();
-                // фрагменты распознаются и отправляются в пуле потоков: ждем, пока у всех не будет состояния
-                var wait = new System.Windows.Forms.Timer { Interval = 500 };
-                int ticks = 0;
-                wait.Tick += (s, a) =>
+                () => watch.Elapsed.TotalSeconds >= seconds,
+                () => { recorder.StopRecord(); watch.Restart(); return true; },
+                // фрагменты распознаются и отправляются в пуле потоков
+                () => watch.Elapsed.TotalSeconds > 3 && !recorder.GetContainsErrors() || watch.Elapsed.TotalSeconds > 15,
+                () =>
                 {
-                    if (recorder.GetContainsErrors() && ++ticks < 20)
-                        return;
-                    wait.Stop();
-                    Thread.Sleep(2000);
-                    Show("Список фрагментов: " + System.IO.Path.Combine(System.IO.Path.GetTempPath(), recorder.FileName));
+                    Show("Список фрагментов (" + Path.Combine(Path.GetTempPath(), recorder.FileName) + "):");
+                    foreach (DataGridViewRow row in list.Rows)
+                        Show(string.Join(" | ", row.Cells.Cast<DataGridViewCell>().Select(c => c.FormattedValue)));
                     ShowText();
                     Check(result.Text);
                     Check("Компьютер печатает документы на принтере.");
+                    // первый фрагмент - кнопкой элемента
+                    list.ClearSelection();
+                    list.Rows[0].Selected = true;
+                    play.PerformClick();
+                    watch.Restart();
+                    return true;
+                },
+                () => watch.Elapsed.TotalSeconds > 1 && play.Enabled,
+                () =>
+                {
                     // озвучка в другом потоке: WaveOut, созданный в потоке формы, сообщает о конце через него же
-                    var play = new Thread(() => speech.Play(result.Text.Length > 0 ? result.Text : etalon.Text));
-                    play.Start();
-                    play.Join();
+                    var speak = new Thread(() => speech.Play(result.Text.Length > 0 ? result.Text : etalon.Text));
+                    speak.Start();
+                    speak.Join();
                     Show("Озвучено.");
                     form.Close();
-                };
-                wait.Start();
+                    return true;
+                }
+            });
+            var timer = new System.Windows.Forms.Timer { Interval = 250 };
+            timer.Tick += (sender, e) =>
+            {
+                while (steps.Count > 0 && steps.Peek()())
+                    steps.Dequeue();
+                if (steps.Count == 0)
+                    timer.Stop();
             };
             timer.Start();
         }

@@ -89,11 +89,17 @@ static void *post_method(void *domain)
     return klass ? ((void *(*)(void *, const char *, int))mono_function("mono_class_get_method_from_name"))(klass, "Post", 4) : NULL;
 }
 
-static void post_message(void *method, uintptr_t hwnd, int message, void *wparam, void *lparam)
+/* Поток присоединяется к Mono только на время вызова: между сообщениями и при выходе программы Mono его не ждет. */
+static void post_message(device *d, int message, void *header)
 {
-    void *args[4] = { &hwnd, &message, &wparam, &lparam };
-    if (method)
-        ((void *(*)(void *, void *, void **, void **))mono_function("mono_runtime_invoke"))(method, NULL, args, NULL);
+    void *thread = ((void *(*)(void *))mono_function("mono_thread_attach"))(d->domain);
+    if (!d->post)
+        d->post = post_method(d->domain);
+    uintptr_t hwnd = d->callback;
+    void *wparam = d, *args[4] = { &hwnd, &message, &wparam, &header };
+    if (d->post)
+        ((void *(*)(void *, void *, void **, void **))mono_function("mono_runtime_invoke"))(d->post, NULL, args, NULL);
+    ((void (*)(void *))mono_function("mono_thread_detach"))(thread);
 }
 
 /* ---------- WAV ---------- */
@@ -185,8 +191,8 @@ static void write_played(const WAVEFORMATEX *format, const char *bytes, uint32_t
 
 static void deliver(device *d, WAVEHDR *header)
 {
-    if (d->input && (d->flags & CALLBACK_TYPEMASK) == CALLBACK_WINDOW)
-        post_message(d->post, d->callback, MM_WIM_DATA, d, header);
+    if (d->input && d->domain)
+        post_message(d, MM_WIM_DATA, header);
     else if (!d->input && (d->flags & CALLBACK_TYPEMASK) == CALLBACK_FUNCTION && d->callback)
         ((wave_callback)d->callback)(d, MM_WOM_DONE, (void *)d->instance, header, NULL);
 }
@@ -200,11 +206,6 @@ static void finish(device *d, WAVEHDR *header)
 static void *device_thread(void *argument)
 {
     device *d = argument;
-    void *mono_thread = NULL;
-    if (d->domain) {
-        mono_thread = ((void *(*)(void *))mono_function("mono_thread_attach"))(d->domain);
-        d->post = post_method(d->domain);
-    }
     struct timespec next;
     int waiting = 0;
     clock_gettime(CLOCK_MONOTONIC, &next);
@@ -251,8 +252,6 @@ static void *device_thread(void *argument)
         finish(d, header);
     }
     pthread_mutex_unlock(&d->lock);
-    if (mono_thread && mono_function("mono_thread_detach"))
-        ((void (*)(void *))mono_function("mono_thread_detach"))(mono_thread);
     return NULL;
 }
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
 using Campus.Learning.VoiceRecognition.Component;
@@ -21,7 +22,7 @@ namespace Campus.Tests
         static readonly string[] phrases = { "Мой город стоит на большой реке", "Летом в парках много людей", "Зимой улицы покрыты снегом" };
         readonly string folder = Path.Combine(Path.GetTempPath(), "VoiceRecorderTests" + Guid.NewGuid().ToString("N"));
         readonly string root;
-        Process recognition;
+        Process recognition, voice;
 
         public VoiceRecorderTests()
         {
@@ -33,13 +34,15 @@ namespace Campus.Tests
 
         public void Dispose()
         {
-            if (recognition != null && !recognition.HasExited)
-                recognition.Kill();
+            foreach (Process service in new[] { recognition, voice })
+                if (service != null && !service.HasExited)
+                    service.Kill();
+            ServicePointManager.ServerCertificateValidationCallback = null;
             Directory.Delete(folder, true);
         }
 
         [Fact]
-        public void RecordedAnswerIsSplitRecognisedAndGivesItsText()
+        public void RecordedAnswerIsSplitRecognisedUploadedAndGivesItsText()
         {
             if (!MetaDataTests.XServer.Ensure())
                 return;
@@ -52,6 +55,14 @@ namespace Campus.Tests
             int port = FreePort();
             recognition = Start(Path.Combine(root, "stubs", "RecognitionService", "bin", "Debug", "net48", "RecognitionService.exe"), port + " \"" + Path.Combine(folder, "answer.txt") + "\"");
             RecognitionUrl = "http://127.0.0.1:" + port + "/speech-api/v1/recognize?lang=ru-RU";
+            // служба ответов (заменитель) по https; ее сертификат, сделанный при запуске, принимается, как в примере
+            port = FreePort();
+            string answers = Path.Combine(folder, "answers");
+            voice = Start(Path.Combine(root, "stubs", "VoiceService", "bin", "Debug", "net48", "VoiceService.exe"), port + " \"" + answers + "\"");
+            string hash = new X509Certificate(Path.Combine(Path.GetTempPath(), "VoiceService-" + port, ".mono", "httplistener", port + ".cer")).GetCertHashString();
+            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => certificate.GetCertHashString() == hash;
+            string serviceUrl = "https://127.0.0.1:" + port + "/VoiceService";
+            Guid session = Guid.NewGuid(), node = Guid.NewGuid();
 
             string text = null;
             Exception error = null;
@@ -60,7 +71,7 @@ namespace Campus.Tests
                 var form = new Form();
                 var recorder = new ucSplitSound { Dock = DockStyle.Fill, MinSeconds = 3, MaxSeconds = 60 };
                 form.Controls.Add(recorder);
-                recorder.Initialize(Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), "");
+                recorder.InitializeWithQuestion(session.ToString(), node.ToString(), serviceUrl, "Ваш город");
                 var timer = new System.Windows.Forms.Timer { Interval = 250 };
                 var watch = Stopwatch.StartNew();
                 form.Shown += (sender, e) => { recorder.StartRecord(); timer.Start(); };
@@ -75,7 +86,8 @@ namespace Campus.Tests
                             recorder.StopRecord();
                             return;
                         }
-                        if (recorder.GetContainsErrors() && watch.Elapsed.TotalSeconds < 30)
+                        // фрагменты распознаются и отправляются в пуле потоков
+                        if ((recorder.GetContainsErrors() || Directory.GetFiles(answers, "*.txt", SearchOption.AllDirectories).Length < phrases.Length) && watch.Elapsed.TotalSeconds < 30)
                             return;
                         timer.Stop();
                         text = recorder.GetResultText();
@@ -94,6 +106,24 @@ namespace Campus.Tests
             Assert.True(ui.Join(60000));
             Assert.Null(error);
             Assert.Equal(string.Concat(phrases.Select(p => p + ". ")), text);
+            string saved = Path.Combine(answers, session.ToString(), node.ToString());
+            for (int i = 1; i <= phrases.Length; i++)
+            {
+                Assert.Equal(new[] { phrases[i - 1], "Ваш город" }, File.ReadAllLines(Path.Combine(saved, i + ".txt")));
+                Assert.True(new FileInfo(Path.Combine(saved, i + ".wav")).Length > 8000); // больше половины секунды звука
+            }
+        }
+
+        [Fact]
+        public void ResultTextIsRefusedForAnAnswerShorterThanMinSeconds()
+        {
+            if (!MetaDataTests.XServer.Ensure())
+                return;
+            using (var recorder = new ucSplitSound { MinSeconds = 3, MaxSeconds = 60 })
+            {
+                recorder.Initialize(Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), "");
+                Assert.Contains("Длительность записи", Assert.Throws<Exception>(() => recorder.GetResultText()).Message);
+            }
         }
 
         /// <summary>
