@@ -8,11 +8,14 @@
 // IP 127.0.0.1, self-signed) is made at start by Debian's openssl into <temp>/VoiceService-<port>/.mono/httplistener/
 // <port>.cer and .pvk, where Mono's HttpListener looks for the certificate of a port (its ApplicationData folder,
 // XDG_CONFIG_HOME, is pointed there for this process). A client accepts it by its own
-// ServicePointManager.ServerCertificateValidationCallback (the certificate is not trusted).
+// ServicePointManager.ServerCertificateValidationCallback (the certificate is not trusted). Each reply closes its
+// connection: Mono's WCF client called on a window's thread waits for the reply on a reused https connection until
+// its timeout (the read's continuation is posted to the window's queue, which the waiting thread blocks).
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Text;
 using Campus.Learning.VoiceRecognition.Component.VoiceService;
 
@@ -81,8 +84,20 @@ namespace Campus.Stubs.VoiceService
             return Path.Combine(folder, studySessionID.ToString(), nodeID.ToString(), orderNumber.ToString());
         }
 
+        /// <summary>
+        /// Ответ закрывает соединение: клиент WCF Mono, вызванный из потока окна (ucSplitSound удаляет фрагмент по кнопке),
+        /// на повторно используемом https-соединении ждет ответа до тайм-аута (продолжение чтения уходит в очередь окна)
+        /// </summary>
+        private static void CloseConnection()
+        {
+            var response = new HttpResponseMessageProperty();
+            response.Headers.Add("Connection", "close");
+            OperationContext.Current.OutgoingMessageProperties[HttpResponseMessageProperty.Name] = response;
+        }
+
         public void SaveAnswerFragment(Guid studySessionID, Guid nodeID, byte[] soundData, int orderNumber, string commpressionCode, int bitrate, string recognizedText, string QuestionText)
         {
+            CloseConnection();
             string path = FragmentPath(studySessionID, nodeID, orderNumber);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllBytes(path + "." + commpressionCode, soundData);
@@ -92,6 +107,7 @@ namespace Campus.Stubs.VoiceService
 
         public void RemoveAnswerFragment(Guid studySessionID, Guid nodeID, int orderNumber)
         {
+            CloseConnection();
             string path = FragmentPath(studySessionID, nodeID, orderNumber);
             foreach (string file in Directory.Exists(Path.GetDirectoryName(path)) ? Directory.GetFiles(Path.GetDirectoryName(path), orderNumber + ".*") : new string[0])
                 File.Delete(file);
