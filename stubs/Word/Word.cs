@@ -100,9 +100,15 @@ namespace Word
                 if (filter.StartsWith("xml"))
                     WriteParagraphStylesAsWord(result);
                 if (filter.StartsWith("html"))
+                {
+                    // ссылки на файлы вне временной папки результата (не картинки рядом с ним) LibreOffice пишет относительно нее: полным адресом
+                    string html = Regex.Replace(File.ReadAllText(result, Encoding.UTF8), "(href|src)=\"([^\"#:]+)\"", link =>
+                        Path.GetDirectoryName(Path.GetFullPath(Path.Combine(output, Uri.UnescapeDataString(link.Groups[2].Value)))) == output ? link.Value
+                            : link.Groups[1].Value + "=\"" + new Uri(new Uri(output + "/"), link.Groups[2].Value).AbsoluteUri + "\"");
                     // ворд пишет содержимое тела в раздел <div class=WordSection1>, по нему идет разбор (TScormDocConverter.ParseTest)
-                    File.WriteAllText(result, ToWindows1251(Regex.Replace(File.ReadAllText(result, Encoding.UTF8), "<body[^>]*>", "$0<div class=\"WordSection1\">")
+                    File.WriteAllText(result, ToWindows1251(Regex.Replace(html, "<body[^>]*>", "$0<div class=\"WordSection1\">")
                         .Replace("</body>", "</div></body>")), Encoding.GetEncoding(1251));
+                }
 
                 // картинки HTML - рядом с ним, как на них ссылается документ
                 foreach (string file in Directory.GetFiles(output))
