@@ -14,9 +14,19 @@ using Xunit;
 namespace Campus.Tests
 {
     /// <summary>
+    /// Элемент WinForms с устройством - после всех остальных тестов процесса: сразу после его тестов (закрытие формы в
+    /// X11 Mono) новые базы SQLite в том же процессе порой оставались пустыми (открытая транзакция, файл 0 байт)
+    /// </summary>
+    [CollectionDefinition("VoiceRecorder", DisableParallelization = true)]
+    public class VoiceRecorderCollection
+    {
+    }
+
+    /// <summary>
     /// Запись устного ответа (030 ucSplitSound) на заменителе звукового устройства (stubs/winmm): микрофон - WAV из
     /// espeak-ng с тремя фразами, распознавание - stubs/RecognitionService по тексту, из которого сделан звук.
     /// </summary>
+    [Collection("VoiceRecorder")]
     public class VoiceRecorderTests : IDisposable
     {
         static readonly string[] phrases = { "Мой город стоит на большой реке", "Летом в парках много людей", "Зимой улицы покрыты снегом" };
