@@ -219,15 +219,17 @@ namespace Campus.Tests
         [Fact]
         public void OldTestsBecomeQuestionDocumentWithQuestionsBetweenSlides()
         {
-            string[] lecture = { "Слайды/Вопрос 1: Сколько будет 2 + 2? 4+ 5- 22-", "Слайды/Вопрос 2: Какие числа чётные? 2+ 3- 4+" };
+            string[] lecture = { "Слайды/Вопрос 1: Сколько будет 2 + 2? 4+ 5- 22-", "Слайды/Вопрос 2: Какие числа чётные? 2+ 3- 4+",
+                "Итоговое тестирование/Вопрос 1: Сколько будет 10 - 3? 7+ 3- 13-", "Итоговое тестирование/Вопрос 2: Какие числа нечётные? 1+ 2- 5+" };
             string product = Unzip(Run(103, Path.Combine(Examples, "old")), 103);
             Assert.Equal(lecture, Questions(product));
-            // слайды и вопросы по времени: вопрос 1 - после первого слайда, вопрос 2 - после второго
+            // слайды и промежуточные вопросы по времени: вопрос 1 - после первого слайда, вопрос 2 - после второго
             XElement storage = XDocument.Load(Path.Combine(product, "dsStorage.xml")).Root;
-            Assert.Equal(new[] { "Слайд 1", "Вопрос 1", "Слайд 2", "Вопрос 2" }, storage.Elements("Node").Where(n => n.Element("ParentNodeID") != null)
+            string slides = storage.Elements("Node").Single(n => n.Element("Caption").Value == "Слайды").Element("NodeID").Value;
+            Assert.Equal(new[] { "Слайд 1", "Вопрос 1", "Слайд 2", "Вопрос 2" }, storage.Elements("Node").Where(n => (string)n.Element("ParentNodeID") == slides)
                 .OrderBy(n => (int)n.Element("OrderNumber")).Select(n => n.Element("Caption").Value));
 
-            // документ вопросов вида 3 со слайдами и таймингом - папка слайд-лекции (вид 2)
+            // документы вопросов вида 3 со слайдами и таймингом - папка слайд-лекции (вид 2)
             string folder = Path.GetDirectoryName(Directory.GetFiles(Path.Combine(Dir, "tmp", "ProductTempCatalog"), "промежуточные вопросы.doc", SearchOption.AllDirectories).Single());
             Assert.Equal(lecture, Questions(Unzip(Run(102, folder), 102)));
         }

@@ -47,8 +47,11 @@ namespace Campus.BaseEngine.Utils
         TReflectorHelper.InvokeMethod(Application, "Quit",
           new object[] { False, empty, empty });
 
-        if (Marshal.IsComObject(_Application)) Marshal.ReleaseComObject(_Application);
-        _Application = null;
+        if (Marshal.IsComObject(_Application))
+        {
+          Marshal.ReleaseComObject(_Application);
+          _Application = null;
+        }
 
         Process[] processes = Process.GetProcessesByName("WinWord");
         foreach (Process process in processes)
