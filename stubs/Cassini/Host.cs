@@ -14,6 +14,8 @@ namespace UltiDev.Cassini
     {
         private HttpListener listener;
         private string defaultPage;
+        private volatile bool stopping;
+        private int requests; // in progress
 
         public void Start(int port, string defaultPage)
         {
@@ -28,6 +30,23 @@ namespace UltiDev.Cassini
 
         public void Ping()
         {
+        }
+
+        /// <summary>
+        /// Before a restart: new requests are answered 503, as ASP.NET answers them while it shuts an application down,
+        /// and it waits until the ones in progress are answered (a page compiled while its domain is unloaded held the
+        /// unload for a minute).
+        /// </summary>
+        public void Stop()
+        {
+            stopping = true;
+            while (Thread.VolatileRead(ref requests) > 0)
+                Thread.Sleep(100);
+        }
+
+        public AppDomain Domain
+        {
+            get { return AppDomain.CurrentDomain; }
         }
 
         public override object InitializeLifetimeService()
@@ -55,8 +74,15 @@ namespace UltiDev.Cassini
         private void Serve(object state)
         {
             var context = (HttpListenerContext)state;
+            Interlocked.Increment(ref requests);
             try
             {
+                if (stopping)
+                {
+                    context.Response.StatusCode = 503;
+                    context.Response.Close();
+                    return;
+                }
                 string path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
                 string rawUrl = context.Request.RawUrl;
                 int q = rawUrl.IndexOf('?');
@@ -94,6 +120,10 @@ namespace UltiDev.Cassini
                 catch (Exception)
                 {
                 }
+            }
+            finally
+            {
+                Interlocked.Decrement(ref requests);
             }
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for UltiDev Cassini Web Server for ASP.NET 2.0 (UltiDevCassinWebServer2.exe), which can't be had here.
 // 020 starts it as `UltiDevCassinWebServer2.exe /run "<dir>" <defaultPage> <port> nobrowser`; it hosts the ASP.NET
-// application in <dir> (System.Web.Hosting, see Host.cs) and serves it on 127.0.0.1:<port> until it is stopped.
+// application in <dir> (System.Web.Hosting, see Host.cs) and serves it on 127.0.0.1:<port> until it is stopped,
+// restarting it (a new application domain) when web.config, Global.asax, bin or App_Code/App_GlobalResources/App_Browsers
+// change, as ASP.NET does.
 using System;
 using System.IO;
 using System.Linq;
@@ -35,6 +37,11 @@ namespace UltiDev.Cassini
             if (!File.Exists(copy) || !File.ReadAllBytes(copy).SequenceEqual(File.ReadAllBytes(self)))
                 File.Copy(self, copy, true);
 
+            // ASP.NET's own restart (its file watchers call HttpRuntime.UnloadAppDomain, which unloads the domain from a
+            // thread-pool thread inside it) corrupts the memory of Mono 6.8 now and then: a crash in mono_domain_free, or
+            // a hang. Its watchers are off (Mono's FileSystemWatcher does nothing with MONO_MANAGED_WATCHER=disabled),
+            // and the server restarts the application itself, from this thread, when one of the files it watches changes.
+            Environment.SetEnvironmentVariable("MONO_MANAGED_WATCHER", "disabled");
             bool restart = false;
             for (int failures = 0; ; )
             {
@@ -59,19 +66,35 @@ namespace UltiDev.Cassini
                 restart = true;
                 failures = 0;
 
-                // ASP.NET unloads the application's domain when web.config or bin changes: a new one is made then.
+                // a change of web.config, Global.asax, bin or App_Code/App_GlobalResources/App_Browsers unloads the
+                // domain once the requests in progress are answered (AppDomain.Unload returns when it is gone), and a new
+                // one is made then
+                string files = Files(dir);
                 try
                 {
-                    while (true)
+                    do
                     {
                         Thread.Sleep(1000);
                         host.Ping();
                     }
+                    while (Files(dir) == files);
+                    host.Stop();
+                    AppDomain.Unload(host.Domain);
                 }
                 catch (Exception)
                 {
                 }
             }
+        }
+
+        /// <summary>The files on whose change ASP.NET restarts an application, with their times and sizes.</summary>
+        static string Files(string dir)
+        {
+            var files = Directory.GetFiles(dir).Where(file => new[] { "web.config", "global.asax" }.Contains(Path.GetFileName(file).ToLowerInvariant()))
+                .Concat(new[] { "bin", "App_Code", "App_GlobalResources", "App_Browsers" }.Select(folder => Path.Combine(dir, folder))
+                    .Where(Directory.Exists).SelectMany(folder => Directory.GetFiles(folder, "*", SearchOption.AllDirectories)));
+            return string.Join("\n", files.OrderBy(file => file).Select(file => new FileInfo(file))
+                .Select(info => info.FullName + " " + info.LastWriteTimeUtc.Ticks + " " + (info.Exists ? info.Length : -1)));
         }
     }
 }

@@ -7,13 +7,16 @@
 // <orderNumber>.txt (the recognised text, then the question's text on the next line). The https certificate (CN and
 // IP 127.0.0.1, self-signed) is made at start by Debian's openssl into <temp>/VoiceService-<port>/.mono/httplistener/
 // <port>.cer and .pvk, where Mono's HttpListener looks for the certificate of a port (its ApplicationData folder,
-// XDG_CONFIG_HOME, is pointed there for this process). A client accepts it by its own
+// XDG_CONFIG_HOME, is pointed there for this process); a key that Mono's TLS can't use (a part of it with a zero top
+// byte) is made again. A client accepts it by its own
 // ServicePointManager.ServerCertificateValidationCallback (the certificate is not trusted). Each reply closes its
 // connection: Mono's WCF client called on a window's thread waits for the reply on a reused https connection until
 // its timeout (the read's continuation is posted to the window's queue, which the waiting thread blocks).
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Text;
@@ -47,12 +50,29 @@ namespace Campus.Stubs.VoiceService
         {
             string config = Path.Combine(Path.GetTempPath(), "VoiceService-" + port), folder = Path.Combine(config, ".mono", "httplistener");
             Directory.CreateDirectory(folder);
-            string key = Path.Combine(config, "key.pem"), certificate = Path.Combine(config, "certificate.pem");
-            OpenSsl("req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1 -keyout \"" + key + "\" -out \"" + certificate + "\"");
+            string key = Path.Combine(config, "key.pem"), certificate = Path.Combine(config, "certificate.pem"), pvk = Path.Combine(folder, port + ".pvk");
+            do
+            {
+                OpenSsl("req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1 -keyout \"" + key + "\" -out \"" + certificate + "\"");
+                OpenSsl("rsa -in \"" + key + "\" -outform PVK -pvk-none -out \"" + pvk + "\"");
+            }
+            while (!IsServedByMonoTls(pvk));
             OpenSsl("x509 -in \"" + certificate + "\" -outform DER -out \"" + Path.Combine(folder, port + ".cer") + "\"");
-            OpenSsl("rsa -in \"" + key + "\" -outform PVK -pvk-none -out \"" + Path.Combine(folder, port + ".pvk") + "\"");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
             return folder;
+        }
+
+        /// <summary>
+        /// Ключ, с которым сервер TLS Mono (btls) ведет рукопожатие: ни одна часть закрытого ключа (D, P, Q, DP, DQ, InverseQ)
+        /// не короче своего поля. Mono передает ключ в btls в DER с нулевым старшим байтом такой части, btls отвергает эту
+        /// запись, и HttpListener закрывает каждое https-соединение (так было примерно с каждым десятым ключом openssl)
+        /// </summary>
+        private static bool IsServedByMonoTls(string pvk)
+        {
+            var rsa = new RSACryptoServiceProvider();
+            rsa.ImportCspBlob(File.ReadAllBytes(pvk).Skip(24).ToArray()); // за заголовком PVK (24 байта) - ключ CryptoAPI
+            RSAParameters key = rsa.ExportParameters(true);
+            return new[] { key.D, key.P, key.Q, key.DP, key.DQ, key.InverseQ }.All(part => part[0] != 0);
         }
 
         private static void OpenSsl(string arguments)

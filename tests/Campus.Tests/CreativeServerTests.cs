@@ -91,7 +91,7 @@ namespace Campus.Tests
 
         public void Dispose()
         {
-            try { Host.Stop(); } catch (AppDomainUnloadedException) { } // домен приложения ASP.NET мог уже выгрузиться
+            try { AppDomain.Unload(Host.Domain); } catch (AppDomainUnloadedException) { } // домен приложения ASP.NET мог уже выгрузиться
             Profile.Dispose();
         }
     }

@@ -187,7 +187,7 @@ namespace Campus.Tests
                 }
                 finally
                 {
-                    try { site.Stop(); } catch (AppDomainUnloadedException) { }
+                    try { AppDomain.Unload(site.Domain); } catch (AppDomainUnloadedException) { }
                 }
             }
         }

@@ -200,9 +200,14 @@ namespace Campus.Tests
             return null;
         }
 
-        public void Stop()
+        /// <summary>
+        /// Домен приложения: фикстура выгружает его из домена тестов, AppDomain.Unload ждет, пока он не выгрузится весь.
+        /// HttpRuntime.UnloadAppDomain выгружает домен из потока пула в нем самом, и Mono 6.8 тогда портит память процесса
+        /// (падение в mono_domain_free, зависший прогон, потерянные тесты).
+        /// </summary>
+        public AppDomain Domain
         {
-            System.Web.HttpRuntime.UnloadAppDomain();
+            get { return AppDomain.CurrentDomain; }
         }
     }
 }

@@ -55,7 +55,7 @@ namespace Campus.Tests
 
         public void Dispose()
         {
-            try { Host.Stop(); } catch (AppDomainUnloadedException) { }
+            try { AppDomain.Unload(Host.Domain); } catch (AppDomainUnloadedException) { }
             Profile.Dispose();
         }
     }

@@ -116,7 +116,9 @@ namespace Campus.Tests
         public void ScheduleBuiltFromDefaultWorkDaysShowsLessons()
         {
             var browser = LoggedIn().Get("ScheduleBuild.aspx");
-            Assert.Matches("Начало Окончание \\d\\d\\.\\d\\d\\.\\d{4} 09:00", browser.Text); // рабочие дни по умолчанию
+            // рабочие дни по умолчанию; сегодняшний, если его 09:00 прошло, - с текущего времени
+            string today = Regex.Escape(DateTime.Today.ToString("dd.MM.yyyy"));
+            Assert.Matches("Начало Окончание (" + today + " \\d\\d:\\d\\d " + today + " 18:00 )?\\d\\d\\.\\d\\d\\.\\d{4} 09:00", browser.Text);
             // «Применить» с 6 днями календаря (не сегодня): таблица - эти 6 дней
             string days = string.Join(",", Regex.Match(browser.Page, "id=\"[^\"]*CalendarWT_S\" value=\"([^\"]*)\"").Groups[1].Value.Split(',').Where(d => d != DateTime.Today.ToString("yyyy-MM-dd")).Take(6));
             browser.Post(new Dictionary<string, string> { { "CalendarWT", days }, { "ButtonDatesChange", "Применить" } });
