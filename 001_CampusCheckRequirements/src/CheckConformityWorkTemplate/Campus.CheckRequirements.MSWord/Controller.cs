@@ -236,7 +236,7 @@ where cm.CurrMarkID = '{0}'";
 			if (GetWorkTemplateActualVersion(ConnectionString, TPKindID) == TemplateVersion)
 				return true;
 
-			DateTime? Date = (DateTime?)ExecuteScalar(ConnectionString, "select ActionDateOfPreviousVersion from dbProgressDoc..WorkTemplate (nolock) where TPKindID=" + TPKindID.ToString(System.Globalization.CultureInfo.InvariantCulture) + " and Version=" + (TemplateVersion + 1).ToString(System.Globalization.CultureInfo.InvariantCulture));
+			DateTime? Date = ExecuteScalar(ConnectionString, "select ActionDateOfPreviousVersion from dbProgressDoc..WorkTemplate (nolock) where TPKindID=" + TPKindID.ToString(System.Globalization.CultureInfo.InvariantCulture) + " and Version=" + (TemplateVersion + 1).ToString(System.Globalization.CultureInfo.InvariantCulture)) as DateTime?;
 			if (!Date.HasValue) return false;
 
 			return Date.Value >= CurrDate;
