@@ -102,6 +102,7 @@ namespace Campus.CheckRequirements.Common
                         ds.ReadXml(xmlFileName, XmlReadMode.IgnoreSchema);
                         return;
                     }
+                    throw new FileNotFoundException("Архив не содержит xml-файла", FileName);
                 }
                 catch (Exception err)
                 {
