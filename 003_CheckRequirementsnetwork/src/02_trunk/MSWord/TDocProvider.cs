@@ -410,7 +410,7 @@ namespace Campus.CheckRequirements.MSWord
         public TWordRange Paragraph(int i)
         {
             if (Paragraphs == null) throw new Exception("Не получен объект Paragraphs");
-            object Paragraph = THelper.InvokeMethod(Paragraphs, "item", new object[] { i });
+            object Paragraph = THelper.InvokeMethod(THelper.GetProperty(Document, "Paragraphs"), "item", new object[] { i });
             if (Paragraph == null) throw new Exception("Не получен объект Paragraph");
             object Range = THelper.GetProperty(Paragraph, "Range");
             if (Range == null) throw new Exception("Не получен объект Range");
@@ -1008,7 +1008,7 @@ namespace Campus.CheckRequirements.MSWord
         {
             get
             {
-                return (int) THelper.GetProperty(obj, "Width");
+                return Convert.ToInt32(THelper.GetProperty(obj, "Width"));
             }
         }
 
