@@ -631,7 +631,7 @@ namespace Campus.CheckRequirements.MSWord
             return tab;
 
           //во вторую очередь проверяем параграф по стилю
-          XmlNode pStyle = Node.ParentNode.SelectSingleNode("w:pStyle", Manager);
+          XmlNode pStyle = Node.SelectSingleNode("w:pStyle", Manager);
           if (pStyle != null)
           {
             TNodeStyle StyleNode = RootDocPart.Styles[pStyle.Attributes["w:val"].InnerText];
@@ -655,7 +655,8 @@ namespace Campus.CheckRequirements.MSWord
         {
         }
 
-        int normal = GetTabExact(RootDocPart.Styles[0].pPr.Node);
+        TNodeStyle NormalStyle = GetNormalStyle(RootDocPart);
+        int normal = GetTabExact(NormalStyle == null ? null : NormalStyle.Node.SelectSingleNode("w:pPr", Manager));
         if (normal == NOT_EXISTS)
           return 0;
 
@@ -669,7 +670,11 @@ namespace Campus.CheckRequirements.MSWord
         if (ind == null)
           return NOT_EXISTS;
 
-        return int.Parse(ind.Attributes["w:first-line"].InnerText);
+        XmlAttribute firstLine = ind.Attributes["w:first-line"];
+        if (firstLine == null)
+          return NOT_EXISTS;
+
+        return int.Parse(firstLine.InnerText);
       }
     }
     #endregion TNode_pPr
@@ -736,18 +741,15 @@ namespace Campus.CheckRequirements.MSWord
               return font;
           }
 
-          TNode_p parent = new TNode_p(Node.ParentNode, Manager);
+          TNode_p parent = new TNode_p(Node.ParentNode.ParentNode, Manager);
 
-          if (parent.pPr.rPr == null)
-            return GetFontExact(RootDocPart.Styles[0].rPr.Node);
-
-          font = GetFontExact(parent.pPr.rPr.Node);
+          font = (parent.pPr == null || parent.pPr.rPr == null) ? string.Empty : GetFontExact(parent.pPr.rPr.Node);
           if (font.Length > 0)
             return font;
 
           //во вторую очередь проверяем параграф по стилю
 
-          XmlNode pStyle = Node.ParentNode.SelectSingleNode("w:pStyle", Manager);
+          XmlNode pStyle = parent.pPr == null ? null : parent.pPr.Node.SelectSingleNode("w:pStyle", Manager);
           if (pStyle != null)
           {
             TNodeStyle StyleNode = RootDocPart.Styles[pStyle.Attributes["w:val"].InnerText];
@@ -771,7 +773,8 @@ namespace Campus.CheckRequirements.MSWord
         {
         }
 
-        return GetFontExact(RootDocPart.Styles[0].rPr.Node);
+        TNodeStyle NormalStyle = GetNormalStyle(RootDocPart);
+        return GetFontExact(NormalStyle == null ? null : NormalStyle.Node.SelectSingleNode("w:rPr", Manager));
       }
 
       private string GetFontExact(XmlNode _node)
@@ -918,6 +921,15 @@ namespace Campus.CheckRequirements.MSWord
         styles.Add(style, Manager);
     }
 
+    private static TNodeStyle GetNormalStyle(TRootDocPart RootDocPart)
+    {
+      foreach (TNodeStyle Style in RootDocPart.Styles.Values)
+        if (Style.type == "paragraph" && Style._default == "on")
+          return Style;
+
+      return RootDocPart.Styles[0];
+    }
+
     private void InitDocPr()
     {
       doc_pr = new TNodeDocPr(Node.SelectSingleNode("w:docPr", Manager), Manager);
@@ -1019,7 +1031,7 @@ namespace Campus.CheckRequirements.MSWord
 
       else if (node.HasChildNodes)
       {
-        foreach (XmlElement XmlNode in node.ChildNodes)
+        foreach (XmlNode XmlNode in node.ChildNodes)
           Nodes.AddRange(GetNodesWithout(XmlNode, ChildName));
       }
 
@@ -1035,7 +1047,7 @@ namespace Campus.CheckRequirements.MSWord
       if (!node.HasChildNodes)
         return false;
 
-      foreach (XmlElement XmlNode in node.ChildNodes)
+      foreach (XmlNode XmlNode in node.ChildNodes)
         if (IsContains(XmlNode, ChildName))
           return true;
 
@@ -1047,7 +1059,7 @@ namespace Campus.CheckRequirements.MSWord
       if (!node.HasChildNodes)
         return node.InnerText.Length > 0;
 
-      foreach (XmlElement XmlNode in node.ChildNodes)
+      foreach (XmlNode XmlNode in node.ChildNodes)
         if (IsExistsNotEmptyNodes(XmlNode))
           return true;
 
