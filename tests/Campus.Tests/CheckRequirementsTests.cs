@@ -72,8 +72,8 @@ namespace Campus.Tests
         [Fact]
         public void DocumentMeetingTheTemplatePassesEveryRequirement()
         {
-            // в тексте пробег из одного пробела (<w:t> </w:t>)
-            string document = Encoding.UTF8.GetString(ReadDocument()).Replace("<w:t>Цель работы</w:t></w:r>", "<w:t>Цель работы</w:t></w:r><w:r><w:t> </w:t></w:r>");
+            // в тексте пробег из одного пробела (<w:t> </w:t>) и пробег с пустым текстом (<w:t></w:t>)
+            string document = Encoding.UTF8.GetString(ReadDocument()).Replace("<w:t>Цель работы</w:t></w:r>", "<w:t>Цель работы</w:t></w:r><w:r><w:t> </w:t></w:r><w:r><w:t></w:t></w:r>");
             CheckRequirementsController.TResult result = CheckBehindLicence(CreateDatabases(), Encoding.UTF8.GetBytes(document));
 
             Assert.Equal(5, result.WorkTemplateID);
