@@ -71,7 +71,7 @@ namespace Campus.CheckRequirements.MSWord
 
                 foreach (XmlElement r in p.SelectNodes("w:r[child::w:t]", ns))
                 {
-                    int symbCount = r.SelectSingleNode("w:t", ns).ChildNodes[0].Value.Trim().Length;
+                    int symbCount = r.SelectSingleNode("w:t", ns).InnerText.Trim().Length;
                     if (symbCount != 0)
                     {
                         var styleSize = r.SelectSingleNode("w:rPr/w:sz/@w:val", ns);
