@@ -76,7 +76,7 @@ namespace Campus.CheckRequirements.MSWord
                 int symbCount = 0;
                 foreach (XmlNode t in p.SelectNodes("w:r/w:t", ns))
                 {
-                    symbCount += t.FirstChild.Value.Trim().Length;
+                    symbCount += t.InnerText.Trim().Length;
                 }
                 if (symbCount != 0)
                 {
