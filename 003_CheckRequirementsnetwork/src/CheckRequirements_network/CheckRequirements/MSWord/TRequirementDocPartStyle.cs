@@ -23,8 +23,8 @@ namespace Campus.CheckRequirements.MSWord
         {
           XmlNode node = (((TDocPart)iDp).Node.SelectSingleNode("descendant::w:pPr/w:pStyle", manager) );
           int kind = ((TDocPart)iDp).GetKind();
-          string id = node.Attributes["w:val"].InnerText;
-          if (rdp.Styles.ContainsKey(id))
+          string id = (node == null) ? null : node.Attributes["w:val"].InnerText;
+          if (id != null && rdp.Styles.ContainsKey(id))
           {
             TRootDocPart.TNodeStyle style = rdp.Styles[id];
             
