@@ -29,7 +29,7 @@ namespace Campus.CheckRequirements.MSWord
       foreach (IDocPart dp in DocPart.GetRoot().GetChildren())
       {
         int curIndex = Nums.IndexOf(dp.GetKind());
-        if (curIndex < prevIndex)
+        if (curIndex < 0 || curIndex < prevIndex)
           return true;
         prevIndex = curIndex;
       }
