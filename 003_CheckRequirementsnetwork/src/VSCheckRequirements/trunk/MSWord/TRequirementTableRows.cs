@@ -27,7 +27,7 @@ namespace Campus.CheckRequirements.MSWord
                 int usedText = 0;
                 foreach (XmlNode cell in row.SelectNodes("w:tc[position() = 2]//w:t", ManagerWord))
                 {
-                    usedText += cell.FirstChild.Value.Trim().Length;
+                    usedText += cell.InnerText.Trim().Length;
                 }
                 if (usedText > 1) sources++;
             }
