@@ -177,7 +177,7 @@ namespace Campus.BaseEngine.DataAccess.Common {
               while (_reader.Read()) {
                 for (int i = 0; i < values.Length; i++)
                   if (!_ColumnExpressions.ContainsKey(_dataColumns[i]))
-                    if (Table.Columns[_columnNames[i]].DataType == typeof(Guid))
+                    if (_dataColumns[i].DataType == typeof(Guid))
                       if (_reader[_columnNames[i]] != DBNull.Value)
                         values[i] = new System.Guid(_reader[_columnNames[i]].ToString());
                       else
@@ -250,7 +250,9 @@ namespace Campus.BaseEngine.DataAccess.Common {
     }
 
     public void Update() {
-      foreach (DataRow Row in Table.Rows)
+      DataRow[] _rows = new DataRow[Table.Rows.Count];
+      Table.Rows.CopyTo(_rows, 0);
+      foreach (DataRow Row in _rows)
         Update(Row);
     }
 
