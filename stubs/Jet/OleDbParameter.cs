@@ -12,6 +12,7 @@ namespace System.Data.OleDb
         Decimal,
         Guid,
         Integer,
+        Single,
         WChar
     }
 

@@ -56,8 +56,10 @@ namespace Campus.BaseEngine.DataAccess.OleDbClient {
                 case "Int32":
                 case "Int16":
                 case "byte":
-                case "Single":
                     _Parameter.OleDbType = OleDbType.Integer;
+                    break;
+                case "Single":
+                    _Parameter.OleDbType = OleDbType.Single;
                     break;
                 case "Decimal":
                     _Parameter.OleDbType = OleDbType.Decimal;
@@ -74,15 +76,18 @@ namespace Campus.BaseEngine.DataAccess.OleDbClient {
 
         public override DbConnection CreateConnection(string ConnectionString)
         {
-            if (Connections.ContainsKey(Thread.CurrentThread))
-                if (Connections[Thread.CurrentThread].IsAlive)
-                    return (DbConnection)Connections[Thread.CurrentThread].Target;
-                else
-                    Connections.Remove(Thread.CurrentThread);
+            lock (Connections)
+            {
+                if (Connections.ContainsKey(Thread.CurrentThread))
+                    if (Connections[Thread.CurrentThread].IsAlive)
+                        return (DbConnection)Connections[Thread.CurrentThread].Target;
+                    else
+                        Connections.Remove(Thread.CurrentThread);
 
-            OleDbConnection _Connection = new OleDbConnection(ConnectionString);
-            Connections.Add(Thread.CurrentThread, new WeakReference(_Connection));
-            return _Connection;
+                OleDbConnection _Connection = new OleDbConnection(ConnectionString);
+                Connections.Add(Thread.CurrentThread, new WeakReference(_Connection));
+                return _Connection;
+            }
         }
 
         protected internal TOleDbObjectsFactory(TDbDataBase DataBase) : base(DataBase) { }
