@@ -202,9 +202,9 @@ namespace Campus.BaseEngine.DataManage
             {
                 lock (table)
                 {
+                    bool oldEnforceConstraints = table.DataSet.EnforceConstraints;
                     try
                     {
-                        bool oldEnforceConstraints = table.DataSet.EnforceConstraints;
                         table.DataSet.EnforceConstraints = false;
                         DataRow[] tmp = dbManager[DataBaseName][table].Fill(Filter, Sort);
                         ItemType[] retVal = new ItemType[tmp.Length];
@@ -262,6 +262,17 @@ namespace Campus.BaseEngine.DataManage
                     catch (ConstraintException ex)
                     {
                         throw new TracedException("Ошибка при заполнении таблиц из базы данны: \n{0}.", TExceptionTextBuilder.GetDataSetErrors(table.DataSet), ex);
+                    }
+                    finally
+                    {
+                        try
+                        {
+                            table.DataSet.EnforceConstraints = oldEnforceConstraints;
+                        }
+                        catch (ConstraintException)
+                        {
+                            // данные не согласованы: об этом уже сообщает исключение выше
+                        }
                     }
                 }
             }
@@ -418,6 +429,8 @@ namespace Campus.BaseEngine.DataManage
                     {
                         if (!DoSaveChilds || !IsChanged(DataItem))
                         {
+                            if (DbStarter)
+                                dbManager[DataItem.Table.DataSet.DataSetName].CommitTransaction();
                             return;
                         }
                     }
@@ -691,10 +704,10 @@ namespace Campus.BaseEngine.DataManage
         /// </summary>
         public virtual void ReloadData(bool DoLoadDataFromDB)
         {
+            if (IsInReload)
+                return;
             try
             {
-                if (IsInReload)
-                    return;
                 lock (table)
                 {
                     IsInReload = true;
