@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using Campus.BaseEngine.Utils;
@@ -405,7 +406,7 @@ namespace Campus.BaseEngine.DataManage
         {
             lock (table)
             {
-                foreach (DataRow row in this.table.Rows)
+                foreach (DataRow row in new ArrayList(this.table.Rows))
                     this.SaveRow(row);
             }
         }
