@@ -192,7 +192,7 @@ namespace Campus.BaseEngine.MetaData.TableLoader
                                                 for (int i = 0; i < KeyAttribiutes.Length; i++)
                                                 {
                                                     Key2child[i] = dataRow[KeyAttribiutes[i]];
-                                                    localKeyFilter = TTableLoader.AppendFilter(dataRow[KeyAttribiutes[i]], localKeyFilter, dataSet.Columns[NewKey[i]], true);
+                                                    localKeyFilter += TTableLoader.AppendFilter(dataRow[KeyAttribiutes[i]], localKeyFilter, dataSet.Columns[NewKey[i]], true);
                                                 }
 
                                                 if (dataSet.Rows.Find(Key2child) == null)
