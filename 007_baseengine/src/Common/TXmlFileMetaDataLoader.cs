@@ -177,12 +177,12 @@ namespace Campus.BaseEngine.MetaData.Common
         /// <param name="dsMetaData">DataSet для сохранения метаданных</param>
         public void SaveMetaData(NorlavexMetaData dsMetaData)
         {
-            dsMetaData.WriteXml(Path.Combine(applicationPaths.StartupPath, FileName));
+            dsMetaData.WriteXml(FileName);
         }
 
         void loader_onSaveNeeded(object sender, EventArgs e)
         {
-            ((TOffLineTableLoader)sender).table.DataSet.WriteXml(Path.Combine(applicationPaths.StartupPath, FileName), XmlWriteMode.IgnoreSchema);
+            ((TOffLineTableLoader)sender).table.DataSet.WriteXml(FileName, XmlWriteMode.IgnoreSchema);
         }
     }
 }
