@@ -118,7 +118,7 @@ namespace Campus.BaseEngine.MetaData.DataAccess
                             {
                                 DataItem.Table.BeginLoadData();
                                 DataRow row = DataItem.Table.Rows.Add(DataItem.ItemArray);
-                                attributeFieldRule = (string)row[fieldName];
+                                attributeFieldRule = row.IsNull(fieldName) ? "" : (string)row[fieldName];
                                 row.Delete();
                                 row.AcceptChanges();
                             }
