@@ -59,9 +59,19 @@ namespace Campus.BaseEngine.MetaData.Common
                     Filter += (Filter == "" ? "" : " AND ") + PKColumn.ColumnName + "=" + sValue;
                 }
 
+                DataTable oTable = row.Table.Clone();
+                foreach (DataColumn oColumn in oTable.Columns)
+                {
+                    oColumn.Expression = "";
+                    oColumn.ReadOnly = false;
+                }
+                DataRow oRow = oTable.NewRow();
+                foreach (DataColumn oColumn in row.Table.Columns)
+                    oRow[oColumn.Ordinal] = values != null && values.ContainsKey(oColumn.ColumnName) ? (values[oColumn.ColumnName] ?? DBNull.Value) : row[oColumn];
+
                 Type oExpressionType = typeof(DataRow).Assembly.GetType("System.Data.DataExpression");
-                object expression = Activator.CreateInstance(oExpressionType, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object[] { row.Table, attributeView.AutoFillQuery }, null);
-                return oExpressionType.InvokeMember("Evaluate", System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, expression, new object[] { row, DataRowVersion.Default });
+                object expression = Activator.CreateInstance(oExpressionType, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object[] { oTable, attributeView.AutoFillQuery }, null);
+                return oExpressionType.InvokeMember("Evaluate", System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, expression, new object[] { oRow, DataRowVersion.Default });
             }
             catch (Exception e)
             {
