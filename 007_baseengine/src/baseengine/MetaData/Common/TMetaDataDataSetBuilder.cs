@@ -136,6 +136,8 @@ namespace Campus.BaseEngine.MetaData.Common
             foreach (NorlavexMetaData.TEntityRow entity in database.GetEntityRows())
             {
                 table = dataSet.Tables[entity.AppName];
+                if (table == null)
+                    continue;
                 foreach (NorlavexMetaData.TAttributeRow attribute in entity.GetAttributeRows())
                     try
                     {
