@@ -59,7 +59,7 @@ namespace Campus.BaseEngine.MetaData.Controls.GridAdapter
             col.SortIndex = attrView.SortIndex - 1;
             col.GroupIndex = attrView.GroupIndex - 1;
             gridView.Columns.Add(col);
-            col.Visible = true;
+            col.Visible = attrView.IsVisibleView;
             return col;
         }
 
