@@ -245,7 +245,8 @@ namespace Campus.BaseEngine.MetaData.Controls.ChildDataControls
                 if (ParentRow.RowState == DataRowState.Detached)
                 {
                     ParentRowNewToAddToTable();
-                    ParentRow.Table.Rows.Add(ParentRow);
+                    if (ParentRow.RowState == DataRowState.Detached)
+                        ParentRow.Table.Rows.Add(ParentRow);
                 }
                 if (!SaveMode)
                 {
@@ -307,6 +308,9 @@ namespace Campus.BaseEngine.MetaData.Controls.ChildDataControls
             DataRow[] rows = GetRows();
             if (rows == null || rows.Length == 0)
                 return;
+            foreach (DataRow row in rows)
+                if (!IsAllowEdit(row))
+                    return;
             onChildRowEdit(this, new TDataRowsArgs() { rows = rows });
         }
 
