@@ -513,7 +513,7 @@ namespace Campus.BaseEngine.Utils
 			object[] values = new object[15];
 			values[0] = SearchText;
 			values[9] = Replacement;
-			values[10] = true ;
+			values[10] = 2 ;
 			TReflectorHelper.InvokeMethod(Find, "Execute", values);
 		}
 
@@ -925,7 +925,7 @@ namespace Campus.BaseEngine.Utils
 		{
 			get
 			{
-				return (int)TReflectorHelper.GetProperty(obj, "Width");
+				return Convert.ToInt32(TReflectorHelper.GetProperty(obj, "Width"));
 			}
 			set
 			{
