@@ -33,7 +33,7 @@ namespace Campus.BaseEngine.Utils.Settings
         throw TE;
       }
 
-      if (((Hashtable)ConfigurationSettings.GetConfig(SectionName))[PropertyName] == null)
+      if (GetSectionValues(SectionName)[PropertyName] == null)
       {
         TracedException TE =
           new TracedException(string.Format(rsErrorMessages.ElementNotFound,
@@ -41,7 +41,7 @@ namespace Campus.BaseEngine.Utils.Settings
         throw TE;
       }
 
-      return ((Hashtable)ConfigurationSettings.GetConfig(SectionName))[PropertyName].ToString();
+      return GetSectionValues(SectionName)[PropertyName].ToString();
     }
 
     public void SetItem(string SectionName, string PropertyName, 
@@ -129,9 +129,9 @@ namespace Campus.BaseEngine.Utils.Settings
       {
         config.Save();
       }
-      catch(Exception)
+      catch(Exception e)
       {
-        throw;
+        System.Diagnostics.Trace.TraceWarning(e.Message);
       }
      }
    }
