@@ -9,13 +9,13 @@ namespace Campus.BaseEngine.Utils
   /// </summary>
   public class TReflectorHelper
   {
-    private static object ProperyResult;
-    private static Exception ProperyException;
     /// <summary>
     /// Возвращает значение запрашиваемого свойства
     /// </summary>
     public static object GetProperty(object Obj, string PropertyName)
     {
+      object ProperyResult = null;
+      Exception ProperyException = null;
       AutoResetEvent syncObj = new AutoResetEvent(false);
       MethodInvoker Call = new MethodInvoker(
         delegate()
@@ -61,13 +61,13 @@ namespace Campus.BaseEngine.Utils
          Obj, new object[] { Value });
     }
 
-    private static object MethodResult;
-    private static Exception MethodException;
     /// <summary>
     /// Вызывает метод
     /// </summary>
     public static object InvokeMethod(object Obj, string MethodName, object[] args)
     {
+      object MethodResult = null;
+      Exception MethodException = null;
       AutoResetEvent syncObj = new AutoResetEvent(false);
       MethodInvoker Call = new MethodInvoker(
         delegate()
