@@ -20,22 +20,22 @@ namespace Campus.BaseEngine.Utils.Web
       {
         request.Method = "RETR";
         request.Credentials = new NetworkCredential(UserName, Password);
-        FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-
-        Stream Stream = response.GetResponseStream();
-
-        int Readed = 0;
-        int B = 0;
-        byte[] buffer = new byte[2048];
-        using(FileStream fs =
-            System.IO.File.OpenWrite(ResultFileName))
+        using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+        using (Stream Stream = response.GetResponseStream())
         {
-          do
+          int Readed = 0;
+          int B = 0;
+          byte[] buffer = new byte[2048];
+          using(FileStream fs =
+              System.IO.File.Create(ResultFileName))
           {
-            B = Stream.Read(buffer, 0, 2048);
-            fs.Write(buffer, 0, B);
-            Readed += B;
-          } while (B != 0 || Readed == 0);
+            do
+            {
+              B = Stream.Read(buffer, 0, 2048);
+              fs.Write(buffer, 0, B);
+              Readed += B;
+            } while (B != 0);
+          }
         }
       } 
       catch (WebException WE)
@@ -124,7 +124,7 @@ namespace Campus.BaseEngine.Utils.Web
       request2.Credentials = new NetworkCredential(UserName, Password);
       using (FtpWebResponse response = (FtpWebResponse)request2.GetResponse())
       {
-        if (response.StatusCode != FtpStatusCode.DataAlreadyOpen)
+        if (response.StatusCode != FtpStatusCode.DataAlreadyOpen && response.StatusCode != FtpStatusCode.OpeningData)
           throw new TracedException("Ошибка при создании директории на сервере.");
       }
     }
