@@ -16,20 +16,22 @@ namespace Campus.Catalog.Converter.Common
                 request.Method = WebRequestMethods.Ftp.DownloadFile;
                 request.Credentials = new NetworkCredential(UserName, Password);
 
-                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-                int readCount = 0;
-                int ReadSize = 0;
-                byte[] buffer = new byte[2048];
-                using (FileStream outputStream = File.OpenWrite(ResultFileName))
+                using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                using (Stream responseStream = response.GetResponseStream())
                 {
-                    do
+                    int readCount = 0;
+                    int ReadSize = 0;
+                    byte[] buffer = new byte[2048];
+                    using (FileStream outputStream = File.Create(ResultFileName))
                     {
-                        ReadSize = responseStream.Read(buffer, 0, 2048);
-                        outputStream.Write(buffer, 0, ReadSize);
-                        readCount = readCount + ReadSize;
+                        do
+                        {
+                            ReadSize = responseStream.Read(buffer, 0, 2048);
+                            outputStream.Write(buffer, 0, ReadSize);
+                            readCount = readCount + ReadSize;
+                        }
+                        while (ReadSize != 0);
                     }
-                    while (ReadSize != 0 || readCount == 0);
                 }
             }
             catch (WebException e)
@@ -108,7 +110,7 @@ namespace Campus.Catalog.Converter.Common
             request2.Credentials = new NetworkCredential(UserName, Password);
             using (FtpWebResponse response = (FtpWebResponse)request2.GetResponse())
             {
-                if (response.StatusCode != FtpStatusCode.DataAlreadyOpen)
+                if (response.StatusCode != FtpStatusCode.DataAlreadyOpen && response.StatusCode != FtpStatusCode.OpeningData)
                 {
                     throw new TracedException("Ошибка при создании директории на сервере.");
                 }
