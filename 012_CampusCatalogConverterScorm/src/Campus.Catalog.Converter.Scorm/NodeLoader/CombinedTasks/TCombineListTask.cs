@@ -59,6 +59,11 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders.CombinedTasks
           columnCounter++;
         }
 
+        while (rowspanInColumn.ContainsKey(columnCounter) && rowspanInColumn[columnCounter] > rowCounter)
+        {
+          columnCounter++;
+        }
+
         if (columnsCount != 0 && columnCounter != columnsCount)
         {
           throw new TracedException(
