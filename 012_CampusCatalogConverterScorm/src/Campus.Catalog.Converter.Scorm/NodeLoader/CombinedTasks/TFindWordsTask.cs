@@ -27,7 +27,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders.CombinedTasks
         if (!string.IsNullOrEmpty(m.Groups[2].Value))
         {
           combinedAnswerRow.WrongAnswer = m.Groups[1].Value;
-          combinedAnswerRow.AnswerText = m.Groups[2].Value;
+          combinedAnswerRow.AnswerText = m.Groups[3].Value;
         }
         else
         {
