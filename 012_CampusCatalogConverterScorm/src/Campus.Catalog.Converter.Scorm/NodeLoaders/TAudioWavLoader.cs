@@ -42,7 +42,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                     {
                         case "имя аудио файла":
 
-                            row["FileName"] = (tr.cells.item(1, 0) as IHTMLElement).innerText;
+                            row["FileName"] = (tr.cells.item(1, 0) as IHTMLElement).innerText.Trim();
 
                             string filename = Path.Combine(Path.GetDirectoryName(inFileName), (string)row["FileName"]);
 
