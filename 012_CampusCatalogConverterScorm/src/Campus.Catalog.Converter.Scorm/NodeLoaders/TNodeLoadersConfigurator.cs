@@ -31,7 +31,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                 var loader = (INodeLoader)Activator.CreateInstance(nodeLoaderInfo.GetNodeLoaderType());                                                  
                 
                 loader.Controller = Controller;
-                loader.RegularReplacement = new List<SReplaceKeyValue>(section.RegularReplacement);
+                loader.RegularReplacement = section.RegularReplacement != null ? new List<SReplaceKeyValue>(section.RegularReplacement) : new List<SReplaceKeyValue>();
 
                 manager.RegisterNodeLoader(nodeLoaderInfo.NodeTypeName, loader);
 
