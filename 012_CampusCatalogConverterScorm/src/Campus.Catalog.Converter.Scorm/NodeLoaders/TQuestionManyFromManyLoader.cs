@@ -52,7 +52,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                         if (tr.cells.length != 2)
                             throw new TracedException("В вопросе этого типа ответы строка ответа должна состоять из двух ячеек: признак правильности и текст ответа.");
 
-                        bool isRightVal = ((IHTMLElement)tr.cells.item(0, 0)).innerText.Trim().ToLower().Trim() != "";
+                        bool isRightVal = (((IHTMLElement)tr.cells.item(0, 0)).innerText ?? "").Trim().ToLower().Trim() != "";
                         string answerText = parseHTML((IHTMLElement)tr.cells.item(1, 0));
 
                         DataRow row;
