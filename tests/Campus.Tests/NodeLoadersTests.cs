@@ -102,6 +102,10 @@ namespace Campus.Tests
             Assert.StartsWith("2 True", blocks[1]);
             Assert.StartsWith("3 False <P class=MsoNormal>Подпись", blocks[2]);
             Assert.Equal(new[] { "Иванов 1", "на работу 2", "Петров ", "Сидоров ", "в отпуск ", "уволить " }, Rows("Answer", form, "AnswerText", "Number"));
+            // два поля в одном абзаце: абзац - один блок, ответы его полей - по разу
+            var twoFields = Load(new TFormLoader(), "12", Table("Заполните заявление", "Образец",
+                "Петров|Прошу [принять {на работу}] и [перевести {в отдел}]", "Сидоров", "в отпуск", "уволить"));
+            Assert.Equal(new[] { "на работу 1", "в отдел 2", "Петров ", "Сидоров ", "в отпуск ", "уволить " }, Rows("Answer", twoFields, "AnswerText", "Number"));
 
             var pair = Load(new TConformityLoader(), "8", Table("Левый текст|<i>Правый</i> текст"));
             Assert.Equal(new[] { "Левый текст <I>Правый</I> текст" }, Rows("TextPair", pair, "Text1", "Text2"));

@@ -84,6 +84,8 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                     foreach (Match M in matches)
                     {
                         ifrom = paragraphs.Search(M.Index);
+                        if (ifrom <= lastend)
+                            continue;
                         if (ifrom - lastend > 1)
                         {
                             SB.Length = 0;
