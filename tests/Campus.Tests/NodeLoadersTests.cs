@@ -81,14 +81,14 @@ namespace Campus.Tests
             Assert.Equal(new[] { "1 Как вам курс? ", "2 Продолжить? True" }, new[] { poll7, poll9 }.Select(n => Rows("Question", n, "Number", "QuestionText", "IsSingleChoice")[0]));
             Assert.Equal(new[] { "1 Хорошо  ", "2 Другое 3 " }, Rows("Answer", poll7, "Number", "AnswerText", "LinesCount", "NextQuestion"));
             Assert.Equal(new[] { "1 Да  2", "2 Нет 1 " }, Rows("Answer", poll9, "Number", "AnswerText", "LinesCount", "NextQuestion"));
-            // отдельные загрузчики типов 7 и 9: номер вопроса 7 ведется по продукту, у 9 число строк в первой ячейке
+            // отдельные загрузчики типов 7 и 9: номер вопроса 7 ведется по продукту, у 9 следующий вопрос в первой ячейке, число строк во второй
             var numbered = new TPoll7Loader();
             Load(numbered, "7", Table("Первый", "|Да"));
             var second = Load(numbered, "7", Table("Второй", "2|Нет"));
-            var single = Load(new TPoll9Loader(), "9", Table("Один ответ", "4||Да"));
+            var single = Load(new TPoll9Loader(), "9", Table("Один ответ", "4|2|Да"));
             Assert.Equal(new[] { "2 Второй" }, Rows("Question", second, "Number", "QuestionText"));
             Assert.Equal(new[] { "1 Нет 2" }, Rows("Answer", second, "Number", "AnswerText", "LinesCount"));
-            Assert.Equal(new[] { "1 Да 4" }, Rows("Answer", single, "Number", "AnswerText", "LinesCount"));
+            Assert.Equal(new[] { "1 Да 2 4" }, Rows("Answer", single, "Number", "AnswerText", "LinesCount", "NextQuestion"));
 
             // бланк: вопрос, образец, слева неправильные ответы, справа текст бланка с полем [...] и ответами {...}
             var form = Load(new TFormLoader(), "12", Table("Заполните заявление", "Образец",

@@ -304,7 +304,8 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                         }
                         string ansText = parseHTML((IHTMLElement)TR.cells.item(2, 0));
                         int? lines = null;
-                        string sLines = ((TR.cells.item(0, 0) as IHTMLElement).innerText).Trim();
+                        int? nextquestion = null;
+                        string sLines = ((TR.cells.item(1, 0) as IHTMLElement).innerText).Trim();
                         if (!string.IsNullOrEmpty(sLines))
                         {
                             try
@@ -321,6 +322,24 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                             }
                         }
 
+                        // Следующий вопрос
+                        string sNextQuestion = ((TR.cells.item(0, 0) as IHTMLElement).innerText).Trim();
+                        if (!string.IsNullOrEmpty(sNextQuestion))
+                        {
+                            try
+                            {
+                                nextquestion = Convert.ToInt32(sNextQuestion);
+                            }
+                            catch (FormatException E)
+                            {
+                                throw new TracedException(rsErrors.WrongAnswerCellLinesType, E);
+                            }
+                            if (nextquestion.Value <= 0)
+                            {
+                                throw new TracedException(rsErrors.WrongAnswerCellLinesValue);
+                            }
+                        }
+
                         // записываем строку в таблицу
                         DataRow ans = Node.Table.DataSet.Tables["Answer"].NewRow();
                         ans["AnswerID"] = Guid.NewGuid();
@@ -328,6 +347,7 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                         ans["NodeID"] = Node.NodeID;
                         ans["AnswerText"] = ansText;
                         if (lines.HasValue) ans["LinesCount"] = lines.Value;
+                        if (nextquestion.HasValue) ans["NextQuestion"] = nextquestion.Value;
                         Node.Table.DataSet.Tables["Answer"].Rows.Add(ans);
 
                     }
