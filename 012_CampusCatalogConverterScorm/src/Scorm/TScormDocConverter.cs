@@ -392,7 +392,7 @@ namespace Campus.Catalog.Converter.Scorm {
                     body.Capacity += ihtml.length;
                     for (int k = 0; k < ihtml.length; k++) {
                         if (ihtml.item(k, 0) is IHTMLDivElement) {
-                            body.Add(LookForValueTagInDiv((IHTMLElement)ihtml.item(k, 0)));
+                            body.Add(LookForValueTagInDiv((IHTMLElement)ihtml.item(k, 0)) ?? (IHTMLElement)ihtml.item(k, 0));
                         }
                         else {
                             body.Add((IHTMLElement)ihtml.item(k, 0));
