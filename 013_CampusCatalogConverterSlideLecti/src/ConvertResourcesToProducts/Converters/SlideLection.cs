@@ -196,7 +196,7 @@ namespace Campus.Catalog.Converter.SlideLection
 
                 //Если в описании задачи было 2 строки, удалим вторую
                 if (dsStorage.Product.Rows.Count > 1)
-                    dsStorage.Product.Rows[1].Delete();
+                    dsStorage.Product.Rows.RemoveAt(1);
 
 
                 if (dsStorage.Product.Rows.Count == 0)
