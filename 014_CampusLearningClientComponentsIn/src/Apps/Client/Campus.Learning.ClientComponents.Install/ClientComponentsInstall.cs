@@ -19,7 +19,7 @@ namespace Campus.Learning.ClientComponents.Install
             {
                 Process pr = new Process();
                 pr.StartInfo.CreateNoWindow = true;
-                pr.StartInfo.WorkingDirectory = @"%systemroot%\system32\";
+                pr.StartInfo.WorkingDirectory = Environment.ExpandEnvironmentVariables(@"%systemroot%\system32\");
                 pr.StartInfo.FileName = "cmd.exe";
                 pr.StartInfo.Arguments = "/c \"" + Path.Combine(appLocation, "reg.bat") + "\"";
                 pr.Start();
@@ -46,7 +46,7 @@ namespace Campus.Learning.ClientComponents.Install
             {
                 Process pr = new Process();
                 pr.StartInfo.CreateNoWindow = true;
-                pr.StartInfo.WorkingDirectory = @"%systemroot%\system32\";
+                pr.StartInfo.WorkingDirectory = Environment.ExpandEnvironmentVariables(@"%systemroot%\system32\");
                 pr.StartInfo.FileName = "cmd.exe";
                 pr.StartInfo.Arguments = "/c \"" + Path.Combine(appLocation, "unreg.bat") + "\"";
                 pr.Start();
