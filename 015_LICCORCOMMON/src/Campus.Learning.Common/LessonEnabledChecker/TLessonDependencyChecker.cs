@@ -103,8 +103,8 @@ where p.StudyContractID = @StudyContract";
                     , ssrow => ssrow.LessonID
                     , (prow, ssrow) => new {LessonID = (Int32) prow["LessonID"], Succeeded = GoodMarks.Contains(ssrow.MarkKindID)} )
                 .Where(r => r.Succeeded)
-                .Select(r => r.LessonID);
-            return q.Count() == map.Length;
+                .Select(r => r.LessonID).Distinct();
+            return q.Count() == map.Select(r => (Int32)r["LessonID"]).Distinct().Count();
         }
 
 
