@@ -69,8 +69,8 @@ namespace Campus.Learning.Common.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
-        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=db1.example\\filial;Initial Catalog=dbProgressRegister_Kit;User ID=sa" +
-            ";Password=<password>")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=db1.example\\filial;Initial Catalog=dbProgressRegister_Kit;Integrated" +
+            " Security=True")]
         public string dbProgressRegister_KitConnectionString {
             get {
                 return ((string)(this["dbProgressRegister_KitConnectionString"]));
