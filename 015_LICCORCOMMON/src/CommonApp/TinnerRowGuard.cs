@@ -4,6 +4,7 @@ using System.Text;
 using System.Data;
 using System.IO;
 using System.Security.Cryptography;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Campus.BaseEngine.Utils;
 
@@ -19,6 +20,24 @@ namespace Campus.Learning.Common
     {
         static readonly byte[] ivec =
             MD5.Create().ComputeHash(Encoding.ASCII.GetBytes(typeof(TInnerRowGuard).Name));
+
+        /// <summary>
+        /// Ограничивает набор типов, допустимых при десериализации полей строки
+        /// </summary>
+        private sealed class RowDataBinder : SerializationBinder
+        {
+            static readonly Type[] allowed = new Type[] {
+                typeof(string), typeof(decimal), typeof(DateTime), typeof(DateTimeOffset), typeof(TimeSpan),
+                typeof(Guid), typeof(DBNull), typeof(byte[]), typeof(object[]), typeof(object[][]) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type t = Type.GetType(typeName + ", " + assemblyName);
+                if (t != null && (t.IsPrimitive || Array.IndexOf(allowed, t) >= 0 || t.FullName == "System.UnitySerializationHolder"))
+                    return t;
+                throw new SerializationException(typeName);
+            }
+        }
 
         /// <summary>
         /// Достать из строки поля данных, за исключением DataColumn col
@@ -91,6 +110,7 @@ namespace Campus.Learning.Common
             using (MemoryStream ms = new MemoryStream(rowdata))
             {
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new RowDataBinder();
                 object[][] aarr = (object[][])bf.Deserialize(ms);
                 foreach (object[] item in aarr)
                     dict.Add((string)item[0], item[1]);
