@@ -136,7 +136,7 @@ namespace Campus.Learning.Common
                         continue;
                     }
                 }
-                if (parPageIndex == page || paragraph.IsEndOfSection)
+                if (parPageIndex == page || (paragraph.IsEndOfSection && pageNums.Contains(parPageIndex)))
                 {
                     // загружен "прочий" параграф или конец секции - проверяем, не "переполз" ли он на один из запрещённых к выдаче листов
                     int endpageindex = lc.GetEndPageIndex(paragraph);
