@@ -167,6 +167,9 @@ namespace Campus.Learning.Common.TableLoaders
 			databaseDataSource.PersonalLessonLoader = this.PersonalLessonLoader;
 			if (databaseDataSource.StudySession.Rows.Count > 0)
 			{
+				DataRow row = databaseDataSource.StudySession.Rows[0];
+				this.Controller.Services.GetService<IRowSpecial>().Restore(row, row.Table.Columns["Hash"], TKeyManager.Key);
+				row.AcceptChanges();
 				IStudySession result = (IStudySession)databaseDataSource.StudySession.Rows[0];
 				result.onFinish += new EventHandler(this.result_onFinish);
 				return result;
