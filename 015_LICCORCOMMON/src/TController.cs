@@ -336,6 +336,9 @@ namespace Campus.Learning.Common
 
       lock ( this )
       {
+        if ( Initialized )
+          return;
+
         new TLearningProductPlayerFactoryConfigurator( this ).Configure();
 
         if (this.workMode == EWorkMode.LIC)
