@@ -179,10 +179,11 @@ namespace Campus.Learning.Controls.CompareSounds
 
                 if (MaxSoundLength > 0)
                 {
+                    TSimpleBinaryAudioSink sink = audioSink;
                     WaitCallback wc = (o) =>
                         {
                             Thread.Sleep(MaxSoundLength);
-                            Dispatcher.BeginInvoke(() => StopRecord());
+                            Dispatcher.BeginInvoke(() => { if (audioSink == sink) StopRecord(); });
                         };
                     ThreadPool.QueueUserWorkItem(wc);
                     
