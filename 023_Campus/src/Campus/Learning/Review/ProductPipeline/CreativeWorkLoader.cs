@@ -115,7 +115,8 @@ namespace Campus.Learning.Review {
 
 							if (node.Name.ToLower() == "w:tr") { // строка
 								var tblColNode = node.SelectSingleNode(".//w:tc", nsmgr); // первая колонка
-								if (tblColNode != null && excludeRule.Texts.Any(x => tblColNode.InnerText.ToLower().Contains(x.ToLower()))) {
+								excludeRule = tblColNode == null ? null : excluderules.FirstOrDefault(r => !r.Found && r.Texts.Any(x => tblColNode.InnerText.ToLower().Contains(x.ToLower())));
+								if (excludeRule != null) {
 									nodeToDelete.Add(node);
 									excludeRule.Found = true;
 								}
