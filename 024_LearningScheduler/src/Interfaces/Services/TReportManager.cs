@@ -94,6 +94,7 @@ where ss.EndTime is not null and  ss.StudyContractID = '{0}'";
             foreach (DataRow row in dtSchedule.Rows)
             {
                 int lessonID = (int)row["PersonalLessonID"];
+                if (!dcLesson.ContainsKey(lessonID)) continue;
                 var module = result[dcLesson[lessonID].ModuleID];
                 module.PlanTime += dcLesson[lessonID].Duration;
                 result[dcLesson[lessonID].ModuleID] = module;
@@ -217,17 +218,18 @@ where ss.EndTime is not null and  ss.StudyContractID = @StudyContractID";
 
             string queryStudySessionPlaned = @"select sh.ScheduleID, sh.StartDate, ss.LessonID, ss.MarkKindID, ss.EndTime
 from Schedule sh
-left outer join StudySession ss on ss.LessonID = sh.LessonID 
+left outer join StudySession ss on ss.LessonID = sh.LessonID and ss.StudyContractID = sh.StudyContractID
 where sh.StudyContractID = @StudyContractID";
             
             DataTable dtStudySessionPlaned = ExecuteForContract(dbBELRONO, queryStudySessionPlaned, StudyContractID);
 
             DataRow[] sheduleRows = dtStudySessionPlaned.Select(string.Empty, "StartDate asc");
+            if (sheduleRows.Length == 0) return 0;
             double intervalDays = ((DateTime)sheduleRows[sheduleRows.Length - 1]["StartDate"] - (DateTime)sheduleRows[0]["StartDate"]).TotalDays;
             double daysFromStart = (DateTime.Today - (DateTime)sheduleRows[0]["StartDate"]).TotalDays;
 
             int leassonsPassed = 0;
-            Array.ForEach(dtStudySessionPlaned.Select("LessonID is not null"), row => leassonsPassed += dcIsBad[(int)row["MarkKindID"]] ? 0 : 1);              
+            Array.ForEach(dtStudySessionPlaned.Select("LessonID is not null and MarkKindID is not null"), row => leassonsPassed += dcIsBad[(int)row["MarkKindID"]] ? 0 : 1);              
             return leassonsPassed * intervalDays / (sheduleRows.Length * daysFromStart);
         }
 
