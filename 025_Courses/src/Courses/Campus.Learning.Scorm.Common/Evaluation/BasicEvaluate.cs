@@ -6,6 +6,7 @@ using Campus.BaseEngine.Interfaces;
 using Campus.Learning.Evaluation;
 using Microsoft.LearningComponents.Storage.DataSet;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace Campus.Learning.Scorm.Common.Evaluation
 {
@@ -153,7 +154,7 @@ namespace Campus.Learning.Scorm.Common.Evaluation
                 try
                 {
                     var r = (NorlavexTraining.ActivityPackageItemRow[])dsTraining.ActivityPackageItem.Select(string.Format("ActivityIdFromManifest = 'Node_{0}'", nodeId.Replace("'", "''")));
-                    return Convert.ToDouble(Regex.Match(r[0].DataModelCache, @"<imsss:rollupRules[^>]+?objectiveMeasureWeight=""([^""]+)""[^>]*?>").Groups[1].Value);
+                    return Convert.ToDouble(Regex.Match(r[0].DataModelCache, @"<imsss:rollupRules[^>]+?objectiveMeasureWeight=""([^""]+)""[^>]*?>").Groups[1].Value, CultureInfo.InvariantCulture);
                 }
                 catch
                 {
