@@ -86,7 +86,7 @@ namespace Campus.Learning.Scorm.Common
                                     EscapeFilterValue((string) answerRow["AnswerID"])))));
                     var converter = Converters[lsTypes[0].TypeName];
                     var answerLinkTable = scormdata.Tables["AnswerLink"];
-                    var answerLinks = answerLinkTable.Select(conditions);
+                    var answerLinks = conditions.Length == 0 ? new DataRow[0] : answerLinkTable.Select(conditions);
                     question.Answer = converter.Convert(answerLinks);
                     return question;
                 });
