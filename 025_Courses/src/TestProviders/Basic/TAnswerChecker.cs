@@ -152,7 +152,8 @@ namespace Campus.Learning.Scorm.Common.Evaluation
             Array.Sort<string[]>(QuestionAnswer, CompareStringPair);
             int correctAnswers = 0;
 
-            Array.ForEach<string[]>((string[][])answer, a => { if (Array.BinarySearch(QuestionAnswer, a, new StringPairComparer()) >= 0) correctAnswers++; });
+            List<int> matched = new List<int>();
+            Array.ForEach<string[]>((string[][])answer, a => { int idx = Array.BinarySearch(QuestionAnswer, a, new StringPairComparer()); if (idx >= 0 && !matched.Contains(idx)) { matched.Add(idx); correctAnswers++; } });
 
             int result = (int)Math.Ceiling(correctAnswers * 100.0 / (QuestionAnswer.Length + ((string[][])answer).Length - correctAnswers));
             return result;
