@@ -171,7 +171,7 @@ namespace Campus.Tests
                     works, new Guid(session.GetState(101)) + " " + session.GetState(102).Length };
             });
             Assert.Equal(new[] { "True True", "200 [{\"criteria\":[{\"caption\":\"Содержание\",\"name\":\"content\",\"weight\":0.7},{\"caption\":\"Замечания\",\"name\":\"remark\",\"weight\":null}],"
-                + "\"discip\":\"Математика\",\"id\":\"b2000000-0000-0000-0000-000000000001\",\"ranges\":[{\"mark\":4,\"maxValue\":40,\"minValue\":0},{\"mark\":3,\"maxValue\":80,\"minValue\":40},{\"mark\":1,\"maxValue\":100,\"minValue\":80}],"
+                + "\"discip\":\"Математика\",\"id\":\"b2000000-0000-0000-0000-000000000001\",\"ranges\":[{\"mark\":4,\"maxValue\":39,\"minValue\":0},{\"mark\":3,\"maxValue\":79,\"minValue\":40},{\"mark\":1,\"maxValue\":100,\"minValue\":80}],"
                 + "\"rating\":null,\"theme\":\"Решение уравнений\",\"url\":\"\\/reports\\/1002.mp3\"}]", "b2000000-0000-0000-0000-000000000001 0" }, result);
         }
 

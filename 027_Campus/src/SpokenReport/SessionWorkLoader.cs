@@ -106,7 +106,7 @@ namespace Campus.Learning.SpokenReport
 
 					for (var i = 0; i < marks.Length; i++)
 					{
-						var maxValue = (i == marks.Length - 1) ? 100 : marks[i + 1].minValue;
+						var maxValue = (i == marks.Length - 1) ? 100 : marks[i + 1].minValue - 1;
 
 						ranges.Add(
 							new MarkRange
