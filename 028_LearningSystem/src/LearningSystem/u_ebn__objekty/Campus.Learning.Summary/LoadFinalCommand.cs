@@ -32,9 +32,9 @@ namespace Campus.Learning.Summary
                 File.Copy(fileName, Path.Combine(summaryTempPath, Path.GetFileName(fileName)));
             });
             var curDir = new DirectoryInfo(curIDLoadPath);
-            foreach (var curSubDir in curDir.GetDirectories())
+            foreach (var curSubDir in curDir.GetDirectories("*", SearchOption.AllDirectories))
             {
-                var dest = new DirectoryInfo(Path.Combine(summaryTempPath, curSubDir.Name));
+                var dest = new DirectoryInfo(Path.Combine(summaryTempPath, curSubDir.FullName.Substring(curDir.FullName.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)));
                 if (!dest.Exists)
                     dest.Create();
                 Array.ForEach(Directory.GetFiles(curSubDir.FullName).Where(nm => Regex.IsMatch(nm, @"(\.xml|\.zip)$")).ToArray(), fileName => File.Delete(fileName));
