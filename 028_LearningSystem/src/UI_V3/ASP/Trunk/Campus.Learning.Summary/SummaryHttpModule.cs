@@ -36,6 +36,14 @@ namespace Campus.Learning.Summary
             string tpid = request.QueryString["tpid"];
             string sid = request.QueryString["sid"];
 
+            if (string.IsNullOrEmpty(tpid) && string.IsNullOrEmpty(sid) && request.UrlReferrer != null &&
+                request.UrlReferrer.AbsoluteUri.ToLower().Contains(@"action=getres"))
+            {
+                var referrerQuery = HttpUtility.ParseQueryString(request.UrlReferrer.Query);
+                tpid = referrerQuery["tpid"];
+                sid = referrerQuery["sid"];
+            }
+
             IDbManager dbManager = Controller.Services.GetService<IDbManager>();
             object objPath = null;
             int tpidValue = 0;
@@ -115,7 +123,7 @@ namespace Campus.Learning.Summary
                     {
                         var files = Directory.GetFiles(
                                                         Path.GetDirectoryName(filePath),
-                                                        Path.GetFileName(filePath),
+                                                        Path.GetFileName(request.Url.LocalPath),
                                                         SearchOption.AllDirectories
                                                     ).ToArray();
 
@@ -126,9 +134,9 @@ namespace Campus.Learning.Summary
                         }
                         else
                         {
-                            string contentType = Registry.GetValue(@"HKEY_CLASSES_ROOT\" + Path.GetExtension(filePath), "Content Type", null) as string;
+                            string contentType = Registry.GetValue(@"HKEY_CLASSES_ROOT\" + Path.GetExtension(files[0]), "Content Type", null) as string;
                             HttpContext.Current.Response.ContentType = contentType;
-                            HttpContext.Current.Response.BinaryWrite(File.ReadAllBytes(filePath));
+                            HttpContext.Current.Response.BinaryWrite(File.ReadAllBytes(files[0]));
                         }
                     }
                     catch
