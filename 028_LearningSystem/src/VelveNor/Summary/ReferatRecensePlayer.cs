@@ -218,6 +218,7 @@ namespace Campus.Learning.Summary
                                         new { ResourceID = (int)i["ResourceID"], UrlLink = (string)i["UrlLink"], Description = (string)i["Description"] });
 
                                 var resourceArr = resources.ToArray();
+                                if (resourceArr.Length == 0) { prod_Kind.RemoveAt(n); continue; }
 
                                 var resource = resourceArr[GetRand(resourceArr.Length)];
 
