@@ -95,6 +95,7 @@ namespace Campus.Learning.UniversalPlayer
         {
             base.OnUnload(e);
             Player.onUpdateUI -= onUpdateUI;
+            Player.OnShowMessage -= Player_OnShowMessage;
         }
 
         /// <summary>
