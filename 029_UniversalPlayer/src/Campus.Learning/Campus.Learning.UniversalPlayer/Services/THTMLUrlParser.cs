@@ -5,6 +5,7 @@ namespace Campus.Learning.UniversalPlayer.Services
     using Campus.Learning.Common.Data;
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
     using System.Text.RegularExpressions;
     using System.Web;
@@ -78,7 +79,7 @@ namespace Campus.Learning.UniversalPlayer.Services
             {
                 stdAttributeID = _controller.Services.GetService<IDbManager>()["ContingentC"]
                     .ExecuteScalar(String.Format("exec pr_GetStdAttribute {0}", session.StudyContractID));
-                if (stdAttributeID == null)
+                if (stdAttributeID == null || stdAttributeID is DBNull)
                 {
                     stdAttributeID = -1000;
                 }
@@ -99,7 +100,9 @@ namespace Campus.Learning.UniversalPlayer.Services
             if(allowImageConvert == "true" && !skipImageConvert && !SkipConvertTPKindIDs.Contains(session.TrainingProduct.TPKindID))
             {
                 float zoom = 1.0f;
-                float.TryParse(_configSettings.GetStringItem("GlobalSettings", "HtmlToImageZoom"), out zoom);
+                var zoomSetting = _configSettings.GetStringItem("GlobalSettings", "HtmlToImageZoom");
+                if (!float.TryParse(zoomSetting, out zoom) && !float.TryParse(zoomSetting, NumberStyles.Float, CultureInfo.InvariantCulture, out zoom))
+                    zoom = 1.0f;
 
                 var converter = _controller.Services.GetService<IHtmlToImageConverter>();
                 ImageInfo result = converter.ConvertHtmlToImage(text, (int)(((width == 0 ? 1024 : width) * zoom)), 0, session.TPID, zoom);
