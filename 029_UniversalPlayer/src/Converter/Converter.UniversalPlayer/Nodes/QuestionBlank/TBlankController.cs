@@ -11,7 +11,7 @@ namespace Campus.Learning.UniversalPlayer.Nodes.QuestionBlank
     /// Бланк: образец заполнения и текст бланка (таблица Blank продукта), в бланк выбираются правильные варианты
     /// (Answer узла). Выбор хранится и проверяется, как у вопроса с выбором нескольких ответов.
     /// </summary>
-    public class TBlankController : TOneManyController
+    public class TBlankController : TManyManyController
     {
         public TBlankController(IMenuItem menuItem, TUniversalDataProvider dataProvider, NorlavexUniversal dsUniversal, NorlavexScormData dsScormData, HTMLProcessor htmlProcessor, IUniversalPlayer player)
             : base(menuItem, dataProvider, dsUniversal, dsScormData, htmlProcessor, player)
