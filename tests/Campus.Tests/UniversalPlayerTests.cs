@@ -172,6 +172,11 @@ namespace Campus.Tests
 
                 player.Finish();
                 string html = player.GetResultHTML();
+                // страница результатов завершенной сессии - новым плеером: оценка та же, сессия не завершается заново
+                var shown = (TUniversalPlayer)CreatePlayer(c, session);
+                int finishes = 0;
+                shown.OnLearningFinished += (s, e) => finishes++;
+                string shownHtml = shown.GetResultHTML();
                 return new[]
                 {
                     answered,
@@ -179,6 +184,7 @@ namespace Campus.Tests
                     checkResult.ProcComplite + " " + checkResult.UserResult.ToString("0") + "/" + checkResult.MaxResult.ToString("0") + " " + checkResult.MissedCount,
                     Status(session) + " " + session.ProcComplete,
                     html.Contains("выполненных верно</td><td>3<") + " " + html.Contains("Алгебра") + " " + html.Contains("Геометрия"),
+                    session.ProcComplete + " " + finishes + " " + shownHtml.Contains("выполненных верно</td><td>3<"),
                 };
             });
             Assert.Equal(new[]
@@ -188,6 +194,7 @@ namespace Campus.Tests
                 "75 3/4 0",
                 "Finished 75",
                 "True True True",
+                "75 0 True",
             }, result);
         }
 

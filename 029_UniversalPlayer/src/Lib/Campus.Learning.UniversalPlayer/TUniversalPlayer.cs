@@ -315,8 +315,6 @@ namespace Campus.Learning.UniversalPlayer
         }
         public void PrepareData()
         {
-            if (StudySession.StudySessionStatus == EStudySessionStatus.Finished)
-                Finish();
             _dataProvider.LoadData(_dsUniversal.MenuNode);
             InitNavigation();
         }
