@@ -97,7 +97,11 @@ namespace Campus.Learning.UniversalPlayer.Nodes.LS
 
             while (trLinks.Count > 0)
             {
+                var rootParentID = trLinks[0].ParentID;
+                var rootParentSeen = nodes.Contains(rootParentID);
                 CheckReqursive(trLinks[0], trLinks, nodes);
+                if (!rootParentSeen && nodes.Contains(rootParentID))
+                    throw new Exception("Looooop detected.");
             }
         }
 
