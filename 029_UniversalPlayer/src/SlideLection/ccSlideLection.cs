@@ -121,8 +121,8 @@ namespace Campus.Learning.UniversalPlayer.CustomPlayers.SL
 		protected override void RunPostScripts()
 		{
 			base.RunPostScripts();
-			RunScriptHelper("var BaseURL = decodeURIComponent('" + HttpUtility.UrlEncode(Player.GetContentPath()) + "');");
-			RunScriptHelper("var SoundName = decodeURIComponent('" + HttpUtility.UrlEncode(Player.GetSoundFileName()) + "');");
+			RunScriptHelper("var BaseURL = decodeURIComponent('" + HttpUtility.UrlEncode(Player.GetContentPath()).Replace("+", "%20") + "');");
+			RunScriptHelper("var SoundName = decodeURIComponent('" + HttpUtility.UrlEncode(Player.GetSoundFileName()).Replace("+", "%20") + "');");
 
 			string modalKeyFirstStart = string.Format("SlideLectionStartModal{0}", Player.StudySession.StudySessionID.ToString());
 
