@@ -47,7 +47,7 @@ namespace Campus.Learning.UniversalPlayer.Nodes.DummyQuestion
 		    if (userTypeID == null)
 		    {
 		        userTypeID = _player.Controller.Services.GetService<BaseEngine.DataAccess.IDbManager>()["ContingentC"].ExecuteScalar(string.Format("exec pr_GetStdAttribute {0}", _player.StudySession.StudyContractID));
-		        if (userTypeID == null)
+		        if (userTypeID == null || userTypeID is DBNull)
 		            userTypeID = -1000;
 
 		        HttpContext.Current.Session["StdAttributeID"] = userTypeID;
