@@ -358,7 +358,7 @@ namespace Campus.Learning.VoiceRecognition.Component {
             try
             {
                 soundPlayer.Stop();
-                btPlay.Visible = false;
+                btPlay.Visible = true;
                 btStopPlay.Visible = true;
             }
             catch (Exception ex)
@@ -383,9 +383,22 @@ namespace Campus.Learning.VoiceRecognition.Component {
                 soundPlayer.Stream.Seek(0, SeekOrigin.Begin);
                 ThreadPool.QueueUserWorkItem((object o) =>
                 {
-                    IsPlayingDisable = true;
-                    soundPlayer.PlaySync();
-                    IsPlayingDisable = false;
+                    try
+                    {
+                        try
+                        {
+                            IsPlayingDisable = true;
+                            soundPlayer.PlaySync();
+                        }
+                        finally
+                        {
+                            IsPlayingDisable = false;
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        MessageBox.Show(rsStrings.PlayError);
+                    }
                 });
             }
             catch (Exception ex)
