@@ -137,11 +137,20 @@ public class StudySession : System.Web.Services.WebService {
         }
         if(StateData!="")
             session.SetState(Position, File.ReadAllBytes(StateData));
+        IAbstractFactory factory = ((IAbstractFactory)SessionData.Controller.Services.GetService<IAbstractFactory>());
+        IStudySessionLoader loader = SessionData.Controller.Services.GetService<IStudySessionLoader>();
         ThreadPool.QueueUserWorkItem(delegate(object state)
         {
-            IAbstractFactory factory = ((IAbstractFactory)SessionData.Controller.Services.GetService<IAbstractFactory>());
-            ILearningProductPlayer player = factory.LoadLearningProductPlayer(session);
-            player.Finish();
+            try
+            {
+                ILearningProductPlayer player = factory.LoadLearningProductPlayer(session);
+                player.Finish();
+                loader.SaveSession(session);
+            }
+            catch (Exception e)
+            {
+                Trace.TraceError(e.ToString());
+            }
         });
     }
 }
