@@ -45,7 +45,10 @@ using Campus.Learning.Common.Data;
             }
             catch (Exception ex)
             {
-                Response.Write(ex.ToString());
+                System.Diagnostics.Trace.TraceError(ex.ToString());
+                Response.Clear();
+                Response.StatusCode = 500;
+                Response.Write("Ошибка при получении файла.");
             }
         }        
         #region IPage Members
