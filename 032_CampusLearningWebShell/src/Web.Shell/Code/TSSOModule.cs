@@ -21,7 +21,7 @@ namespace Campus.Learning.Web.Shell.Code
     {
         public void Init(System.Web.HttpApplication context)
         {
-            context.BeginRequest += new EventHandler(context_BeginRequest);
+            context.PostAuthenticateRequest += new EventHandler(context_BeginRequest);
             context.PostRequestHandlerExecute += new EventHandler(context_AuthorizeRequest);
         }
 
