@@ -57,7 +57,7 @@ public partial class ScheduleCreate : BasePage<ScheduleCreatePresenter>
             dict.Add(wi.DayNumber, wi);
         }
         TWorkTimePool pool = new TWorkTimePool();
-        for (int i = 0; i < (DateEditTo.Date - DateEditFrom.Date).TotalDays; i++)
+        for (int i = 0; i <= (DateEditTo.Date - DateEditFrom.Date).TotalDays; i++)
         {
             DateTime dt = DateEditFrom.Date.AddDays(i);
             int dayNm = ((int)dt.DayOfWeek + 6) % 7;
