@@ -16,7 +16,10 @@ namespace Campus.Learning.Web
             get
             {
                 if (ViewState["PresenterID"] == null)
+                {
+                    RemoveDeadPresenters();
                     ViewState["PresenterID"] = Guid.NewGuid();
+                }
 
                 string presenterKey = ViewState["PresenterID"].ToString();
                 if (Application[presenterKey] == null || !((WeakReference)Application[presenterKey]).IsAlive)
@@ -25,6 +28,25 @@ namespace Campus.Learning.Web
                 WeakReference reference = (WeakReference)Application[presenterKey];
                 ((IBasePresenter)reference.Target).SetPageObject(this);
                 return (PresenterType)reference.Target;
+            }
+        }
+
+        private void RemoveDeadPresenters()
+        {
+            Application.Lock();
+            try
+            {
+                foreach (string key in Application.AllKeys)
+                {
+                    Guid id;
+                    WeakReference reference = Application[key] as WeakReference;
+                    if (reference != null && !reference.IsAlive && Guid.TryParse(key, out id))
+                        Application.Remove(key);
+                }
+            }
+            finally
+            {
+                Application.UnLock();
             }
         }
 
