@@ -79,7 +79,7 @@ namespace Campus.Learning.WorkBook
                 
         public object GetAdditionalData(string AdditionalDataID)
         {
-            string file = Path.Combine(GetContentPath(), Regex.Replace(AdditionalDataID, @"(^[^_0-9a-zа-я]*)|(:)|(\.\.)", "", RegexOptions.IgnoreCase));
+            string file = Path.Combine(GetContentPath(), Regex.Replace(AdditionalDataID.Replace(":", ""), @"(^[^_0-9a-zа-я]*)|(:)|(\.\.)", "", RegexOptions.IgnoreCase));
             if (File.Exists(file))
             {                
                 FileInfo fi = new FileInfo(file);
