@@ -45,12 +45,12 @@ namespace Campus.Learning.WorkBook
             WorkBookModel model = Player.GetData();
             _panel = new Panel { CssClass = "workBook ui-state-highlight ui-corner-all" };
             this.Controls.Add(_panel);
-            AddHTML("<div class='Caption'><h2>" + model.Caption + "</h2></div>");
+            AddHTML("<div class='Caption'><h2>" + HttpUtility.HtmlEncode(model.Caption) + "</h2></div>");
             AddHTML("<div class='subCaption'>" + rsStrings.Documents + "</div>");  
             AddHTML("<ul class = 'documents'>");  
             foreach (var document in model.Documents)
             {
-                AddHTML("<li><a class ='file' data-fileName='"+document.FileName+"' href='getblob.aspx?sessionid=" + Player.StudySession.StudySessionID + "&id=" + HttpUtility.UrlEncode(document.FileName) + "' title='"+rsStrings.Download+"'>" + document.Caption + "</a></li>");
+                AddHTML("<li><a class ='file' data-fileName='"+HttpUtility.HtmlEncode(document.FileName)+"' href='getblob.aspx?sessionid=" + Player.StudySession.StudySessionID + "&id=" + HttpUtility.UrlEncode(document.FileName) + "' title='"+rsStrings.Download+"'>" + HttpUtility.HtmlEncode(document.Caption) + "</a></li>");
             }
 
             AddHTML("</ul>");
