@@ -68,6 +68,8 @@ namespace PlayerHost
             result.PersonalLessonLoader = (IPersonalLessonLoader)loaders[controller.dsProgressRegister.PersonalLesson];
             result.StudySessionLoader = controller.Services.GetService<IStudySessionLoader>();
             var lesson = (IPersonalLesson)result.PersonalLessonLoader.GetItem<DataRow>(personalLessonID);
+            if (lesson.StudyContractID != (string)Session["CurrentStudyContract"])
+                throw new TracedException("Занятие {0} не найдено.", personalLessonID);
             var session = result.StudySession.NewStudySessionRow();
             session.StudySessionID = Guid.NewGuid();
             session.StudyContractID = lesson.StudyContractID;
@@ -95,7 +97,7 @@ namespace PlayerHost
             if (player == null)
             {
                 IStudySession session = loader.GetStudySession(id);
-                if (session == null)
+                if (session == null || session.StudyContractID != (string)Session["CurrentStudyContract"])
                     throw new TracedException("Сессия {0} не найдена.", id);
                 if (session.StudySessionStatus == EStudySessionStatus.Finished && loader.GetChildStudySessions(id).Length == 0)
                 {
