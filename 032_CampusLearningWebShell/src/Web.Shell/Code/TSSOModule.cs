@@ -21,15 +21,15 @@ namespace Campus.Learning.Web.Shell.Code
     {
         public void Init(System.Web.HttpApplication context)
         {
-            context.PostAuthenticateRequest += new EventHandler(context_BeginRequest);
-            context.PostRequestHandlerExecute += new EventHandler(context_AuthorizeRequest);
+            context.PostAuthenticateRequest += new EventHandler(context_PostAuthenticateRequest);
+            context.PostRequestHandlerExecute += new EventHandler(context_PostRequestHandlerExecute);
         }
 
-        private void context_AuthorizeRequest(object sender, EventArgs e)
+        private void context_PostRequestHandlerExecute(object sender, EventArgs e)
         {
         }
 
-        private void context_BeginRequest(object sender, EventArgs e)
+        private void context_PostAuthenticateRequest(object sender, EventArgs e)
         {
             HttpApplication app = ((HttpApplication)sender);
             if (app.User == null)
