@@ -105,7 +105,7 @@ public class StudySession : System.Web.Services.WebService {
             {
                 throw new TracedException("Сессия находится не в правильном статусе.");
             }
-            IAbstractFactory factory = ((IAbstractFactory)SessionData.Controller.Services.GetService<IAbstractFactory>());
+            IAbstractFactory factory = SessionData.Controller.Services.GetService<IAbstractFactory>();
             ILearningProductPlayer player = factory.LoadLearningProductPlayer(studySession);
 
             ITrainingProduct product = (ITrainingProduct)SessionData.Controller.Services.GetService<IDataLoadersManager>()[SessionData.Controller.dsProgressRegister.TrainingProduct].GetItem<DataRow>(player.StudySession.TPID);
@@ -137,7 +137,7 @@ public class StudySession : System.Web.Services.WebService {
         }
         if(StateData!="")
             session.SetState(Position, File.ReadAllBytes(StateData));
-        IAbstractFactory factory = ((IAbstractFactory)SessionData.Controller.Services.GetService<IAbstractFactory>());
+        IAbstractFactory factory = SessionData.Controller.Services.GetService<IAbstractFactory>();
         IStudySessionLoader loader = SessionData.Controller.Services.GetService<IStudySessionLoader>();
         ThreadPool.QueueUserWorkItem(delegate(object state)
         {
