@@ -32,7 +32,8 @@ namespace PlayerHost
                 // договор без профиля (LoginPresenter.CheckLogin так же перехватывает ошибку загрузчика)
                 contracts = new IStudyContract[0];
             }
-            if (contracts.Length != 1 || UserName.Text == "")
+            // договор - только учащегося этого пользователя (учащийся пользователя - ContingentC, как при входе по SSO)
+            if (contracts.Length != 1 || loader.GetContractBySSO(UserName.Text, contracts[0].StudyContractID) == null)
             {
                 Error.Text = "Неверный пользователь или номер договора.";
                 return;

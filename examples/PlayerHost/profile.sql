@@ -92,6 +92,7 @@ insert into dbPractic.ContractPractice (ContractPracticeID, StudyContractID, Mod
 values (7, 1001, 1, 405, 3, '3f2504e0-4f89-11d3-9a0c-0305e82c3301');
 insert into dbPractic.dbInfo values ('basePracticTaskPath', 'App_Data/practic');
 insert into ContingentC.[User] values ('u1001', 'ivanov@example.com');
+insert into ContingentC.Identification values ('u1001', 'S1');
 
 -- материал реферат-рецензии (407): продукт ТКДБ 40 другого занятия модуля (409) со статьей в каталоге
 insert into ctg_TPKind values (145, 'TKDB', 'ТКДБ', 'ТКДБ', null);

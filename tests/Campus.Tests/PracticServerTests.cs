@@ -16,6 +16,7 @@ using System.Web.SessionState;
 using Campus.BaseEngine.DataAccess;
 using Campus.BaseEngine.DataManage;
 using Campus.BaseEngine.Interfaces;
+using Campus.BaseEngine.Utils;
 using Campus.BaseEngine.Utils.Settings;
 using Campus.Catalog.Converter.Common.PipeLine;
 using Campus.Learning.Common;
@@ -219,6 +220,10 @@ namespace Campus.Tests
                 context.User = new GenericPrincipal(new GenericIdentity("u1001"), new string[0]);
                 Serve(c, context, new Campus.Learning.Practic.StartPracticHandler());
                 server.Close();
+                // другой пользователь сайта (не учащийся договора сессии) документа по ней не получает
+                var other = new HttpContext(new Request("StartPracticHandler.ashx", "sid=" + session.StudySessionID, null, FormsAuthentication.FormsCookieName + "=ticket", new StringWriter()));
+                other.User = new GenericPrincipal(new GenericIdentity("u1002"), new string[0]);
+                string refused = Assert.Throws<TracedException>(() => Serve(c, other, new Campus.Learning.Practic.StartPracticHandler())).Message;
 
                 DataRow mail = c.Services.GetService<IDbManager>()["dbMessaging"].ExecuteTable(
                     "select m.MessageTypeCode, m.Address, m.XmlData, a.FilePath, a.AttachmentName from Message m inner join MessageAttachment a on a.MessageID = m.MessageID").Rows[0];
@@ -226,14 +231,15 @@ namespace Campus.Tests
                 {
                     output.ToString(), asked,
                     mail["MessageTypeCode"] + " " + mail["Address"] + " " + mail["AttachmentName"] + " " + mail["XmlData"].ToString().Replace("\r", "").Replace("\n", "").Replace(" ", ""),
-                    File.ReadAllText((string)mail["FilePath"])
+                    File.ReadAllText((string)mail["FilePath"]),
+                    refused + " " + c.Services.GetService<IDbManager>()["dbMessaging"].ExecuteScalar("select count(*) from Message")
                 };
             });
             Assert.Equal(new[]
             {
                 "{\"status\":\"0\",\"url\":null}", "/Report/DownLoadReport ticket DirectToPractic.rpt 7 3",
                 "StartPractic ivanov@example.com Направление на практику.pdf <Data><Name>Иван</Name><SecName>Иванович</SecName><SurName>Иванов</SurName></Data>",
-                "%PDF-1.4 направление"
+                "%PDF-1.4 направление", "Сессия относится к другому пользователю. 1"
             }, result);
         }
 

@@ -27,5 +27,6 @@ insert into dbPractic.ContractPractice (ContractPracticeID, StudyContractID, Mod
 values (7, 1001, 1, 305, 3, '3f2504e0-4f89-11d3-9a0c-0305e82c3301');
 insert into dbPractic.dbInfo values ('basePracticTaskPath', '\\files\practic');
 insert into ContingentC.[User] values ('u1001', 'ivanov@example.com');
+insert into ContingentC.Identification values ('u1001', 'S1');
 -- оценка творческой работы занятия 304 ждет проверки на антиплагиат
 insert into dbPlanningEvents.CreativeWorkMarkNotification (StudyContractID, LessonID, TPID) values ('1001', 304, 10);

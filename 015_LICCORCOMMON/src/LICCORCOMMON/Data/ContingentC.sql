@@ -33,3 +33,9 @@ create table [User] (
     UserID nvarchar(50) not null primary key,
     Email nvarchar(255) null
 );
+
+-- Учащийся пользователя: 015 TStudyContractLoader.GetContractBySSO - договор пользователя (вход по SSO, 022 StartPracticHandler).
+create table Identification (
+    UserID nvarchar(50) not null primary key,
+    StudentID nvarchar(20) not null
+);

@@ -18,6 +18,7 @@ using System.Web.Security;
 using Campus.BaseEngine.Interfaces;
 using Campus.Learning.Common.Data;
 using Campus.Learning.Common.TableLoaders;
+using Campus.BaseEngine.DataManage;
 
 namespace Campus.Learning.Practic
 {
@@ -39,6 +40,10 @@ namespace Campus.Learning.Practic
             if (studySession == null)
                 throw new TracedException("Сессия не найдена.");
 
+            // документ строится по договору сессии и отправляется на адрес пользователя: сессия - только его договора
+            var contractLoader = (IStudyContractLoader)Controller.Services.GetService<IDataLoadersManager>()[Controller.dsProgressRegister.StudyContract];
+            if (contractLoader.GetContractBySSO(context.User.Identity.Name, studySession.StudyContractID) == null)
+                throw new TracedException("Сессия относится к другому пользователю.");
 
             if (studySession.StudySessionStatus != EStudySessionStatus.InProcess)
                 throw new TracedException("Сессия находится не в правильном статусе.");
