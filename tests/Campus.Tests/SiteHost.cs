@@ -160,6 +160,18 @@ namespace Campus.Tests
             return name.Success ? name.Groups[1].Value : id;
         }
 
+        /// <summary>Вызов метода веб-службы сайта (SOAP 1.1, пространство имен http://tempuri.org/) с параметрами - элементами.</summary>
+        public Browser Soap(string service, string method, string parameters)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, service)
+            {
+                Content = new StringContent("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><"
+                    + method + " xmlns=\"http://tempuri.org/\">" + parameters + "</" + method + "></soap:Body></soap:Envelope>", System.Text.Encoding.UTF8, "text/xml")
+            };
+            request.Headers.Add("SOAPAction", "\"http://tempuri.org/" + method + "\"");
+            return Read(client.SendAsync(request).Result);
+        }
+
         public Browser Login(string contractNumber)
         {
             return Get("Login.aspx").Post(new Dictionary<string, string> { { "txtLogin", contractNumber }, { "btLogin", "Войти" } });

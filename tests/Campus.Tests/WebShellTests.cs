@@ -87,6 +87,26 @@ namespace Campus.Tests
             Assert.Contains("TP10 Алгебра", browser.Get("UnfinishedSessions.aspx").Text); // начатое занятие - в незаконченных
         }
 
+        [Fact]
+        public void StudySessionServiceStoresTheStateFileOfTheServerTempFolderOnly()
+        {
+            var browser = LoggedIn().Get("SelectProduct.aspx");
+            var lecture = Regex.Match(System.Net.WebUtility.HtmlDecode(browser.Page), "StartClick\\((\\d+),\"[^\"]*\",\"\"\\)");
+            string id = Regex.Match(browser.Post(new Dictionary<string, string> { { "RowIndex", lecture.Groups[1].Value } }).Url, "sessionID=([-0-9a-f]+)").Groups[1].Value;
+            // файл состояния клиент кладет во временную папку сервера (у сайта тестов - tmp профиля)
+            string state = Path.Combine(site.Profile.Root, "tmp", "state.bin"), outside = Path.Combine(site.Profile.Root, "state.bin");
+            File.WriteAllText(state, "состояние");
+            File.WriteAllText(outside, "чужой файл");
+            Func<string, string, Browser> setState = (position, file) => browser.Soap("StudySession.asmx", "SetStudySessionState",
+                "<StudySessionID>" + id + "</StudySessionID><Position>" + position + "</Position><StateData>" + file + "</StateData>");
+            setState("1", state);
+            Assert.False(File.Exists(state));
+            Assert.Contains(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("состояние")), browser.Soap("StudySession.asmx", "GetStudySessionState", "<StudySessionID>" + id + "</StudySessionID><Position>1</Position>").Page);
+            // файл вне временной папки не читается и не удаляется
+            Assert.Throws<InvalidOperationException>(() => setState("2", outside));
+            Assert.True(File.Exists(outside));
+        }
+
         /// <summary>Занятия графика на странице Schedule (неделя с сегодняшним днем или следующая).</summary>
         private static bool ScheduleShowsLessons(Browser browser)
         {
@@ -132,6 +152,29 @@ namespace Campus.Tests
         {
             var browser = LoggedIn().Get("ModuleReport.aspx");
             Assert.Contains("MATH Математика 5 ", browser.Text);
+
+            // график с занятием сегодня: ничего еще не пропущено - учащийся идет по графику
+            string schedule = "Data Source=" + Path.Combine(site.Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, "dbBELRONOResult.mdb");
+            Execute(schedule, "insert into Schedule values ('5c000000-0000-0000-0000-000000000001', '1001', 101, 1, 10, '" + DateTime.Today.ToString("yyyy-MM-dd") + " 00:00:00', '2000-01-01 00:00:00', '2000-01-01 00:00:00')");
+            try
+            {
+                Assert.Contains("Вы обучаетесь согласно индивидуальному графику.", browser.Get("ModuleReport.aspx").Text);
+            }
+            finally
+            {
+                Execute(schedule, "delete from Schedule where ScheduleID = '5c000000-0000-0000-0000-000000000001'");
+            }
+        }
+
+        private static void Execute(string connectionString, string sql)
+        {
+            using (var connection = new SqliteConnection(connectionString))
+            {
+                connection.Open();
+                var command = connection.CreateCommand();
+                command.CommandText = sql;
+                command.ExecuteNonQuery();
+            }
         }
 
         [Fact]

@@ -60,6 +60,7 @@ public class StudySession : System.Web.Services.WebService {
     public void SetStudySessionState(Guid StudySessionID, int Position, string StateData)
     {
         IStudySession studySession = GetStudySession(StudySessionID);
+        StateData = Path.Combine(Path.GetTempPath(), Path.GetFileName(StateData)); // файл состояния - только во временной папке сервера
         lock (studySession) {
             if (studySession.StudySessionStatus == EStudySessionStatus.Finished) {
                 throw new TracedException("Сессия находится не в правильном статусе.");
@@ -136,7 +137,7 @@ public class StudySession : System.Web.Services.WebService {
             throw new TracedException("Сессия находится не в правильном статусе.");
         }
         if(StateData!="")
-            session.SetState(Position, File.ReadAllBytes(StateData));
+            session.SetState(Position, File.ReadAllBytes(Path.Combine(Path.GetTempPath(), Path.GetFileName(StateData))));
         IAbstractFactory factory = SessionData.Controller.Services.GetService<IAbstractFactory>();
         IStudySessionLoader loader = SessionData.Controller.Services.GetService<IStudySessionLoader>();
         ThreadPool.QueueUserWorkItem(delegate(object state)

@@ -227,6 +227,7 @@ where sh.StudyContractID = @StudyContractID";
             if (sheduleRows.Length == 0) return 0;
             double intervalDays = ((DateTime)sheduleRows[sheduleRows.Length - 1]["StartDate"] - (DateTime)sheduleRows[0]["StartDate"]).TotalDays;
             double daysFromStart = (DateTime.Today - (DateTime)sheduleRows[0]["StartDate"]).TotalDays;
+            if (daysFromStart <= 0) return 1; // до первого занятия графика (и в его день) ничего не пропущено: занятия по графику
 
             int leassonsPassed = 0;
             Array.ForEach(dtStudySessionPlaned.Select("LessonID is not null and MarkKindID is not null"), row => leassonsPassed += dcIsBad[(int)row["MarkKindID"]] ? 0 : 1);              

@@ -52,7 +52,9 @@ namespace Campus.Learning.Web.Shell.Code
             {
                 app.Response.Redirect(FormsAuthentication.LoginUrl);
             }
-            app.Response.Redirect("Login.aspx");
+            // договор пользователя найден: его берет в сессию страница входа по тем же параметрам (cid, lessonid, tpid, studysessionid)
+            if (!app.Request.Path.EndsWith("Login.aspx", StringComparison.OrdinalIgnoreCase))
+                app.Response.Redirect("Login.aspx" + app.Request.Url.Query);
         }
      
         public void Dispose()
