@@ -102,6 +102,11 @@ namespace Campus.Tests
             Assert.Equal("update [Student] Set [Name] = @Name, [Birth] = @Birth where StudentID = @StudentID " +
                 "select @StudentID = [StudentID], @Name = [Name], @Birth = [Birth] from [Student] with (nolock) where StudentID = @StudentID", Flat(adapter.UpdateCommand));
             Assert.Equal("delete from [Student] where StudentID = @StudentID", Flat(adapter.DeleteCommand));
+
+            // дробные колонки: decimal - decimal, double - float, float (Single) - real
+            IObjectsFactory factory = new TDbManager().AddDataBase("db", EProviderType.SqlClient, "Data Source=x").ObjectFactory;
+            Assert.Equal(new object[] { SqlDbType.Decimal, SqlDbType.Float, SqlDbType.Real }, Array.ConvertAll(new[] { typeof(decimal), typeof(double), typeof(float) },
+                t => { DbParameter p = factory.CreateParameter("@p", t, ParameterDirection.Input, 1); return p.GetType().GetProperty("SqlDbType").GetValue(p); }));
         }
     }
 

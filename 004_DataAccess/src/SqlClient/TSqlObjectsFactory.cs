@@ -88,11 +88,13 @@ namespace Campus.BaseEngine.DataAccess.SqlClient
 				case "Int32":
 				case "Int16":
 				case "Byte":
-				case "Single":
 					parameter.SqlDbType = System.Data.SqlDbType.Int;
 					break;
+				case "Single":
+					parameter.SqlDbType = System.Data.SqlDbType.Real;
+					break;
 				case "Decimal":
-					parameter.SqlDbType = System.Data.SqlDbType.Float;
+					parameter.SqlDbType = System.Data.SqlDbType.Decimal;
 					break;
 				case "String":
 					if (Size <= 4000 && Size != -1)
@@ -107,7 +109,7 @@ namespace Campus.BaseEngine.DataAccess.SqlClient
 						break;
 					}
 				case "Double":
-					parameter.SqlDbType = System.Data.SqlDbType.Decimal;
+					parameter.SqlDbType = System.Data.SqlDbType.Float;
 					break;
 				default:
 					parameter.SqlDbType = System.Data.SqlDbType.VarChar;
@@ -125,16 +127,19 @@ namespace Campus.BaseEngine.DataAccess.SqlClient
 		/// <returns>Объект соединения</returns>
 		public override System.Data.Common.DbConnection CreateConnection(string ConnectionString)
 		{
-            if (Connections.ContainsKey(Thread.CurrentThread))
+            lock (Connections)
             {
-                if (Connections[Thread.CurrentThread].IsAlive)
-                    return (DbConnection)Connections[Thread.CurrentThread].Target ;
-                else
-                    Connections.Remove(Thread.CurrentThread);
+                if (Connections.ContainsKey(Thread.CurrentThread))
+                {
+                    if (Connections[Thread.CurrentThread].IsAlive)
+                        return (DbConnection)Connections[Thread.CurrentThread].Target ;
+                    else
+                        Connections.Remove(Thread.CurrentThread);
+                }
+                var connection = new SqlConnection(ConnectionString);
+                Connections.Add(Thread.CurrentThread, new WeakReference(connection));
+                return connection;
             }
-            var connection = new SqlConnection(ConnectionString);
-            Connections.Add(Thread.CurrentThread, new WeakReference(connection));
-            return connection;
 		}
 	}
 }
