@@ -175,10 +175,13 @@ namespace Campus.Tests
         /// <summary>
         /// Документ Word из HTML примера examples/CatalogConverter, как в README (soffice), в папке folder под именем name
         /// </summary>
-        private string ExampleDocument(string example, string folder, string name)
+        private string ExampleDocument(string example, string folder, string name, string text = null, string newText = null)
         {
+            string html = Path.Combine(Examples, example + ".html");
+            if (text != null) // пример с измененным текстом
+                File.WriteAllText(html = Path.Combine(Dir, example + ".html"), File.ReadAllText(Path.Combine(Examples, example + ".html")).Replace(text, newText));
             using (Process soffice = Process.Start(new ProcessStartInfo("soffice", "-env:UserInstallation=" + new Uri(Path.Combine(Dir, "lo")).AbsoluteUri
-                + " --headless --convert-to doc:\"MS Word 97\" --outdir \"" + folder + "\" \"" + Path.Combine(Examples, example + ".html") + "\"") { UseShellExecute = false }))
+                + " --headless --convert-to doc:\"MS Word 97\" --outdir \"" + folder + "\" \"" + html + "\"") { UseShellExecute = false }))
                 soffice.WaitForExit();
             File.Move(Path.Combine(folder, example + ".doc"), Path.Combine(folder, name));
             return Path.Combine(folder, name);
@@ -207,12 +210,12 @@ namespace Campus.Tests
         public void OldExamInSubfolderOfRelativeFolderBecomesProduct()
         {
             Directory.CreateDirectory(Path.Combine(Dir, "in", "k7", "экзамены"));
-            ExampleDocument("exam", Path.Combine(Dir, "in", "k7", "экзамены"), "экзамен.doc");
+            ExampleDocument("exam", Path.Combine(Dir, "in", "k7", "экзамены"), "экзамен.doc", "<td>Геометрия</td>", "<td>Геометрия &amp; фигуры</td>");
             Assert.Equal(new[] {
                 "Алгебра/Задание 1: Сколько будет 2+2? 4+ 5-",
                 "Алгебра/Задание 2: Какие числа четные? 2+ 3- 4+",
-                "Геометрия/Задание 3: Соотнесите фигуру и число углов Треугольник=3 Квадрат=4",
-                "Геометрия/Задание 4: Как называется фигура из точек, равноудаленных от центра? окружность@0 круг@1" },
+                "Геометрия &amp; фигуры/Задание 3: Соотнесите фигуру и число углов Треугольник=3 Квадрат=4",
+                "Геометрия &amp; фигуры/Задание 4: Как называется фигура из точек, равноудаленных от центра? окружность@0 круг@1" },
                 Questions(Unzip(Run(107, "in/k7"), 107)));
         }
 
@@ -238,7 +241,7 @@ namespace Campus.Tests
         public void NewTemplateDocumentBecomesOldTemplateDocumentInCurrentFolder()
         {
             Directory.CreateDirectory(Path.Combine(Dir, "in"));
-            Run(110, ExampleDocument("template", Path.Combine(Dir, "in"), "курс.doc"));
+            Run(110, ExampleDocument("template", Path.Combine(Dir, "in"), "курс.doc", "<td>Математика</td>", "<td>Математика &lt;и&gt; логика</td>"));
             string text;
             using (Process soffice = Process.Start(new ProcessStartInfo("soffice", "-env:UserInstallation=" + new Uri(Path.Combine(Dir, "lo")).AbsoluteUri
                 + " --headless --cat \"" + Path.Combine(Dir, "TP110.doc") + "\"") { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 }))
@@ -246,7 +249,7 @@ namespace Campus.Tests
                 text = soffice.StandardOutput.ReadToEnd();
                 soffice.WaitForExit();
             }
-            Assert.Equal(new[] { "Дисциплина: Математика", "Тема", "Задания", "Алгебра", "1, 2", "Геометрия", "3",
+            Assert.Equal(new[] { "Дисциплина: Математика <и> логика", "Тема", "Задания", "Алгебра", "1, 2", "Геометрия", "3",
                 "1. Тип задания: 1 Вес: 2", "Сколько будет 2+2?", "1)", "4", "2)", "5", "Ответ: 1",
                 "2. Тип задания: 4 Вес: 0", "Столица России?", "Ответ: Москва; г. Москва",
                 "3. Тип задания: 3 Вес: 0", "Соотнесите фигуру и число углов", "Треугольник", "3", "Квадрат", "4" },

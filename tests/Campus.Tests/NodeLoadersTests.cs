@@ -142,6 +142,7 @@ namespace Campus.Tests
             Assert.Equal(2, ds.Tables["WebinarQuestion"].Rows.Count);
             var wrong = Assert.Throws<WebinarParseException>(() => Load(new TWebinarLoader(), "вебинар", Table("1|http://host/q1|лишняя")));
             Assert.EndsWith("лишняя' содержит 3 стоблцов, должно быть 2.", wrong.InnerException.Message);
+            Assert.Equal(3, repository.Calls.Count); // таблица с ошибкой не удаляет вопросы продукта
         }
 
         [Fact]

@@ -41,7 +41,7 @@
     <xsl:param name="Level" select="1" />
     <w:p>
       <w:pPr><w:pStyle w:val="{$Level}" /></w:pPr>
-      <w:r><w:t><xsl:value-of select="Caption" /><xsl:if test="string(Caption) = ''">Задание <xsl:value-of select="count(preceding-sibling::Node[key('question', NodeID)]) + 1" /></xsl:if></w:t></w:r>
+      <w:r><w:t><xsl:call-template name="Text"><xsl:with-param name="Text" select="Caption" /></xsl:call-template><xsl:if test="string(Caption) = ''">Задание <xsl:value-of select="count(preceding-sibling::Node[key('question', NodeID)]) + 1" /></xsl:if></w:t></w:r>
     </w:p>
     <xsl:call-template name="Table">
       <xsl:with-param name="Rows">
@@ -93,7 +93,7 @@
     <xsl:param name="Value" />
     <w:tr>
       <w:tc><w:p><w:r><w:t><xsl:value-of select="$Name" /></w:t></w:r></w:p></w:tc>
-      <w:tc><w:p><w:r><w:t><xsl:value-of select="$Value" /></w:t></w:r></w:p></w:tc>
+      <w:tc><w:p><w:r><w:t><xsl:call-template name="Text"><xsl:with-param name="Text" select="$Value" /></xsl:call-template></w:t></w:r></w:p></w:tc>
     </w:tr>
   </xsl:template>
 
@@ -116,5 +116,24 @@
       <xsl:copy-of select="$Rows" />
     </w:tbl>
     <w:p />
+  </xsl:template>
+
+  <!-- Простой текст (не фрагмент WordML): конвертер возвращает разметку всему выводу (&lt; &gt; &amp;), поэтому
+       символы &, <, > текста экранируются еще раз -->
+  <xsl:template name="Text">
+    <xsl:param name="Text" />
+    <xsl:variable name="Char" select="substring(translate($Text, translate($Text, '&amp;&lt;&gt;', ''), ''), 1, 1)" />
+    <xsl:choose>
+      <xsl:when test="$Char = ''"><xsl:value-of select="$Text" /></xsl:when>
+      <xsl:otherwise>
+        <xsl:value-of select="substring-before($Text, $Char)" />
+        <xsl:choose>
+          <xsl:when test="$Char = '&amp;'">&amp;amp;</xsl:when>
+          <xsl:when test="$Char = '&lt;'">&amp;lt;</xsl:when>
+          <xsl:otherwise>&amp;gt;</xsl:otherwise>
+        </xsl:choose>
+        <xsl:call-template name="Text"><xsl:with-param name="Text" select="substring-after($Text, $Char)" /></xsl:call-template>
+      </xsl:otherwise>
+    </xsl:choose>
   </xsl:template>
 </xsl:stylesheet>

@@ -54,11 +54,11 @@
   </xsl:template>
 
   <!-- Строки заголовка документа -->
-  <xsl:template match="DiscipName"><w:p><w:r><w:t>Дисциплина: <xsl:value-of select="." /></w:t></w:r></w:p></xsl:template>
-  <xsl:template match="DiscipCode"><w:p><w:r><w:t>Код дисциплины: <xsl:value-of select="." /></w:t></w:r></w:p></xsl:template>
-  <xsl:template match="Author"><w:p><w:r><w:t>Разработчик: <xsl:value-of select="." /></w:t></w:r></w:p></xsl:template>
-  <xsl:template match="Manager"><w:p><w:r><w:t>Менеджер: <xsl:value-of select="." /></w:t></w:r></w:p></xsl:template>
-  <xsl:template match="Typesetter"><w:p><w:r><w:t>Наборщик: <xsl:value-of select="." /></w:t></w:r></w:p></xsl:template>
+  <xsl:template match="DiscipName"><w:p><w:r><w:t>Дисциплина: <xsl:call-template name="Text"><xsl:with-param name="Text" select="." /></xsl:call-template></w:t></w:r></w:p></xsl:template>
+  <xsl:template match="DiscipCode"><w:p><w:r><w:t>Код дисциплины: <xsl:call-template name="Text"><xsl:with-param name="Text" select="." /></xsl:call-template></w:t></w:r></w:p></xsl:template>
+  <xsl:template match="Author"><w:p><w:r><w:t>Разработчик: <xsl:call-template name="Text"><xsl:with-param name="Text" select="." /></xsl:call-template></w:t></w:r></w:p></xsl:template>
+  <xsl:template match="Manager"><w:p><w:r><w:t>Менеджер: <xsl:call-template name="Text"><xsl:with-param name="Text" select="." /></xsl:call-template></w:t></w:r></w:p></xsl:template>
+  <xsl:template match="Typesetter"><w:p><w:r><w:t>Наборщик: <xsl:call-template name="Text"><xsl:with-param name="Text" select="." /></xsl:call-template></w:t></w:r></w:p></xsl:template>
 
   <!-- Вопрос: номер по порядку узлов с вопросами, тип и вес, текст вопроса, ответы -->
   <xsl:template match="Node">
@@ -121,7 +121,7 @@
   <!-- Ячейка с текстом -->
   <xsl:template name="Cell">
     <xsl:param name="Text" />
-    <w:tc><w:p><w:r><w:t><xsl:value-of select="$Text" /></w:t></w:r></w:p></w:tc>
+    <w:tc><w:p><w:r><w:t><xsl:call-template name="Text"><xsl:with-param name="Text" select="$Text" /></xsl:call-template></w:t></w:r></w:p></w:tc>
   </xsl:template>
 
   <!-- Таблица в две колонки с рамкой и пустой абзац за ней (иначе Word сливает соседние таблицы) -->
@@ -143,5 +143,24 @@
       <xsl:copy-of select="$Rows" />
     </w:tbl>
     <w:p />
+  </xsl:template>
+
+  <!-- Простой текст (не фрагмент WordML): конвертер возвращает разметку всему выводу (&lt; &gt; &amp;), поэтому
+       символы &, <, > текста экранируются еще раз -->
+  <xsl:template name="Text">
+    <xsl:param name="Text" />
+    <xsl:variable name="Char" select="substring(translate($Text, translate($Text, '&amp;&lt;&gt;', ''), ''), 1, 1)" />
+    <xsl:choose>
+      <xsl:when test="$Char = ''"><xsl:value-of select="$Text" /></xsl:when>
+      <xsl:otherwise>
+        <xsl:value-of select="substring-before($Text, $Char)" />
+        <xsl:choose>
+          <xsl:when test="$Char = '&amp;'">&amp;amp;</xsl:when>
+          <xsl:when test="$Char = '&lt;'">&amp;lt;</xsl:when>
+          <xsl:otherwise>&amp;gt;</xsl:otherwise>
+        </xsl:choose>
+        <xsl:call-template name="Text"><xsl:with-param name="Text" select="substring-after($Text, $Char)" /></xsl:call-template>
+      </xsl:otherwise>
+    </xsl:choose>
   </xsl:template>
 </xsl:stylesheet>

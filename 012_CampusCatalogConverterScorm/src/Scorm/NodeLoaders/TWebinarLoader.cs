@@ -23,9 +23,6 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
             {
                 NorlavexWebinar _norlavexWebinar = new NorlavexWebinar();
 
-                //удаляем вопросы из таблицы
-                Controller.Services.GetService<IWebinarQuestionRepository>().ClearQuestions(TrainingProduct.TPID);
-
                 IHTMLTable table = elements[index] as IHTMLTable;
 
                 int RowNumber = 0;
@@ -49,7 +46,8 @@ namespace Campus.Catalog.Converter.Scorm.NodeLoaders
                         TrainingProduct.TPID);                                      // id вебинара
                 }
 
-
+                //удаляем вопросы из таблицы (после разбора: при ошибке в таблице прежние вопросы остаются)
+                Controller.Services.GetService<IWebinarQuestionRepository>().ClearQuestions(TrainingProduct.TPID);
                 Controller.Services.GetService<IWebinarQuestionRepository>().SaveToDB(_norlavexWebinar.WebinarQuestion);
 
                 Node.Table.DataSet.Merge(_norlavexWebinar);
