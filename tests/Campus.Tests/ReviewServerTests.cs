@@ -3,12 +3,14 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
 using Campus.BaseEngine.DataAccess;
 using Campus.Learning.Common;
 using Campus.Learning.Common.Data;
+using Campus.Learning.Common.TableLoaders;
 using Campus.Learning.Review;
 using Campus.Learning.SpokenReport;
 using Newtonsoft.Json.Linq;
@@ -167,12 +169,19 @@ namespace Campus.Tests
                 player.Start();
                 string page = PlayersTests.RenderPage(c, player, PlayersTests.ControlType(c, session));
                 string works = Call(c, "session_id=" + session.StudySessionID + "&action=initialize", null, new SpokenReportHandler());
+                string first = new Guid(session.GetState(101)) + " " + session.GetState(102).Length;
+                // работы - в порядке их позиций в сессии (позиция работы в списке - позиция ее оценки)
+                session.SetState(101, new Guid("b2000000-0000-0000-0000-000000000002").ToByteArray());
+                session.SetState(102, new Guid("b2000000-0000-0000-0000-000000000001").ToByteArray());
+                c.Services.GetService<IStudySessionLoader>().SaveSession(session);
+                string order = string.Join(" ", Regex.Matches(Call(c, "session_id=" + session.StudySessionID + "&action=initialize", null, new SpokenReportHandler()),
+                    "\"id\":\"b2[0-]*(\\d)\"").Cast<Match>().Select(m => m.Groups[1].Value));
                 return new[] { page.Contains("SpokenReport.delictList = [{ key: 1, value: \"Плагиат\" }, { key: 3, value: \"Несоответствие теме\" }];") + " " + page.Contains("{ key: 1, value: \"отлично\" }"),
-                    works, new Guid(session.GetState(101)) + " " + session.GetState(102).Length };
+                    works, first, order };
             });
             Assert.Equal(new[] { "True True", "200 [{\"criteria\":[{\"caption\":\"Содержание\",\"name\":\"content\",\"weight\":0.7},{\"caption\":\"Замечания\",\"name\":\"remark\",\"weight\":null}],"
                 + "\"discip\":\"Математика\",\"id\":\"b2000000-0000-0000-0000-000000000001\",\"ranges\":[{\"mark\":4,\"maxValue\":39,\"minValue\":0},{\"mark\":3,\"maxValue\":79,\"minValue\":40},{\"mark\":1,\"maxValue\":100,\"minValue\":80}],"
-                + "\"rating\":null,\"theme\":\"Решение уравнений\",\"url\":\"\\/reports\\/1002.mp3\"}]", "b2000000-0000-0000-0000-000000000001 0" }, result);
+                + "\"rating\":null,\"theme\":\"Решение уравнений\",\"url\":\"\\/reports\\/1002.mp3\"}]", "b2000000-0000-0000-0000-000000000001 0", "2 1" }, result);
         }
 
         private static readonly SessionStateItemCollection UserSession = new SessionStateItemCollection();

@@ -995,7 +995,7 @@ namespace Campus.CheckRequirements.MSWord
       foreach (XmlNode child in node.SelectNodes(ChildName, Manager))
       {
         Nodes.Add(child);
-        Nodes.Add(GetXmlNodes(child, ChildName, Manager));
+        Nodes.AddRange(GetXmlNodes(child, ChildName, Manager));
       }
 
       return Nodes;

@@ -159,6 +159,7 @@ namespace Campus.Learning.SpokenReport
 
 			return 
 				(from r in table1.Select()
+				 orderby Array.IndexOf(wids, (Guid)r["WorkID"]) // в порядке позиций работ сессии (по ним сохраняются оценки)
 				 select new WorkParam
 				{
 					Id = (Guid)r["WorkID"],

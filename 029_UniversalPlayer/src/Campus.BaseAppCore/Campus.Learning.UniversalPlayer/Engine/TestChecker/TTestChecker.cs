@@ -33,7 +33,14 @@ namespace Campus.Learning.UniversalPlayer.TestChecker
                 if (weight == 0) return; // если вес равен 0 то вопрос не считаем
 
                 INodeController nc = player.GetNodeController(m);
-                if (nc is TGroupController) return; // группы не считаем
+                if (nc is TGroupController) // группы не считаем, считаем их вопросы
+                {
+                    TTestCheckResult groupResult = InnerCheck(player, m.Children);
+                    missedCount += groupResult.MissedCount;
+                    userResult += groupResult.UserResult;
+                    maxResult += groupResult.MaxResult;
+                    return;
+                }
 
                 missedCount += m.IsAnswered ? 0 : 1;
                 decimal nodeResult = nc.GetUserResult();
