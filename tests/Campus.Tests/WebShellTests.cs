@@ -154,26 +154,15 @@ namespace Campus.Tests
             Assert.Contains("MATH Математика 5 ", browser.Text);
 
             // график с занятием сегодня: ничего еще не пропущено - учащийся идет по графику
-            string schedule = "Data Source=" + Path.Combine(site.Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, "dbBELRONOResult.mdb");
-            Execute(schedule, "insert into Schedule values ('5c000000-0000-0000-0000-000000000001', '1001', 101, 1, 10, '" + DateTime.Today.ToString("yyyy-MM-dd") + " 00:00:00', '2000-01-01 00:00:00', '2000-01-01 00:00:00')");
+            string schedule = Path.Combine(site.Profile.AppData, "SYDALOR", "LIC", LicProfile.ContractNumber, "dbBELRONOResult.mdb");
+            LicProfile.Execute(schedule, "insert into Schedule values ('5c000000-0000-0000-0000-000000000001', '1001', 101, 1, 10, '" + DateTime.Today.ToString("yyyy-MM-dd") + " 00:00:00', '2000-01-01 00:00:00', '2000-01-01 00:00:00')");
             try
             {
                 Assert.Contains("Вы обучаетесь согласно индивидуальному графику.", browser.Get("ModuleReport.aspx").Text);
             }
             finally
             {
-                Execute(schedule, "delete from Schedule where ScheduleID = '5c000000-0000-0000-0000-000000000001'");
-            }
-        }
-
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new SqliteConnection(connectionString))
-            {
-                connection.Open();
-                var command = connection.CreateCommand();
-                command.CommandText = sql;
-                command.ExecuteNonQuery();
+                LicProfile.Execute(schedule, "delete from Schedule where ScheduleID = '5c000000-0000-0000-0000-000000000001'");
             }
         }
 
